@@ -1,0 +1,58 @@
+using UnityEngine;
+
+namespace Lambda
+{
+    /// <summary>
+    /// Avoidance state: moves toward the target, then returns to waiting on the first update
+    /// whether or not it has arrived.
+    /// </summary>
+    public class AllyFSMAvoidance : AllyBaseFSM
+    {
+
+        public override void OnStateEnter (Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            base.OnStateEnter (animator, stateInfo, layerIndex);
+            actorAlly.SetAnimatorState ("Avoidance");
+            actorAlly.setDestination (actorAlly.targetActor, actorAlly.targetPosition);
+        }
+
+        public override void OnStateUpdate (Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            if (!animator.GetBool ("Avoidance"))
+            {
+                return;
+            }
+
+            if (actorAlly.battleResult != ACTOR_STATUS.NONE)
+            {
+                setState (animator, "ResultAfter");
+                return;
+            }
+
+            if (actorAlly.isDead)
+            {
+                // There is no return here, so the arrival checks below still run in the same
+                // update.
+                setState (animator, "Dead");
+            }
+            if (actorAlly.isMoveArrival ())
+            {
+                actorAlly.setMoveArrival ();
+                actorAlly.resetMove ();
+                setWaitState (animator);
+                return;
+            }
+            else
+            {
+                setWaitState (animator);
+                actorAlly.setObstacle (false);
+                actorAlly.resetStatus ();
+                actorAlly.resetTarget ();
+            }
+        }
+
+        public override void OnStateExit (Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Lambda {
+	public enum EQUIPMENTOPTION {
+		ATTACK = 0,
+		DEFENSE =1,
+		MOVESPEED =2,
+		FORUNIT =3,
+		FORBASE =4,
+		RECOVERCOST =5,
+		GRAVITATIONFORCE =6,
+		REPULSIVEFORCE=7
+	}
+
+	public enum EQUIPMENT_TYPE {
+		WEAPON = 0,
+		ARMOR,
+		EQUIPMENT_TYPE_NUM
+	}
+}

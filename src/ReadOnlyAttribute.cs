@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Lambda
+{
+    public class ReadOnlyAttribute : PropertyAttribute
+    {
+
+    }
+}
