@@ -1,0 +1,322 @@
+// Stand-in for the Unity player loop. Host is the one class here that Unity does not have: a start program or a test
+// registers its scenes, runs frames, and feeds input through it. Everything else keeps Unity's names and behaviour.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public static class Host
+	{
+		/// <summary>Frames per second the loop is paced at; 0 runs frames back to back with a fixed 1/60 s step.</summary>
+		public static int frameRate = 60;
+
+		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+		static readonly List<Coroutine> s_routines = new List<Coroutine>();
+		static readonly List<Object> s_destroyQueue = new List<Object>();
+		static readonly List<KeyValuePair<Object, float>> s_timedDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Stopwatch s_clock = Stopwatch.StartNew();
+		static double s_lastFrame;
+
+		/// <summary>The device's data folder (PlayerPrefs and the game's files); set it before the game starts.</summary>
+		public static string persistentDataPath
+		{
+			get { return Application.persistentDataPath; }
+			set { Application.persistentDataPath = value; PlayerPrefs.Forget(); }
+		}
+
+		/// <summary>Where Debug.Log lines go (standard error by default; null drops them).</summary>
+		public static System.IO.TextWriter log
+		{
+			get { return Debug.s_out; }
+			set { Debug.s_out = value; }
+		}
+
+		/// <summary>Registers the root objects a scene holds: per root, its name and the components on it.</summary>
+		public static void RegisterScene(string sceneName, params (string name, Type[] components)[] roots)
+		{
+			SceneManager.s_registry[sceneName] = roots;
+		}
+
+		public static void LoadFirstScene(string sceneName)
+		{
+			SceneManager.LoadScene(sceneName);
+		}
+
+		/// <summary>Runs the given number of frames.</summary>
+		public static void Run(int frames)
+		{
+			for (int i = 0; i < frames && !Application.s_quit; i++) Frame();
+		}
+
+		/// <summary>Runs frames until the condition holds (checked after each frame) or maxFrames have run.</summary>
+		public static bool RunUntil(Func<bool> condition, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames && !Application.s_quit; i++)
+			{
+				Frame();
+				if (condition()) return true;
+			}
+			return condition();
+		}
+
+		/// <summary>Destroys every object, stops every coroutine and starts time again from zero.</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in GameObject.s_all.ToList())
+				if (go && go.transform.parent == null) go.DestroyNow();
+			GameObject.s_all.Clear();
+			s_behaviours.Clear();
+			s_routines.Clear();
+			s_destroyQueue.Clear();
+			s_timedDestroy.Clear();
+			SceneManager.ResetScenes();
+			Time.Reset();
+			Application.s_quit = false;
+			s_lastFrame = s_clock.Elapsed.TotalSeconds;
+		}
+
+		static void Frame()
+		{
+			Pace();
+			SceneManager.ProcessPending();
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			{
+				if (mb.m_started || !mb || !mb.isActiveAndEnabled) continue;
+				mb.m_started = true;
+				if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine);
+			}
+			Each("Update");
+			StepRoutines(false);
+			Each("LateUpdate");
+			StepRoutines(true);
+			for (int i = s_timedDestroy.Count - 1; i >= 0; i--)
+				if (Time.time >= s_timedDestroy[i].Value)
+				{
+					s_destroyQueue.Add(s_timedDestroy[i].Key);
+					s_timedDestroy.RemoveAt(i);
+				}
+			foreach (Object o in s_destroyQueue.ToArray()) if (o) o.DestroyNow();
+			s_destroyQueue.Clear();
+			Input.s_EndFrame();
+		}
+
+		static void Pace()
+		{
+			double now = s_clock.Elapsed.TotalSeconds;
+			float dt = 1f / 60f;
+			if (frameRate > 0)
+			{
+				double wait = s_lastFrame + 1.0 / frameRate - now;
+				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+				now = s_clock.Elapsed.TotalSeconds;
+				dt = (float)Math.Min(now - s_lastFrame, 0.1);
+			}
+			s_lastFrame = now;
+			Time.Advance(dt);
+		}
+
+		internal static float Realtime { get { return (float)s_clock.Elapsed.TotalSeconds; } }
+
+		static void Each(string message)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (mb.m_started && mb && mb.isActiveAndEnabled) Send(mb, message);
+		}
+
+		internal static void Register(MonoBehaviour mb) { s_behaviours.Add(mb); }
+
+		internal static void Forget(Component c)
+		{
+			if (c is MonoBehaviour mb) s_behaviours.Remove(mb);
+		}
+
+		internal static IEnumerable<Transform> Walk(Transform root)
+		{
+			yield return root;
+			foreach (Transform child in root.m_children.ToList())
+				foreach (Transform t in Walk(child)) yield return t;
+		}
+
+		internal static List<MonoBehaviour> ActiveBehaviours(GameObject go)
+		{
+			return Walk(go.transform).SelectMany(t => t.gameObject.m_components).OfType<MonoBehaviour>()
+				.Where(mb => mb.m_awoken && mb.isActiveAndEnabled).ToList();
+		}
+
+		internal static void Deactivated(List<MonoBehaviour> before)
+		{
+			foreach (MonoBehaviour mb in before)
+			{
+				if (mb.gameObject.activeInHierarchy) continue;
+				StopCoroutines(mb);
+				Send(mb, "OnDisable");
+			}
+		}
+
+		internal static void DestroyAtEndOfFrame(Object o) { s_destroyQueue.Add(o); }
+		internal static void DestroyLater(Object o, float when) { s_timedDestroy.Add(new KeyValuePair<Object, float>(o, when)); }
+
+		// ---- messages -------------------------------------------------------------------------------------------
+
+		static MethodInfo Find(Type type, string name)
+		{
+			lock (s_methods)
+			{
+				if (s_methods.TryGetValue((type, name), out MethodInfo found)) return found;
+				for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition);
+					if (found != null) break;
+				}
+				s_methods[(type, name)] = found;
+				return found;
+			}
+		}
+
+		internal static object Send(MonoBehaviour mb, string name, object arg = null)
+		{
+			MethodInfo m = Find(mb.GetType(), name);
+			if (m == null) return null;
+			try
+			{
+				return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg });
+			}
+			catch (TargetInvocationException e)
+			{
+				Debug.LogException(e.InnerException ?? e);
+				return null;
+			}
+		}
+
+		internal static object Call(MonoBehaviour mb, string name) { return Send(mb, name); }
+
+		/// <summary>Calls a message such as OnApplicationPause(bool) or OnApplicationQuit on every live MonoBehaviour.</summary>
+		public static void Broadcast(string message, object arg = null)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (mb) Send(mb, message, arg);
+		}
+
+		internal static IEnumerator InvokeLater(MonoBehaviour mb, string name, float delay, float repeat)
+		{
+			yield return new WaitForSeconds(delay);
+			Send(mb, name);
+			while (repeat >= 0f)
+			{
+				yield return new WaitForSeconds(repeat);
+				Send(mb, name);
+			}
+		}
+
+		// ---- coroutines -----------------------------------------------------------------------------------------
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			var co = new Coroutine { owner = owner, root = routine };
+			co.stack.Push(routine);
+			if (!owner.gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				co.done = true;
+				return co;
+			}
+			s_routines.Add(co);
+			Step(co);
+			return co;
+		}
+
+		internal static void StopCoroutine(Coroutine co)
+		{
+			if (co == null) return;
+			co.done = true;
+			s_routines.Remove(co);
+		}
+
+		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			foreach (Coroutine co in s_routines.Where(c => c.owner == owner && c.root == routine).ToList()) StopCoroutine(co);
+		}
+
+		internal static void StopCoroutines(MonoBehaviour owner)
+		{
+			foreach (Coroutine co in s_routines.Where(c => (object)c.owner == owner).ToList()) StopCoroutine(co);
+		}
+
+		static void StepRoutines(bool endOfFrame)
+		{
+			foreach (Coroutine co in s_routines.ToArray())
+				if (!co.done && Ready(co, endOfFrame)) Step(co);
+			s_routines.RemoveAll(c => c.done);
+		}
+
+		static bool Ready(Coroutine co, bool endOfFrame)
+		{
+			object wait = co.waitFor;
+			if (wait is WaitForEndOfFrame) return endOfFrame;
+			if (endOfFrame || Time.frameCount <= co.frame) return false;
+			switch (wait)
+			{
+				case WaitForSeconds w: return Time.time >= co.until;
+				case CustomYieldInstruction c: return !c.keepWaiting;
+				case AsyncOperation op: return IsDone(op);
+				case Coroutine other: return other.done;
+				default: return true;
+			}
+		}
+
+		// A game subclass of AsyncOperation may hide isDone with its own property; the most derived one answers.
+		static bool IsDone(AsyncOperation op)
+		{
+			for (Type t = op.GetType(); t != typeof(AsyncOperation); t = t.BaseType)
+			{
+				PropertyInfo p = t.GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (p != null && p.PropertyType == typeof(bool)) return (bool)p.GetValue(op);
+			}
+			return op.isDone;
+		}
+
+		static void Step(Coroutine co)
+		{
+			while (!co.done)
+			{
+				IEnumerator top = co.stack.Peek();
+				bool moved;
+				try
+				{
+					moved = top.MoveNext();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+					co.done = true;
+					return;
+				}
+				if (co.done) return;
+				if (!moved)
+				{
+					co.stack.Pop();
+					if (co.stack.Count == 0) co.done = true;
+					continue;
+				}
+				object current = top.Current;
+				if (current is IEnumerator nested)
+				{
+					co.stack.Push(nested);
+					continue;
+				}
+				co.waitFor = current;
+				co.frame = Time.frameCount;
+				if (current is WaitForSeconds w) co.until = Time.time + w.m_Seconds;
+				return;
+			}
+		}
+	}
+}

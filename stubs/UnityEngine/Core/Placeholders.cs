@@ -1,0 +1,215 @@
+// Stand-in for what Unity deserialises from scene, prefab and asset files. No such files ship, so where Unity would have
+// read a reference from one, the engine makes a blank placeholder: a GameObject named after the field, holding a
+// component of the field's type; a blank asset of the asked type. Instantiate copies objects as Unity's serialiser does.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	internal static class Placeholders
+	{
+		const int MaxDepth = 3;
+		const int Budget = 400;
+		static int s_made;
+
+		internal static bool Serialized(FieldInfo f)
+		{
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute))) return false;
+			if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
+			return f.IsPublic || f.IsDefined(typeof(SerializeField));
+		}
+
+		internal static IEnumerable<FieldInfo> Fields(Type type, Type stopAt)
+		{
+			var list = new List<FieldInfo>();
+			for (Type t = type; t != null && t != stopAt && t != typeof(object); t = t.BaseType)
+				list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Where(Serialized));
+			return list;
+		}
+
+		/// <summary>Fills the still-null serialized references of a component as a scene file would have set them.</summary>
+		internal static void Fill(Component c)
+		{
+			s_made = 0;
+			FillFields(c, c.gameObject, 0, new HashSet<Type> { c.GetType() });
+		}
+
+		static void FillFields(object target, GameObject owner, int depth, HashSet<Type> path)
+		{
+			if (target is Object && !(target is MonoBehaviour)) return;
+			foreach (FieldInfo f in Fields(target.GetType(), typeof(MonoBehaviour)))
+			{
+				if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+				if (f.GetValue(target) != null) continue;
+				object value = Make(f.FieldType, f.Name, owner, depth, path);
+				if (value != null) f.SetValue(target, value);
+			}
+		}
+
+		static object Make(Type type, string name, GameObject owner, int depth, HashSet<Type> path)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
+			if (type == typeof(GameObject)) return Child(owner, name);
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				if (depth >= MaxDepth || path.Contains(type) || s_made >= Budget) return null;
+				GameObject go = Child(owner, name);
+				if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
+				Component c = go.AddComponentRaw(type);
+				path.Add(type);
+				FillFields(c, go, depth + 1, path);
+				path.Remove(type);
+				return c;
+			}
+			if (typeof(Object).IsAssignableFrom(type)) return Asset(type, name);
+			if (type.IsClass && type.IsSerializable && type.Assembly != typeof(Object).Assembly && !typeof(Delegate).IsAssignableFrom(type)
+				&& type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth && !path.Contains(type))
+			{
+				object obj = Activator.CreateInstance(type);
+				path.Add(type);
+				FillFields(obj, owner, depth + 1, path);
+				path.Remove(type);
+				return obj;
+			}
+			return null;
+		}
+
+		/// <summary>A blank child standing in for one that a prefab or scene would have held.</summary>
+		internal static GameObject Child(GameObject parent, string name)
+		{
+			s_made++;
+			var go = new GameObject(name, parent.m_isAsset) { m_placeholder = true };
+			go.transform.SetParentRaw(parent.transform);
+			return go;
+		}
+
+		/// <summary>The component a placeholder object answers GetComponent with: added and filled as a prefab would hold it.</summary>
+		internal static Component AddTo(GameObject go, Type type)
+		{
+			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters) return null;
+			var before = Host.ActiveBehaviours(go);
+			Component c = go.AddComponentRaw(type);
+			s_made = 0;
+			FillFields(c, go, 1, new HashSet<Type> { type });
+			if (!go.m_isAsset) go.Activate(before);
+			return c;
+		}
+
+		/// <summary>A blank asset of the asked type; a GameObject or component asks for a placeholder prefab.</summary>
+		internal static Object Asset(Type type, string name)
+		{
+			if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, true) { m_placeholder = true };
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				var prefab = new GameObject(name, true) { m_placeholder = true };
+				return prefab.GetComponent(type);
+			}
+			if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
+			Object asset = typeof(ScriptableObject).IsAssignableFrom(type)
+				? ScriptableObject.CreateInstance(type)
+				: type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? (Object)Activator.CreateInstance(type, true) : null;
+			if (asset != null) asset.name = name;
+			return asset;
+		}
+	}
+
+	internal static class Cloner
+	{
+		internal static GameObject CloneHierarchy(GameObject src, Dictionary<Object, Object> map)
+		{
+			var pairs = new List<(Component from, Component to)>();
+			GameObject root = CreateCopy(src, null, map, pairs);
+			foreach (var (from, to) in pairs) CopyFields(from, to, map);
+			return root;
+		}
+
+		static GameObject CreateCopy(GameObject src, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
+		{
+			var go = new GameObject(src.name)
+			{
+				m_activeSelf = src.m_activeSelf,
+				m_placeholder = src.m_placeholder,
+				tag = src.tag,
+				layer = src.layer,
+			};
+			go.transform.SetParentRaw(parent);
+			map[src] = go;
+			map[src.transform] = go.transform;
+			pairs.Add((src.transform, go.transform));
+			foreach (Component c in src.m_components)
+			{
+				if (c is Transform || c.m_destroyed) continue;
+				var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+				copy.Attach(go);
+				go.m_components.Add(copy);
+				map[c] = copy;
+				pairs.Add((c, copy));
+			}
+			foreach (Transform child in src.transform.m_children) CreateCopy(child.gameObject, go.transform, map, pairs);
+			return go;
+		}
+
+		internal static object CopyObject(object src, Dictionary<Object, Object> map)
+		{
+			object copy = Activator.CreateInstance(src.GetType(), true);
+			CopyFields(src, copy, map ?? new Dictionary<Object, Object>());
+			return copy;
+		}
+
+		static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
+		{
+			foreach (FieldInfo f in Placeholders.Fields(src.GetType(), null))
+				f.SetValue(dst, Convert(f.GetValue(src), map, f.DeclaringType.Assembly == typeof(Object).Assembly, 0));
+		}
+
+		static object Convert(object value, Dictionary<Object, Object> map, bool engineField, int depth)
+		{
+			switch (value)
+			{
+				case null: return null;
+				case Object o: return map.TryGetValue(o, out Object mapped) ? mapped : o;
+				case string _: return value;
+				case Delegate _: return null;
+			}
+			Type type = value.GetType();
+			if (type.IsValueType) return value;
+			if (value is Array array)
+			{
+				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
+				for (int i = 0; i < array.Length; i++) copy.SetValue(Convert(array.GetValue(i), map, engineField, depth), i);
+				return copy;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				var list = (IList)Activator.CreateInstance(type);
+				foreach (object item in (IList)value) list.Add(Convert(item, map, engineField, depth));
+				return list;
+			}
+			// Runtime listeners of engine event objects are not serialised: the copy starts with none.
+			if (IsEngineType(type)) return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+			if (type.IsSerializable && depth < 8 && type.GetConstructor(Type.EmptyTypes) != null)
+			{
+				object copy = Activator.CreateInstance(type);
+				foreach (FieldInfo f in Placeholders.Fields(type, null))
+					f.SetValue(copy, Convert(f.GetValue(value), map, engineField, depth + 1));
+				return copy;
+			}
+			return engineField ? value : null;
+		}
+
+		static bool IsEngineType(Type type)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+				if (t.Assembly == typeof(Object).Assembly) return true;
+			return false;
+		}
+	}
+}

@@ -1,0 +1,137 @@
+// Stand-in for Unity's Resources, TextAsset and AssetBundle. Resources load from the Resources/ folder at the root of
+// the project: text files (.txt/.tsv/.json/.bytes/.csv) as TextAssets, ScriptableObjects from JSON; what is not there
+// (prefabs, sprites, clips ...) comes back as a blank placeholder of the asked type.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] m_bytes;
+
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
+
+		public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
+		public byte[] bytes { get { return m_bytes; } }
+		public override string ToString() { return text; }
+	}
+
+	public static class Resources
+	{
+		static readonly string[] s_textExtensions = { ".txt", ".tsv", ".json", ".bytes", ".csv", ".xml", ".html", ".yaml" };
+		static readonly Dictionary<(string, Type), Object> s_cache = new Dictionary<(string, Type), Object>();
+		static string s_root;
+
+		internal static string Root
+		{
+			get
+			{
+				if (s_root != null) return s_root;
+				s_root = Environment.GetEnvironmentVariable("LAMBDA_RESOURCES");
+				foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+					for (var dir = new DirectoryInfo(start); s_root == null && dir != null; dir = dir.Parent)
+						if (Directory.Exists(Path.Combine(dir.FullName, "Resources")) && Directory.Exists(Path.Combine(dir.FullName, "src")))
+							s_root = Path.Combine(dir.FullName, "Resources");
+				return s_root ?? (s_root = Path.Combine(Directory.GetCurrentDirectory(), "Resources"));
+			}
+		}
+
+		static string FindFile(string path)
+		{
+			string basePath = Path.Combine(Root, path);
+			return s_textExtensions.Select(ext => basePath + ext).FirstOrDefault(File.Exists);
+		}
+
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static Object Load(string path, Type type)
+		{
+			if (s_cache.TryGetValue((path, type), out Object cached) && cached) return cached;
+			Object asset = FromFile(FindFile(path), type) ?? Placeholders.Asset(type, Path.GetFileName(path));
+			if (asset != null) s_cache[(path, type)] = asset;
+			return asset;
+		}
+
+		static Object FromFile(string file, Type type)
+		{
+			if (file == null) return null;
+			string name = Path.GetFileNameWithoutExtension(file);
+			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				ScriptableObject so = ScriptableObject.CreateInstance(type);
+				JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+				so.name = name;
+				return so;
+			}
+			if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
+			return new TextAsset(File.ReadAllBytes(file)) { name = name };
+		}
+
+		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
+		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+		public static Object[] LoadAll(string path, Type type)
+		{
+			string dir = Path.Combine(Root, path);
+			IEnumerable<string> files = Directory.Exists(dir)
+				? Directory.GetFiles(dir).Where(f => s_textExtensions.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
+				: new[] { FindFile(path) }.Where(f => f != null);
+			return files.Select(f => FromFile(f, type)).Where(o => o != null).ToArray();
+		}
+
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+		public static ResourceRequest LoadAsync(string path, Type type)
+		{
+			var request = new ResourceRequest { asset = Load(path, type) };
+			request.SetDone();
+			return request;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			var op = new AsyncOperation();
+			op.SetDone();
+			return op;
+		}
+
+		public static void UnloadAsset(Object asset) { }
+	}
+
+	/// <summary>A bundle of assets. Unity's bundle format is not read here: a bundle holds no assets.</summary>
+	public class AssetBundle : Object
+	{
+		public static AssetBundle LoadFromMemory(byte[] binary) { return new AssetBundle(); }
+		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
+		{
+			var request = new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
+			request.SetDone();
+			return request;
+		}
+		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? new AssetBundle() : null; }
+
+		public bool Contains(string name) { return false; }
+		public string[] GetAllAssetNames() { return new string[0]; }
+		public T LoadAsset<T>(string name) where T : Object { return null; }
+		public Object LoadAsset(string name, Type type) { return null; }
+		public AssetBundleRequest LoadAssetAsync(string name) { return Done(); }
+		public AssetBundleRequest LoadAssetAsync<T>(string name) { return Done(); }
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return Done(); }
+		public AssetBundleRequest LoadAllAssetsAsync() { return Done(); }
+		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name) { return Done(); }
+		public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name) { return Done(); }
+		public void Unload(bool unloadAllLoadedObjects) { }
+
+		static AssetBundleRequest Done()
+		{
+			var request = new AssetBundleRequest();
+			request.SetDone();
+			return request;
+		}
+	}
+}
