@@ -4,12 +4,9 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Lambda.Sound;
-using Lambda.UTL;
 using Lambda.UGUILibrary;
 using TMPro;
 using UnityEngine.Networking;
-using Lambda.Web.HttpStatus;
 using Random = UnityEngine.Random;
 using UniRx;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using static Utile_Class.CommonUtil;
-using static Utile_Class;
 
 namespace Lambda
 {

@@ -1,15 +1,11 @@
 using System;
 using System.Collections;
-using DG.Tweening;
 using Lambda.Net;
-using Lambda.Net.Const;
 using Lambda.UGUILibrary;
-using Lambda.UGUILibrary.Components;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Util = Lambda.Commons.Util;
 
 namespace Lambda
 {

@@ -1,13 +1,9 @@
-using DG.Tweening;
 using Lambda.Net;
-using Lambda.Net.Const;
 using Lambda.UGUILibrary;
-using Lambda.UGUILibrary.Components;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Util = Lambda.Commons.Util;
 
 namespace Lambda
 {

@@ -5,7 +5,6 @@ using Lambda;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 
 using AssetBundles;
 

@@ -7,7 +7,6 @@
 
 using Lambda;
 using Lambda.UGUILibrary;
-using Photon.MiniJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +14,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using ZenFulcrum.EmbeddedBrowser;
 
 namespace Lambda
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Lambda.Net;
-using Lambda.Data;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 

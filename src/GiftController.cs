@@ -10,7 +10,6 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using TMPro;
 
-using Lambda.Common;
 using Lambda.Net;
 using Lambda.UGUILibrary;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-using Lambda.Common;
 using Lambda.Net;
 using Lambda.UGUILibrary;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
-using static Utile_Class.CommonUtil;
 
 namespace Lambda
 {

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UniRx;
 using UniRx.Triggers;
-using Prototype.NetworkLobby;
-using MessagePack.Unity.Extension;
 
 namespace Lambda
 {

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using System.Collections.Generic;
-using UnityEngine.Video;
 using UnityEngine.Events;
 
 namespace Lambda

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using DG.Tweening;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine.UI;

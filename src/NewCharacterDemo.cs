@@ -1,6 +1,5 @@
 using UnityEngine;
 using Lambda;
-using Lambda.Easing;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Events;

@@ -1,5 +1,4 @@
 using System;
-using Photon;
 using System.Collections;
 using UnityEngine;
 using Lambda.UGUILibrary;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Lambda;
-using Lambda.Easing;
 using TMPro;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using lambda.battle;
 using Lambda.Battle.ViewData;
 
 namespace Lambda

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using static Utile_Class.CommonUtil;
-using static Utile_Class;
 
 namespace Lambda
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Lambda.Decks;
 
 namespace Lambda
 {

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Lambda.UGUILibrary;
 using Lambda.Net;
 using TMPro;
-using Master;
 using System.Text.RegularExpressions;
 
 namespace Lambda

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Lambda.Easing;
 
 /// <summary>
 /// デジタルカメラ演出でターゲットに飛んでくるオブジェクトの設定

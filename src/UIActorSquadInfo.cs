@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using static Utile_Class.CommonUtil;
-using static Utile_Class;
 
 namespace Lambda
 {

@@ -8,7 +8,6 @@ using TMPro;
 using Lambda.Net;
 using System.Linq;
 using UnityEngine.EventSystems;
-using Utage;
 
 namespace Lambda
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using Lambda;
 using Lambda.Net;
 using Lambda.UGUILibrary;
-using Lambda.UGUILibrary.Control;
-using Lambda.UGUILibrary.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

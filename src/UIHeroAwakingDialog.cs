@@ -1,13 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using continuous;
 using Lambda;
 using Lambda.Net;
 using Lambda.UGUILibrary;
-using Lambda.UGUILibrary.Control;
-using Lambda.UGUILibrary.Control.Effect;
-using Lambda.UGUILibrary.Interface;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Lambda.Net;
 using Lambda.UGUILibrary;
-using Lambda.UGUILibrary.Window;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using Lambda.UGUILibrary;
-using CommonDataDefine;
 using UnityEngine.Networking;
 using Lambda;
 using TMPro;

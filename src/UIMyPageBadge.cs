@@ -1,4 +1,3 @@
-using CommonDataDefine;
 using UnityEngine;
 using TMPro;
 

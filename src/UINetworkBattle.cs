@@ -4,10 +4,7 @@ namespace Lambda
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Linq;
-	using Lambda.AssetBundle;
-	using Lambda.Loader;
 	using Lambda.UGUILibrary;
-	using Lambda.UI;
 	using TMPro;
 	using UnityEngine;
 	using UnityEngine.Events;

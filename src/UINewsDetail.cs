@@ -8,7 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Lambda.Net;
 using Lambda.UGUILibrary;
-using Lambda.LocalizeService;
 
 namespace Lambda {
 	/// <summary>

@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Lambda.LocalizeService;
 
 namespace Lambda {
 	public class UINewsPlate : UIBaseInfo {

@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MagicOnion;
-using Meige;
-using CruFramework.UI;
 using UnityEngine.Networking;
 
 namespace Lambda

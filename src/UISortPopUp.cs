@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 
-using UIUtility = Lambda.UGUILibrary.UIUtility;
 using UIPopupBase = Lambda.UGUILibrary.UIPopupBase;
 
 

@@ -1,16 +1,8 @@
-using GameDataEnum;
-using GameStateEnum;
-using Master;
-using Lambda.Extensions;
 using Lambda.Net;
-using Database;
 using TMPro;
-using UIEnum;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using SecretBytes;
-using tutorial;
 
 namespace Lambda
 {

@@ -2,17 +2,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Master;
 using System.Linq;
 using UnityEngine.Events;
 using TMPro;
 using Lambda.Net;
-using Database;
-using GameDataEnum;
-using UIEnum;
-using GameStateEnum;
-using Lambda.Extensions;
-using SecretBytes;
 
 namespace Lambda
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using Stores.Consts;
 using Lambda.Net;
 
 namespace Lambda

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Stores.Consts;
 using Lambda.Net;
 using System;
 using System.Linq;

@@ -7,23 +7,6 @@ using UnityEngine;
 namespace Lambda
 {
 
-    /// <summary>
-    /// セーブデータをマージ苦する際のキー、この値を使ってセーブデータの全体の状態を判定する
-    /// </summary>
-    public enum UserSaveDataType
-    {
-
-        DeviceInfo,
-        SystemSetting,
-
-        UIHistory,
-        // 戦闘中の情報を記録する一時データ。
-        // バトルリプレイ再生するか判定する為に使用する、等
-        BattleTempInfo,
-
-
-    }
-
 
     /// <summary>
     /// セーブデータの保管管理クラス

@@ -8,7 +8,6 @@ using System.Linq;
 using Lambda.UGUILibrary;
 
 using System;
-using UnityEngine.Serialization;
 
 namespace Lambda.UGUILibrary
 {
