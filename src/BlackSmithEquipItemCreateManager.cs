@@ -72,8 +72,8 @@ namespace Lambda
                 // goes up by one.
                 BlackSmithEquipItemCreateManager._blacksmithCreateManagerObj._blacksmithLvGauge.setGaugeRate(toBlacksmithLv - fromBlacksmithLv, GameManager.getInstance.user.blacksmithNextExpRate);
 
-                var usableReiyatLv = GameManager.getInstance.master.getUsableMaterialLevel(Lambda.Net.ITEMCATEGORY.SPIRIT_YARN);
-                var usableReijuLv = GameManager.getInstance.master.getUsableMaterialLevel(Lambda.Net.ITEMCATEGORY.SPIRIT_GEM);
+                var usableReiyatLv = GameManager.getInstance.master.getUsableMaterialLevel(ITEMCATEGORY.SPIRIT_YARN);
+                var usableReijuLv = GameManager.getInstance.master.getUsableMaterialLevel(ITEMCATEGORY.SPIRIT_GEM);
 
                 var user = GameManager.getInstance.user;
                 // A label stays visible while the smith level is below the unlock level, so it
@@ -96,8 +96,8 @@ namespace Lambda
                 // ignore the argument, so the plates always read amounts from that first object.
                 _userData = userData;
 
-                int usableReiyatLv = GameManager.getInstance.master.getUsableMaterialLevel(Lambda.Net.ITEMCATEGORY.SPIRIT_YARN);
-                int usableReijuLv = GameManager.getInstance.master.getUsableMaterialLevel(Lambda.Net.ITEMCATEGORY.SPIRIT_GEM);
+                int usableReiyatLv = GameManager.getInstance.master.getUsableMaterialLevel(ITEMCATEGORY.SPIRIT_YARN);
+                int usableReijuLv = GameManager.getInstance.master.getUsableMaterialLevel(ITEMCATEGORY.SPIRIT_GEM);
 
                 _reishiReleaceText.text = "鍛冶屋Lv" + usableReiyatLv + "到達で解放！";
                 _reishiReleaceObj.SetActive(_userData.blackSmithLevel < usableReiyatLv);
