@@ -3,64 +3,64 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class AnimationState
-    {
-        public string name { get; internal set; }
-        public AnimationClip clip { get; internal set; }
-        public float length => clip == null ? 0f : clip.length;
-        public float speed { get; set; } = 1f;
-        public float time { get; set; }
-    }
+	public class AnimationState
+	{
+		public string name { get; internal set; }
+		public AnimationClip clip { get; internal set; }
+		public float length => clip == null ? 0f : clip.length;
+		public float speed { get; set; } = 1f;
+		public float time { get; set; }
+	}
 
-    public class Animation : Behaviour
-    {
-        private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
-        private string m_playing;
+	public class Animation : Behaviour
+	{
+		private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
+		private string m_playing;
 
-        public AnimationClip clip { get; set; }
+		public AnimationClip clip { get; set; }
 
-        public bool isPlaying => m_playing != null;
+		public bool isPlaying => m_playing != null;
 
-        public AnimationState this[string name]
-        {
-            get
-            {
-                if (!m_states.TryGetValue(name, out AnimationState state))
-                {
-                    state = new AnimationState { name = name };
-                    m_states[name] = state;
-                }
-                return state;
-            }
-        }
+		public AnimationState this[string name]
+		{
+			get
+			{
+				if (!m_states.TryGetValue(name, out AnimationState state))
+				{
+					state = new AnimationState { name = name };
+					m_states[name] = state;
+				}
+				return state;
+			}
+		}
 
-        public bool Play()
-        {
-            if (clip == null)
-            {
-                return false;
-            }
-            return Play(clip.name);
-        }
+		public bool Play()
+		{
+			if (clip == null)
+			{
+				return false;
+			}
+			return Play(clip.name);
+		}
 
-        public bool Play(string animation)
-        {
-            this[animation].time = 0f;
-            m_playing = animation;
-            return true;
-        }
+		public bool Play(string animation)
+		{
+			this[animation].time = 0f;
+			m_playing = animation;
+			return true;
+		}
 
-        public void Stop()
-        {
-            m_playing = null;
-        }
+		public void Stop()
+		{
+			m_playing = null;
+		}
 
-        public void Stop(string name)
-        {
-            if (m_playing == name)
-            {
-                m_playing = null;
-            }
-        }
-    }
+		public void Stop(string name)
+		{
+			if (m_playing == name)
+			{
+				m_playing = null;
+			}
+		}
+	}
 }

@@ -1,49 +1,48 @@
-// Stand-in for Unity's UnityEngine.Canvas, CanvasGroup, RenderMode, TextAnchor and ICanvasRaycastFilter (UI canvas settings holders; draw nothing).
+// Stand-in for Unity's UnityEngine.Canvas, CanvasGroup, RenderMode, TextAnchor and ICanvasRaycastFilter (UI canvas
+// settings holders; draw nothing).
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
+	public enum RenderMode
+	{
+		ScreenSpaceOverlay = 0,
+		ScreenSpaceCamera = 1,
+		WorldSpace = 2
+	}
 
-    public enum TextAnchor
-    {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
-        MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
-    }
+	public enum TextAnchor
+	{
+		UpperLeft = 0,
+		UpperCenter = 1,
+		UpperRight = 2,
+		MiddleLeft = 3,
+		MiddleCenter = 4,
+		MiddleRight = 5,
+		LowerLeft = 6,
+		LowerCenter = 7,
+		LowerRight = 8
+	}
 
-    public interface ICanvasRaycastFilter
-    {
-        bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
-    }
+	public interface ICanvasRaycastFilter
+	{
+		bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
+	}
 
-    public class Canvas : Behaviour
-    {
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-        public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-    }
+	public class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+		public Camera worldCamera { get; set; }
+		public float planeDistance { get; set; } = 100f;
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingOrder { get; set; }
+		public bool overrideSorting { get; set; }
+	}
 
-    public class CanvasGroup : Behaviour, ICanvasRaycastFilter
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
+	public class CanvasGroup : Behaviour, ICanvasRaycastFilter
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
 
-        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
-    }
+		public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
+	}
 }

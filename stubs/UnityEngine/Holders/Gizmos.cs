@@ -1,20 +1,20 @@
 // Stand-in for Unity's UnityEngine.Gizmos (editor debug drawing: keeps the colour, draws nothing).
 namespace UnityEngine
 {
-    public static class Gizmos
-    {
-        public static Color color { get; set; } = Color.white;
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
 
-        public static void DrawLine(Vector3 from, Vector3 to)
-        {
-        }
+		public static void DrawLine(Vector3 from, Vector3 to)
+		{
+		}
 
-        public static void DrawSphere(Vector3 center, float radius)
-        {
-        }
+		public static void DrawSphere(Vector3 center, float radius)
+		{
+		}
 
-        public static void DrawCube(Vector3 center, Vector3 size)
-        {
-        }
-    }
+		public static void DrawCube(Vector3 center, Vector3 size)
+		{
+		}
+	}
 }

@@ -1,139 +1,140 @@
-// Stand-in for Unity's UnityEngine.Input, LocationService, LocationInfo and LocationServiceStatus (no input and no location unless the Host feeds them through the internal s_* members).
+// Stand-in for Unity's UnityEngine.Input, LocationService, LocationInfo and LocationServiceStatus (no input and no
+// location unless the Host feeds them through the internal s_* members).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum LocationServiceStatus
-    {
-        Stopped = 0,
-        Initializing = 1,
-        Running = 2,
-        Failed = 3
-    }
+	public enum LocationServiceStatus
+	{
+		Stopped = 0,
+		Initializing = 1,
+		Running = 2,
+		Failed = 3
+	}
 
-    public struct LocationInfo
-    {
-        public float latitude { get; internal set; }
-        public float longitude { get; internal set; }
-        public float altitude { get; internal set; }
-        public float horizontalAccuracy { get; internal set; }
-        public float verticalAccuracy { get; internal set; }
-        public double timestamp { get; internal set; }
-    }
+	public struct LocationInfo
+	{
+		public float latitude { get; internal set; }
+		public float longitude { get; internal set; }
+		public float altitude { get; internal set; }
+		public float horizontalAccuracy { get; internal set; }
+		public float verticalAccuracy { get; internal set; }
+		public double timestamp { get; internal set; }
+	}
 
-    public class LocationService
-    {
-        private static bool s_hasLocation;
-        private static LocationInfo s_data;
+	public class LocationService
+	{
+		private static bool s_hasLocation;
+		private static LocationInfo s_data;
 
-        private LocationServiceStatus m_status = LocationServiceStatus.Stopped;
+		private LocationServiceStatus m_status = LocationServiceStatus.Stopped;
 
-        internal LocationService()
-        {
-        }
+		internal LocationService()
+		{
+		}
 
-        public bool isEnabledByUser => s_hasLocation;
+		public bool isEnabledByUser => s_hasLocation;
 
-        public LocationServiceStatus status => m_status;
+		public LocationServiceStatus status => m_status;
 
-        public LocationInfo lastData => m_status == LocationServiceStatus.Running ? s_data : default;
+		public LocationInfo lastData => m_status == LocationServiceStatus.Running ? s_data : default;
 
-        public void Start(float desiredAccuracyInMeters = 10f, float updateDistanceInMeters = 10f)
-        {
-            m_status = s_hasLocation ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
-        }
+		public void Start(float desiredAccuracyInMeters = 10f, float updateDistanceInMeters = 10f)
+		{
+			m_status = s_hasLocation ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
+		}
 
-        public void Stop()
-        {
-            m_status = LocationServiceStatus.Stopped;
-        }
+		public void Stop()
+		{
+			m_status = LocationServiceStatus.Stopped;
+		}
 
-        internal static void s_SetLocation(float latitude, float longitude, float altitude = 0f)
-        {
-            s_hasLocation = true;
-            s_data = new LocationInfo
-            {
-                latitude = latitude,
-                longitude = longitude,
-                altitude = altitude,
-                horizontalAccuracy = 10f,
-                verticalAccuracy = 10f,
-                timestamp = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0
-            };
-        }
+		internal static void s_SetLocation(float latitude, float longitude, float altitude = 0f)
+		{
+			s_hasLocation = true;
+			s_data = new LocationInfo
+			{
+				latitude = latitude,
+				longitude = longitude,
+				altitude = altitude,
+				horizontalAccuracy = 10f,
+				verticalAccuracy = 10f,
+				timestamp = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0
+			};
+		}
 
-        internal static void s_ClearLocation()
-        {
-            s_hasLocation = false;
-            s_data = default;
-            if (Input.s_location.m_status == LocationServiceStatus.Running)
-            {
-                Input.s_location.m_status = LocationServiceStatus.Failed;
-            }
-        }
-    }
+		internal static void s_ClearLocation()
+		{
+			s_hasLocation = false;
+			s_data = default;
+			if (Input.s_location.m_status == LocationServiceStatus.Running)
+			{
+				Input.s_location.m_status = LocationServiceStatus.Failed;
+			}
+		}
+	}
 
-    public static class Input
-    {
-        internal static readonly List<Touch> s_touches = new List<Touch>();
-        internal static Vector3 s_mousePosition;
-        internal static readonly bool[] s_mouseButtons = new bool[3];
-        internal static readonly bool[] s_mouseButtonsDown = new bool[3];
-        internal static readonly bool[] s_mouseButtonsUp = new bool[3];
-        internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
-        internal static LocationService s_location = new LocationService();
+	public static class Input
+	{
+		internal static readonly List<Touch> s_touches = new List<Touch>();
+		internal static Vector3 s_mousePosition;
+		internal static readonly bool[] s_mouseButtons = new bool[3];
+		internal static readonly bool[] s_mouseButtonsDown = new bool[3];
+		internal static readonly bool[] s_mouseButtonsUp = new bool[3];
+		internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
+		internal static LocationService s_location = new LocationService();
 
-        public static bool multiTouchEnabled { get; set; } = true;
+		public static bool multiTouchEnabled { get; set; } = true;
 
-        public static int touchCount => s_touches.Count;
+		public static int touchCount => s_touches.Count;
 
-        public static Touch[] touches => s_touches.ToArray();
+		public static Touch[] touches => s_touches.ToArray();
 
-        public static Vector3 mousePosition => s_mousePosition;
+		public static Vector3 mousePosition => s_mousePosition;
 
-        public static LocationService location => s_location;
+		public static LocationService location => s_location;
 
-        public static Touch GetTouch(int index) => s_touches[index];
+		public static Touch GetTouch(int index) => s_touches[index];
 
-        public static bool GetMouseButton(int button) => IsSet(s_mouseButtons, button);
+		public static bool GetMouseButton(int button) => IsSet(s_mouseButtons, button);
 
-        public static bool GetMouseButtonDown(int button) => IsSet(s_mouseButtonsDown, button);
+		public static bool GetMouseButtonDown(int button) => IsSet(s_mouseButtonsDown, button);
 
-        public static bool GetMouseButtonUp(int button) => IsSet(s_mouseButtonsUp, button);
+		public static bool GetMouseButtonUp(int button) => IsSet(s_mouseButtonsUp, button);
 
-        public static bool GetKey(KeyCode key) => s_keys.Contains(key);
+		public static bool GetKey(KeyCode key) => s_keys.Contains(key);
 
-        public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
 
-        public static bool GetKeyUp(KeyCode key) => s_keysUp.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => s_keysUp.Contains(key);
 
-        public static void ResetInputAxes()
-        {
-            s_EndFrame();
-            System.Array.Clear(s_mouseButtons, 0, s_mouseButtons.Length);
-            s_keys.Clear();
-        }
+		public static void ResetInputAxes()
+		{
+			s_EndFrame();
+			System.Array.Clear(s_mouseButtons, 0, s_mouseButtons.Length);
+			s_keys.Clear();
+		}
 
-        internal static void s_EndFrame()
-        {
-            System.Array.Clear(s_mouseButtonsDown, 0, s_mouseButtonsDown.Length);
-            System.Array.Clear(s_mouseButtonsUp, 0, s_mouseButtonsUp.Length);
-            s_keysDown.Clear();
-            s_keysUp.Clear();
-        }
+		internal static void s_EndFrame()
+		{
+			System.Array.Clear(s_mouseButtonsDown, 0, s_mouseButtonsDown.Length);
+			System.Array.Clear(s_mouseButtonsUp, 0, s_mouseButtonsUp.Length);
+			s_keysDown.Clear();
+			s_keysUp.Clear();
+		}
 
-        internal static void s_Reset()
-        {
-            ResetInputAxes();
-            s_touches.Clear();
-            s_mousePosition = Vector3.zero;
-            multiTouchEnabled = true;
-            s_location = new LocationService();
-            LocationService.s_ClearLocation();
-        }
+		internal static void s_Reset()
+		{
+			ResetInputAxes();
+			s_touches.Clear();
+			s_mousePosition = Vector3.zero;
+			multiTouchEnabled = true;
+			s_location = new LocationService();
+			LocationService.s_ClearLocation();
+		}
 
-        private static bool IsSet(bool[] flags, int button) => button >= 0 && button < flags.Length && flags[button];
-    }
+		private static bool IsSet(bool[] flags, int button) => button >= 0 && button < flags.Length && flags[button];
+	}
 }
