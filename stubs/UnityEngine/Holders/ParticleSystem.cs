@@ -95,7 +95,7 @@ namespace UnityEngine
 			{
 				return new[] { this };
 			}
-			return GetComponentsInChildren<ParticleSystem>();
+			return GetComponentsInChildren<ParticleSystem>(true);
 		}
 
 		public struct MinMaxCurve
