@@ -78,6 +78,7 @@ namespace UnityEngine
 			s_timedDestroy.Clear();
 			SceneManager.ResetScenes();
 			Time.Reset();
+			Input.s_Reset();
 			Application.s_quit = false;
 			s_lastFrame = s_clock.Elapsed.TotalSeconds;
 		}

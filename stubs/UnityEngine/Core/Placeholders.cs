@@ -69,6 +69,8 @@ namespace UnityEngine
 				return c;
 			}
 			if (typeof(Object).IsAssignableFrom(type)) return Asset(type, name);
+			if (type.IsClass && type.Assembly == typeof(Object).Assembly && type.GetConstructor(Type.EmptyTypes) != null)
+				return Activator.CreateInstance(type);
 			if (type.IsClass && type.IsSerializable && type.Assembly != typeof(Object).Assembly && !typeof(Delegate).IsAssignableFrom(type)
 				&& type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth && !path.Contains(type))
 			{
@@ -193,9 +195,9 @@ namespace UnityEngine
 				foreach (object item in (IList)value) list.Add(Convert(item, map, engineField, depth));
 				return list;
 			}
-			// Runtime listeners of engine event objects are not serialised: the copy starts with none.
-			if (IsEngineType(type)) return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
-			if (type.IsSerializable && depth < 8 && type.GetConstructor(Type.EmptyTypes) != null)
+			// Runtime listeners of engine events are not serialised: the copy starts with none.
+			if (IsEvent(type)) return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+			if ((type.IsSerializable || type.Assembly == typeof(Object).Assembly) && depth < 8 && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object copy = Activator.CreateInstance(type);
 				foreach (FieldInfo f in Placeholders.Fields(type, null))
@@ -205,10 +207,10 @@ namespace UnityEngine
 			return engineField ? value : null;
 		}
 
-		static bool IsEngineType(Type type)
+		static bool IsEvent(Type type)
 		{
 			for (Type t = type; t != null; t = t.BaseType)
-				if (t.Assembly == typeof(Object).Assembly) return true;
+				if (t.Namespace == "UnityEngine.Events") return true;
 			return false;
 		}
 	}
