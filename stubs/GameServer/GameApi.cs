@@ -1,0 +1,1097 @@
+// Stands in for the game's server (a plain in-process stand-in): the answer to each API kind.
+// Replies carry the field names of the game's *RcvMessage classes; numbers stand for enums.
+// State is kept only where a later reply must show an earlier request; no game rules are computed.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    internal sealed class ApiError : Exception
+    {
+        public ApiError(string errorCD) : base(errorCD)
+        {
+            ErrorCD = errorCD;
+        }
+
+        public string ErrorCD { get; }
+    }
+
+    internal sealed class ShopItem
+    {
+        public string ShopItemID = string.Empty;
+        public int ShopID;
+        public string Name = string.Empty;
+        public string Desc = string.Empty;
+        public int ItemCategory;
+        public string ItemID = string.Empty;
+        public int Num = 1;
+        public int ResetType = 0;
+        public int LimitNum = -1;
+        public int CanBuyNum = 99;
+        public int UnlockType = 0;
+        public int UnlockValue = 0;
+        public int CurrencyItemID;
+        public int Price;
+        public int DispPriority;
+        public bool DateDispFlg = false;
+        public bool NoviceFlg = false;
+        public string BargainFrom = string.Empty;
+        public string BargainTo = string.Empty;
+        public int BargainPrice = 0;
+        public string RecommendFrom = string.Empty;
+        public string RecommendTo = string.Empty;
+        public string StartTime = "2000-01-01 00:00:00";
+        public string EndTime = "2099-12-31 23:59:59";
+    }
+
+    internal sealed class ShopProduct
+    {
+        public string ShopProductID = string.Empty;
+        public string Name = string.Empty;
+        public string Desc = string.Empty;
+        public int Price;
+        public int Priority;
+        public int CanBuyNum = 99;
+        public int LimitNum = -1;
+        public int DiaValue;
+        public int FreeDiaValue;
+        public string IconID = "1";
+        public string IAPProductID = string.Empty;
+        public string IABProductID = string.Empty;
+        public string BargainFrom = string.Empty;
+        public string BargainTo = string.Empty;
+        public int BargainPrice = 0;
+        public string RecommendFrom = string.Empty;
+        public string RecommendTo = string.Empty;
+        public string StartTime = string.Empty;
+        public string EndTime = string.Empty;
+    }
+
+    internal sealed class GameApi
+    {
+        // ShopItemInfo.SHOPID and CURRENCYITEMID taken in declaration order: EVENT, KOBAN, MONEY / KOBAN, MONEY.
+        private const int ShopKoban = 1;
+        private const int ShopMoney = 2;
+        private const int CurrencyKoban = 0;
+        private const int CurrencyMoney = 1;
+        // UIBattleResultController.ResultRewardType: Epsode 1, FirstClear 2, Drop 3, Mission 4.
+        private const int RewardEpisode = 1;
+        private const int RewardFirstClear = 2;
+        private const int RewardMission = 4;
+        private const int EpisodeRewardMoney = 100;
+        private const int DefaultArena = 100;
+        private const string AlreadyProceeded = "6";
+        private const string NoUserData = "4";
+        private const string InvalidParameters = "9";
+
+        private static readonly JObject Empty = new JObject();
+
+        private readonly Player player;
+        private readonly Masters masters;
+        private readonly Dictionary<string, Func<JObject, object>> handlers;
+        private readonly List<ShopItem> shopItems = new List<ShopItem>();
+        private readonly List<ShopProduct> shopProducts = new List<ShopProduct>();
+        private readonly Dictionary<string, string> purchases = new Dictionary<string, string>();
+        private readonly Random random = new Random();
+        private int arenaCategory = DefaultArena;
+
+        public GameApi(Player player, Masters masters, Func<object> urlMessage)
+        {
+            this.player = player;
+            this.masters = masters;
+            FillShop();
+
+            handlers = new Dictionary<string, Func<JObject, object>>
+            {
+                { "Ping", b => new { Time = new { Value = Time(DateTime.Now) } } },
+                { "GetServerStatus", b => Empty },
+                { "GetURL", b => urlMessage() },
+                { "CheckVersion", b => Empty },
+                { "UpdateVersion", b => Empty },
+                { "NotifiNewVersion", b => Empty },
+                { "UpdateMaster", b => new { MasterData = new { Version = masters.Version, File = masters.ZipBase64 } } },
+                { "Login", Login },
+                { "CreateUser", CreateUser },
+                { "TakeOver", b => Empty },
+                { "SetPassword", SetPassword },
+                { "SwitchUser", SwitchUser },
+                { "UpdateProfil", UpdateProfil },
+                { "EditComment", EditComment },
+                { "GetUserData", b => new { UserData = UserData() } },
+                { "GetGameOption", b => new { GameOption = player.GameOption } },
+                { "SetGameOption", SetGameOption },
+                { "GetTutorialStatus", b => new { TutorialStatus = player.Tutorial.Select(t => new { TutorialID = t.Key, Status = t.Value }).ToList() } },
+                { "SetTutorialStatus", SetTutorialStatus },
+                { "GetFacilityData", b => new { UserFacility = player.Facilities } },
+                { "Research", Research },
+                { "CompleteResearch", CompleteResearch },
+                { "ComposeEquipment", ComposeEquipment },
+                { "DecomposeEquipment", DecomposeEquipment },
+                { "GetUserEquipmentList", b => new { UserEquipment = player.Equipment } },
+                { "UpdateProtectEquipment", UpdateProtectEquipment },
+                { "ExecGacha", b => new { GachaResult = new object[0] } },
+                { "Search", b => new { SearchResult = new object[0] } },
+                { "UpdateHQ", UpdateHQ },
+                { "GetGeoInfo", b => new { GeoInfo = new { AreaID = 3, Address = "東京都" } } },
+                { "UpdateCurrentPosition", b => new { SearchResult = new object[0], GachaPos = new object[0] } },
+                { "GetGachaRate", b => new { GachaRate = new object[0] } },
+                { "GetLastGachaResult", b => new { GachaResult = new object[0] } },
+                { "GetGachaList", b => new { GachaData = new object[0] } },
+                { "EpisodeClear", EpisodeClear },
+                { "SetMissionStatus", SetMissionStatus },
+                { "SetStoryProgress", SetMissionStatus },
+                { "GetStoryProgress", b => new { UserProgress = player.Story } },
+                { "GetRoom", GetRoom },
+                { "CreateRoom", CreateRoom },
+                { "ExitRoom", b => Empty },
+                { "PvPBattleStart", PvPBattleStart },
+                { "PvPBattleEnd", PvPBattleEnd },
+                { "BattleStart", b => new { CheckResult = new { Result = 0, BattleID = "B" + player.NewId() }, UserData = UserData() } },
+                { "BattleEnd", b => new { CheckResult = new { Result = 0, BattleID = Str(b, "BattleID") } } },
+                { "GetBattleResult", b => new { UserItem = new object[0], UserHero = new object[0], UserEquipment = new object[0] } },
+                { "SendBattleResult", b => new { BattleReward = new object[0], MissionReward = new object[0], FirstReward = new object[0] } },
+                { "GetDeck", b => new { DeckData = player.Decks } },
+                { "EditDeck", EditDeck },
+                { "SetLeader", SetLeader },
+                { "GetUserItemList", b => new { UserItem = player.Items.Where(i => i.Num > 0).ToList() } },
+                { "GetUserItem", b => new { UserItem = FindItem(Long(b, "UserItemID")) } },
+                { "UseItem", UseItem },
+                { "GetUserHeroList", b => new { UserHero = player.Heroes } },
+                { "GetUserHeroSoulList", b => new { UserSoul = player.Souls } },
+                { "GetUserHeroDetail", b => new { UserHero = FindHero(b["UserHeroID"] != null ? Long(b, "UserHeroID") : Long(b, "Value")) } },
+                { "RemoveHero", RemoveHero },
+                { "EquipItem", EquipItem },
+                { "GrowHeroStatus", GrowHeroStatus },
+                { "SendHeroPresent", SendHeroPresent },
+                { "AwakenHero", AwakenHero },
+                { "UpdateProtectHero", UpdateProtectHero },
+                { "GetHeroSummary", b => new { HeroSummary = player.Summaries } },
+                { "GetShopItem", b => new { ShopItem = shopItems, ShopProduct = shopProducts } },
+                { "SendItemBuy", SendItemBuy },
+                { "GetGiftData", b => new { UserGift = new object[0] } },
+                { "OpenGift", b => new { Result = new { Opened = new long[0], Unopened = new long[0], Expired = new long[0], UserHeroIds = new long[0] }, Before = Common(), After = Common() } },
+                { "GetNewsList", b => new { NewsList = News().Select(NewsEntry).ToList() } },
+                { "GetNewsDetail", GetNewsDetail },
+                { "ReadNews", ReadNews },
+                { "GetLoginbonus", GetLoginbonus },
+                { "GetCurrentPurchaseTransaction", b => new { Result = new { IsExist = false, PurchaseToken = string.Empty, Status = 0 } } },
+                { "StartPurchase", StartPurchase },
+                { "CancelPurchase", b => Purchase(true, CancelPurchase(Str(b, "PurchaseToken"))) },
+                { "CancelAllPurchase", b => { purchases.Clear(); return Purchase(true, string.Empty); } },
+                { "CommitPurchase", CommitPurchase },
+                { "CheckReceipt", b => Purchase(purchases.ContainsKey(Str(b, "PurchaseToken")), Str(b, "PurchaseToken")) },
+                { "GetSupportInfo", b => new { SupportInfo = new { SupportID = player.PrintableID, MailAddress = string.Empty } } },
+                { "RequestFriend", b => Empty },
+                { "AgreeFriend", b => Empty },
+                { "ShowSupport", b => Empty },
+                { "HomeInfo", b => Empty },
+            };
+        }
+
+        /// <summary>Returns the reply body JSON, or "" with errorCD set.</summary>
+        public string Handle(string kind, string body, out string errorCD)
+        {
+            errorCD = string.Empty;
+            Func<JObject, object> handler;
+            if (!handlers.TryGetValue(kind, out handler))
+            {
+                errorCD = InvalidParameters;
+                return string.Empty;
+            }
+            try
+            {
+                return JsonConvert.SerializeObject(handler(ParseBody(body)));
+            }
+            catch (ApiError e)
+            {
+                errorCD = e.ErrorCD;
+            }
+            catch (Exception)
+            {
+                errorCD = InvalidParameters;
+            }
+            return string.Empty;
+        }
+
+        // ---- user ----
+
+        private object Login(JObject b)
+        {
+            string uuid = Str(b, "UUID");
+            if (string.IsNullOrEmpty(player.UUID) || uuid != player.UUID)
+            {
+                throw new ApiError(NoUserData);
+            }
+            return new
+            {
+                UID = new
+                {
+                    UID = player.UID,
+                    PasswordRegisted = player.Password.Length > 0,
+                    PrintableID = player.PrintableID,
+                    BattleUserID = "U" + player.PrintableID,
+                    SwitchingID = player.PrintableID,
+                    DontShowYahooMapIcon = 1,
+                    DontShowMillativeIcon = 1,
+                    FunctionStatus1 = 0,
+                    FunctionStatus2 = 0,
+                    FunctionStatus3 = 0,
+                    FunctionStatus4 = 0,
+                },
+            };
+        }
+
+        private object CreateUser(JObject b)
+        {
+            player.UUID = Guid.NewGuid().ToString();
+            if (player.UID == 0)
+            {
+                player.UID = 100000001;
+            }
+            return new { Create = new { UUID = player.UUID, UID = player.UID, CreatedAt = Time(player.CreatedAt) } };
+        }
+
+        private object SetPassword(JObject b)
+        {
+            player.Password = Str(b, "Value");
+            return Empty;
+        }
+
+        private object SwitchUser(JObject b)
+        {
+            if (string.IsNullOrEmpty(player.UUID) || Str(b, "NewUserID") != player.PrintableID)
+            {
+                throw new ApiError("10001");
+            }
+            if (player.Password.Length == 0 || Str(b, "Password") != player.Password)
+            {
+                throw new ApiError("10002");
+            }
+            return new { SwitchResult = new { NewUUID = player.UUID } };
+        }
+
+        private object UpdateProfil(JObject b)
+        {
+            string name = Str(b, "Name");
+            string comment = Str(b, "Comment");
+            if (name.Length > 0)
+            {
+                player.Name = name;
+            }
+            if (comment.Length > 0)
+            {
+                player.Comment = comment;
+            }
+            if (Long(b, "FaviorHeroID") > 0)
+            {
+                player.FaviorHeroID = Long(b, "FaviorHeroID");
+                player.FaviorIsAwaken = Bool(b, "FaviorIsAwaken");
+            }
+            return new { UserProfils = new { Name = player.Name, Comment = player.Comment, FaviorHeroID = player.FaviorHeroID, FaviorIsAwaken = player.FaviorIsAwaken } };
+        }
+
+        private object EditComment(JObject b)
+        {
+            string comment = b["Comment"] != null ? Str(b, "Comment") : Str(b, "Value");
+            if (comment.Length > 0)
+            {
+                player.Comment = comment;
+            }
+            return Empty;
+        }
+
+        private object SetGameOption(JObject b)
+        {
+            var option = b["GameOption"] as JObject;
+            if (option != null)
+            {
+                foreach (JProperty property in option.Properties())
+                {
+                    player.GameOption[property.Name] = property.Value;
+                }
+            }
+            return Empty;
+        }
+
+        private object SetTutorialStatus(JObject b)
+        {
+            string id = Str(b, "TutorialID");
+            if (id.Length == 0)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            player.Tutorial[id] = Int(b, "Status");
+            return Empty;
+        }
+
+        private object UserData(IEnumerable<UserArena> arenas = null)
+        {
+            DateTime now = DateTime.Now;
+            var news = News().Select(r => r.Str("news_id")).ToList();
+            return new
+            {
+                Name = player.Name,
+                Level = player.Level,
+                CurrentEXP = player.CurrentEXP,
+                Money = player.Money,
+                MoneyLastUpdate = Time(player.MoneyLastUpdate),
+                Provisions = player.Provisions,
+                ProvisionLastUpdate = Time(player.ProvisionLastUpdate),
+                Stamina = player.Stamina,
+                StaminaLastUpdate = Time(player.StaminaLastUpdate),
+                ChargedKoban = player.ChargedKoban,
+                FreeKoban = player.FreeKoban,
+                UnreadNewsCount = news.Count(id => !player.ReadNews.Contains(id)),
+                UnopenGiftCount = 0,
+                CompleteResearch = player.Facilities.Any(f => f.CompletionTime.Length > 0 && ParseTime(f.CompletionTime) <= now),
+                BlacksmithLevel = player.BlacksmithLevel,
+                BlacksmithEXP = player.BlacksmithEXP,
+                FaviorHeroID = player.FaviorHeroID,
+                FaviorIsAwaken = player.FaviorIsAwaken,
+                DefaultPvEDeckNO = player.DefaultPvEDeckNO,
+                DefaultPvPDeckNO = player.DefaultPvPDeckNO,
+                AdditionalHeroUpperLimit = 0,
+                AdditionalEquipmentUpperLimit = 0,
+                AdditionalItemUpperLimit = 0,
+                HQLat = player.HQLat,
+                HQLon = player.HQLon,
+                FreeMoveHQ = player.FreeMoveHQ,
+                FreeSearch = player.FreeSearch,
+                UserArena = (arenas ?? player.Arenas).ToList(),
+            };
+        }
+
+        private object Common(IEnumerable<UserArena> arenas = null)
+        {
+            return new
+            {
+                UserData = UserData(arenas),
+                UserItem = player.Items.Where(i => i.Num > 0).ToList(),
+                UserEquipment = player.Equipment,
+                UserHero = player.Heroes,
+                UserSoul = player.Souls,
+                UserGift = new object[0],
+                HeroSummary = player.Summaries,
+            };
+        }
+
+        // ---- facilities ----
+
+        private Facility FindFacility(string id)
+        {
+            Facility facility = player.Facilities.FirstOrDefault(f => f.FacilityID == id);
+            if (facility == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            return facility;
+        }
+
+        private object Research(JObject b)
+        {
+            Facility facility = FindFacility(Str(b, "Value"));
+            MasterRow row = masters.Rows("m_facility").FirstOrDefault(r => r.Str("facility_id") == facility.FacilityID && r.Int("facility_lv") == facility.FacilityLevel);
+            facility.CompletionTime = Time(DateTime.Now.AddSeconds(row != null ? row.Int("time") : 0));
+            return new { UserFacility = facility };
+        }
+
+        private object CompleteResearch(JObject b)
+        {
+            Facility facility = FindFacility(Str(b, "FacilityID"));
+            var levels = masters.Rows("m_facility").Where(r => r.Str("facility_id") == facility.FacilityID).Select(r => r.Int("facility_lv")).ToList();
+            if (levels.Count == 0 || facility.FacilityLevel < levels.Max())
+            {
+                facility.FacilityLevel++;
+            }
+            facility.CompletionTime = string.Empty;
+            return new { UserFacility = facility };
+        }
+
+        // ---- equipment ----
+
+        private object ComposeEquipment(JObject b)
+        {
+            var categories = new List<int>();
+            foreach (JObject consumed in List(b, "ComsumeItem"))
+            {
+                int category = Int(consumed, "ItemCategory");
+                string itemId = Str(consumed, "ItemID");
+                if (player.Items.Any(i => i.ItemCategory == category && i.ItemID == itemId))
+                {
+                    player.AddItem(category, itemId, -Int(consumed, "Num"));
+                }
+                if (!categories.Contains(category))
+                {
+                    categories.Add(category);
+                }
+            }
+            MasterRow row = masters.Rows("m_equipment").FirstOrDefault();
+            UserEquipment equipment = row != null
+                ? player.AddEquipment(row)
+                : AddPlainEquipment();
+            return new
+            {
+                UserEquipment = equipment,
+                Material = categories.Select(c => new { MaterialCategory = c, Detail = player.Items.Where(i => i.ItemCategory == c).ToList() }).ToList(),
+            };
+        }
+
+        private UserEquipment AddPlainEquipment()
+        {
+            var equipment = new UserEquipment { UserEquipmentID = player.NewId(), EquipmentID = "1", EquipmentCategory = 1 };
+            player.Equipment.Add(equipment);
+            return equipment;
+        }
+
+        private object DecomposeEquipment(JObject b)
+        {
+            foreach (long id in Longs(b, "UserEquipmentIDs"))
+            {
+                player.Equipment.RemoveAll(e => e.UserEquipmentID == id);
+                player.Heroes.ForEach(h => h.UserEquipmentIDs.Remove(id));
+            }
+            return new { ModifiedMaterial = new object[0], ResultMaterial = new object[0] };
+        }
+
+        private object UpdateProtectEquipment(JObject b)
+        {
+            foreach (JObject info in List(b, "ProtectInfo"))
+            {
+                long id = Long(info, "UserEquipmentID");
+                foreach (UserEquipment equipment in player.Equipment.Where(e => e.UserEquipmentID == id))
+                {
+                    equipment.IsProtected = Bool(info, "IsProtect");
+                }
+            }
+            return Empty;
+        }
+
+        private object EquipItem(JObject b)
+        {
+            UserHero hero = FindHero(Long(b, "UserHeroID"));
+            long equipmentId = Long(b, "UserEquipmentID");
+            if (!Bool(b, "IsEquip"))
+            {
+                hero.UserEquipmentIDs.Remove(equipmentId);
+                return Empty;
+            }
+            UserEquipment equipment = player.Equipment.FirstOrDefault(e => e.UserEquipmentID == equipmentId);
+            if (equipment == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            player.Heroes.ForEach(h => h.UserEquipmentIDs.Remove(equipmentId));
+            hero.UserEquipmentIDs.RemoveAll(id => player.Equipment.Any(e => e.UserEquipmentID == id && e.EquipmentCategory == equipment.EquipmentCategory));
+            hero.UserEquipmentIDs.Add(equipmentId);
+            return Empty;
+        }
+
+        // ---- map ----
+
+        private object UpdateHQ(JObject b)
+        {
+            object before = UserData();
+            player.HQLat = Double(b, "Latitude");
+            player.HQLon = Double(b, "Longitude");
+            return new { Pos = new { Latitude = player.HQLat, Longitude = player.HQLon, HistoryGachaID = 0L }, Before = before, After = UserData() };
+        }
+
+        // ---- story ----
+
+        private object EpisodeClear(JObject b)
+        {
+            string episodeId = Str(b, "EpisodeID");
+            if (episodeId.Length == 0)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            StoryProgress progress = player.Progress(episodeId);
+            bool firstClear = !progress.IsCleared;
+            progress.IsCleared = true;
+            MergeMissions(progress, Bools(b, "MissionResult"));
+
+            MasterRow moneyRow = masters.Rows("m_item").FirstOrDefault(r => r.Int("item_category") == Player.CategoryMoney);
+            player.Money += EpisodeRewardMoney;
+            player.MoneyLastUpdate = DateTime.Now;
+
+            var rewards = new List<object>
+            {
+                new { RewardType = RewardEpisode, Reward = new[] { Reward(new[] { new UserItem { ItemCategory = Player.CategoryMoney, ItemID = moneyRow != null ? moneyRow.Str("item_id") : "20001", Num = EpisodeRewardMoney } }) } },
+            };
+            if (firstClear)
+            {
+                rewards.Add(new { RewardType = RewardFirstClear, Reward = new[] { Reward(new UserItem[0]) } });
+            }
+            if (progress.MissionStatus.Count >= 3 && progress.MissionStatus.Take(3).All(m => m))
+            {
+                rewards.Add(new { RewardType = RewardMission, Reward = new[] { Reward(new UserItem[0]) } });
+            }
+            return new { RewardInfo = rewards };
+        }
+
+        private static object Reward(UserItem[] items)
+        {
+            return new { UserItem = items, UserHero = new object[0], UserEquipment = new object[0], UserSoul = new object[0] };
+        }
+
+        private object SetMissionStatus(JObject b)
+        {
+            string episodeId = Str(b, "EpisodeID");
+            if (episodeId.Length == 0)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            MergeMissions(player.Progress(episodeId), Bools(b, "MissionStatus"));
+            return Empty;
+        }
+
+        private static void MergeMissions(StoryProgress progress, List<bool> missions)
+        {
+            for (int i = 0; i < missions.Count; i++)
+            {
+                while (progress.MissionStatus.Count <= i)
+                {
+                    progress.MissionStatus.Add(false);
+                }
+                progress.MissionStatus[i] = progress.MissionStatus[i] || missions[i];
+            }
+        }
+
+        // ---- PvP ----
+
+        private object RoomInfo(string roomId, int category, int matchType, long hostUid)
+        {
+            UserArena arena = Arena(category);
+            return new
+            {
+                RoomID = roomId,
+                Season = 1,
+                MatchType = matchType,
+                ArenaCategory = category,
+                ArenaRank = arena.ArenaRank,
+                ArenaRate = arena.ArenaRate,
+                HostUID = hostUid,
+                GuestUID = 0L,
+            };
+        }
+
+        private object GetRoom(JObject b)
+        {
+            int category;
+            arenaCategory = int.TryParse(Str(b, "Value"), out category) ? category : DefaultArena;
+            return new { RoomInfo = RoomInfo(string.Empty, arenaCategory, 0, 0) };
+        }
+
+        private object CreateRoom(JObject b)
+        {
+            arenaCategory = Int(b, "ArenaCategory");
+            return new { RoomInfo = RoomInfo(Str(b, "RoomID"), arenaCategory, Int(b, "MatchType"), player.UID) };
+        }
+
+        private object PvPBattleStart(JObject b)
+        {
+            UserArena arena = Arena(arenaCategory);
+            return new
+            {
+                PvPBattleInfo = new
+                {
+                    RoomID = Str(b, "RoomID"),
+                    ArenaCategory = arenaCategory,
+                    ArenaRank = arena.ArenaRank,
+                    StartTimeUnix = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                    Host = BattleUser(player.UID, player.Name, false, arena),
+                    Guest = BattleUser(0, "NPC", true, arena),
+                    Seed = random.Next(),
+                },
+            };
+        }
+
+        private object BattleUser(long uid, string name, bool npc, UserArena arena)
+        {
+            Deck deck = player.Decks.FirstOrDefault(d => d.DeckNo == player.DefaultPvPDeckNO) ?? player.Decks.FirstOrDefault() ?? new Deck();
+            var heroes = deck.DeckHeroInfos.OrderBy(d => d.Index).Select(d => player.Heroes.FirstOrDefault(h => h.UserHeroID == d.UserHeroID)).Where(h => h != null).ToList();
+            var equipmentIds = heroes.SelectMany(h => h.UserEquipmentIDs).ToList();
+            return new
+            {
+                UID = uid,
+                Name = name,
+                ArenaRank = arena.ArenaRank,
+                ArenaRate = arena.ArenaRate,
+                Level = player.Level,
+                DeckNo = deck.DeckNo,
+                SpecialSkillID = string.Empty,
+                LeaderIndex = deck.LeaderIndex,
+                Address = "東京都",
+                IsNPC = npc,
+                DeckHero = heroes,
+                UserEquipment = player.Equipment.Where(e => equipmentIds.Contains(e.UserEquipmentID)).ToList(),
+            };
+        }
+
+        private object PvPBattleEnd(JObject b)
+        {
+            UserArena arena = Arena(arenaCategory);
+            var arenas = new[] { arena }.Concat(player.Arenas.Where(a => a != arena)).ToList();
+            object common = Common(arenas);
+            return new
+            {
+                Result = new { RateChanges = 0, RankChanges = 0, Destroyed = Int(b, "Destroyed"), Broken = Int(b, "Broken"), MyLeaderIconID = 0, RivalLeaderIconID = 0 },
+                Before = common,
+                After = common,
+                RewardInfo = new object[0],
+            };
+        }
+
+        private UserArena Arena(int category)
+        {
+            UserArena arena = player.Arenas.FirstOrDefault(a => a.ArenaCategory == category);
+            if (arena == null)
+            {
+                arena = new UserArena { ArenaCategory = category, ArenaRank = 1, MaxArenaRank = 1 };
+                player.Arenas.Add(arena);
+            }
+            return arena;
+        }
+
+        // ---- deck ----
+
+        private object EditDeck(JObject b)
+        {
+            var deck = new Deck
+            {
+                DeckNo = Int(b, "DeckNo"),
+                LeaderIndex = Int(b, "LeaderIndex"),
+                DeckHeroInfos = List(b, "DeckHeroInfos")
+                    .Select(h => new DeckHero { Index = Int(h, "Index"), UserHeroID = Long(h, "UserHeroID") })
+                    .OrderBy(h => h.Index)
+                    .ToList(),
+            };
+            if (deck.DeckNo < 0)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            player.Decks.RemoveAll(d => d.DeckNo == deck.DeckNo);
+            player.Decks.Add(deck);
+            player.Decks.Sort((x, y) => x.DeckNo.CompareTo(y.DeckNo));
+            return new { DeckData = deck };
+        }
+
+        private object SetLeader(JObject b)
+        {
+            Deck deck = player.Decks.FirstOrDefault(d => d.DeckNo == Int(b, "DeckNo"));
+            if (deck == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            deck.LeaderIndex = Int(b, "LeaderIndex");
+            return Empty;
+        }
+
+        // ---- items ----
+
+        private UserItem FindItem(long userItemId)
+        {
+            UserItem item = player.Items.FirstOrDefault(i => i.UserItemID == userItemId);
+            if (item == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            return item;
+        }
+
+        private object UseItem(JObject b)
+        {
+            UserItem item = FindItem(Long(b, "UserItemID"));
+            if (item.Num <= 0)
+            {
+                throw new ApiError("7");
+            }
+            item.Num--;
+            if (item.ItemCategory == Player.CategoryStaminaHeal)
+            {
+                player.Stamina += StaminaHeal(item.ItemID);
+                player.StaminaLastUpdate = DateTime.Now;
+            }
+            return new { UserItem = item };
+        }
+
+        // Value type 1 heals value1 points, value type 2 heals value1 percent of the level's maximum.
+        private int StaminaHeal(string itemId)
+        {
+            MasterRow row = masters.Rows("m_item").FirstOrDefault(r => r.Int("item_category") == Player.CategoryStaminaHeal && r.Str("item_id") == itemId);
+            if (row == null)
+            {
+                return 0;
+            }
+            if (row.Int("value_type") == 2)
+            {
+                MasterRow level = masters.Rows("m_user_level").FirstOrDefault(r => r.Int("level") == player.Level);
+                int max = level != null ? level.Int("stamina") : 0;
+                return (int)Math.Ceiling(max * row.Int("value1") / 100.0);
+            }
+            return row.Int("value1");
+        }
+
+        private object SendItemBuy(JObject b)
+        {
+            ShopItem item = shopItems.FirstOrDefault(s => s.ShopItemID == Str(b, "ShopItemID"));
+            int num = Int(b, "Num");
+            if (item == null || num <= 0)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            if (item.LimitNum >= 0 && item.CanBuyNum < num)
+            {
+                throw new ApiError("8");
+            }
+            int price = item.Price * num;
+            if (item.CurrencyItemID == CurrencyMoney)
+            {
+                if (player.Money < price)
+                {
+                    throw new ApiError("7");
+                }
+                player.Money -= price;
+                player.MoneyLastUpdate = DateTime.Now;
+            }
+            else
+            {
+                if (player.FreeKoban + player.ChargedKoban < price)
+                {
+                    throw new ApiError("7");
+                }
+                player.SpendKoban(price);
+            }
+            if (item.LimitNum >= 0)
+            {
+                item.CanBuyNum -= num;
+            }
+            player.AddItem(item.ItemCategory, item.ItemID, item.Num * num);
+            return Empty;
+        }
+
+        private void FillShop()
+        {
+            var rows = masters.Rows("m_item");
+            var picks = rows.Where(r => r.Int("item_category") == Player.CategoryStaminaHeal).Take(2)
+                .Concat(rows.Where(r => r.Int("item_category") == Player.CategorySpiritIron).Take(1))
+                .ToList();
+            for (int i = 0; i < picks.Count; i++)
+            {
+                MasterRow row = picks[i];
+                bool koban = i == picks.Count - 1 && picks.Count > 1;
+                string name = row.Str("name_printable").Length > 0 ? row.Str("name_printable") : row.Str("name");
+                shopItems.Add(new ShopItem
+                {
+                    ShopItemID = "S" + (i + 1),
+                    ShopID = koban ? ShopKoban : ShopMoney,
+                    Name = name,
+                    Desc = row.Str("desc"),
+                    ItemCategory = row.Int("item_category"),
+                    ItemID = row.Str("item_id"),
+                    CurrencyItemID = koban ? CurrencyKoban : CurrencyMoney,
+                    Price = koban ? 10 : 100,
+                    DispPriority = picks.Count - i,
+                });
+            }
+
+            int[][] packs = { new[] { 120, 60, 0 }, new[] { 600, 300, 10 }, new[] { 1200, 600, 40 } };
+            for (int i = 0; i < packs.Length; i++)
+            {
+                shopProducts.Add(new ShopProduct
+                {
+                    ShopProductID = "P" + (i + 1),
+                    Name = "小判" + packs[i][1] + "枚",
+                    Price = packs[i][0],
+                    Priority = packs.Length - i,
+                    DiaValue = packs[i][1],
+                    FreeDiaValue = packs[i][2],
+                    IAPProductID = "koban_" + packs[i][1],
+                    IABProductID = "koban_" + packs[i][1],
+                });
+            }
+        }
+
+        // ---- heroes ----
+
+        private UserHero FindHero(long userHeroId)
+        {
+            UserHero hero = player.Heroes.FirstOrDefault(h => h.UserHeroID == userHeroId);
+            if (hero == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            return hero;
+        }
+
+        private void RemoveHeroes(IEnumerable<long> ids)
+        {
+            foreach (long id in ids)
+            {
+                player.Heroes.RemoveAll(h => h.UserHeroID == id);
+                foreach (DeckHero slot in player.Decks.SelectMany(d => d.DeckHeroInfos).Where(s => s.UserHeroID == id))
+                {
+                    slot.UserHeroID = 0;
+                }
+            }
+        }
+
+        private object RemoveHero(JObject b)
+        {
+            RemoveHeroes(Longs(b, "UserHeroIDs"));
+            return new { UserData = UserData() };
+        }
+
+        private object GrowHeroStatus(JObject b)
+        {
+            UserHero hero = FindHero(Long(b, "BaseUserHeroID"));
+            var materials = Longs(b, "SubUserHeroID").Where(id => id != hero.UserHeroID).ToList();
+            RemoveHeroes(materials);
+            hero.Level++;
+            return new { Result = new { SuccessRank = 1 }, UserHero = hero };
+        }
+
+        private object AwakenHero(JObject b)
+        {
+            UserHero hero = FindHero(Long(b, "BaseUserHeroID"));
+            long material = Long(b, "SubUserHeroID");
+            if (material != hero.UserHeroID)
+            {
+                RemoveHeroes(new[] { material });
+            }
+            hero.AwakeNum++;
+            hero.IsDispAwaken = true;
+            HeroSummary summary = player.Summary(hero.HeroID.ToString());
+            summary.HeroStatus = Math.Max(summary.HeroStatus, Player.HeroStatusAwakened);
+            return new { UserHero = hero };
+        }
+
+        private object SendHeroPresent(JObject b)
+        {
+            HeroSummary summary = player.Summary(Str(b, "HeroID"));
+            var changed = new List<UserItem>();
+            foreach (JObject given in List(b, "Items"))
+            {
+                UserItem item = FindItem(Long(given, "UserItemID"));
+                int num = Math.Min(item.Num, Math.Max(0, Int(given, "Num")));
+                item.Num -= num;
+                summary.KizunaEXP += num;
+                changed.Add(item);
+            }
+            return new { HeroSummary = summary, UserItem = changed };
+        }
+
+        private object UpdateProtectHero(JObject b)
+        {
+            foreach (JObject info in List(b, "ProtectInfo"))
+            {
+                long id = Long(info, "UserHeroID");
+                foreach (UserHero hero in player.Heroes.Where(h => h.UserHeroID == id))
+                {
+                    hero.IsProtected = Bool(info, "IsProtect");
+                }
+            }
+            return Empty;
+        }
+
+        // ---- news ----
+
+        private IEnumerable<MasterRow> News()
+        {
+            return masters.Rows("m_news").Where(r => r.Str("news_id").Length > 0 && r.Str("valid") != "0");
+        }
+
+        private object NewsEntry(MasterRow row)
+        {
+            string id = row.Str("news_id");
+            return new
+            {
+                NewsID = id,
+                Priority = row.Int("priority"),
+                Category = row.Int("category", 1),
+                Banner = row.Str("banner"),
+                BannerPriority = row.Int("priority"),
+                Title = row.Str("title"),
+                DispFrom = row.Str("disp_from"),
+                DispTo = row.Str("disp_to"),
+                StartTime = row.Str("disp_from"),
+                EndTime = row.Str("disp_to"),
+                DispNewLimit = string.Empty,
+                IsIncludeList = true,
+                IsReaded = player.ReadNews.Contains(id),
+            };
+        }
+
+        private object GetNewsDetail(JObject b)
+        {
+            string id = Str(b, "Value");
+            return new
+            {
+                NewsDetail = masters.Rows("m_news_content").Where(r => r.Str("news_id") == id)
+                    .Select(r => new { NewsID = id, Kind = r.Int("kind"), Content = r.Str("content"), Setting = r.Str("setting") })
+                    .ToList(),
+            };
+        }
+
+        private object ReadNews(JObject b)
+        {
+            string id = Str(b, "Value");
+            MasterRow row = News().FirstOrDefault(r => r.Str("news_id") == id);
+            if (row == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            player.ReadNews.Add(id);
+            return new { NewsData = NewsEntry(row) };
+        }
+
+        // The client's handler asks again after every successful answer, so a second ask on the
+        // same day is answered "Already Proceeded"; the client's error branch means "no bonus".
+        private object GetLoginbonus(JObject b)
+        {
+            if (player.LastLoginbonus.HasValue && player.LastLoginbonus.Value.Date == DateTime.Today)
+            {
+                throw new ApiError(AlreadyProceeded);
+            }
+            player.LastLoginbonus = DateTime.Now;
+            object details = new
+            {
+                UserData = UserData(),
+                UsrtItem = new int[0],
+                UserEquipment = new int[0],
+                UserHero = new int[0],
+                UserSoul = new int[0],
+                UserGift = new int[0],
+                HeroSummary = new int[0],
+            };
+            return new { LoginbonusData = new object[0], Before = details, After = details };
+        }
+
+        // ---- purchases ----
+
+        private object StartPurchase(JObject b)
+        {
+            string productId = Str(b, "ShopProductID");
+            if (!shopProducts.Any(p => p.ShopProductID == productId))
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            string token = "T" + player.NewId();
+            purchases[token] = productId;
+            return Purchase(true, token);
+        }
+
+        private string CancelPurchase(string token)
+        {
+            purchases.Remove(token);
+            return token;
+        }
+
+        private object CommitPurchase(JObject b)
+        {
+            string token = Str(b, "PurchaseToken");
+            string productId;
+            if (!purchases.TryGetValue(token, out productId))
+            {
+                return Purchase(false, token);
+            }
+            purchases.Remove(token);
+            ShopProduct product = shopProducts.First(p => p.ShopProductID == productId);
+            player.ChargedKoban += product.DiaValue;
+            player.FreeKoban += product.FreeDiaValue;
+            return Purchase(true, token);
+        }
+
+        private object Purchase(bool result, string token)
+        {
+            return new
+            {
+                Result = new
+                {
+                    Result = result,
+                    PurchaseToken = token,
+                    ChargedKoban = player.ChargedKoban,
+                    FreeKoban = player.FreeKoban,
+                    Error = new
+                    {
+                        Code = string.Empty,
+                        Message = string.Empty,
+                        CheckStatus = new { IsExist = false, PurchaseToken = token, Status = 0 },
+                    },
+                },
+            };
+        }
+
+        // ---- request fields ----
+
+        private static JObject ParseBody(string body)
+        {
+            if (string.IsNullOrWhiteSpace(body) || body.Trim() == "null")
+            {
+                return new JObject();
+            }
+            return JObject.Parse(body);
+        }
+
+        private static string Str(JObject b, string name)
+        {
+            JToken token = b[name];
+            return token == null || token.Type == JTokenType.Null ? string.Empty : token.ToString();
+        }
+
+        private static long Long(JObject b, string name)
+        {
+            JToken token = b[name];
+            return token == null || token.Type == JTokenType.Null || token.ToString().Length == 0 ? 0 : token.Value<long>();
+        }
+
+        private static int Int(JObject b, string name)
+        {
+            return (int)Long(b, name);
+        }
+
+        private static double Double(JObject b, string name)
+        {
+            JToken token = b[name];
+            return token == null || token.Type == JTokenType.Null ? 0 : token.Value<double>();
+        }
+
+        private static bool Bool(JObject b, string name)
+        {
+            JToken token = b[name];
+            return token != null && token.Type != JTokenType.Null && token.Value<bool>();
+        }
+
+        private static IEnumerable<JObject> List(JObject b, string name)
+        {
+            var array = b[name] as JArray;
+            return array == null ? Enumerable.Empty<JObject>() : array.OfType<JObject>();
+        }
+
+        private static List<long> Longs(JObject b, string name)
+        {
+            var array = b[name] as JArray;
+            return array == null ? new List<long>() : array.Select(t => t.Value<long>()).ToList();
+        }
+
+        private static List<bool> Bools(JObject b, string name)
+        {
+            var array = b[name] as JArray;
+            return array == null ? new List<bool>() : array.Select(t => t.Value<bool>()).ToList();
+        }
+
+        private static string Time(DateTime time)
+        {
+            return time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        }
+
+        private static DateTime ParseTime(string text)
+        {
+            return DateTime.ParseExact(text, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        }
+    }
+}
