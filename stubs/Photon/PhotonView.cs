@@ -1,0 +1,29 @@
+// Stand-in for Photon PUN classic: PhotonView, PunRPC, PhotonMessageInfo and PhotonStream. An RPC that includes the
+// local client reaches the [PunRPC] methods of that name on the view's GameObject on the next frame; there are no others.
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Method)]
+public class PunRPC : Attribute
+{
+}
+
+public struct PhotonMessageInfo
+{
+}
+
+public class PhotonStream
+{
+}
+
+public class PhotonView : MonoBehaviour
+{
+	public int viewID { get; set; }
+
+	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
+	{
+		if (target == PhotonTargets.Others) return;
+		GameObject go = gameObject;
+		PhotonHandler.NextFrame(() => PhotonHandler.SendRpc(go, methodName, parameters));
+	}
+}
