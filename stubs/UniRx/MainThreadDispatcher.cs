@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine;
 using UniRx.Triggers;
 
@@ -20,23 +19,22 @@ namespace UniRx
 		}
 
 		static MainThreadDispatcher s_instance;
-		static int s_mainThreadId = -1;
 		static readonly ConcurrentQueue<KeyValuePair<Action<object>, object>> s_posted = new ConcurrentQueue<KeyValuePair<Action<object>, object>>();
 		static readonly List<FrameWork> s_work = new List<FrameWork>();
 		static readonly List<ObservableDestroyTrigger> s_destroyTriggers = new List<ObservableDestroyTrigger>();
 
-		// Thread-safe: the action runs on the main loop at the dispatcher's next Update.
+		// May be called from any thread: the action runs on the main loop at the dispatcher's next Update.
+		// Only a post made before any dispatcher exists creates it on the posting thread.
 		public static void Post(Action<object> action, object state)
 		{
 			s_posted.Enqueue(new KeyValuePair<Action<object>, object>(action, state));
-			if (s_mainThreadId == -1 || Thread.CurrentThread.ManagedThreadId == s_mainThreadId) EnsureInstance();
+			if (s_instance == null) EnsureInstance();
 		}
 
 		internal static MainThreadDispatcher EnsureInstance()
 		{
 			if (s_instance == null)
 			{
-				s_mainThreadId = Thread.CurrentThread.ManagedThreadId;
 				s_work.Clear();
 				s_destroyTriggers.Clear();
 				var go = new GameObject("MainThreadDispatcher");
