@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace TMPro
 {
-    public class TMP_SpriteAsset : ScriptableObject
-    {
-    }
+	public class TMP_SpriteAsset : ScriptableObject
+	{
+	}
 }

@@ -1,4 +1,5 @@
 // Stand-in for TextMeshPro (TMPro): TMP_Text, TextMeshProUGUI, TMP_TextInfo, TMP_LinkInfo, TMP_TextUtilities, TextAlignmentOptions.
+using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -6,124 +7,135 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        Left,
-        Center,
-        Right,
-        MidlineLeft,
-        Midline,
-        MidlineGeoAligned
-    }
+	public enum TextAlignmentOptions
+	{
+		Left,
+		Center,
+		Right,
+		MidlineLeft,
+		Midline,
+		MidlineGeoAligned
+	}
 
-    public struct TMP_LinkInfo
-    {
-        private readonly string m_LinkId;
-        private readonly string m_LinkText;
+	public struct TMP_LinkInfo
+	{
+		private readonly string m_LinkId;
+		private readonly string m_LinkText;
 
-        internal TMP_LinkInfo(string linkId, string linkText)
-        {
-            m_LinkId = linkId;
-            m_LinkText = linkText;
-        }
+		internal TMP_LinkInfo(string linkId, string linkText)
+		{
+			m_LinkId = linkId;
+			m_LinkText = linkText;
+		}
 
-        public string GetLinkID()
-        {
-            return m_LinkId ?? string.Empty;
-        }
+		public string GetLinkID()
+		{
+			return m_LinkId ?? string.Empty;
+		}
 
-        public string GetLinkText()
-        {
-            return m_LinkText ?? string.Empty;
-        }
-    }
+		public string GetLinkText()
+		{
+			return m_LinkText ?? string.Empty;
+		}
+	}
 
-    public class TMP_TextInfo
-    {
-        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-        public int linkCount;
-    }
+	public class TMP_TextInfo
+	{
+		public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
+		public int linkCount;
+	}
 
-    public abstract class TMP_Text : MaskableGraphic
-    {
-        private static readonly Regex s_Link =
-            new Regex("<link=(?:\"([^\"]*)\"|'([^']*)'|([^>]*))>(.*?)</link>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-        private static readonly Regex s_Tags = new Regex("<[^<>]*>");
+	public abstract class TMP_Text : MaskableGraphic
+	{
+		private static readonly Regex s_Link =
+			new Regex("<link=(?:\"([^\"]*)\"|'([^']*)'|([^>]*))>(.*?)</link>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+		private static readonly Regex s_Tags = new Regex("<[^<>]*>");
 
-        private string m_Text = string.Empty;
-        private readonly TMP_TextInfo m_TextInfo = new TMP_TextInfo();
+		private string m_Text = string.Empty;
+		[NonSerialized] private TMP_TextInfo m_TextInfo;
 
-        public virtual string text
-        {
-            get { return m_Text; }
-            set
-            {
-                m_Text = value ?? string.Empty;
-                ForceMeshUpdate();
-            }
-        }
+		public virtual string text
+		{
+			get { return m_Text; }
+			set
+			{
+				m_Text = value ?? string.Empty;
+				ForceMeshUpdate();
+			}
+		}
 
-        public float fontSize { get; set; } = 36f;
+		public float fontSize { get; set; } = 36f;
 
-        public TextAlignmentOptions alignment { get; set; }
+		public TextAlignmentOptions alignment { get; set; }
 
-        public TMP_SpriteAsset spriteAsset { get; set; }
+		public TMP_SpriteAsset spriteAsset { get; set; }
 
-        public float alpha
-        {
-            get { return color.a; }
-            set
-            {
-                Color current = color;
-                current.a = value;
-                color = current;
-            }
-        }
+		public float alpha
+		{
+			get { return color.a; }
+			set
+			{
+				Color current = color;
+				current.a = value;
+				color = current;
+			}
+		}
 
-        public TMP_TextInfo textInfo
-        {
-            get { return m_TextInfo; }
-        }
+		public TMP_TextInfo textInfo
+		{
+			get
+			{
+				if (m_TextInfo == null)
+				{
+					ForceMeshUpdate();
+				}
+				return m_TextInfo;
+			}
+		}
 
-        public float preferredWidth
-        {
-            get { return TextMetrics.PreferredWidth(m_Text, fontSize); }
-        }
+		public float preferredWidth
+		{
+			get { return TextMetrics.PreferredWidth(m_Text, fontSize); }
+		}
 
-        public float preferredHeight
-        {
-            get { return TextMetrics.PreferredHeight(m_Text, fontSize, rectTransform); }
-        }
+		public float preferredHeight
+		{
+			get { return TextMetrics.PreferredHeight(m_Text, fontSize, rectTransform); }
+		}
 
-        public void SetText(string sourceText)
-        {
-            text = sourceText;
-        }
+		public void SetText(string sourceText)
+		{
+			text = sourceText;
+		}
 
-        public void ForceMeshUpdate()
-        {
-            var links = new List<TMP_LinkInfo>();
-            foreach (Match match in s_Link.Matches(m_Text))
-            {
-                string id = match.Groups[1].Success ? match.Groups[1].Value
-                    : match.Groups[2].Success ? match.Groups[2].Value
-                    : match.Groups[3].Value;
-                links.Add(new TMP_LinkInfo(id, s_Tags.Replace(match.Groups[4].Value, string.Empty)));
-            }
-            m_TextInfo.linkInfo = links.ToArray();
-            m_TextInfo.linkCount = links.Count;
-        }
-    }
+		public void ForceMeshUpdate()
+		{
+			var links = new List<TMP_LinkInfo>();
+			foreach (Match match in s_Link.Matches(m_Text))
+			{
+				string id = match.Groups[1].Success ? match.Groups[1].Value
+					: match.Groups[2].Success ? match.Groups[2].Value
+					: match.Groups[3].Value;
+				links.Add(new TMP_LinkInfo(id, s_Tags.Replace(match.Groups[4].Value, string.Empty)));
+			}
+			if (m_TextInfo == null)
+			{
+				m_TextInfo = new TMP_TextInfo();
+			}
+			m_TextInfo.linkInfo = links.ToArray();
+			m_TextInfo.linkCount = links.Count;
+		}
+	}
 
-    public class TextMeshProUGUI : TMP_Text
-    {
-    }
+	public class TextMeshProUGUI : TMP_Text
+	{
+	}
 
-    public static class TMP_TextUtilities
-    {
-        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
-        {
-            return -1;
-        }
-    }
+	public static class TMP_TextUtilities
+	{
+		public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+		{
+			return -1;
+		}
+	}
 }

@@ -1,32 +1,32 @@
 // Stand-in for Unity's UnityEngine.EventSystems event data: BaseEventData, PointerEventData.
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
-    }
+	public class BaseEventData
+	{
+		public BaseEventData(EventSystem eventSystem)
+		{
+		}
+	}
 
-    public class PointerEventData : BaseEventData
-    {
-        public enum InputButton
-        {
-            Left,
-            Right,
-            Middle
-        }
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton
+		{
+			Left,
+			Right,
+			Middle
+		}
 
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-        {
-        }
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+		{
+		}
 
-        public int pointerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
-        public InputButton button { get; set; }
-        public Camera pressEventCamera { get; set; }
-    }
+		public int pointerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+		public int clickCount { get; set; }
+		public InputButton button { get; set; }
+		public Camera pressEventCamera { get; set; }
+	}
 }

@@ -4,121 +4,121 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
-    public abstract class UnityEventBase
-    {
-        private readonly List<Delegate> m_Calls = new List<Delegate>();
+	public abstract class UnityEventBase
+	{
+		private readonly List<Delegate> m_Calls = new List<Delegate>();
 
-        protected void AddCall(Delegate call)
-        {
-            m_Calls.Add(call);
-        }
+		protected void AddCall(Delegate call)
+		{
+			m_Calls.Add(call);
+		}
 
-        protected void RemoveCall(Delegate call)
-        {
-            m_Calls.RemoveAll(c => Equals(c, call));
-        }
+		protected void RemoveCall(Delegate call)
+		{
+			m_Calls.RemoveAll(c => Equals(c, call));
+		}
 
-        protected Delegate[] GetCalls()
-        {
-            return m_Calls.ToArray();
-        }
+		protected Delegate[] GetCalls()
+		{
+			return m_Calls.ToArray();
+		}
 
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-    }
+		public void RemoveAllListeners()
+		{
+			m_Calls.Clear();
+		}
+	}
 
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call)
-        {
-            AddCall(call);
-        }
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call)
+		{
+			AddCall(call);
+		}
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
+		public void RemoveListener(UnityAction call)
+		{
+			RemoveCall(call);
+		}
 
-        public void Invoke()
-        {
-            foreach (var call in GetCalls())
-            {
-                ((UnityAction)call)?.Invoke();
-            }
-        }
-    }
+		public void Invoke()
+		{
+			foreach (var call in GetCalls())
+			{
+				((UnityAction)call)?.Invoke();
+			}
+		}
+	}
 
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call)
-        {
-            AddCall(call);
-        }
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call)
+		{
+			AddCall(call);
+		}
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
-        }
+		public void RemoveListener(UnityAction<T0> call)
+		{
+			RemoveCall(call);
+		}
 
-        public void Invoke(T0 arg0)
-        {
-            foreach (var call in GetCalls())
-            {
-                ((UnityAction<T0>)call)?.Invoke(arg0);
-            }
-        }
-    }
+		public void Invoke(T0 arg0)
+		{
+			foreach (var call in GetCalls())
+			{
+				((UnityAction<T0>)call)?.Invoke(arg0);
+			}
+		}
+	}
 
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            AddCall(call);
-        }
+	[Serializable]
+	public class UnityEvent<T0, T1> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1> call)
+		{
+			AddCall(call);
+		}
 
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveCall(call);
-        }
+		public void RemoveListener(UnityAction<T0, T1> call)
+		{
+			RemoveCall(call);
+		}
 
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (var call in GetCalls())
-            {
-                ((UnityAction<T0, T1>)call)?.Invoke(arg0, arg1);
-            }
-        }
-    }
+		public void Invoke(T0 arg0, T1 arg1)
+		{
+			foreach (var call in GetCalls())
+			{
+				((UnityAction<T0, T1>)call)?.Invoke(arg0, arg1);
+			}
+		}
+	}
 
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call)
-        {
-            AddCall(call);
-        }
+	[Serializable]
+	public class UnityEvent<T0, T1, T2> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2> call)
+		{
+			AddCall(call);
+		}
 
-        public void RemoveListener(UnityAction<T0, T1, T2> call)
-        {
-            RemoveCall(call);
-        }
+		public void RemoveListener(UnityAction<T0, T1, T2> call)
+		{
+			RemoveCall(call);
+		}
 
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (var call in GetCalls())
-            {
-                ((UnityAction<T0, T1, T2>)call)?.Invoke(arg0, arg1, arg2);
-            }
-        }
-    }
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+		{
+			foreach (var call in GetCalls())
+			{
+				((UnityAction<T0, T1, T2>)call)?.Invoke(arg0, arg1, arg2);
+			}
+		}
+	}
 }

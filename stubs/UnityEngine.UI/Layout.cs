@@ -3,28 +3,28 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScreenMatchMode
-        {
-            MatchWidthOrHeight,
-            Expand,
-            Shrink
-        }
+	public class CanvasScaler : UIBehaviour
+	{
+		public enum ScreenMatchMode
+		{
+			MatchWidthOrHeight,
+			Expand,
+			Shrink
+		}
 
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+		public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
 
-        public float scaleFactor { get; set; } = 1f;
+		public float scaleFactor { get; set; } = 1f;
 
-        public ScreenMatchMode screenMatchMode { get; set; }
+		public ScreenMatchMode screenMatchMode { get; set; }
 
-        public float matchWidthOrHeight { get; set; }
-    }
+		public float matchWidthOrHeight { get; set; }
+	}
 
-    public class LayoutElement : UIBehaviour
-    {
-        public virtual float preferredWidth { get; set; } = -1f;
+	public class LayoutElement : UIBehaviour
+	{
+		public virtual float preferredWidth { get; set; } = -1f;
 
-        public virtual float preferredHeight { get; set; } = -1f;
-    }
+		public virtual float preferredHeight { get; set; } = -1f;
+	}
 }
