@@ -87,12 +87,17 @@ public class Mrs : MonoBehaviour
 		return s_connections.ContainsKey(connection) ? Version : 0;
 	}
 
-	// A host that already holds a scheme (ws://127.0.0.1:1234) is used as given; a host:port form keeps its own port.
+	// A host that already holds a scheme (ws://127.0.0.1:1234/ws) is used as given; a host:port form keeps its own port.
+	// A loopback host, which no certificate is issued for, is reached over plain ws.
 	public static IntPtr mrs_connect_wss(string addr, int port, string path, int timeout_msec)
 	{
-		string url;
-		if (addr.Contains("://")) url = addr;
-		else url = "wss://" + (addr.Contains(":") ? addr : addr + ":" + port) + path;
+		string url = addr;
+		if (!addr.Contains("://"))
+		{
+			string host = addr.Split(':')[0];
+			bool loopback = host == "localhost" || host == "127.0.0.1";
+			url = (loopback ? "ws://" : "wss://") + (addr.Contains(":") ? addr : addr + ":" + port) + path;
+		}
 
 		var c = new Connection
 		{
