@@ -131,7 +131,7 @@ namespace Lambda {
 
 			// The clone must be made before SetBattleParam_Player and InitData, since both read
 			// m_jobInfo.
-			m_jobInfo = CloneHelper.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[m_heroInfo.jobType] );
+			m_jobInfo = Util.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[m_heroInfo.jobType] );
 
 			SetBattleParam_Player();
 			CreateUnitUniqueKey(BitPlayerType.Player, BitUnitType.Actor, getSquedNumber(num) );
@@ -156,9 +156,9 @@ namespace Lambda {
 			m_name   = m_eneyInfo.name;
 
 			if( GameManager.getInstance.master.dicJobInfo.ContainsKey( m_eneyInfo.jobType ) == true ) {
-				m_jobInfo = CloneHelper.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[m_eneyInfo.jobType] );
+				m_jobInfo = Util.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[m_eneyInfo.jobType] );
 			} else {
-				m_jobInfo = CloneHelper.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[JOBTYPE.ASHIGARU] );
+				m_jobInfo = Util.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[JOBTYPE.ASHIGARU] );
 			}
 
 			// SetBattleParam_Enemy overwrites the force values set above with the same maxForce
@@ -175,7 +175,7 @@ namespace Lambda {
 			m_name   = info.name;
 			nowForce = info.nowForce;
 			m_maxForce = info.maxForce;
-			m_jobInfo = CloneHelper.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[JOBTYPE.ASHIGARU] );
+			m_jobInfo = Util.Clone<MasterJobInfo>( GameManager.getInstance.master.dicJobInfo[JOBTYPE.ASHIGARU] );
 			m_id = GetBuildGUID( info );
 			m_actorCondition = new ActorCondition( this );
 

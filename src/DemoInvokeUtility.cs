@@ -726,12 +726,12 @@ namespace Lambda
         // ギルドの施設レベルを取得する
         private List<FacilityInfo> getFacility()
         {
-            // Each facility goes through CloneHelper.Clone, so the list holds the cloned entries
+            // Each facility goes through Util.Clone, so the list holds the cloned entries
             // rather than the user's own list.
             List<FacilityInfo> res = new List<FacilityInfo>();
             GameManager.getInstance.user.userFacilities.ForEach(facility =>
             {
-                res.Add(CloneHelper.Clone<FacilityInfo>(facility));
+                res.Add(Util.Clone<FacilityInfo>(facility));
             });
             return res;
         }

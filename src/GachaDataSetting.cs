@@ -434,7 +434,7 @@ namespace Lambda
 
                         // Takes a snapshot of the hero summary before the results are shown, so
                         // the display can compare it with the state after the draw.
-                        m_BeforeCharacter = CloneHelper.Clone(GameManager.getInstance.user.m_userHeroSummary);
+                        m_BeforeCharacter = Util.Clone(GameManager.getInstance.user.m_userHeroSummary);
                         var gachaTop = transform.GetComponent<UIGachaTopController>();
                         // Assumes a UIGachaTopController sits on this same GameObject; if it does
                         // not, gachaTop is null and this throws.
@@ -655,7 +655,7 @@ namespace Lambda
             // The snapshot is taken before the request is sent, so it reflects the hero state
             // before this draw.
             m_BeforeCharacter = null;
-            m_BeforeCharacter = CloneHelper.Clone(GameManager.getInstance.user.m_userHeroSummary);
+            m_BeforeCharacter = Util.Clone(GameManager.getInstance.user.m_userHeroSummary);
             // Needs a GameObject named "Landscape" that has a GenerateMapInfinite component. The
             // two screen corner points are sent along with the draw request.
             var center = GameObject.Find("Landscape").GetComponent<GenerateMapInfinite>().centerLatLon;

@@ -43,7 +43,7 @@ namespace Lambda
 
         public MapUtility.LatLon GetLocation {
             // Returns a clone, so callers cannot change the stored position.
-            get { return CloneHelper.Clone(m_currentLocation);  }
+            get { return Util.Clone(m_currentLocation);  }
         }
 
         private MapUtility.LatLon m_currentLocation = new MapUtility.LatLon(0, 0);

@@ -724,7 +724,7 @@ namespace Lambda
                 // Snapshot of the player's heroes, taken before the reward applies, so
                 // CharacterGetEffect can tell whether today's character was already owned.
                 // UpdateUserData runs after this, so the order matters.
-                addLogin.beforeCharacter = CloneHelper.Clone(GameManager.getInstance.user.m_userHeroSummary);
+                addLogin.beforeCharacter = Util.Clone(GameManager.getInstance.user.m_userHeroSummary);
                 addLogin.login_clear = login.m_MarkLoginCntList;
                 for(int i = 0; i < login.m_MarkLoginCntList.Length; i++)
                 {

@@ -404,13 +404,13 @@ namespace Lambda
             APIManager.instance.ShowLoading();
             TrackingSDKManager.setTrackPoint(TrackingSDKManager.TRACKTAG.Exec_Search);
             Init();
-            UserHeroSoulInfo soulInfo = CloneHelper.Clone(GameManager.getInstance.user.userHeroSoulInfo);
-            UserItemInfo itemInfo = CloneHelper.Clone(GameManager.getInstance.user.userItemInfo);
-            Dictionary<string, UserHeroSummaryInfo> heroInfo = CloneHelper.Clone(GameManager.getInstance.user.m_userHeroSummary);
+            UserHeroSoulInfo soulInfo = Util.Clone(GameManager.getInstance.user.userHeroSoulInfo);
+            UserItemInfo itemInfo = Util.Clone(GameManager.getInstance.user.userItemInfo);
+            Dictionary<string, UserHeroSummaryInfo> heroInfo = Util.Clone(GameManager.getInstance.user.m_userHeroSummary);
             _beforeItem = itemInfo;
             _beforeSoul = soulInfo;
             _beforeHero = heroInfo;
-            _beforeHaveHero = CloneHelper.Clone(GameManager.getInstance.user.m_userHeroInfo);
+            _beforeHaveHero = Util.Clone(GameManager.getInstance.user.m_userHeroInfo);
             overLapList = new List<string>();
             _beforeUserLevel = GameManager.getInstance.user.level;
             _maxSoulCount = 0;

@@ -283,7 +283,7 @@ namespace Lambda
                     if (step == 40)
                     {
                         // 花火表示
-                        StartCoroutine(TutorialController.instance.showTutorialMask(TUTORIAL.GACHA, 40, 0));
+                        StartCoroutine(TutorialController.instance.showTutorialMask(TUTORIAL.GACHA, 40, null));
                     }
 
                     // スライドしてのスキップボタン 前は右上、一旦左上に変更

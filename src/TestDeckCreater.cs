@@ -131,7 +131,7 @@ namespace Lambda
         /// </summary>
         public void SetInit()
         {
-            this._updateDeckData = CloneHelper.Clone<JOBTYPE[]>(_initDeckData);
+            this._updateDeckData = Util.Clone<JOBTYPE[]>(_initDeckData);
             this._plateList.Clear();
 
             this._cardParams.Clear();

@@ -191,7 +191,7 @@ namespace Lambda
             var equipmentList = GameManager.getInstance.user.userItemInfo.equipmentList;
 
             // Filtering and sorting work on a copy, so the shared equipmentList keeps its order.
-            _refineList = CloneHelper.Clone(equipmentList);
+            _refineList = Util.Clone(equipmentList);
             _refineList = UISortUtility.refineEquipment(_refineList, cond);
             _refineList = UISortUtility.sortEquipment(_refineList, cond.sortType, cond.isAsc);
 

@@ -86,7 +86,7 @@ public class UIHeroAwakingDialog : BGManagedPopup {
 
     public void initialize(UserEquipCharacterInfo heroInfo, UserEquipCharacterInfo materialHeroInfo, Action callBack) {
         var heroInfoUtil = GameManager.getInstance.user.userHeroInfo;
-        var beforeHero = CloneHelper.Clone<HeroInfo>(heroInfoUtil.getHero(heroInfo.guid));
+        var beforeHero = Util.Clone<HeroInfo>(heroInfoUtil.getHero(heroInfo.guid));
         var hero = heroInfoUtil.getHero(heroInfo.guid);
         var materialHero = heroInfoUtil.getHero(materialHeroInfo.guid);
 

@@ -103,7 +103,7 @@ namespace Lambda
 			}
 			var sortCondition = GameManager.getInstance.user.userSortInfo.GetSortCondition(UserSortInfo.SORT_SCENE.hero);
 			dataSet();
-			_refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCondition);
+			_refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCondition);
 			_refineList = UISortUtility.sortHero(_refineList, sortCondition.sortType, sortCondition.isAsc);
 			_heroListView.updateSortOrder();
 			//上限確認
@@ -140,7 +140,7 @@ namespace Lambda
 		{
 			var sortCondition = GameManager.getInstance.user.userSortInfo.GetSortCondition(UserSortInfo.SORT_SCENE.hero);
 			dataSet();
-			_refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCondition);
+			_refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCondition);
 			_refineList = UISortUtility.sortHero(_refineList, sortCondition.sortType, sortCondition.isAsc);
 			_heroListView.updateSortOrder();
 			//初期化
@@ -211,7 +211,7 @@ namespace Lambda
 			_selectType = SelectType.SINGLE;
 			dataSet();
 			var sortCondition = GameManager.getInstance.user.userSortInfo.GetSortCondition(UserSortInfo.SORT_SCENE.hero);
-			_refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCondition);
+			_refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCondition);
 			_refineList = UISortUtility.sortHero(_refineList, sortCondition.sortType, sortCondition.isAsc);
 
 			//ソートUIの初期設定
@@ -463,7 +463,7 @@ namespace Lambda
 			_heroListView.initSelectedCharaInfo();
 
 
-			_refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCondition);
+			_refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCondition);
 			_refineList = UISortUtility.sortHero(_refineList, sortCondition.sortType, sortCondition.isAsc);
 			_heroListView.updateSortOrder();
 

@@ -193,7 +193,7 @@ namespace Lambda{
             HeroInfo hero = GameManager.getInstance.user.userHeroInfo.getHero(heroData.guid);
 
             // resource copy
-            _hero = CloneHelper.Clone<HeroInfo>(hero);
+            _hero = Util.Clone<HeroInfo>(hero);
 
             _selectedTrainerDic = selectedTrainerDic;
             _increase = increase;

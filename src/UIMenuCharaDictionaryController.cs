@@ -160,7 +160,7 @@ namespace Lambda
 			// Works on a clone so that filtering and sorting never reorder or drop entries from
 			// _charaDictionaryList; only heroes whose master data has book_flg set are listed. An
 			// ID missing from dicCharacterInfo throws here.
-			List<DictionaryCharacterInfo> charaList = CloneHelper.Clone(_charaDictionaryList).Where(x => GameManager.getInstance.master.dicCharacterInfo[x.characterID].book_flg).ToList();
+			List<DictionaryCharacterInfo> charaList = Util.Clone(_charaDictionaryList).Where(x => GameManager.getInstance.master.dicCharacterInfo[x.characterID].book_flg).ToList();
 
 			UserSortInfo.SortCondition cond = GameManager.getInstance.user.userSortInfo.GetSortCondition(UserSortInfo.SORT_SCENE.heroDictionary);
 

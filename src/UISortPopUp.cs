@@ -330,7 +330,7 @@ namespace Lambda {
             _title.text = title;
             _sortScene = sortScene;
             // A clone is used so that pressing cancel leaves the stored sort condition untouched.
-            _sortCond = CloneHelper.Clone(GameManager.getInstance.user.userSortInfo.GetSortCondition(sortScene));
+            _sortCond = Util.Clone(GameManager.getInstance.user.userSortInfo.GetSortCondition(sortScene));
             this.update = update;
             // A scene not named here builds no buttons.
             switch (sortScene) {

@@ -169,7 +169,7 @@ namespace Lambda
       dataSet();
       // Filtering works on a clone, so changes to the filtered list never reach
       // _userEquipCharaList, which dataSet rebuilds from user data.
-      _refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCond);
+      _refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCond);
       _refineList = UISortUtility.sortHero(_refineList, sortCond.sortType, sortCond.isAsc);
 
       //	ソート表示初期化
@@ -580,7 +580,7 @@ namespace Lambda
       UserSortInfo.SortCondition sortCond = GameManager.getInstance.user.userSortInfo.GetSortCondition(UserSortInfo.SORT_SCENE.deckedit);
       _selectedCharaData = null;
 
-      _refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCond);
+      _refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCond);
       _refineList = UISortUtility.sortHero(_refineList, sortCond.sortType, sortCond.isAsc);
       _unitEditView.sortText.text = UISortUtility.sortTypeDic[sortCond.sortType];
 
