@@ -101,13 +101,18 @@ public class InfiniteScroll : UIBehaviour
 	}
 
 	/// <summary>
-	/// Redraws every icon, e.g. after the selection changed.
+	/// Redraws every column from its current data rows and every icon's state, e.g. after the
+	/// selection changed.
 	/// </summary>
 	public void UpdateColumn()
 	{
+		int index = m_currentIndex;
 		foreach (RectTransform column in m_columns)
 		{
-			getColumn(column).updateIcon();
+			UIItemIconColumn iconColumn = getColumn(column);
+			iconColumn.updateItem(index, rows(index));
+			iconColumn.updateIcon();
+			index++;
 		}
 	}
 

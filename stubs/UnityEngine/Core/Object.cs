@@ -180,7 +180,10 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			int before = m_components.Count;
 			Component c = AddComponentRaw(type);
+			// Components added for RequireComponent wake first, as in Unity.
+			foreach (Component required in m_components.Skip(before).Where(x => x != c).ToList()) required.OnBecameActive();
 			c.OnBecameActive();
 			return c;
 		}
