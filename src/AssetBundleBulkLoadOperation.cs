@@ -37,7 +37,7 @@ namespace Lambda
 				var ro = new ResourceOperation(bundleName, null, typeof(UnityEngine.Object), (_ro) => {
 					// 完了
 					ResourceOperationOnComplete(_ro);
-				}, true, true);
+				}, true, true, false);
 
 				// Bundles without a manifest entry are skipped and never counted.
 				if (ro.manifestInfo == null)

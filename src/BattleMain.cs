@@ -909,7 +909,7 @@ public class BattleMain : MonoBehaviour
         battleStartDate = DateTime.Now.AddSeconds(0);
 
         // --------- Call ------------ 
-        m_hudManager.fadein(null);
+        m_hudManager.fadein();
         m_gm.battleManager.battleTimeManager.Init();
         // ----------------------------
 

@@ -151,8 +151,8 @@ namespace Lambda
 
 			_nextGeneralIndex = selectIndex;
 
-			// Awakened heroes use the second standing picture set.
-			var resourceCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.SpecialStandingPicture1 : UIResourceStorage.ImageResourceCategory.SpecialStandingPicture0;
+			// Awakened heroes use the awakened standing picture.
+			var resourceCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaStandingPic : UIResourceStorage.ImageResourceCategory.CharaStandingPic;
 
 			var resource = UIResourceStorage.getInstance();
 

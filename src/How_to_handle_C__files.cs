@@ -720,7 +720,7 @@ namespace Lambda
 				// once the call finishes.
 				if (m_onUseCallback != null) m_onUseCallback();
 				OnClose();
-			}, m_healItemData.userItemId);
+			}, m_healItemData.userItemId, 0);
 		}
 	}
 }

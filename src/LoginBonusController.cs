@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using TMPro;
 using System;
 using Lambda.Net;
-using LootBoxDemo;
+using static Lambda.LootBoxDemo;
 using UnityEngine.Events;
 
 namespace Lambda
@@ -801,7 +801,7 @@ namespace Lambda
                         // The loot box demo is created once and destroyed at once, as part of the
                         // preload for each character reward. This yields inside the loop, so
                         // character rewards load one after another.
-                        yield return LootBoxDemo.LootBoxGetDemo.LoadAndCreate(null, 0, (LootBoxGetDemo demo) => {
+                        yield return LootBoxGetDemo.LoadAndCreate(null, 0, (LootBoxGetDemo demo) => {
                             loadCount--;
                             demo.destroy();
                         }, () =>

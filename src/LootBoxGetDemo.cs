@@ -14,6 +14,17 @@ namespace Lambda
 	{
 		private const string ASSETBUNDLE_DIRECTORY = "ui/cutin/lootbox";
 
+		/// <summary>
+		/// Soul colour of a box, the value stored in LootBoxInfo.soulTypes: RAINBOW for a rarity 5
+		/// hero, GOLD for rarity 4, RED for the rest.
+		/// </summary>
+		public enum colorType
+		{
+			RED,
+			GOLD,
+			RAINBOW,
+		}
+
 		// 演出内変化オブジェクト参照
 		[SerializeField][Header("<Setting>")]
 		public Image				m_cardImage;
@@ -73,7 +84,7 @@ namespace Lambda
 			int idx,
 			Action<LootBoxGetDemo> createCallback,
 			Action finishCallback,
-			Action loadFailedCallback
+			Action loadFailedCallback = null
 		)
 		{
 			LootBoxGetDemo demo = null;

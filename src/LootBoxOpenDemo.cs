@@ -479,7 +479,7 @@ public class LootBoxOpenDemo : LootBoxDemoAbstract
     */
   private void MakeDefaultSpeed()
   {
-    // While m_isDefaultSpeed is set, every speed request is clamped to SPEED_1 until OpenSeq
+    // While m_isDefaultSpeed is set, every speed request is clamped to DefaultSpeed until OpenSeq
     // clears it.
     m_isDefaultSpeed = true;
     SwitchPlaySpeed(1.0f);
@@ -490,9 +490,9 @@ public class LootBoxOpenDemo : LootBoxDemoAbstract
     */
   private void FitToCurrentSpeed()
   {
-    // Requested speed: SPEED_4 while touched, SPEED_1 otherwise; MakeDefaultSpeed can still
+    // Requested speed: FastForwardSpeed while touched, DefaultSpeed otherwise; MakeDefaultSpeed can still
     // override it.
-    SwitchPlaySpeed(m_isOnTouch ? SPEED_4 : SPEED_1);
+    SwitchPlaySpeed(m_isOnTouch ? FastForwardSpeed : DefaultSpeed);
   }
 
   /**
@@ -507,12 +507,12 @@ public class LootBoxOpenDemo : LootBoxDemoAbstract
           case TouchUtility.TouchState.Stationary:
         {
           // Any held touch fast-forwards; lifting the finger goes back to normal speed.
-          SwitchPlaySpeed(SPEED_4);
+          SwitchPlaySpeed(FastForwardSpeed);
           m_isOnTouch = true;
         } break;
           case TouchUtility.TouchState.Ended:
         {
-          SwitchPlaySpeed(SPEED_1);
+          SwitchPlaySpeed(DefaultSpeed);
 
           // バグとりきれてないので終了判定を厚くしとく
           if (m_endController.isEnd() || IsEndTime)
@@ -523,7 +523,7 @@ public class LootBoxOpenDemo : LootBoxDemoAbstract
         } break;
           default:
         {
-         SwitchPlaySpeed(SPEED_1);
+         SwitchPlaySpeed(DefaultSpeed);
               m_isOnTouch = false;
         } break;
         }
@@ -534,8 +534,8 @@ public class LootBoxOpenDemo : LootBoxDemoAbstract
     // Default-speed mode wins over any requested speed.
     if (m_isDefaultSpeed)
     {
-      TimelineSwitchPlaySpeed(SPEED_1);
-      TweenSwitchPlaySpeed(SPEED_1);
+      TimelineSwitchPlaySpeed(DefaultSpeed);
+      TweenSwitchPlaySpeed(DefaultSpeed);
     }
     else
     {

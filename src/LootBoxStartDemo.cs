@@ -156,13 +156,13 @@ public class LootBoxStartDemo : LootBoxDemoAbstract
       case TouchUtility.TouchState.Moved:
       case TouchUtility.TouchState.Stationary:
         {
-          TimelineSwitchPlaySpeed(SPEED_4);
+          TimelineSwitchPlaySpeed(FastForwardSpeed);
           break;
         }
       default:
         {
           // Ended, Canceled and every other state return to normal speed.
-          TimelineSwitchPlaySpeed(SPEED_1);
+          TimelineSwitchPlaySpeed(DefaultSpeed);
           break;
         }
     }

@@ -26,8 +26,8 @@ public class PresentDemo : TimeLineDemoController
    */
   private void setCardImage(Image cardImage, HeroInfo hero)
   {
-    // Awakened heroes use the CARD2 art; all others use CARD1.
-    UIResourceStorage.ImageResourceCategory category = (hero.isAwaken) ? UIResourceStorage.ImageResourceCategory.CARD2 : UIResourceStorage.ImageResourceCategory.CARD1;
+    // Awakened heroes use the awakened card art; all others the normal card.
+    UIResourceStorage.ImageResourceCategory category = (hero.isAwaken) ? UIResourceStorage.ImageResourceCategory.AwakenCharaCard : UIResourceStorage.ImageResourceCategory.CharaCard;
     UIResourceStorage uiResourceStorage = UIResourceStorage.getInstance();
     ImageContainer container = uiResourceStorage.getImage(hero.characterID, category);
 

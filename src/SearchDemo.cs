@@ -63,7 +63,7 @@ public class SearchDemo : MonoBehaviour {
         }, () =>
         {
             isStart1 = false;
-        });
+        }, null);
 
         bool isInit = false;
 

@@ -289,7 +289,7 @@ namespace Lambda
             "小判を購入", delegate
             {
                 GameManager.getInstance.UI.uiCommonHeader.openBuyKobanPopup(null, true);
-            }, "戻る")
+            }, "戻る", null)
                         .SetMessageAlign(TMPro.TextAlignmentOptions.Midline);
                         break;
                     default:

@@ -28,8 +28,8 @@ public class SynthesisDemo : TimeLineDemoController
 	void setCardImage(Image cardImage, HeroInfo hero)
 	{
 		var category = (hero.isAwaken)?
-			UIResourceStorage.ImageResourceCategory.CARD_FULL_AWAKEN
-			: UIResourceStorage.ImageResourceCategory.CARD_FULL;
+			UIResourceStorage.ImageResourceCategory.AwakenCharaCard
+			: UIResourceStorage.ImageResourceCategory.CharaCard;
 		
 		UIResourceStorage rsorage = UIResourceStorage.getInstance();
 		ImageContainer image = rsorage.getImage(hero.characterID, category);

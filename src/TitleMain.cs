@@ -417,7 +417,7 @@ public class TitleMain : MonoBehaviour
 		}else
         {
             //リソースの一括ダウンロード
-            var bop = ResourceManager.instance.DownloadAllAssetBundles(override_lang: false);
+            var bop = ResourceManager.instance.DownloadAllAssetBundles();
             // 5 << 20 is 5 MiB; above that the player confirms first, and the dialog shows
             // totalSize >> 20, whole MiB rounded down (e.g. 12,000,000 bytes shows 11).
             if (bop.totalSize > 5 << 20)

@@ -101,10 +101,10 @@ namespace Lambda
         /// Calling this while a transition is running starts a second coroutine on the same
         /// material and replaces the stored callback and handle.
         /// </summary>
-        public void PlayTransition(bool brightness , Action completeCallback = null)
+        public void PlayTransition(bool flag , Action finishCallBack = null)
         {
-            completeTransition = completeCallback;
-            m_brightness = brightness;
+            completeTransition = finishCallBack;
+            m_brightness = flag;
             m_coroutine = StartCoroutine(BeginTransition());
         }
 

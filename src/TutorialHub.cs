@@ -269,9 +269,9 @@ public class TutorialHub : MainBase
         TrackingSDKManager.setTrackPoint(TrackingSDKManager.TRACKTAG.Prologue_Finished);
 
         //リソースの一括ダウンロード
-        var bop = ResourceManager.instance.DownloadAllAssetBundles(override_lang: false);
+        var bop = ResourceManager.instance.DownloadAllAssetBundles();
 
-        while ( GameManager.getInstance.state.state != APP_STATE.SYSTEM_IDLE ) yield return null;
+        while ( GameManager.getInstance.state.state != StateManager.STATE.NONE ) yield return null;
         
         bool dialogueWait = false;
 

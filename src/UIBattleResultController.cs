@@ -184,9 +184,9 @@ namespace Lambda
                 {
                     // Moves the first story tutorial from the result step to the experience-gain
                     // step only when it is at exactly that step.
-                    if (GameManager.getInstance.user.TutorialStatus(TUTORIAL.STORY1) == tutorial_step.STORY1_01_result)
+                    if (GameManager.getInstance.user.TutorialStatus(TUTORIAL.STORY1) == (int)TUTORIAL_STORY1_STEP.in_battle)
                     {
-                        GameManager.getInstance.user.setTutorialStatus(TUTORIAL.STORY1, tutorial_step.STORY1_02_expInc);
+                        GameManager.getInstance.user.setTutorialStatus(TUTORIAL.STORY1, (int)TUTORIAL_STORY1_STEP.to_mypage);
                     }
 
                     EpisodeClearRcvMessage recv = (EpisodeClearRcvMessage)result.ResultMessage;
@@ -572,7 +572,7 @@ namespace Lambda
                     RewardDatas rewardDatas = new RewardDatas();
                     rewardDatas.type = ResultRewardKind.Item;
                     rewardDatas.masterID = info.UserItem[i].ItemID;
-                    rewardDatas.itemCategory = info.UserItem[i].ItemCategory;
+                    rewardDatas.itemCategory = (ITEMCATEGORY)info.UserItem[i].ItemCategory;
                     rewardDatas.num = info.UserItem[i].Num;
 
                     list.Add(rewardDatas);

@@ -164,7 +164,7 @@ namespace Lambda
 		/// </summary>
 		public void LoadSetIconImage(string characterID, bool isAwake, SetImageCancelCallBack cancelCallBack = null)
 		{
-			var resourceCategory = isAwake ? UIResourceStorage.ImageResourceCategory.UtilityIcon1 : UIResourceStorage.ImageResourceCategory.UtilityIcon0;
+			var resourceCategory = isAwake ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
 			var resource = UIResourceStorage.getInstance();
 
 			var container = resource.getImageWithLoad(characterID, resourceCategory, () =>

@@ -137,11 +137,11 @@ namespace Lambda
 			var resources				= UIResourceStorage.getInstance();
 			var hero					= GameManager.getInstance.user.userHeroInfo.getHero(guid);
 
-			// Awakened heroes use the second utility icon set, the same choice UIEditCharaIcon
+			// Awakened heroes use the awakened icon, the same choice UIEditCharaIcon
 			// makes.
 			var resourceCategory		= hero.isAwaken
-				? UIResourceStorage.ImageResourceCategory.UtilityIcon1
-				: UIResourceStorage.ImageResourceCategory.UtilityIcon0;
+				? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon
+				: UIResourceStorage.ImageResourceCategory.CharaIcon;
 
 			var item = resources.getImageWithLoad(hero.characterID, resourceCategory, () =>
 			{

@@ -153,7 +153,7 @@ namespace Lambda
         {
             // Facility data is reloaded before the result dialog opens, so the dialog and the
             // callback see the updated state.
-            yield return APICall.GetFacilityData();
+            yield return APICall.GetFacilityData(null);
 
             if (callback != null)
             {

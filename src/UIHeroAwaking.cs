@@ -156,7 +156,7 @@ public class UIHeroAwaking : BGManagedPopup {
 
         _levelBuff.SetActive(false);
         _evolveCountBuff.SetActive(false);
-        var category = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.Cut_In_2 : UIResourceStorage.ImageResourceCategory.Cut_In;
+        var category = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn;
         var action = resources.getImageWithLoad(hero.characterID,
             category,
             () => {

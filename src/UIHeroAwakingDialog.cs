@@ -133,7 +133,7 @@ public class UIHeroAwakingDialog : BGManagedPopup {
         this._beforeUpper.text = "武将Lv上限：" + GameManager.getInstance.master.characterEvolveDic[hero.evolveCount].maxLevel;
         this._afterUpper.text = "武将Lv上限：" + GameManager.getInstance.master.characterEvolveDic[nextEvolveCount].maxLevel;
 
-        var heroCutInCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.Cut_In_2 : UIResourceStorage.ImageResourceCategory.Cut_In;
+        var heroCutInCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn;
         var action = resources.getImageWithLoad(hero.characterID, heroCutInCategory, () => {
 			if (this._charaCutIn == null) { return ; }
             var image = resources.getImage(hero.characterID, heroCutInCategory);
@@ -141,7 +141,7 @@ public class UIHeroAwakingDialog : BGManagedPopup {
         });
         if (action != null) { this._charaCutIn.sprite = action.sprite; }
 
-        var materialHeroCutInCategory = materialHero.isAwaken ? UIResourceStorage.ImageResourceCategory.HeroAwaking : UIResourceStorage.ImageResourceCategory.HeroNomal;
+        var materialHeroCutInCategory = materialHero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
         var action2 = resources.getImageWithLoad(materialHero.characterID, materialHeroCutInCategory, () => {
 			if (this._trainerIcon == null) { return ; }
             var image = resources.getImage(materialHero.characterID, materialHeroCutInCategory);

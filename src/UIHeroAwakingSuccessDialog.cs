@@ -51,7 +51,7 @@ public class UIHeroAwakingSuccessDialog : BGManagedPopup {
         this._lock_On.SetActive(afterHero.isProtect);
         this._lock_Off.SetActive(!afterHero.isProtect);
 
-        var heroCutInCategory = afterHero.isAwaken ? UIResourceStorage.ImageResourceCategory.Cut_In_2 : UIResourceStorage.ImageResourceCategory.Cut_In;
+        var heroCutInCategory = afterHero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn;
         var action = resource.getImageWithLoad(afterHero.characterID, heroCutInCategory, () => {
 			if (this._charaCutIn == null) { return ; }
             var image = resource.getImage(afterHero.characterID, heroCutInCategory);

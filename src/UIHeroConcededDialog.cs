@@ -178,7 +178,7 @@ namespace Lambda
 			// to run once per instance.
 			setDic();
 			_infomationViewer.setCharacterInfo(heroInfo.guid);
-			UIResourceStorage.ImageResourceCategory resourceCategory = (!heroInfo.isAwaken) ? UIResourceStorage.ImageResourceCategory.Character : UIResourceStorage.ImageResourceCategory.AwakenCharactor;
+			UIResourceStorage.ImageResourceCategory resourceCategory = (!heroInfo.isAwaken) ? UIResourceStorage.ImageResourceCategory.CharaCutIn : UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn;
 			// The callback fires after an async load and may run after the popup is destroyed,
 			// hence the null check on _charaCutIn. If the image is already cached, the return
 			// value is applied right away below.

@@ -69,7 +69,7 @@ namespace Lambda
 			Dictionary<JOBTYPE, MasterJobInfo> dicJobInfo = GameManager.getInstance.master.dicJobInfo;
 			Dictionary<string, MasterCharacterInfo> dicCharacterInfo = GameManager.getInstance.master.dicCharacterInfo;
 			_infomationViewer.setCharacterInfo(hero.guid);
-			UIResourceStorage.ImageResourceCategory resourceCategory = (!hero.isAwaken) ? UIResourceStorage.ImageResourceCategory.Character : UIResourceStorage.ImageResourceCategory.AwakenCharactor;
+			UIResourceStorage.ImageResourceCategory resourceCategory = (!hero.isAwaken) ? UIResourceStorage.ImageResourceCategory.CharaCutIn : UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn;
 			// The load may finish after the popup is destroyed, so the target is null-checked. A
 			// cached image is applied immediately below.
 			ImageContainer imageWithLoad = instance.getImageWithLoad(hero.characterID, resourceCategory, delegate

@@ -213,7 +213,7 @@ namespace Lambda
 
 			_infomationsViewer.setCharacterInfo(hero.guid);
 
-			UIResourceStorage.ImageResourceCategory resourceCategory = (hero.isAwaken) ? UIResourceStorage.ImageResourceCategory.AwakeCharacterPortrait : UIResourceStorage.ImageResourceCategory.NormalCharacterPortrait;
+			UIResourceStorage.ImageResourceCategory resourceCategory = (hero.isAwaken) ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn;
 			var cacheImage = resourceStorage.getImageWithLoad(hero.characterID, resourceCategory, () =>
 			{
 				if(_charaCutIn == null) {

@@ -278,7 +278,7 @@ namespace Lambda
 		/// <param name="cancelCallBack"></param>
 		public void LoadSetIconImage(string characterID, bool isAwake, SetImageCancelCallBack cancelCallBack = null)
 		{
-			UIResourceStorage.ImageResourceCategory resourceCategory = (isAwake)?   UIResourceStorage.ImageResourceCategory.AwakeCharacterIconSmall :  UIResourceStorage.ImageResourceCategory.NormalCharacterIconSmall;
+			UIResourceStorage.ImageResourceCategory resourceCategory = (isAwake)?   UIResourceStorage.ImageResourceCategory.AwakenCharaIcon :  UIResourceStorage.ImageResourceCategory.CharaIcon;
 			UIResourceStorage resource = UIResourceStorage.getInstance();
 			var image = resource.getImageWithLoad(characterID, resourceCategory,
 				()=>

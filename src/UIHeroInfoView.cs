@@ -965,8 +965,8 @@ namespace Lambda
             var user = GameManager.getInstance.user.userHeroInfo;
 
             var resourceCategory = _illustAwaken
-                ? UIResourceStorage.ImageResourceCategory.CharaFullArtAwake1
-                : UIResourceStorage.ImageResourceCategory.CharaFullArt;
+                ? UIResourceStorage.ImageResourceCategory.AwakenCharaCard
+                : UIResourceStorage.ImageResourceCategory.CharaCard;
 
             // Remembers which hero the load was started for. If another hero is selected before
             // the load finishes, the callback leaves the images alone.

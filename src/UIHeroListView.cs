@@ -341,8 +341,8 @@ namespace Lambda
                 SetEquipIconCallBack(selectCharaData);
             }
 
-            // Awakened warlords use the awakened illustration set.
-            var resourceCategory =  hero.isAwaken ? UIResourceStorage.ImageResourceCategory.CharaIllustAwake : UIResourceStorage.ImageResourceCategory.CharaIllust;
+            // Awakened warlords use the awakened cut-in picture.
+            var resourceCategory =  hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn;
 
             // The callback can fire after another warlord has been selected or after the view is
             // destroyed, so it only sets the sprite if the icon still exists and the two passed

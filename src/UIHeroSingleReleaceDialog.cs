@@ -140,7 +140,7 @@ namespace Lambda
             _infomationViewer.setCharacterInfo(_materialHero.guid);
 
             UIResourceStorage.ImageResourceCategory category;
-            category = (_materialHero.isAwaken ? UIResourceStorage.ImageResourceCategory.CHARACTER_CUTIN_AWAKE : UIResourceStorage.ImageResourceCategory.CHARACTER_CUTIN);
+            category = (_materialHero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn);
 
             var imageCutIn = resource.getImageWithLoad(_materialHero.characterID, category, () =>
             {

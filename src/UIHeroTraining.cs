@@ -320,7 +320,7 @@ namespace Lambda
             var _beforeStatus = hero.getCharactorStatusFromLevel(hero.level);
 
             _infomationsViewer.setCharacterInfo(_heroInfo.guid);
-            var category = (hero.isAwaken ? UIResourceStorage.ImageResourceCategory.CHARACTER_CUTIN_AWAKE : UIResourceStorage.ImageResourceCategory.CHARACTER_CUTIN);
+            var category = (hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn);
             var imageCutIn = resource.getImageWithLoad(hero.characterID, category, () =>
             {
                 if (_charaCutIn == null) return;
@@ -560,7 +560,7 @@ namespace Lambda
         {
             UIHeroIcon iconData = (UIHeroIcon)icon;
             UserEquipCharacterInfo trainerData = (UserEquipCharacterInfo)data;
-            iconData.iconSetting(trainerData.guid, isDisplayStateIcon: true);
+            iconData.iconSetting(trainerData.guid, true);
             iconData.jobTypeSetting();
             iconData.setCostCount(trainerData.guid);
             iconData.setLevel(trainerData.guid);

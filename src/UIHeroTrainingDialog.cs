@@ -204,8 +204,8 @@ namespace Lambda{
             // Load or create CharaCutIn and Material
             UIResourceStorage.ImageResourceCategory resourceCategory = 
                 hero.isAwaken ? 
-                UIResourceStorage.ImageResourceCategory.CharaResult :
-                UIResourceStorage.ImageResourceCategory.CharaIntroduce;
+                UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn :
+                UIResourceStorage.ImageResourceCategory.CharaCutIn;
             // Returns the image if it is already cached. Otherwise the callback fires after
             // loading, and by then the popup may have been destroyed, which the null check guards
             // against.
@@ -477,8 +477,8 @@ namespace Lambda{
         {
             UIResourceStorage resource = UIResourceStorage.getInstance();
             UIResourceStorage.ImageResourceCategory resourceCategory = (hero.isAwaken) ?
-                                                                        UIResourceStorage.ImageResourceCategory.CharaAwakenIcon :
-                                                                        UIResourceStorage.ImageResourceCategory.CharaIconWithFrame;
+                                                                        UIResourceStorage.ImageResourceCategory.AwakenCharaIcon :
+                                                                        UIResourceStorage.ImageResourceCategory.CharaIcon;
 
             // Awakened heroes use the awakened icon. Both the cached and the loaded paths set the
             // material as well as the sprite.

@@ -76,8 +76,8 @@ namespace Lambda{
             UIResourceStorage resource = UIResourceStorage.getInstance();
             UIResourceStorage.ImageResourceCategory resourceCategory = 
                                 hero.isAwaken ? 
-                                UIResourceStorage.ImageResourceCategory.CharaResult :
-                                UIResourceStorage.ImageResourceCategory.CharaIntroduce;
+                                UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn :
+                                UIResourceStorage.ImageResourceCategory.CharaCutIn;
 
             ImageContainer container = resource.getImageWithLoad(hero.characterID, resourceCategory, () => 
             {

@@ -172,7 +172,7 @@ namespace Lambda
 					// 左詰めで設定.
 					var place = i;
 					// 武将画像のエイリアス引っ張って来る
-					UIResourceStorage.ImageResourceCategory resourceCategory = heroInfo.isAwaken ? UIResourceStorage.ImageResourceCategory.Awaken : UIResourceStorage.ImageResourceCategory.Normal;
+					UIResourceStorage.ImageResourceCategory resourceCategory = heroInfo.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
 					// The callback runs after an asynchronous load, so it re-reads the image and
 					// writes to the slot captured in place. A non-null return is applied at once.
 					ImageContainer heroImage = UIResourceStorage.getInstance().getImageWithLoad(heroInfo.characterID, resourceCategory, () =>

@@ -129,7 +129,7 @@ public class UIPageTitleUtility : MonoBehaviour
     /// Does nothing when no common header is registered, so it can be called before the header
     /// exists.
     /// </summary>
-    public static void setPage(string title, string desc)
+    public static void setPage(string title, string desc = "")
     {
         var uiHeader = GameManager.getInstance.UI.uiCommonHeader;
         if (uiHeader != null)

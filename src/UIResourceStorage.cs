@@ -29,6 +29,7 @@ namespace Lambda
             AwakenCharaPortraitIcon,
             CharaSoulIcon,
             CharaStandingPic,
+            AwakenCharaStandingPic,
             CharaCutIn,
             AwakenCharaCutIn,
             CharaNamePlate,
@@ -60,6 +61,7 @@ namespace Lambda
 			{ImageResourceCategory.AwakenCharaPortraitIcon, "_awakenPortraitIcon"},
 			{ImageResourceCategory.CharaSoulIcon, "_charaSoulIcon"},
 			{ImageResourceCategory.CharaStandingPic, "_charaStandingPic"},
+			{ImageResourceCategory.AwakenCharaStandingPic, "_awakenCharaStandingPic"},
             {ImageResourceCategory.CharaCutIn, "_charaCutIn"},
             {ImageResourceCategory.AwakenCharaCutIn, "_awakenCharaCutIn"},
             {ImageResourceCategory.CharaNamePlate, "_charaNamePlate"},
@@ -91,6 +93,7 @@ namespace Lambda
             {ImageResourceCategory.AwakenCharaPortraitIcon, "character/{0}/battle"},
             {ImageResourceCategory.CharaSoulIcon, "character/{0}/icon"},
 			{ImageResourceCategory.CharaStandingPic, "character/{0}"},
+			{ImageResourceCategory.AwakenCharaStandingPic, "character/{0}"},
             {ImageResourceCategory.CharaCutIn, "character/{0}/cutin"},
             {ImageResourceCategory.AwakenCharaCutIn, "character/{0}/cutin"},
             {ImageResourceCategory.CharaNamePlate, "character/{0}"},
@@ -127,6 +130,7 @@ namespace Lambda
             {ImageResourceCategory.AwakenCharaPortraitIcon, "battleIcon_2"},
             {ImageResourceCategory.CharaSoulIcon, "kon"},
             {ImageResourceCategory.CharaStandingPic, "adv_1"},
+            {ImageResourceCategory.AwakenCharaStandingPic, "adv_2"},
             {ImageResourceCategory.CharaCutIn, "cutin_1_img"},
             {ImageResourceCategory.AwakenCharaCutIn, "cutin_2_img"},
             {ImageResourceCategory.CharaNamePlate, "name_img"},
@@ -162,6 +166,7 @@ namespace Lambda
             {ImageResourceCategory.AwakenCharaPortraitIcon, "unknown"},
             {ImageResourceCategory.CharaSoulIcon, "unknown"},
             {ImageResourceCategory.CharaStandingPic, "unknown"},
+            {ImageResourceCategory.AwakenCharaStandingPic, "unknown"},
             {ImageResourceCategory.CharaCutIn, "unknown"},
             {ImageResourceCategory.AwakenCharaCutIn, "unknown"},
             {ImageResourceCategory.CharaNamePlate, "unknown"},
@@ -191,6 +196,7 @@ namespace Lambda
             {ImageResourceCategory.AwakenCharaPortraitIcon, "loading"},
             {ImageResourceCategory.CharaSoulIcon, "loading"},
             {ImageResourceCategory.CharaStandingPic, "loading"},
+            {ImageResourceCategory.AwakenCharaStandingPic, "loading"},
             {ImageResourceCategory.CharaCutIn, "loading"},
             {ImageResourceCategory.AwakenCharaCutIn, "loading"},
             {ImageResourceCategory.CharaNamePlate, "loading"},
@@ -791,7 +797,7 @@ namespace Lambda
         /// <param name="key">画像取得キー</param>
         /// <param name="resourceCategory">画像種別カテゴリ</param>
         /// <param name="loadCallback">読込完了時の呼び出しメソッド</param>
-        public void loadImage(string key, ImageResourceCategory resourceCategory, UnityAction loadCallback)
+        public void loadImage(string key, ImageResourceCategory resourceCategory, UnityAction loadCallback = null)
         {
             // Map DEFAULTIMAGESTR to the default key before the switch so the comparisons below
             // see the real default key.
@@ -1698,7 +1704,7 @@ namespace Lambda
 			}, true, false);
         }
 
-        public IEnumerator firstLoad(Action callback)
+        public IEnumerator firstLoad(Action callback = null)
         {
             // The local sets must be stored before loadDummyIcons, because requests for those
             // categories rely on the default keys already being cached.

@@ -96,9 +96,9 @@ namespace Lambda
                             TutorialController.instance.hideTutorialMask();
                             // The tutorial step is saved only while the player sits at STORY1_50,
                             // so replays do not save it again.
-                            if (GameManager.getInstance.user.TutorialStatus(TUTORIAL.STORY1) == (int)TUTORIAL_STORY1_STEP.STORY1_50)
+                            if (GameManager.getInstance.user.TutorialStatus(TUTORIAL.STORY1) == (int)TUTORIAL_STORY1_STEP.in_battle)
                             {
-                                TutorialController.instance.saveTutorialStep(TUTORIAL.STORY1, (int)TUTORIAL_STORY1_STEP.STORY1_50);
+                                TutorialController.instance.saveTutorialStep(TUTORIAL.STORY1, (int)TUTORIAL_STORY1_STEP.in_battle);
                             }
 
                             goBattle();
@@ -519,7 +519,7 @@ namespace Lambda
             for (int i = 0; i < userEquipUnitList.Count; i++)
             {
                 var place = i;
-                var resourceCat = userEquipUnitList[i].isAwaken ? UIResourceStorage.ImageResourceCategory.CharacterIconAwakening : UIResourceStorage.ImageResourceCategory.CharacterIcon;
+                var resourceCat = userEquipUnitList[i].isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
                 //キャラアイコン
                 ImageContainer imgCon = UIResourceStorage.getInstance().getImageWithLoad
                 (

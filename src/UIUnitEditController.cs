@@ -501,7 +501,7 @@ namespace Lambda
 
       var hero = GameManager.getInstance.user.userHeroInfo.getHero(charaData.guid);
       // resourceCategory is worked out but not used in this method.
-      var resourceCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.HERO_AWAKEN : UIResourceStorage.ImageResourceCategory.HERO;
+      var resourceCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
       charaIcon.setStatus(hero.guid);
       charaIcon.setJobTypeIcon(hero.jobType);
 

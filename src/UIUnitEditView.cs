@@ -203,7 +203,7 @@ namespace Lambda
     public void SetIconImage(Image heroImage, string heroID, bool isAwaken)
     {
       UIResourceStorage resource = UIResourceStorage.getInstance();
-      UIResourceStorage.ImageResourceCategory resourceCategory = isAwaken ? UIResourceStorage.ImageResourceCategory.HERO_AWAKEN : UIResourceStorage.ImageResourceCategory.HERO;
+      UIResourceStorage.ImageResourceCategory resourceCategory = isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
 
       // If the image is not cached yet, the callback sets it once loaded; a cached image is set at
       // once below.

@@ -164,8 +164,8 @@ namespace Lambda.UGUILibrary {
         public void Init(PvPBattleStartRcvMessage battleStartResult, PvPBattleEndRcvMessage battleEndResult, Action onGoNext) {
 
             //TUTORIAL
-            if (GameManager.getInstance.user.TutorialStatus(TUTORIAL.PVP) == (int)TUTORIAL.PVPSTEP.RESULT)
-                TutorialController.instance.saveTutorialStep(TUTORIAL.PVP, (int)TUTORIAL.PVPSTEP.FINISHED);
+            if (GameManager.getInstance.user.TutorialStatus(TUTORIAL.PVP) == (int)TUTORIAL_PVP_STEP.in_battle)
+                TutorialController.instance.saveTutorialStep(TUTORIAL.PVP, (int)TUTORIAL_PVP_STEP.to_mypage);
 
             InitView(battleStartResult, battleEndResult);
             OnCloseCompleteCallback = () => {
@@ -345,7 +345,7 @@ namespace Lambda.UGUILibrary {
 
         // 対人戦アイコンの画像取得
         public IEnumerator LoadHeroIcon(Image imgRef, int rivalHeroID, bool isAwaken) {
-            UIResourceStorage.ImageResourceCategory charaIconCategory = isAwaken ? UIResourceStorage.ImageResourceCategory.FULL : UIResourceStorage.ImageResourceCategory.CHIP_BASIC;
+            UIResourceStorage.ImageResourceCategory charaIconCategory = isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
 
             //一枚目のカードイラストをロード
             bool cardLoaded = false;

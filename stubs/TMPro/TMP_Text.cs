@@ -68,6 +68,8 @@ namespace TMPro
 
 		public TextAlignmentOptions alignment { get; set; }
 
+		public int maxVisibleCharacters { get; set; } = 99999;
+
 		public TMP_SpriteAsset spriteAsset { get; set; }
 
 		public float alpha
