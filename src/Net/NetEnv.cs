@@ -83,7 +83,9 @@ namespace Lambda.Net
         {
             get
             {
-                return this.GetBaseUrl(this.env);
+                // LAMBDA_SERVER_URL points the game at a server on this machine; unset, the env's URL is used.
+                string local = System.Environment.GetEnvironmentVariable("LAMBDA_SERVER_URL");
+                return string.IsNullOrEmpty(local) ? this.GetBaseUrl(this.env) : local;
             }
         }
 

@@ -159,8 +159,10 @@ namespace Lambda.Net
 			m_webSocket.OnError += new EventHandler<WebSocketSharp.ErrorEventArgs>(webSocket_OnError);
 			m_bOccuredError = false;
 			// Returns true right away: the result of the connection comes later through OnOpen,
-			// OnError or OnClose.
-			m_webSocket.ConnectAsync();
+			// OnError or OnClose. The connect runs on a worker thread, as ConnectAsync would
+			// (websocket-sharp's ConnectAsync uses delegate BeginInvoke, which .NET does not have).
+			WebSocketSharp.WebSocket webSocket = m_webSocket;
+			System.Threading.ThreadPool.QueueUserWorkItem(_ => webSocket.Connect());
 			return true;
 		}
 
@@ -269,6 +271,12 @@ namespace Lambda.Net
 					{
 						AppManager.getInstance.showVersionUp(returnValue.upVersion, returnValue.storeURL, returnValue.needUpdate);
 					}
+				}
+
+				if (returnValue.switched)
+				{
+					AppManager.getInstance.showUserSwitched();
+					return;
 				}
 
 				//サーバーから自発的に投げられてくるメッセージSID=0000000000000000000は完全に別処理
