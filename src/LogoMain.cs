@@ -39,6 +39,10 @@ public class LogoMain : MonoBehaviour
 		gm.initTouchUtility();
 		gm.initGame();
 
+		// Server time, master updates and pause handling go through the GameController, which
+		// lives from here on.
+		GameController.Initialize();
+
 		// apiの通信インスタンス化
 		APIManager.instance.ResetLoading();
 

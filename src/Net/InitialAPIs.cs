@@ -1,0 +1,119 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Lambda.Net
+{
+	/// <summary>
+	/// 起動時の通信. Connects to the server and loads what the game needs before the title or the
+	/// my page goes on: the hosts over HTTP, the socket, a new user's account, the login, the
+	/// master tables and the user's data. A failure of a step the others need ends the sequence
+	/// there; the caller goes on either way.
+	/// </summary>
+	public static class InitialAPIs
+	{
+		/// <summary>
+		/// _isTitle: from the title, the user lists and the asset bundle manifest are loaded too
+		/// (the my page loads the lists itself right after). _isNewUser: there is no UUID yet, so
+		/// the account is created and its UUID saved first.
+		/// </summary>
+		public static IEnumerator call(bool _isTitle, bool _isNewUser = false)
+		{
+			APIResult result = null;
+			UnityEngine.Events.UnityAction<APIResult> keep = (APIResult _result) => { result = _result; };
+
+			//接続先取得
+			if (string.IsNullOrEmpty(NetEnv.instance.WSURLBase))
+			{
+				yield return APICall.GetURL(keep);
+				if (result.isError)
+				{
+					yield break;
+				}
+			}
+
+			if (string.IsNullOrEmpty(NetEnv.instance.WSURLBase))
+			{
+				yield break;
+			}
+
+			//WebSocket接続
+			WebSocketAPIClient client = APIManager.instance.wsclient;
+			if (!client.connected)
+			{
+				client.Open(NetEnv.instance.WSURLBase);
+				while (client.waitForOpen)
+				{
+					yield return null;
+				}
+				if (client.occuredError)
+				{
+					yield break;
+				}
+			}
+
+			//新規ユーザー作成
+			if (_isNewUser)
+			{
+				yield return APICall.CreateUser(keep);
+				if (result.isError)
+				{
+					yield break;
+				}
+
+				UserInfo.saveUUID(GameManager.getInstance.user.userInfo);
+				PlayerPrefs.Save();
+			}
+
+			yield return APICall.Login(keep);
+			if (result.isError)
+			{
+				yield break;
+			}
+
+			//マスターデータ更新: a reply without a file leaves the tables as they are
+			yield return APICall.UpdateMaster(keep);
+			if (result.isError)
+			{
+				yield break;
+			}
+			UpdateMasterRcvMessage masters = result.ResultMessage as UpdateMasterRcvMessage;
+			if (masters != null && masters.MasterData != null && !string.IsNullOrEmpty(masters.MasterData.File))
+			{
+				yield return GameController.getInstance.UpdateMasterCoroutine(masters);
+			}
+
+			yield return APICall.GetTutorialStatus(null);
+
+			//ゲームオプション設定読み込み
+			yield return APICall.GetGameOption(null);
+
+			yield return APICall.GetUserData(null);
+
+			if (!_isTitle)
+			{
+				yield break;
+			}
+
+			yield return APICall.GetUserEquipmentList(null);
+			yield return APICall.GetUserHeroList(null);
+			yield return APICall.GetUserItemList(null);
+			yield return APICall.GetUserHeroSoulList(null);
+
+			//施設データ
+			yield return APICall.GetFacilityData(null);
+
+			//ユーザー編成情報
+			yield return APICall.GetDeck(null);
+
+			//モンスター図鑑
+			yield return APICall.GetHeroSummary(null);
+
+			//アセットバンドルマニフェスト再読み込み
+			ResourceManager.instance.reloadAssetBundleManifest();
+			while (GameManager.getInstance.master.dicAssetBundleManifestInfo == null)
+			{
+				yield return null;
+			}
+		}
+	}
+}
