@@ -169,7 +169,7 @@ namespace Lambda
       dataSet();
       // Filtering works on a clone, so changes to the filtered list never reach
       // _userEquipCharaList, which dataSet rebuilds from user data.
-      _refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCond);
+      _refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCond);
       _refineList = UISortUtility.sortHero(_refineList, sortCond.sortType, sortCond.isAsc);
 
       //	ソート表示初期化
@@ -501,7 +501,7 @@ namespace Lambda
 
       var hero = GameManager.getInstance.user.userHeroInfo.getHero(charaData.guid);
       // resourceCategory is worked out but not used in this method.
-      var resourceCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.HERO_AWAKEN : UIResourceStorage.ImageResourceCategory.HERO;
+      var resourceCategory = hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
       charaIcon.setStatus(hero.guid);
       charaIcon.setJobTypeIcon(hero.jobType);
 
@@ -580,7 +580,7 @@ namespace Lambda
       UserSortInfo.SortCondition sortCond = GameManager.getInstance.user.userSortInfo.GetSortCondition(UserSortInfo.SORT_SCENE.deckedit);
       _selectedCharaData = null;
 
-      _refineList = UISortUtility.refineHero(CloneHelper.Clone(_userEquipCharaList), sortCond);
+      _refineList = UISortUtility.refineHero(Util.Clone(_userEquipCharaList), sortCond);
       _refineList = UISortUtility.sortHero(_refineList, sortCond.sortType, sortCond.isAsc);
       _unitEditView.sortText.text = UISortUtility.sortTypeDic[sortCond.sortType];
 
