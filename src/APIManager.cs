@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using Lambda.Net;
@@ -7,12 +8,12 @@ using Lambda.UGUILibrary;
 namespace Lambda
 {
 	/// <summary>
-	/// API 通信管理. Puts the requests of APICall in the SendMessage envelope, sends them on the
+	/// The API hub. Puts the requests of APICall in the SendMessage envelope, sends them on the
 	/// WebSocket client (opening it when needed), keeps them by ID until their reply comes back
 	/// through onWSResponse, and shows the loading and download overlays.
 	/// The client calls onWSResponse and onWSClose on websocket-sharp's threads, and the reply
-	/// handlers call APIRequestForUpdate there, so the request lists are locked; sending, opening
-	/// and callbacks happen in Update on the main thread.
+	/// handlers call APIRequestForUpdate there, so the request lists are locked; sending and
+	/// opening happen in Update on the main thread.
 	/// </summary>
 	public class APIManager : MonoBehaviour
 	{
@@ -31,17 +32,15 @@ namespace Lambda
 			public string id;
 			public string message;
 			public APIInfo info;
-			public UnityAction<APIResult> callBack;
-			public bool invokeCallBack;
 			public int retryCount;
 			public float sendTime;
 			public float timeoutTime;
 		}
 
-		// サーバーから自発的に投げられてくるメッセージのID
+		// ID of the messages the server sends of its own accord.
 		private const string SERVER_PUSHED_ID = "0000000000000000000";
 
-		// 通信できなかったときのエラー（ErrorCD 1: No Connection）
+		// Result of a request that got no reply: the protocol's ErrorCD 1, No Connection.
 		private const string NO_CONNECTION = "1";
 
 		private static APIManager _instance;
@@ -49,9 +48,9 @@ namespace Lambda
 		private readonly object locker = new object();
 		private List<Request> m_waiting = new List<Request>();
 		private Dictionary<string, Request> m_sending = new Dictionary<string, Request>();
-		private List<Request> m_finished = new List<Request>();
+		private List<Request> m_sends = new List<Request>();
 		private int m_lastID = 0;
-		private bool m_enabled = true;
+		private volatile bool m_enabled = true;
 		private bool m_opening = false;
 		private int m_openFailedCount = 0;
 
@@ -94,29 +93,25 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// Queues one request; it goes out in the next Update. With _invokeCallBack the callback is
-		/// called here once the request completes (the APICall wrappers pass false and call it
-		/// themselves).
+		/// Queues one request; it goes out in the next Update. The callback stays the caller's:
+		/// APICall runs it once isCompleted is set (every caller passes false for the last
+		/// argument, which nothing here reads).
 		/// </summary>
-		public APIInfo APIRequest(APIConst.API _api, BaseMessageDto _message, UnityAction<APIResult> _callBack, bool _invokeCallBack)
+		public APIInfo APIRequest(APIConst.API _api, BaseMessageDto _message, UnityAction<APIResult> _callBack, bool _flag)
 		{
 			Request request = new Request();
 			request.api = _api;
 			request.info = new APIInfo();
-			request.callBack = _callBack;
-			request.invokeCallBack = _invokeCallBack;
+			request.id = string.Format(APIConst.ACCESS_TOKEN_FORMAT, System.Threading.Interlocked.Increment(ref m_lastID));
+
+			SendMessage sendMessage = new SendMessage();
+			sendMessage.Kind = _api.ToString();
+			sendMessage.ID = request.id;
+			sendMessage.Body = _message == null ? string.Empty : JsonUtility.ToJson(_message);
+			request.message = JsonUtility.ToJson(sendMessage);
 
 			lock (locker)
 			{
-				m_lastID++;
-				request.id = string.Format(APIConst.ACCESS_TOKEN_FORMAT, m_lastID);
-
-				SendMessage sendMessage = new SendMessage();
-				sendMessage.Kind = _api.ToString();
-				sendMessage.ID = request.id;
-				sendMessage.Body = _message == null ? string.Empty : JsonUtility.ToJson(_message);
-				request.message = JsonUtility.ToJson(sendMessage);
-
 				m_waiting.Add(request);
 			}
 			return request.info;
@@ -190,7 +185,6 @@ namespace Lambda
 			{
 				m_waiting.Clear();
 				m_sending.Clear();
-				m_finished.Clear();
 			}
 		}
 
@@ -205,8 +199,6 @@ namespace Lambda
 			bool connected = client.connected;
 			float now = Time.realtimeSinceStartup;
 			bool open = false;
-			List<Request> sends = new List<Request>();
-			List<Request> finished;
 
 			lock (locker)
 			{
@@ -221,7 +213,7 @@ namespace Lambda
 					{
 						m_opening = false;
 						m_openFailedCount++;
-						// 接続は RECONNECT_COUNT 回まで試し直す
+						// An open that fails is tried again RECONNECT_COUNT times.
 						if (m_openFailedCount > APIConst.RECONNECT_COUNT)
 						{
 							m_openFailedCount = 0;
@@ -237,7 +229,7 @@ namespace Lambda
 					{
 						Request request = m_waiting[0];
 						m_waiting.RemoveAt(0);
-						sends.Add(request);
+						m_sends.Add(request);
 						if (APIConst.APIWithResult(request.api))
 						{
 							request.timeoutTime = now + APIConst.WEBSOCKET_WAIT_TIME;
@@ -261,9 +253,6 @@ namespace Lambda
 						failAll();
 					}
 				}
-
-				finished = new List<Request>(m_finished);
-				m_finished.Clear();
 			}
 
 			if (open && !client.Open(NetEnv.instance.WSURLBase))
@@ -275,23 +264,16 @@ namespace Lambda
 				}
 			}
 
-			foreach (Request request in sends)
+			foreach (Request request in m_sends)
 			{
 				client.Send(request.message);
 			}
+			m_sends.Clear();
 
 			if (connected && !client.checkConnection())
 			{
-				// 応答が途絶えたので切断する（onWSClose で未応答のリクエストは失敗になる）
+				// The server went silent: closing fails the unanswered requests through onWSClose.
 				client.Close();
-			}
-
-			foreach (Request request in finished)
-			{
-				if (request.callBack != null)
-				{
-					request.callBack(request.info.result);
-				}
 			}
 		}
 
@@ -301,15 +283,7 @@ namespace Lambda
 		/// </summary>
 		private void checkTimeout(float now)
 		{
-			List<Request> timeouts = new List<Request>();
-			foreach (Request request in m_sending.Values)
-			{
-				if (request.timeoutTime <= now)
-				{
-					timeouts.Add(request);
-				}
-			}
-
+			List<Request> timeouts = m_sending.Values.Where(request => request.timeoutTime <= now).ToList();
 			foreach (Request request in timeouts)
 			{
 				m_sending.Remove(request.id);
@@ -344,14 +318,10 @@ namespace Lambda
 		{
 			request.info.result = result;
 			request.info.isCompleted = true;
-			if (request.invokeCallBack)
-			{
-				m_finished.Add(request);
-			}
 		}
 
 		//--------------------------------------------------------------------------
-		// ローディング表示（呼ばれた回数を数え、すべて閉じられたら消す）
+		// The loading overlay is counted: it goes when every ShowLoading has been closed.
 
 		public void ShowLoading()
 		{

@@ -23,6 +23,8 @@ public class LogoMain : MonoBehaviour
 		m_SplashTimeOut = false;
 
 		EventSystemManager.Initialize();
+		// Before initGame: the user data reads the server time through the GameController.
+		GameController.Initialize();
 
 		// Game and touch setup must finish before push registration and the logo animation start.
 		yield return initGame();
@@ -38,10 +40,6 @@ public class LogoMain : MonoBehaviour
 		GameManager gm = GameManager.getInstance;
 		gm.initTouchUtility();
 		gm.initGame();
-
-		// Server time, master updates and pause handling go through the GameController, which
-		// lives from here on.
-		GameController.Initialize();
 
 		// apiの通信インスタンス化
 		APIManager.instance.ResetLoading();

@@ -6,6 +6,7 @@ using System.Threading;
 using GameServer;
 using Lambda;
 using Lambda.Net;
+using Lambda.UGUILibrary;
 using UnityEngine;
 using Xunit;
 
@@ -17,13 +18,14 @@ public class NetworkTests : IDisposable
 	public NetworkTests()
 	{
 		Engine.Reset();
-		Host.frameRate = 1000;
+		Host.frameRate = 200;
 		server = new Server(MasterDir());
 		server.Start();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
 		// Forget the hosts an earlier test's server gave.
 		NetEnv.instance.registsHosts(new GetURLMessage());
 		GameController.Initialize();
+		GameManager.getInstance.initGame();
 	}
 
 	public void Dispose()
@@ -95,7 +97,7 @@ public class NetworkTests : IDisposable
 			APIManager.instance.StartCoroutine(call);
 		}
 
-		Assert.True(Host.RunUntil(() => loading == 0, 5000));
+		Assert.True(Host.RunUntil(() => loading == 0, 2000));
 		Assert.Equal(0, errors);
 		Assert.Equal(8, server.Received.Count);
 	}
@@ -111,15 +113,31 @@ public class NetworkTests : IDisposable
 		server.Stop();
 		SpinWait.SpinUntil(() => !APIManager.instance.wsclient.connected, 5000);
 
-		Assert.True(Host.RunUntil(() => result != null, 5000));
+		Assert.True(Host.RunUntil(() => result != null, 2000));
 		Assert.Equal("1", result.errorCode);
+	}
+
+	[Fact]
+	public void LoadingOverlayStaysUntilEachShowIsClosed()
+	{
+		new GameObject("DialogManager", typeof(DialogManager));
+		// Callers close more often than they show; a surplus close must not hold a later overlay open.
+		APIManager.instance.CloseLoading();
+		APIManager.instance.ShowLoading();
+		APIManager.instance.ShowLoading();
+		APIManager.instance.CloseLoading();
+		Host.Run(10);
+
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogLoading>());
+		APIManager.instance.CloseLoading();
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DialogLoading>().Length == 0, 400));
 	}
 
 	static bool Run(IEnumerator routine)
 	{
 		bool done = false;
 		APIManager.instance.StartCoroutine(Then(routine, () => done = true));
-		return Host.RunUntil(() => done, 5000);
+		return Host.RunUntil(() => done, 2000);
 	}
 
 	static IEnumerator Then(IEnumerator routine, Action after)

@@ -4,10 +4,10 @@ using UnityEngine;
 namespace Lambda.Net
 {
 	/// <summary>
-	/// 起動時の通信. Connects to the server and loads what the game needs before the title or the
-	/// my page goes on: the hosts over HTTP, the socket, a new user's account, the login, the
-	/// master tables and the user's data. A failure of a step the others need ends the sequence
-	/// there; the caller goes on either way.
+	/// The start-up requests. Connects to the server and loads what the game needs before the
+	/// title or the my page goes on: the hosts over HTTP, the socket, a new user's account, the
+	/// login, the master tables and the user's data. A failure of a step the others need ends the
+	/// sequence there; the caller goes on either way.
 	/// </summary>
 	public static class InitialAPIs
 	{
@@ -21,7 +21,7 @@ namespace Lambda.Net
 			APIResult result = null;
 			UnityEngine.Events.UnityAction<APIResult> keep = (APIResult _result) => { result = _result; };
 
-			//接続先取得
+			// Hosts over HTTP
 			if (string.IsNullOrEmpty(NetEnv.instance.WSURLBase))
 			{
 				yield return APICall.GetURL(keep);
@@ -36,7 +36,7 @@ namespace Lambda.Net
 				yield break;
 			}
 
-			//WebSocket接続
+			// The socket
 			WebSocketAPIClient client = APIManager.instance.wsclient;
 			if (!client.connected)
 			{
@@ -51,7 +51,7 @@ namespace Lambda.Net
 				}
 			}
 
-			//新規ユーザー作成
+			// A new user's account
 			if (_isNewUser)
 			{
 				yield return APICall.CreateUser(keep);
@@ -70,7 +70,7 @@ namespace Lambda.Net
 				yield break;
 			}
 
-			//マスターデータ更新: a reply without a file leaves the tables as they are
+			// Master tables: a reply without a file leaves them as they are
 			yield return APICall.UpdateMaster(keep);
 			if (result.isError)
 			{
