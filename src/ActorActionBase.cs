@@ -27,8 +27,8 @@ namespace Lambda
             // Damage text counts as friendly only for the ALLY army; every other army shows
             // enemy-style text.
             damageTextType = (owner.army == ARMY.ALLY)
-                ? DamageTextGenerator.DamageTextType.Friendly
-                : DamageTextGenerator.DamageTextType.Enemy;
+                ? DamageTextGenerator.DamageTextType.AllyAttack
+                : DamageTextGenerator.DamageTextType.EnemyAttack;
         }
 
         public Actor target

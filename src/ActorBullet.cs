@@ -106,7 +106,7 @@ namespace Lambda
             _targetActor = target;
 
             // Picks the damage text style from the shooter's side.
-            _damageTextType = _attackActor.army == ARMY.ALLY ? (int) DamageTextController.DAMGETYPE.OUR_ATTACK : (int) DamageTextController.DAMGETYPE.OTHER_ATTACK;
+            _damageTextType = _attackActor.army == ARMY.ALLY ? (int) DamageTextGenerator.DamageTextType.AllyAttack : (int) DamageTextGenerator.DamageTextType.EnemyAttack;
 
             _dir = (_targetPosition - _startPosition).normalized;
             _damage = damage;

@@ -106,7 +106,7 @@ namespace Lambda
                 return true;
             }
 
-            if (actorSelf.battleResult != ACTOR_STATUS.NONE)
+            if (actorSelf.battleResult != BATTLERESULT.NONE)
             {
                 setState (animator, "ResultAfter");
                 return true;

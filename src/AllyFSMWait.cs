@@ -29,7 +29,7 @@ namespace Lambda
                 return;
             }
 
-            if (actorAlly.battleResult != ACTOR_STATUS.NONE)
+            if (actorAlly.battleResult != BATTLERESULT.NONE)
             {
                 setState (animator, "ResultAfter");
                 return;

@@ -112,7 +112,7 @@ namespace Lambda
 				});
 				// Rifle jobs start the bullet with SetInit(true), which sets their projectile up
 				// differently from the archer's.
-				actorBullet.SetInit(ownerActor.actorInfo.jobInfo.atkType == JobInfo.ATKTYPE.RIFLE);
+				actorBullet.SetInit(ownerActor.actorInfo.jobInfo.atkType == (int)ATTACKTYPE.SHOOTER);
 				actorBullet.Fire(ownerActor, target, damage);
 				SoundManager.getInstance.playSE(GetAttackSEName(ownerActor.actorInfo.jobType));
 

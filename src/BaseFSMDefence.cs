@@ -128,7 +128,7 @@ namespace Lambda
                 return true;
             }
 
-            if (actorBase.battleResult != ACTOR_STATUS.NONE)
+            if (actorBase.battleResult != BATTLERESULT.NONE)
             {
                 setState (animator, "ResultAfter");
                 return true;

@@ -21,7 +21,7 @@ namespace Lambda
                 return;
             }
 
-            if (actorBase.battleResult != ACTOR_STATUS.NONE)
+            if (actorBase.battleResult != BATTLERESULT.NONE)
             {
                 setState (animator, "ResultAfter");
                 return;

@@ -901,7 +901,7 @@ public class BattleMain : MonoBehaviour
             m_timeBattleStartUtcTime_Sync = Util.UtcNow;
         }
 
-        TrackingSDKManager.setTrackPoint(IsOnlineBattle ? TrackingSDKManager.TRACKTAG.PVP_START : TrackingSDKManager.TRACKTAG.PVE_START);
+        TrackingSDKManager.setTrackPoint(IsOnlineBattle ? TrackingSDKManager.TRACKTAG.Start_PVP : TrackingSDKManager.TRACKTAG.Start_PVE);
 
         m_timeBattleStart_Unity = Time.time;
 
@@ -1837,9 +1837,9 @@ public class BattleMain : MonoBehaviour
 
         // Draw is tracked as a loss.
         if (result == BATTLERESULT.WIN) {
-            TrackingSDKManager.setTrackPoint(IsOnlineBattle ? TrackingSDKManager.TRACKTAG.PVP_END_WIN : TrackingSDKManager.TRACKTAG.PVE_END_WIN);
+            TrackingSDKManager.setTrackPoint(IsOnlineBattle ? TrackingSDKManager.TRACKTAG.Win_PVP : TrackingSDKManager.TRACKTAG.Win_PVE);
         } else {
-            TrackingSDKManager.setTrackPoint(IsOnlineBattle ? TrackingSDKManager.TRACKTAG.PVP_END_LOSE : TrackingSDKManager.TRACKTAG.PVE_END_LOSE);
+            TrackingSDKManager.setTrackPoint(IsOnlineBattle ? TrackingSDKManager.TRACKTAG.Lose_PVP : TrackingSDKManager.TRACKTAG.Lose_PVE);
         }
     }
 

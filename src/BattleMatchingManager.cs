@@ -341,7 +341,7 @@ namespace Lambda
         // 作成に失敗した
         void OnCreateRoomFailedEvent()
         {
-            if (this.processMatchingParam.matchingType == BattleMatchingParamBase.BattleMatchingType.StandAlone)
+            if (this.processMatchingParam.matchingType == BattleMatchingParamBase.MatchingType.Normal)
             {
                 DialogUtility.ShowBattleCommonDialog_YesNo("エラー", error_retry_create_room, (obj2) =>
                 {
@@ -826,9 +826,9 @@ namespace Lambda
         void UpdatRoomProperties_OnJoinedRoom()
         {
             var myUserInfo = CreateMyuserInfo();
-            // StandAlone matching writes this player's entry and ready flag together. Other types
+            // Normal matching writes this player's entry and ready flag together. Other types
             // write only the entry, so the ready wait blocks until the flag is set elsewhere.
-            if (this.processMatchingParam.matchingType == BattleMatchingParamBase.BattleMatchingType.StandAlone)
+            if (this.processMatchingParam.matchingType == BattleMatchingParamBase.MatchingType.Normal)
             {
                 var customProperties = new Hashtable
                 { 

@@ -26,6 +26,16 @@ namespace Lambda {
 			Max
 		}
 
+		/// <summary>
+		/// ミッションの分類
+		/// </summary>
+		public enum MisionCategory
+		{
+			Preparation,		// 出撃前（編成）
+			InBattle,			// 戦闘中
+			ExternalCondition,	// 戦闘外の条件
+		}
+
 		[SerializeField]
 		Dictionary<Trigger, int> _triggerCount;
 

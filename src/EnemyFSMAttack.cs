@@ -133,7 +133,7 @@ namespace Lambda
             }
 
             // 戦闘結果まち
-            if (actorSelf.battleResult != StructBattle.BattleResult.NONE)
+            if (actorSelf.battleResult != BATTLERESULT.NONE)
             {
                 setState(animator, "ResultAfter");
                 return true;

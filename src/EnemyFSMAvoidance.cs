@@ -41,7 +41,7 @@ namespace Lambda
 			}
 
 			// 戦闘処理
-			if (actorEnemy.battleResult != StructBattle.BattleResult.NONE)
+			if (actorEnemy.battleResult != BATTLERESULT.NONE)
 			{
 				setState(animator, "ResultAfter");
 				return;

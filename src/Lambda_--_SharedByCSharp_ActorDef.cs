@@ -38,6 +38,7 @@ namespace Lambda
         MAPITEM,
         MAPBUILDING,
         CROW,
+        ACTOR,      // 配置情報のキャラクター
     }
     public enum ACTOR_STATE : int
     {

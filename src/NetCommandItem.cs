@@ -37,9 +37,9 @@ namespace Lambda
         public float invokeDelay;
 
         // 位置
-        public Vector3 position
+        public UnityEngine.Vector3 position
         {
-            get => new Vector3(posX, posY, posZ);
+            get => new UnityEngine.Vector3(posX, posY, posZ);
             set
             {
                 posX = value.x;

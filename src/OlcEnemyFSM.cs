@@ -96,7 +96,7 @@ public class EnemyFSMWait : EnemyBaseFSM {
 		// Nothing is decided while the battle-began state is active.
 		if(GameManager.getInstance.state.isBattleBegan() == true ) return;
 		// A settled battle result takes priority over moving or picking a target.
-		if(actorEnemy.battleResult != ACTOR_RESULT.NA) {
+		if(actorEnemy.battleResult != BATTLERESULT.NONE) {
 			setState( animator, "ResultAfter" );
 			return;
 		}

@@ -400,8 +400,8 @@ namespace Lambda
                 default:
                     break;
             }
-            // JobType.None means any job; otherwise the job must match exactly.
-            if (detailInfo.targetJob != JobType.None)
+            // JOBTYPE.NONE means any job; otherwise the job must match exactly.
+            if (detailInfo.targetJob != JOBTYPE.NONE)
             {
                 if (detailInfo.targetJob != actor.actorInfo.jobType)
                 {

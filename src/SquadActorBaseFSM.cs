@@ -137,7 +137,7 @@ namespace Lambda
 			}
 
 			// 戦闘処理
-			if (actorEnemy.battleResult != StructBattle.BattleResult.NONE)
+			if (actorEnemy.battleResult != BATTLERESULT.NONE)
 			{
 				// The checks below run in priority order: a battle result outranks online sync,
 				// death, blocked paths, jumps and target checks.
@@ -360,7 +360,7 @@ namespace Lambda
             }
 
             // 戦闘処理
-            if (actorAlly.battleResult != StructBattle.BattleResult.NONE)
+            if (actorAlly.battleResult != BATTLERESULT.NONE)
             {
                 // The checks run in priority order, the same as in the enemy version.
                 setState(actorAlly, animator, "ResultAfter");

@@ -549,7 +549,7 @@ namespace Lambda
             }
 
             //!< デモ中、またはバトル状態が無い場合は入力を受け付けない
-            if (GameManager.getInstance.state.isDemo || GameManager.getInstance.state.battleState == BaseState.STATE.None)
+            if (GameManager.getInstance.state.isDemo || GameManager.getInstance.state.battleState == StateManager.BATTLESTATE.NONE)
             {
                 return false;
             }
