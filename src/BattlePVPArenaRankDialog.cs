@@ -85,7 +85,7 @@ namespace Lambda
         public void Update()
         {
             // Refreshes the season countdown every frame.
-            UINetworkBattle.UpdateTime_UtilSeasonEnd(m_text_time_until_season_end, isNotVsStartTimeTargetText: true);
+            UINetworkBattle.UpdateTime_UtilSeasonEnd(m_text_time_until_season_end, true);
         }
 
 
@@ -117,7 +117,7 @@ namespace Lambda
 
 
             // Fills the countdown once right away so it is not blank until the first Update.
-            UINetworkBattle.UpdateTime_UtilSeasonEnd(m_text_time_until_season_end, isNotVsStartTimeTargetText: true);
+            UINetworkBattle.UpdateTime_UtilSeasonEnd(m_text_time_until_season_end, true);
 
             // リソース読み込み
             yield return LoadResourceDatas(viewDataList);

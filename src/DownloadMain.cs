@@ -73,7 +73,7 @@ public class DownloadMain : MonoBehaviour
         GameManager.getInstance.UI.fade.fadeout(()=>
         {
 			GameManager.getInstance.UI.endScene();
-			AppManager.getInstance.changeScene("Title", sceneAddMode: true);
+			AppManager.getInstance.changeScene("Title", true);
         });
     }
 

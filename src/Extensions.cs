@@ -31,10 +31,15 @@ public static class Extensions
 	}
 
 	/// <summary>
-	/// Removes and returns the first element.
+	/// Removes and returns the first element; an empty list gives the default (null), which the
+	/// callers test for.
 	/// </summary>
 	public static T Dequeue<T>(this List<T> list)
 	{
+		if (list.Count == 0)
+		{
+			return default(T);
+		}
 		T first = list[0];
 		list.RemoveAt(0);
 		return first;

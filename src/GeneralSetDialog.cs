@@ -67,7 +67,7 @@ namespace Lambda
 		/// </summary>
 		public static GeneralSetDialog create(
 			Transform popUpParent,
-			Vector3 localPos,
+			Vector3 localPos = default,
 			int siblingIndex = 0,
 			bool autoSetSiblingIndex = true,
 			bool setParentLayer = false

@@ -175,10 +175,10 @@ namespace Lambda
             string url = "https://map.yahooapis.jp/layer/ml_app2?c=" + lat.ToString() + "," + lng.ToString() + "&callback=callback&appid=YOUR_APP_ID";
             UnityWebRequest request = UnityWebRequest.Get(url);
 #if UNITY_EDITOR
-            request.Send();
+            request.SendWebRequest();
 #else
 	    	try { 
-				request.Send ();
+				request.SendWebRequest ();
 			}
 			catch{
 			}

@@ -198,19 +198,19 @@ namespace Lambda
                                 }
                                 else
                                 {
-                                    or.setAssets(((Texture2D)asset).ToSprite());
+                                    or.setAsset(((Texture2D)asset).ToSprite());
                                 }
 
 
                             }
                             else
                             {
-                                or.setAssets(Convert.ChangeType(asset, or.type));
+                                or.setAsset(Convert.ChangeType(asset, or.type));
                             }
                         }
                         else
                         {
-                            or.setAssets(Convert.ChangeType(asset, or.type));
+                            or.setAsset(Convert.ChangeType(asset, or.type));
                         }
                     }
                     else

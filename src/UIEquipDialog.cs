@@ -302,7 +302,7 @@ namespace Lambda
 
             // The coroutine ends once the call's enumerator finishes; all result handling happens
             // in _finishCallback.
-            yield return APICall.EquipItem(_finishCallback, _heroID, _equipmentID, isEquip: true);
+            yield return APICall.EquipItem(_finishCallback, _heroID, _equipmentID, true);
         }
     }
 }

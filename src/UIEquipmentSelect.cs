@@ -331,7 +331,7 @@ namespace Lambda
 
             // getHeroEquipID is read when the request is built, so the ID sent is the piece worn
             // at that moment.
-            yield return APICall.EquipItem(_finishCallback, _selectedChara.guid, getHeroEquipID(), isEquip: false);
+            yield return APICall.EquipItem(_finishCallback, _selectedChara.guid, getHeroEquipID(), false);
 
         }
 

@@ -125,7 +125,7 @@ namespace Lambda
                                 if (_result.isError == true)
                                 {
                                     // エラー発生
-                                    DialogUtility.ShowCommonDialog("エラー", "拡張できませんでした", "閉じる", () => OnClose(), style: DialogCommon.Style.Mini);
+                                    DialogUtility.ShowCommonDialog("エラー", "拡張できませんでした", "閉じる", () => OnClose(), dialogStyle: DialogCommon.Style.Mini);
                                     return;
                                 }
                                 else

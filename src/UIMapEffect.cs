@@ -320,7 +320,7 @@ public class UIMapEffect : MonoBehaviour {
             DrawCopyRight(area.lat, area.lon); ;
 
             // Every successful fix is also reported to the headquarters movement record.
-            GameManager.getInstance.user.userHeadQuarters.setMove(location);
+            GameManager.getInstance.user.userHeadQuarters.setMove(location, 0f);
             AreaInfoUpdate();
 
             if (sucessAction != null) {

@@ -227,7 +227,7 @@ namespace Lambda {
                 uiDialog.setMainString("ユーザーIDをコピーしました");
                 uiDialog.setMainStringAlignment(TextAlignmentOptions.Center);
                 uiDialog.setOKButtonString("はい");
-                uiDialog.setActionOK();
+                uiDialog.setActionOK(null);
                 uiDialog.setOnlyOK();
                 uiDialog.fadein();
             });

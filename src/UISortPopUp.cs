@@ -90,7 +90,7 @@ namespace Lambda {
         /// Creates the popup under popupParent and sets it to auto-destroy; initialize must be
         /// called afterwards to build the buttons.
         /// </summary>
-        public static UISortPopUp create(Transform popupParent, Vector3 localPos, int siblingIndex = 0, bool autoSetSiblingIndex = true, bool setParentLayer = false) {
+        public static UISortPopUp create(Transform popupParent, Vector3 localPos = default, int siblingIndex = 0, bool autoSetSiblingIndex = true, bool setParentLayer = false) {
             UISortPopUp p = UIPopupBase.CreatePopup<UISortPopUp>(Prefab_Path_SortPopUp, popupParent, siblingIndex, localPos, autoSetSiblingIndex, setParentLayer);
             p.isAutoDestroy = true;
             // A zero size delta makes the popup's rect match its parent's anchors.

@@ -942,7 +942,7 @@ namespace Lambda.UGUILibrary
         /// </summary>
         /// <param name="count">Count.</param>
         /// <param name="cost">Cost.</param>
-        public void MapGacha(int count, int cost)
+        public void MapGacha(int count, int cost = 0)
         {
             var gachaData = m_footer.GetComponent<GachaDataSetting>();
             //　ガチャのコストが足りているか

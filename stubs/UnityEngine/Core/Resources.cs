@@ -123,8 +123,10 @@ namespace UnityEngine
 		public AssetBundleRequest LoadAssetAsync<T>(string name) { return Done(); }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return Done(); }
 		public AssetBundleRequest LoadAllAssetsAsync() { return Done(); }
+		public AssetBundleRequest LoadAllAssetsAsync(Type type) { return Done(); }
 		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name) { return Done(); }
 		public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name) { return Done(); }
+		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type) { return Done(); }
 		public void Unload(bool unloadAllLoadedObjects) { }
 
 		static AssetBundleRequest Done()
