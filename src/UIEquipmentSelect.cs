@@ -191,7 +191,7 @@ namespace Lambda
             var equipmentList = GameManager.getInstance.user.userItemInfo.equipmentList;
 
             // Filtering and sorting work on a copy, so the shared equipmentList keeps its order.
-            _refineList = CloneHelper.Clone(equipmentList);
+            _refineList = Util.Clone(equipmentList);
             _refineList = UISortUtility.refineEquipment(_refineList, cond);
             _refineList = UISortUtility.sortEquipment(_refineList, cond.sortType, cond.isAsc);
 
@@ -331,7 +331,7 @@ namespace Lambda
 
             // getHeroEquipID is read when the request is built, so the ID sent is the piece worn
             // at that moment.
-            yield return APICall.EquipItem(_finishCallback, _selectedChara.guid, getHeroEquipID(), isEquip: false);
+            yield return APICall.EquipItem(_finishCallback, _selectedChara.guid, getHeroEquipID(), false);
 
         }
 
