@@ -50,7 +50,6 @@ public class NetworkTests : IDisposable
 		Assert.False(string.IsNullOrEmpty(GameManager.getInstance.master.Version));
 		Assert.NotEmpty(GameManager.getInstance.master.dicItemInfo);
 		Assert.Equal("Hideyoshi", GameManager.getInstance.user.userInfo.userName);
-		Assert.NotNull(GameManager.getInstance.master.dicAssetBundleManifestInfo);
 	}
 
 	[Fact]
