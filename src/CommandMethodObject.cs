@@ -25,16 +25,20 @@ namespace Lambda
         }
 
         /// <summary>
-        /// Runs the next step and returns true once the command is done.
+        /// Runs the run step the first time and the update step from then on (in the same call when
+        /// the run step has not finished), and returns true once the command is done.
         /// </summary>
         public bool Step()
         {
             if (!m_started)
             {
                 m_started = true;
-                return m_run(m_command) || m_update == null;
+                if (m_run(m_command))
+                {
+                    return true;
+                }
             }
-            return m_update(m_command);
+            return m_update == null || m_update(m_command);
         }
 
         public void Exit()

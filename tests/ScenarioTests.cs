@@ -9,6 +9,7 @@ public class ScenarioTests
 	public void ScriptPlaysEachCommandThroughItsListenerAndEnds()
 	{
 		Engine.Reset();
+		GameController.Initialize();
 		GameManager.getInstance.initGame();
 		SoundManager.Initialize();
 		var chapter = new MasterAdvChapterInfo();
@@ -25,7 +26,7 @@ public class ScenarioTests
 		Assert.Equal("Sample scenario.", message.m_messageText.text);
 		Assert.True(message.m_messageText.maxVisibleCharacters < "Sample scenario.".Length);
 		Assert.Equal("10005_01", adventure.GetComponentInChildren<BackgroundListener>().m_bg.sprite.name);
-		Assert.True(Host.RunUntil(() => SoundManager.getInstance.m_clipBGM.name == "BGM_Story", 60));
+		Assert.True(Host.RunUntil(() => SoundManager.getInstance.m_sourceBGM.name == "BGM_Story" && SoundManager.getInstance.isBGMPlaying(), 60));
 
 		// A tap while the text is typing shows it whole and stays on the group.
 		adventure.OnPointerClick();

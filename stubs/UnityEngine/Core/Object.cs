@@ -182,6 +182,7 @@ namespace UnityEngine
 		{
 			int before = m_components.Count;
 			Component c = AddComponentRaw(type);
+			foreach (Component added in m_components.Skip(before)) Placeholders.Defaults(added, 0);
 			// Components added for RequireComponent wake first, as in Unity.
 			foreach (Component required in m_components.Skip(before).Where(x => x != c).ToList()) required.OnBecameActive();
 			c.OnBecameActive();

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	internal static class Placeholders
 	{
-		const int MaxDepth = 3;
+		const int MaxDepth = 4;
 		const int Budget = 400;
 		static int s_made;
 
@@ -81,6 +81,28 @@ namespace UnityEngine
 				return obj;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// What Unity's serializer gives the serialized fields of a script added at run time, before its Awake: empty
+		/// strings, arrays and lists, and an instance of each serializable class; references to engine objects stay null.
+		/// </summary>
+		internal static void Defaults(object target, int depth)
+		{
+			foreach (FieldInfo f in Fields(target.GetType(), typeof(MonoBehaviour)))
+			{
+				if (f.DeclaringType.Assembly == typeof(Object).Assembly || f.GetValue(target) != null) continue;
+				Type type = f.FieldType;
+				if (typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)) continue;
+				if (type == typeof(string) || type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+					f.SetValue(target, Make(type, f.Name, null, depth, null));
+				else if (type.IsClass && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth)
+				{
+					object value = Activator.CreateInstance(type);
+					Defaults(value, depth + 1);
+					f.SetValue(target, value);
+				}
+			}
 		}
 
 		/// <summary>A blank child standing in for one that a prefab or scene would have held.</summary>
