@@ -182,7 +182,7 @@ namespace Lambda
                 }
                 else
                 {
-                    // Moves the first story tutorial from the result step to the experience-gain
+                    // Moves the first story tutorial from its battle step to the back-to-my-page
                     // step only when it is at exactly that step.
                     if (GameManager.getInstance.user.TutorialStatus(TUTORIAL.STORY1) == (int)TUTORIAL_STORY1_STEP.in_battle)
                     {
