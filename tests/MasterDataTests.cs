@@ -1,7 +1,3 @@
-// These tests run MasterGameInfo and MasterDataConverter through GameManager; they are compiled once GameManager.cs,
-// MasterGameInfo.cs and MasterDataConverter.cs come off src's Compile Remove list: define MASTER_GAME_TESTS in
-// Tests.csproj then.
-#if MASTER_GAME_TESTS
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -388,4 +384,3 @@ public class MasterDataTests
 		throw new DirectoryNotFoundException(name);
 	}
 }
-#endif

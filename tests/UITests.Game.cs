@@ -1,7 +1,3 @@
-// These tests run the classes that need GameManager (ShopItemInfo, OnProgressStoryInfo, TutorialController, the
-// dialogs); they are compiled once GameManager.cs and DialogUtility.cs come off src's Compile Remove list: define
-// UI_GAME_TESTS in Tests.csproj then.
-#if UI_GAME_TESTS
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,4 +165,3 @@ public class UIGameTests
 		Assert.True(ended);
 	}
 }
-#endif
