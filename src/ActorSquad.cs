@@ -76,6 +76,7 @@ namespace Lambda
 			setObstacle(false);
 
 			actorAction.SpawnInit();
+			enableTouchEvent(true);
 		}
 
 		/// <summary>

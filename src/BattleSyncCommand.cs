@@ -91,42 +91,32 @@ namespace Lambda
 		// ヘッダーのバイト列はビッグエンディアン
 		public static byte[] ConvertIntToByte(int value)
 		{
-			byte[] bytes = BitConverter.GetBytes(value);
-			if (BitConverter.IsLittleEndian)
-			{
-				Array.Reverse(bytes);
-			}
-			return bytes;
+			return toBigEndian(BitConverter.GetBytes(value));
 		}
 
 		public static int ConvertByteToInt(byte[] bytes)
 		{
-			byte[] copy = (byte[])bytes.Clone();
-			if (BitConverter.IsLittleEndian)
-			{
-				Array.Reverse(copy);
-			}
-			return BitConverter.ToInt32(copy, 0);
+			return BitConverter.ToInt32(toBigEndian((byte[])bytes.Clone()), 0);
 		}
 
 		public static byte[] ConvertLongToByte(long value)
 		{
-			byte[] bytes = BitConverter.GetBytes(value);
+			return toBigEndian(BitConverter.GetBytes(value));
+		}
+
+		public static long ConvertByteToLong(byte[] bytes)
+		{
+			return BitConverter.ToInt64(toBigEndian((byte[])bytes.Clone()), 0);
+		}
+
+		/// <summary>ビッグエンディアンとこの端末の並びを入れ替える（どちら向きにも同じ）</summary>
+		private static byte[] toBigEndian(byte[] bytes)
+		{
 			if (BitConverter.IsLittleEndian)
 			{
 				Array.Reverse(bytes);
 			}
 			return bytes;
-		}
-
-		public static long ConvertByteToLong(byte[] bytes)
-		{
-			byte[] copy = (byte[])bytes.Clone();
-			if (BitConverter.IsLittleEndian)
-			{
-				Array.Reverse(copy);
-			}
-			return BitConverter.ToInt64(copy, 0);
 		}
 	}
 }
