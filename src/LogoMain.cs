@@ -23,6 +23,8 @@ public class LogoMain : MonoBehaviour
 		m_SplashTimeOut = false;
 
 		EventSystemManager.Initialize();
+		// Before initGame: the user data reads the server time through the GameController.
+		GameController.Initialize();
 
 		// Game and touch setup must finish before push registration and the logo animation start.
 		yield return initGame();

@@ -125,7 +125,7 @@ namespace Lambda
                                 if (_result.isError == true)
                                 {
                                     // エラー発生
-                                    DialogUtility.ShowCommonDialog("エラー", "拡張できませんでした", "閉じる", () => OnClose(), style: DialogCommon.Style.Mini);
+                                    DialogUtility.ShowCommonDialog("エラー", "拡張できませんでした", "閉じる", () => OnClose(), dialogStyle: DialogCommon.Style.Mini);
                                     return;
                                 }
                                 else
@@ -153,7 +153,7 @@ namespace Lambda
         {
             // Facility data is reloaded before the result dialog opens, so the dialog and the
             // callback see the updated state.
-            yield return APICall.GetFacilityData();
+            yield return APICall.GetFacilityData(null);
 
             if (callback != null)
             {
