@@ -16,7 +16,7 @@ namespace Tests
 	/// once a frame.
 	/// </summary>
 	[Collection("GameManager")]
-	public class BattleTests
+	public class BattleTests : IDisposable
 	{
 		private static readonly JOBTYPE[] ModelJobs = { JOBTYPE.ASHIGARU, JOBTYPE.SAMURAI };
 
@@ -86,6 +86,14 @@ namespace Tests
 				resources.SetSoldierModelMaterial(ARMY.ALLY, job, Resources.Load<Material>("battle/unitmodel/materials/" + setting.allyMaterial));
 				resources.SetSoldierModelMaterial(ARMY.ENEMY, job, Resources.Load<Material>("battle/unitmodel/materials/" + setting.enemyMaterial));
 			}
+		}
+
+		public void Dispose()
+		{
+			BattleManager battleManager = GameManager.getInstance.battleManager;
+			battleManager.battleType = BATTLETYPE.OFFLINE;
+			battleManager.nowBattleEpisodeID = string.Empty;
+			GameManager.getInstance.state.setBattleState(StateManager.BATTLESTATE.NONE);
 		}
 
 		/// <summary>
