@@ -23,8 +23,14 @@ public class LogoMain : MonoBehaviour
 		m_SplashTimeOut = false;
 
 		EventSystemManager.Initialize();
-		// Before initGame: the user data reads the server time through the GameController.
+		// The managers that live across scenes; before initGame, which reads the server time through the GameController.
 		GameController.Initialize();
+		LocationManager.Initialize();
+		SoundManager.Initialize();
+		LoadManager.Initialize();
+		UIResourceStorage.Initialize();
+		IAPManager.createIAPManager();
+		TrackingSDKManager.Initialize();
 
 		// Game and touch setup must finish before push registration and the logo animation start.
 		yield return initGame();

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Playables: PlayableAsset, PlayableDirector, PlayableGraph, Playable, PlayState.
 // A playing director advances its time with the frame loop and stops at the asset's duration. No timeline clips are
-// modelled: the ITimeControl components under the director's parent stand for control clips spanning the whole timeline.
+// modelled: the ITimeControl components in the director's hierarchy stand for control clips spanning the whole timeline.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Timeline;
@@ -194,8 +194,7 @@ namespace UnityEngine.Playables
 			m_GraphBuilt = true;
 			m_GraphSpeed = 1;
 			m_Controls = new List<ITimeControl>();
-			Transform scope = transform.parent != null ? transform.parent : transform;
-			m_Controls.AddRange(scope.GetComponentsInChildren<ITimeControl>(true));
+			m_Controls.AddRange(transform.root.GetComponentsInChildren<ITimeControl>(true));
 			foreach (var control in m_Controls)
 			{
 				control.OnControlTimeStart();

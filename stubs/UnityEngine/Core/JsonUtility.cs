@@ -34,7 +34,7 @@ namespace UnityEngine
 		{
 			if (string.IsNullOrEmpty(json)) return null;
 			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-			object obj = New(type);
+			object obj = Placeholders.New(type);
 			Read(Parse(json), obj);
 			return obj;
 		}
@@ -103,7 +103,7 @@ namespace UnityEngine
 				return array;
 			}
 			if (depth >= MaxDepth) return null;
-			return Write(value ?? New(type), depth + 1);
+			return Write(value ?? Placeholders.New(type), depth + 1);
 		}
 
 		static void Read(JObject json, object obj)
@@ -135,17 +135,9 @@ namespace UnityEngine
 				foreach (object item in items) list.Add(item);
 				return list;
 			}
-			object obj = New(type);
+			object obj = Placeholders.New(type);
 			if (token is JObject o) Read(o, obj);
 			return obj;
-		}
-
-		// As Unity's serializer: the parameterless constructor where there is one, else an object no constructor ran on.
-		static object New(Type type)
-		{
-			return type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(type, true)
-				: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		static object ToNumber(JToken token, Type type)

@@ -72,9 +72,9 @@ namespace UnityEngine
 			if (type.IsClass && type.Assembly == typeof(Object).Assembly && type.GetConstructor(Type.EmptyTypes) != null)
 				return Activator.CreateInstance(type);
 			if (type.IsClass && type.IsSerializable && type.Assembly != typeof(Object).Assembly && !typeof(Delegate).IsAssignableFrom(type)
-				&& type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth && !path.Contains(type))
+				&& depth < MaxDepth && !path.Contains(type))
 			{
-				object obj = Activator.CreateInstance(type);
+				object obj = New(type);
 				path.Add(type);
 				FillFields(obj, owner, depth + 1, path);
 				path.Remove(type);
@@ -96,13 +96,21 @@ namespace UnityEngine
 				if (typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)) continue;
 				if (type == typeof(string) || type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
 					f.SetValue(target, Make(type, f.Name, null, depth, null));
-				else if (type.IsClass && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth)
+				else if (type.IsClass && type.IsSerializable && !type.IsAbstract && depth < MaxDepth)
 				{
-					object value = Activator.CreateInstance(type);
+					object value = New(type);
 					Defaults(value, depth + 1);
 					f.SetValue(target, value);
 				}
 			}
+		}
+
+		/// <summary>As Unity's serializer makes a data object: its parameterless constructor where it has one, else none runs.</summary>
+		internal static object New(Type type)
+		{
+			return type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true)
+				: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		/// <summary>A blank child standing in for one that a prefab or scene would have held.</summary>
@@ -219,9 +227,9 @@ namespace UnityEngine
 			}
 			// Runtime listeners of engine events are not serialised: the copy starts with none.
 			if (IsEvent(type)) return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
-			if ((type.IsSerializable || type.Assembly == typeof(Object).Assembly) && depth < 8 && type.GetConstructor(Type.EmptyTypes) != null)
+			if ((type.IsSerializable || type.Assembly == typeof(Object).Assembly) && depth < 8)
 			{
-				object copy = Activator.CreateInstance(type);
+				object copy = Placeholders.New(type);
 				foreach (FieldInfo f in Placeholders.Fields(type, null))
 					f.SetValue(copy, Convert(f.GetValue(value), map, engineField, depth + 1));
 				return copy;

@@ -115,7 +115,8 @@ namespace UnityEngine.SceneManagement
 				var roots = new List<GameObject>();
 				foreach (var (rootName, components) in s_registry[name])
 				{
-					var go = new GameObject(rootName) { m_activeSelf = false };
+					// As in a new Unity scene, the camera named Main Camera carries the MainCamera tag.
+					var go = new GameObject(rootName) { m_activeSelf = false, tag = rootName == "Main Camera" ? "MainCamera" : "Untagged" };
 					go.m_scene = scene;
 					foreach (Type t in components) Placeholders.Fill(go.AddComponentRaw(t));
 					roots.Add(go);

@@ -1,0 +1,124 @@
+// The start program: does Unity's part for the game and no more. It starts the game server stand-in on 127.0.0.1
+// (port: LAMBDA_SERVER_PORT, else a free one) and points the game at it (LAMBDA_SERVER_URL, unless already set),
+// registers the scenes, loads Logo and runs the frame loop. The player's input comes on standard input, a command a line:
+//   click <name>   click the active button whose object has that name, else call the public handler of that name
+//   frames <n>     run n frames
+//   show           print what the current scene shows
+//   quit
+// With no input it runs until the scene waits for the player, prints what the scene shows, and waits.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class Program
+{
+	public static int Main()
+	{
+		using var server = new GameServer.Server(Path.Combine(RepoRoot(), "masterfiles"));
+		int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_PORT"), out int port);
+		server.Start(port);
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAMBDA_SERVER_URL")))
+			Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
+
+		Scenes.Register();
+		Host.LoadFirstScene(Lambda.SceneName.Logo);
+		while (true)
+		{
+			RunUntilIdle();
+			Show();
+			Console.Write("> ");
+			string line = Console.ReadLine();
+			if (line == null || line.Trim() == "quit") return 0;
+			string[] words = line.Trim().Split(' ', 2);
+			switch (words[0])
+			{
+				case "click": Console.WriteLine(Click(words.Length > 1 ? words[1] : "")); break;
+				case "frames": Host.Run(int.TryParse(words.Length > 1 ? words[1] : "", out int n) ? n : 1); break;
+				case "show": break;
+				default: Console.WriteLine("commands: click <name>, frames <n>, show, quit"); break;
+			}
+		}
+	}
+
+	static string RepoRoot()
+	{
+		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			if (Directory.Exists(Path.Combine(dir.FullName, "masterfiles"))) return dir.FullName;
+		return Directory.GetCurrentDirectory();
+	}
+
+	/// <summary>Runs frames until the scene has stayed the same, with the same objects shown, for two seconds.</summary>
+	static void RunUntilIdle()
+	{
+		string last = null;
+		int same = 0;
+		Host.RunUntil(() =>
+		{
+			string now = Snapshot();
+			same = now == last ? same + 1 : 0;
+			last = now;
+			return same >= 120;
+		}, 60 * 60);
+	}
+
+	static string Snapshot()
+	{
+		var objects = Shown().ToList();
+		return SceneManager.GetActiveScene().name + ":" + objects.Count + ":" + string.Join("|", objects.Select(Describe));
+	}
+
+	/// <summary>The active objects with a button or a text that no transparent canvas group hides.</summary>
+	static System.Collections.Generic.IEnumerable<GameObject> Shown()
+	{
+		return Object.FindObjectsOfType<Selectable>().Select(s => s.gameObject)
+			.Concat(Object.FindObjectsOfType<Text>().Select(t => t.gameObject))
+			.Concat(Object.FindObjectsOfType<TMP_Text>().Select(t => t.gameObject)).Distinct().Where(Visible);
+	}
+
+	static bool Visible(GameObject go)
+	{
+		for (Transform t = go.transform; t != null; t = t.parent)
+			if (t.gameObject.GetComponents<CanvasGroup>().Any(g => g.alpha <= 0f)) return false;
+		return true;
+	}
+
+	static string Describe(GameObject go)
+	{
+		string text = go.GetComponents<TMP_Text>().FirstOrDefault()?.text ?? go.GetComponents<Text>().FirstOrDefault()?.text;
+		Selectable s = go.GetComponents<Selectable>().FirstOrDefault();
+		string kind = s != null ? " [" + s.GetType().Name + (s.interactable ? "" : ", off") + "]" : "";
+		return go.name + kind + (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", " ") + "\"");
+	}
+
+	static void Show()
+	{
+		Console.WriteLine("== scene " + SceneManager.GetActiveScene().name);
+		foreach (GameObject go in Shown()) Console.WriteLine("  " + Describe(go));
+	}
+
+	static string Click(string name)
+	{
+		Button button = Shown().SelectMany(go => go.GetComponents<Button>()).FirstOrDefault(b => b.name == name);
+		if (button != null)
+		{
+			button.OnPointerClick(new PointerEventData(EventSystem.current));
+			return "clicked " + name;
+		}
+		foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			MethodInfo handler = mb.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+			if (handler == null) continue;
+			if (handler.Invoke(mb, null) is IEnumerator routine) mb.StartCoroutine(routine);
+			return "called " + mb.GetType().Name + "." + name;
+		}
+		return "nothing named " + name;
+	}
+}
