@@ -1,14 +1,22 @@
+using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Starts each test on an empty engine: no objects, time at zero, a fresh data folder, frames back to back.</summary>
+/// <summary>
+/// Starts each test as a new process would start the game: an empty engine (no objects, time at zero, a fresh data
+/// folder, frames back to back) and none of the game's singletons (static fields holding an instance of their class).
+/// </summary>
 static class Engine
 {
 	public static void Reset()
 	{
+		foreach (Type type in typeof(Lambda.GameManager).Assembly.GetTypes())
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral && !type.ContainsGenericParameters) field.SetValue(null, null);
 		Host.Reset();
 		Host.frameRate = 0;
 		Host.log = null;

@@ -82,9 +82,12 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
-	public void RequestsBeyondTheConcurrencyLimitAllComplete()
+	public void MyPageListsSentTogetherBeyondTheConcurrencyLimitAllComplete()
 	{
-		Assert.True(Run(APICall.GetURL(null)));
+		server.Player.UUID = "known-uuid";
+		PlayerPrefs.SetString("UUID", "known-uuid");
+		Assert.True(Run(InitialAPIs.call(false)));
+		int sent = server.Received.Count;
 		int loading = 0;
 		int errors = 0;
 		UnityEngine.Events.UnityAction<APIResult> done = r => { loading--; if (r.isError) errors++; };
@@ -98,7 +101,7 @@ public class NetworkTests : IDisposable
 
 		Assert.True(Host.RunUntil(() => loading == 0, 2000));
 		Assert.Equal(0, errors);
-		Assert.Equal(8, server.Received.Count);
+		Assert.Equal(sent + 7, server.Received.Count);
 	}
 
 	[Fact]

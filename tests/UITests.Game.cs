@@ -50,6 +50,7 @@ public class UIGameTests
 	{
 		Engine.Reset();
 		setNow(new DateTime(2024, 1, 31, 12, 0, 0));
+		GameManager.getInstance.initGame();
 		UserGameInfo user = GameManager.getInstance.user;
 		user.userStoryList.Clear();
 		user.userStoryList.Add(new UserStoryInfo { episodeId = "1", isClear = true });
@@ -80,6 +81,8 @@ public class UIGameTests
 	public void StoryRunResultsGoIntoTheUserStoriesAndClearsStay()
 	{
 		Engine.Reset();
+		GameController.Initialize();
+		GameManager.getInstance.initGame();
 		UserGameInfo user = GameManager.getInstance.user;
 		user.userStoryList.Clear();
 		OnProgressStoryInfo run = user.userBriefingInfo.onProgressStoryInfo;

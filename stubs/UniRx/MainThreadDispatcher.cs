@@ -23,12 +23,19 @@ namespace UniRx
 		static readonly List<FrameWork> s_work = new List<FrameWork>();
 		static readonly List<ObservableDestroyTrigger> s_destroyTriggers = new List<ObservableDestroyTrigger>();
 
+		// Posts come from any thread; a dispatcher is made on the main loop at the start of the next frame when none exists.
+		static MainThreadDispatcher()
+		{
+			Host.frameStart += () =>
+			{
+				if (!s_posted.IsEmpty && s_instance == null) EnsureInstance();
+			};
+		}
+
 		// May be called from any thread: the action runs on the main loop at the dispatcher's next Update.
-		// Only a post made before any dispatcher exists creates it on the posting thread.
 		public static void Post(Action<object> action, object state)
 		{
 			s_posted.Enqueue(new KeyValuePair<Action<object>, object>(action, state));
-			if (s_instance == null) EnsureInstance();
 		}
 
 		internal static MainThreadDispatcher EnsureInstance()

@@ -83,9 +83,13 @@ namespace UnityEngine
 			s_lastFrame = s_clock.Elapsed.TotalSeconds;
 		}
 
+		/// <summary>Work a stand-in does on the main loop at the start of each frame.</summary>
+		internal static event Action frameStart;
+
 		static void Frame()
 		{
 			Pace();
+			frameStart?.Invoke();
 			SceneManager.ProcessPending();
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 			{
