@@ -1,6 +1,8 @@
 // The start program: does Unity's part for the game and no more. It starts the game server stand-in on 127.0.0.1
 // (port: LAMBDA_SERVER_PORT, else a free one) and points the game at it (LAMBDA_SERVER_URL, unless already set),
-// registers the scenes, loads Logo and runs the frame loop. The player's input comes on standard input, a command a line:
+// registers the scenes, loads Logo and runs the frame loop. LAMBDA_SERVER_TUTORIAL sets where the server's new player
+// starts in the main tutorial (e.g. 600: done), since the prologue battles need stage prefabs that do not ship.
+// The player's input comes on standard input, a command a line:
 //   click <name>   click the active button whose object has that name, else call the public handler of that name
 //   frames <n>     run n frames
 //   show           print what the current scene shows
@@ -25,6 +27,7 @@ public static class Program
 		using var server = new GameServer.Server(Path.Combine(RepoRoot(), "masterfiles"));
 		int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_PORT"), out int port);
 		server.Start(port);
+		if (int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_TUTORIAL"), out int step)) server.Player.Tutorial["MAIN"] = step;
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAMBDA_SERVER_URL")))
 			Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
 

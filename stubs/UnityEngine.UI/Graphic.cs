@@ -16,7 +16,7 @@ namespace UnityEngine.UI
 			{
 				if (s_DefaultUI == null)
 				{
-					s_DefaultUI = new Material();
+					s_DefaultUI = new Material(Shader.Find("UI/Default"));
 					s_DefaultUI.name = "Default UI Material";
 				}
 				return s_DefaultUI;

@@ -32,10 +32,16 @@ namespace UnityEngine
 		}
 
 		/// <summary>Fills the still-null serialized references of a component as a scene file would have set them.</summary>
-		internal static void Fill(Component c)
+		// The root objects of the scene being built: a reference to a game component that one of them holds, or to an
+		// object by the root's name, is that root.
+		static List<GameObject> s_sceneRoots = new List<GameObject>();
+
+		internal static void Fill(Component c, List<GameObject> sceneRoots)
 		{
 			s_made = 0;
+			s_sceneRoots = sceneRoots;
 			FillFields(c, c.gameObject, 0, new HashSet<Type> { c.GetType() });
+			s_sceneRoots = new List<GameObject>();
 		}
 
 		static void FillFields(object target, GameObject owner, int depth, HashSet<Type> path)
@@ -56,9 +62,13 @@ namespace UnityEngine
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
 			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
-			if (type == typeof(GameObject)) return Child(owner, name);
+			if (type == typeof(GameObject))
+				return s_sceneRoots.FirstOrDefault(r => Plain(r.name) == Plain(name)) ?? Child(owner, name);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
+				Component root = type.Assembly == typeof(Object).Assembly ? null
+					: s_sceneRoots.SelectMany(r => r.m_components).FirstOrDefault(type.IsInstanceOfType);
+				if (root != null) return root;
 				if (depth >= MaxDepth || path.Contains(type) || s_made >= Budget) return null;
 				GameObject go = Child(owner, name);
 				if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
@@ -111,6 +121,13 @@ namespace UnityEngine
 			return type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? Activator.CreateInstance(type, true)
 				: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+		}
+
+		// A field named m_map_footer refers to the root UIMapFooter.
+		static string Plain(string name)
+		{
+			string plain = name.ToLowerInvariant().Replace("m_", "").Replace("_", "");
+			return plain.StartsWith("ui") ? plain.Substring(2) : plain;
 		}
 
 		/// <summary>A blank child standing in for one that a prefab or scene would have held.</summary>

@@ -81,7 +81,11 @@ namespace UnityEngine
 			IEnumerable<string> files = Directory.Exists(dir)
 				? Directory.GetFiles(dir).Where(f => s_textExtensions.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
 				: new[] { FindFile(path) }.Where(f => f != null);
-			return files.Select(f => FromFile(f, type)).Where(o => o != null).ToArray();
+			Object[] assets = files.Select(f => FromFile(f, type)).Where(o => o != null).ToArray();
+			// Nothing there for an asset of a given kind: the blank placeholder Load would give.
+			if (assets.Length == 0 && type != typeof(Object) && !Directory.Exists(dir))
+				assets = new[] { Load(path, type) }.Where(o => o != null).ToArray();
+			return assets;
 		}
 
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }

@@ -118,9 +118,11 @@ namespace UnityEngine.SceneManagement
 					// As in a new Unity scene, the camera named Main Camera carries the MainCamera tag.
 					var go = new GameObject(rootName) { m_activeSelf = false, tag = rootName == "Main Camera" ? "MainCamera" : "Untagged" };
 					go.m_scene = scene;
-					foreach (Type t in components) Placeholders.Fill(go.AddComponentRaw(t));
+					foreach (Type t in components) go.AddComponentRaw(t);
 					roots.Add(go);
 				}
+				foreach (GameObject go in roots)
+					foreach (Component c in go.m_components.ToList()) Placeholders.Fill(c, roots);
 				foreach (GameObject go in roots) go.m_activeSelf = true;
 				foreach (GameObject go in roots) go.Activate();
 				op.SetDone();

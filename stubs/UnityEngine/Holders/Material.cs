@@ -14,8 +14,10 @@ namespace UnityEngine
 		private readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
 		private readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 
+		// A blank material, where Unity would have read one from an asset, still has a shader.
 		public Material()
 		{
+			shader = Shader.Find("Standard");
 		}
 
 		public Material(Shader shader)
