@@ -43,7 +43,11 @@ public static class Program
 			string[] words = line.Trim().Split(' ', 2);
 			switch (words[0])
 			{
-				case "click": Console.WriteLine(Click(words.Length > 1 ? words[1] : "")); break;
+				case "click":
+					// As Unity's event system: an exception in a handler is logged and the game goes on.
+					try { Console.WriteLine(Click(words.Length > 1 ? words[1] : "")); }
+					catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }
+					break;
 				case "frames": Host.Run(int.TryParse(words.Length > 1 ? words[1] : "", out int n) ? n : 1); break;
 				case "show": break;
 				default: Console.WriteLine("commands: click <name>, frames <n>, show, quit"); break;
@@ -58,7 +62,7 @@ public static class Program
 		return Directory.GetCurrentDirectory();
 	}
 
-	/// <summary>Runs frames until the scene has stayed the same, with the same objects shown, for two seconds.</summary>
+	/// <summary>Runs frames until no loading overlay shows and the scene has shown the same for two seconds.</summary>
 	static void RunUntilIdle()
 	{
 		string last = null;
@@ -66,7 +70,7 @@ public static class Program
 		Host.RunUntil(() =>
 		{
 			string now = Snapshot();
-			same = now == last ? same + 1 : 0;
+			same = now == last && Object.FindObjectsOfType<Lambda.UGUILibrary.DialogLoading>().Length == 0 ? same + 1 : 0;
 			last = now;
 			return same >= 120;
 		}, 60 * 60);

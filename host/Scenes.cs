@@ -19,6 +19,9 @@ public static class Scenes
 	{
 		ControlledCamera, ("Base", new[] { typeof(BattleMain) }),
 		("DamageTextGenerator", new[] { typeof(DamageTextGenerator) }), ("SkillNameGenerator", new[] { typeof(SkillNameGenerator) }),
+		("BattleActorManager", new[] { typeof(BattleActorManager) }), ("TouchManager", new[] { typeof(TouchManager) }),
+		("UIBattleHeader", new[] { typeof(UIBattleHeader) }), ("UIBattleFooter", new[] { typeof(UIBattleFooter) }),
+		("UIActorSquadInfo", new[] { typeof(UIActorSquadInfo) }),
 	};
 
 	public static void Register()
@@ -29,7 +32,8 @@ public static class Scenes
 		Host.RegisterScene(SceneName.TutorialHub, Camera, ("TutorialHub", new[] { typeof(TutorialHub) }));
 		Host.RegisterScene(SceneName.MyPage, ControlledCamera, ("Base", new[] { typeof(MyPageMapMain) }),
 			("Landscape", new[] { typeof(GenerateMapInfinite) }), ("UIMapFooter", new[] { typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(CanvasGroup) }),
-			("UIMyPageFooter", new[] { typeof(UIMyPageFooter), typeof(CanvasGroup) }), ("UICommonHeader", new[] { typeof(UICommonHeader) }));
+			("UIMyPageFooter", new[] { typeof(UIMyPageFooter), typeof(CanvasGroup) }), ("UICommonHeader", new[] { typeof(UICommonHeader), typeof(CanvasGroup) }),
+			("UIBackButton", new[] { typeof(UIBackButton) }));
 		Host.RegisterScene(SceneName.BattleMain, Battle);
 		Host.RegisterScene(SceneName.NetWorkBattle, Battle.Append(("BattleNetworkSystem", new[] { typeof(BattleNetworkSystem) })).ToArray());
 		Host.RegisterScene(SceneName.Adventure, Camera, ("AdventureMain", new[] { typeof(AdventureMain) }));

@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 
 namespace UnityEngine
 {
@@ -50,7 +51,7 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(target.GetType(), typeof(MonoBehaviour)))
 			{
 				if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
-				if (f.GetValue(target) != null) continue;
+				if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(f.FieldType) && AssignedByCode(f)) continue;
 				object value = Make(f.FieldType, f.Name, owner, depth, path);
 				if (value != null) f.SetValue(target, value);
 			}
@@ -112,6 +113,77 @@ namespace UnityEngine
 					Defaults(value, depth + 1);
 					f.SetValue(target, value);
 				}
+			}
+		}
+
+		static readonly Dictionary<Assembly, HashSet<FieldInfo>> s_assigned = new Dictionary<Assembly, HashSet<FieldInfo>>();
+		static Dictionary<short, OpCode> s_opCodes;
+
+		/// <summary>
+		/// A reference the game's code sets itself outside its constructors (directly, or through a property setter that
+		/// the code calls) is the script's run-time state, which a scene leaves empty: it gets no placeholder. Read from
+		/// the stfld and call instructions of the assembly's method bodies.
+		/// </summary>
+		static bool AssignedByCode(FieldInfo field)
+		{
+			Assembly assembly = field.DeclaringType.Assembly;
+			lock (s_assigned)
+			{
+				if (!s_assigned.TryGetValue(assembly, out HashSet<FieldInfo> assigned))
+					s_assigned[assembly] = assigned = StoredFields(assembly);
+				return assigned.Contains(field);
+			}
+		}
+
+		static HashSet<FieldInfo> StoredFields(Assembly assembly)
+		{
+			s_opCodes ??= typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
+				.Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => o.Value);
+			var stored = new HashSet<FieldInfo>();
+			var bySetter = new Dictionary<MethodBase, List<FieldInfo>>();
+			var calledSetters = new HashSet<MethodBase>();
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			foreach (Type type in assembly.GetTypes())
+				foreach (MethodInfo method in type.GetMethods(all))
+				{
+					bool setter = method.IsSpecialName && method.Name.StartsWith("set_");
+					byte[] il = method.GetMethodBody()?.GetILAsByteArray();
+					for (int i = 0; il != null && i < il.Length;)
+					{
+						short value = il[i] == 0xFE && i + 1 < il.Length ? (short)(0xFE00 | il[i + 1]) : il[i];
+						if (!s_opCodes.TryGetValue(value, out OpCode op)) break;
+						i += op.Size;
+						try
+						{
+							if (op == OpCodes.Stfld && setter)
+								(bySetter.TryGetValue(method, out var list) ? list : bySetter[method] = new List<FieldInfo>())
+									.Add(method.Module.ResolveField(BitConverter.ToInt32(il, i)));
+							else if (op == OpCodes.Stfld) stored.Add(method.Module.ResolveField(BitConverter.ToInt32(il, i)));
+							else if (op == OpCodes.Call || op == OpCodes.Callvirt)
+							{
+								MethodBase called = method.Module.ResolveMethod(BitConverter.ToInt32(il, i));
+								if (called.IsSpecialName && called.Name.StartsWith("set_")) calledSetters.Add(called);
+							}
+						}
+						catch (ArgumentException) { }
+						i += OperandSize(op, il, i);
+					}
+				}
+			foreach (var pair in bySetter)
+				if (calledSetters.Contains(pair.Key)) stored.UnionWith(pair.Value);
+			return stored;
+		}
+
+		static int OperandSize(OpCode op, byte[] il, int at)
+		{
+			switch (op.OperandType)
+			{
+				case OperandType.InlineNone: return 0;
+				case OperandType.ShortInlineBrTarget: case OperandType.ShortInlineI: case OperandType.ShortInlineVar: return 1;
+				case OperandType.InlineVar: return 2;
+				case OperandType.InlineI8: case OperandType.InlineR: return 8;
+				case OperandType.InlineSwitch: return 4 + 4 * BitConverter.ToInt32(il, at);
+				default: return 4;
 			}
 		}
 

@@ -25,7 +25,12 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount { get { return m_children.Count; } }
 		public int GetChildCount() { return childCount; }
-		public Transform GetChild(int index) { return m_children[index]; }
+		public Transform GetChild(int index)
+		{
+			// A placeholder stands in for a prefab that had the asked child.
+			while (gameObject.m_placeholder && index >= m_children.Count) Placeholders.Child(gameObject, "child" + m_children.Count);
+			return m_children[index];
+		}
 		public IEnumerator GetEnumerator() { return m_children.ToList().GetEnumerator(); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }

@@ -6,7 +6,8 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		private Material m_sharedMaterial;
+		// A blank material, as the prefab a renderer stands for had one.
+		private Material m_sharedMaterial = new Material();
 		private Material m_instance;
 
 		public bool enabled { get; set; } = true;
