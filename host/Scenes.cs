@@ -6,38 +6,51 @@ using UnityEngine;
 
 /// <summary>
 /// What each scene holds, as Unity's scene files would: the scene's Main component on a root object, beside the
-/// scene's main camera, and the objects the code finds by name or that register themselves at their start. Their
-/// serialized fields get the engine's blank placeholders; no scene content is written here.
+/// scene's main camera, and the objects the code finds by name or tag or that register themselves at their start.
+/// Their serialized fields get the engine's blank placeholders; no scene content is written here.
 /// </summary>
 public static class Scenes
 {
-	static readonly (string, Type[]) Camera = ("Main Camera", new[] { typeof(Camera) });
-	// The battle and map scenes look their camera controller up on the main camera.
-	static readonly (string, Type[]) ControlledCamera = ("Main Camera", new[] { typeof(Camera), typeof(CameraController) });
+	static (string, string, Type[]) Object(string path, params Type[] components) { return (path, null, components); }
 
-	static readonly (string, Type[])[] Battle =
+	static readonly (string, string, Type[]) Camera = ("Main Camera", "MainCamera", new[] { typeof(Camera) });
+	// The battle and map scenes look their camera controller up on the main camera.
+	static readonly (string, string, Type[]) ControlledCamera = ("Main Camera", "MainCamera", new[] { typeof(Camera), typeof(CameraController) });
+
+	// The canvases that screens are put on, found by their names in the layer set tagged LayerSet.
+	static readonly (string, string, Type[])[] Layers =
 	{
-		ControlledCamera, ("Base", new[] { typeof(BattleMain) }),
-		("DamageTextGenerator", new[] { typeof(DamageTextGenerator) }), ("SkillNameGenerator", new[] { typeof(SkillNameGenerator) }),
-		("BattleActorManager", new[] { typeof(BattleActorManager) }), ("TouchManager", new[] { typeof(TouchManager) }),
-		("UIBattleHeader", new[] { typeof(UIBattleHeader) }), ("UIBattleFooter", new[] { typeof(UIBattleFooter) }),
-		("UIActorSquadInfo", new[] { typeof(UIActorSquadInfo) }),
+		("LayerSet", GameTagName.LayerSet, new[] { typeof(LayerSet) }),
+		Object("LayerSet/UIFrontCanvas", typeof(Canvas)), Object("LayerSet/FrontCanvas", typeof(Canvas)),
+		Object("LayerSet/TopCanvas", typeof(Canvas)), Object("LayerSet/UICanvas", typeof(Canvas)), Object("LayerSet/UICanvas/UIPanel"),
+	};
+
+	static readonly (string, string, Type[])[] Battle =
+	{
+		ControlledCamera, Object("Base", typeof(BattleMain)),
+		Object("DamageTextGenerator", typeof(DamageTextGenerator)), Object("SkillNameGenerator", typeof(SkillNameGenerator)),
+		Object("BattleActorManager", typeof(BattleActorManager)), Object("TouchManager", typeof(TouchManager)),
+		Object("UIBattleHeader", typeof(UIBattleHeader)), Object("UIBattleFooter", typeof(UIBattleFooter)),
+		Object("UIActorSquadInfo", typeof(UIActorSquadInfo)),
 	};
 
 	public static void Register()
 	{
-		Host.RegisterScene(SceneName.Logo, Camera, ("LogoMain", new[] { typeof(LogoMain) }), ("logo", Type.EmptyTypes));
-		Host.RegisterScene(SceneName.Front, ("FrontMain", new[] { typeof(FrontMain) }), ("DialogManager", new[] { typeof(DialogManager) }));
-		Host.RegisterScene(SceneName.Title, Camera, ("TitleMain", new[] { typeof(TitleMain) }));
-		Host.RegisterScene(SceneName.TutorialHub, Camera, ("TutorialHub", new[] { typeof(TutorialHub) }));
-		Host.RegisterScene(SceneName.MyPage, ControlledCamera, ("Base", new[] { typeof(MyPageMapMain) }),
-			("Landscape", new[] { typeof(GenerateMapInfinite) }), ("UIMapFooter", new[] { typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(CanvasGroup) }),
-			("UIMyPageFooter", new[] { typeof(UIMyPageFooter), typeof(CanvasGroup) }), ("UICommonHeader", new[] { typeof(UICommonHeader), typeof(CanvasGroup) }),
-			("UIBackButton", new[] { typeof(UIBackButton) }));
+		Host.RegisterScene(SceneName.Logo, Camera, Object("LogoMain", typeof(LogoMain)), Object("logo"));
+		Host.RegisterScene(SceneName.Front, Object("FrontMain", typeof(FrontMain)), Object("DialogManager", typeof(DialogManager)));
+		Host.RegisterScene(SceneName.Title, Camera, Object("TitleMain", typeof(TitleMain)));
+		Host.RegisterScene(SceneName.TutorialHub, Layers.Prepend(Object("TutorialHub", typeof(TutorialHub))).Prepend(Camera).ToArray());
+		Host.RegisterScene(SceneName.MyPage, Layers.Concat(new[]
+		{
+			ControlledCamera, Object("Base", typeof(MyPageMapMain)), Object("Landscape", typeof(GenerateMapInfinite)),
+			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(CanvasGroup)),
+			Object("UIMyPageFooter", typeof(UIMyPageFooter), typeof(CanvasGroup)), Object("UICommonHeader", typeof(UICommonHeader), typeof(CanvasGroup)),
+			Object("UIBackButton", typeof(UIBackButton)),
+		}).ToArray());
 		Host.RegisterScene(SceneName.BattleMain, Battle);
-		Host.RegisterScene(SceneName.NetWorkBattle, Battle.Append(("BattleNetworkSystem", new[] { typeof(BattleNetworkSystem) })).ToArray());
-		Host.RegisterScene(SceneName.Adventure, Camera, ("AdventureMain", new[] { typeof(AdventureMain) }));
-		Host.RegisterScene(SceneName.DebugMenu, Camera, ("DebugMenu", new[] { typeof(DebugMenu) }));
-		Host.RegisterScene(SceneName.Download, Camera, ("DownloadMain", new[] { typeof(DownloadMain) }));
+		Host.RegisterScene(SceneName.NetWorkBattle, Battle.Append(Object("BattleNetworkSystem", typeof(BattleNetworkSystem))).ToArray());
+		Host.RegisterScene(SceneName.Adventure, Camera, Object("AdventureMain", typeof(AdventureMain)));
+		Host.RegisterScene(SceneName.DebugMenu, Camera, Object("DebugMenu", typeof(DebugMenu)));
+		Host.RegisterScene(SceneName.Download, Camera, Object("DownloadMain", typeof(DownloadMain)));
 	}
 }

@@ -11,6 +11,15 @@ namespace Lambda
 	{
 		public GameObject[] m_Canvases;
 
+		void Awake()
+		{
+			// Where no canvases are listed, the set's canvases are the ones under it.
+			if (m_Canvases == null || m_Canvases.Length == 0)
+			{
+				m_Canvases = GetComponentsInChildren<Canvas>(true).Select(x => x.gameObject).ToArray();
+			}
+		}
+
 		/// <summary>
 		/// The scene's default layer set: the object tagged GameTagName.LayerSet.
 		/// </summary>

@@ -57,12 +57,12 @@ namespace Tests
 			gm.user.userSettingInfo = new UserSettingInfo();
 			gm.battleManager.battleType = BATTLETYPE.NONE;
 			Host.RegisterScene("BattleTest",
-				("Base", new[] { typeof(BattleMain) }),
-				("Main Camera", new[] { typeof(Camera), typeof(CameraController) }),
-				("BattleActorManager", new[] { typeof(BattleActorManager) }),
-				("DamageTextGenerator", new[] { typeof(DamageTextGenerator) }),
-				("SkillNameGenerator", new[] { typeof(SkillNameGenerator) }),
-				("SoundManager", new[] { typeof(SoundManager) }));
+				("Base", null, new[] { typeof(BattleMain) }),
+				("Main Camera", "MainCamera", new[] { typeof(Camera), typeof(CameraController) }),
+				("BattleActorManager", null, new[] { typeof(BattleActorManager) }),
+				("DamageTextGenerator", null, new[] { typeof(DamageTextGenerator) }),
+				("SkillNameGenerator", null, new[] { typeof(SkillNameGenerator) }),
+				("SoundManager", null, new[] { typeof(SoundManager) }));
 			SceneManager.LoadScene("BattleTest");
 			Host.Run(2);
 

@@ -38,10 +38,13 @@ namespace UnityEngine
 			set { Debug.s_out = value; }
 		}
 
-		/// <summary>Registers the root objects a scene holds: per root, its name and the components on it.</summary>
-		public static void RegisterScene(string sceneName, params (string name, Type[] components)[] roots)
+		/// <summary>
+		/// Registers the objects a scene holds: per object, its path from the scene root ("LayerSet/UICanvas"), its tag
+		/// (null: untagged) and the components on it.
+		/// </summary>
+		public static void RegisterScene(string sceneName, params (string path, string tag, Type[] components)[] objects)
 		{
-			SceneManager.s_registry[sceneName] = roots;
+			SceneManager.s_registry[sceneName] = objects;
 		}
 
 		public static void LoadFirstScene(string sceneName)

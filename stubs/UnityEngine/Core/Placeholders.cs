@@ -211,9 +211,13 @@ namespace UnityEngine
 			return go;
 		}
 
-		/// <summary>The component a placeholder object answers GetComponent with: added and filled as a prefab would hold it.</summary>
+		/// <summary>
+		/// The component a placeholder object answers GetComponent with: added and filled as a prefab would hold it. A prefab
+		/// named after a component class that is the asked type or derives from it holds that class.
+		/// </summary>
 		internal static Component AddTo(GameObject go, Type type)
 		{
+			type = Named(go.name.Replace("(Clone)", ""), type) ?? type;
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters) return null;
 			var before = Host.ActiveBehaviours(go);
 			Component c = go.AddComponentRaw(type);
@@ -221,6 +225,20 @@ namespace UnityEngine
 			FillFields(c, go, 1, new HashSet<Type> { type });
 			if (!go.m_isAsset) go.Activate(before);
 			return c;
+		}
+
+		static readonly Dictionary<string, Type[]> s_typesByName = new Dictionary<string, Type[]>();
+
+		static Type Named(string name, Type baseType)
+		{
+			lock (s_typesByName)
+			{
+				if (!s_typesByName.TryGetValue(name, out Type[] types))
+					s_typesByName[name] = types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+						.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+						.Where(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract).ToArray();
+				return types.FirstOrDefault(baseType.IsAssignableFrom);
+			}
 		}
 
 		/// <summary>A blank asset of the asked type; a GameObject or component asks for a placeholder prefab.</summary>
