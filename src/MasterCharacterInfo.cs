@@ -271,21 +271,6 @@ namespace Lambda
 			set	{ m_book_flg = value; }
 		}
 
-		/// <summary>出身地の表示名（図鑑の地方名と同じ）</summary>
-		private static readonly Dictionary<AREAID, string> s_areaNames = new Dictionary<AREAID, string>()
-		{
-			{ AREAID.HOKKAIDO, "北海道" },
-			{ AREAID.TOHOKU, "東北" },
-			{ AREAID.KANTO, "関東" },
-			{ AREAID.KOSINETSU_HOKURIKU, "甲信越・北陸" },
-			{ AREAID.CHUBU, "中部" },
-			{ AREAID.KINKI, "近畿" },
-			{ AREAID.CHUGOKU, "中国" },
-			{ AREAID.SIKOKU, "四国" },
-			{ AREAID.KYUSHU_OKINAWA, "九州・沖縄" },
-			{ AREAID.OTHER, "ほか" },
-		};
-
 		/// <summary>
 		/// 出身地名
 		/// Derived from area; empty for an area with no name (NONE or an undefined number).
@@ -295,7 +280,7 @@ namespace Lambda
 			get
 			{
 				string areaName;
-				return s_areaNames.TryGetValue(m_area, out areaName) ? areaName : string.Empty;
+				return m_area != AREAID.NONE && LambdaCommon.dicAreaName.TryGetValue(m_area, out areaName) ? areaName : string.Empty;
 			}
 		}
 	}

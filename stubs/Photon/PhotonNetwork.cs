@@ -71,11 +71,11 @@ public static class PhotonNetwork
 	{
 		if (s_state != ClientState.Disconnected) return false;
 		s_state = ClientState.ConnectingToMasterserver;
-		PhotonHandler.NextFrame(() =>
+		Host.Later(() =>
 		{
 			s_state = ClientState.ConnectedToMaster;
-			PhotonHandler.Send("OnConnectedToPhoton");
-			PhotonHandler.Send("OnConnectedToMaster");
+			Host.Broadcast("OnConnectedToPhoton");
+			Host.Broadcast("OnConnectedToMaster");
 			EnterLobby();
 		});
 		return true;
@@ -84,7 +84,7 @@ public static class PhotonNetwork
 	public static bool JoinLobby(TypedLobby typedLobby)
 	{
 		if (s_state != ClientState.ConnectedToMaster) return false;
-		PhotonHandler.NextFrame(EnterLobby);
+		Host.Later(EnterLobby);
 		return true;
 	}
 
@@ -92,7 +92,7 @@ public static class PhotonNetwork
 	{
 		if (s_state != ClientState.JoinedLobby) return false;
 		s_state = ClientState.ConnectedToMaster;
-		PhotonHandler.NextFrame(() => PhotonHandler.Send("OnLeftLobby"));
+		Host.Later(() => Host.Broadcast("OnLeftLobby"));
 		return true;
 	}
 
@@ -100,8 +100,8 @@ public static class PhotonNetwork
 	{
 		if (s_state != ClientState.ConnectedToMaster) return;
 		s_state = ClientState.JoinedLobby;
-		PhotonHandler.Send("OnJoinedLobby");
-		PhotonHandler.Send("OnReceivedRoomListUpdate");
+		Host.Broadcast("OnJoinedLobby");
+		Host.Broadcast("OnReceivedRoomListUpdate");
 	}
 
 	public static RoomInfo[] GetRoomList()
@@ -114,19 +114,19 @@ public static class PhotonNetwork
 		if (s_state != ClientState.JoinedLobby && s_state != ClientState.ConnectedToMaster) return false;
 		ClientState before = s_state;
 		s_state = ClientState.Joining;
-		PhotonHandler.NextFrame(() =>
+		Host.Later(() =>
 		{
 			if (s_rooms.Any(r => r.Name == roomName))
 			{
 				s_state = before;
-				PhotonHandler.Send("OnPhotonCreateRoomFailed", new object[] { new object[] { (short)32766, "A game with the specified id already exist." } });
+				Host.Broadcast("OnPhotonCreateRoomFailed", new object[] { (short)32766, "A game with the specified id already exist." });
 				return;
 			}
 			var created = new Room(roomName, roomOptions ?? new RoomOptions());
 			s_rooms.Add(created);
 			Enter(created);
-			PhotonHandler.Send("OnCreatedRoom");
-			PhotonHandler.Send("OnJoinedRoom");
+			Host.Broadcast("OnCreatedRoom");
+			Host.Broadcast("OnJoinedRoom");
 		});
 		return true;
 	}
@@ -136,17 +136,17 @@ public static class PhotonNetwork
 		if (s_state != ClientState.JoinedLobby && s_state != ClientState.ConnectedToMaster) return false;
 		ClientState before = s_state;
 		s_state = ClientState.Joining;
-		PhotonHandler.NextFrame(() =>
+		Host.Later(() =>
 		{
 			Room target = s_rooms.FirstOrDefault(r => r.Name == roomName && r.PlayerCount > 0);
 			if (target == null || !target.IsOpen || (target.MaxPlayers > 0 && target.PlayerCount >= target.MaxPlayers))
 			{
 				s_state = before;
-				PhotonHandler.Send("OnPhotonJoinRoomFailed", new object[] { new object[] { (short)32758, "Game does not exist" } });
+				Host.Broadcast("OnPhotonJoinRoomFailed", new object[] { (short)32758, "Game does not exist" });
 				return;
 			}
 			Enter(target);
-			PhotonHandler.Send("OnJoinedRoom");
+			Host.Broadcast("OnJoinedRoom");
 		});
 		return true;
 	}
@@ -164,11 +164,11 @@ public static class PhotonNetwork
 	{
 		if (s_state != ClientState.Joined) return false;
 		s_state = ClientState.Leaving;
-		PhotonHandler.NextFrame(() =>
+		Host.Later(() =>
 		{
 			Exit();
 			s_state = ClientState.ConnectedToMaster;
-			PhotonHandler.Send("OnLeftRoom");
+			Host.Broadcast("OnLeftRoom");
 			EnterLobby();
 		});
 		return true;
@@ -193,59 +193,20 @@ public static class PhotonNetwork
 		if (s_state == ClientState.Disconnected) return;
 		bool wasInRoom = s_state == ClientState.Joined || s_state == ClientState.Leaving;
 		s_state = ClientState.Disconnecting;
-		PhotonHandler.NextFrame(() =>
+		Host.Later(() =>
 		{
 			Exit();
 			s_state = ClientState.Disconnected;
-			if (wasInRoom) PhotonHandler.Send("OnLeftRoom");
-			PhotonHandler.Send("OnDisconnectedFromPhoton");
+			if (wasInRoom) Host.Broadcast("OnLeftRoom");
+			Host.Broadcast("OnDisconnectedFromPhoton");
 		});
 	}
 }
 
-// Runs PhotonNetwork's answers on the frame loop and calls PUN's callbacks by name.
-internal sealed class PhotonHandler : MonoBehaviour
+// Delivers RPCs to the [PunRPC] methods of a view's GameObject.
+internal static class PhotonHandler
 {
-	static PhotonHandler s_instance;
-	static readonly List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
-
-	internal static void NextFrame(Action action)
-	{
-		if (s_instance == null)
-		{
-			var go = new GameObject("PhotonMono");
-			DontDestroyOnLoad(go);
-			s_instance = go.AddComponent<PhotonHandler>();
-			s_pending.Clear();
-		}
-		s_pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-	}
-
-	void Update()
-	{
-		int frame = Time.frameCount;
-		foreach (KeyValuePair<int, Action> item in s_pending.ToArray())
-		{
-			if (item.Key >= frame) continue;
-			s_pending.Remove(item);
-			item.Value();
-		}
-	}
-
 	const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
-	// Calls the named method on every live MonoBehaviour that declares it, passing args when it takes parameters.
-	internal static void Send(string methodName, params object[] args)
-	{
-		foreach (MonoBehaviour mb in FindObjectsOfType<MonoBehaviour>())
-		{
-			MethodInfo method = Find(mb.GetType(), methodName);
-			if (method == null) continue;
-			int count = method.GetParameters().Length;
-			if (count == 0) Invoke(mb, method, null);
-			else if (count == args.Length) Invoke(mb, method, args);
-		}
-	}
 
 	// Calls the [PunRPC] methods of that name on the components of one GameObject.
 	internal static void SendRpc(GameObject target, string methodName, object[] args)
@@ -264,16 +225,6 @@ internal sealed class PhotonHandler : MonoBehaviour
 					if (ps.Length == callArgs.Length) Invoke(mb, m, callArgs);
 				}
 		}
-	}
-
-	static MethodInfo Find(Type type, string name)
-	{
-		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-		{
-			MethodInfo m = t.GetMethods(Flags).FirstOrDefault(x => x.Name == name);
-			if (m != null) return m;
-		}
-		return null;
 	}
 
 	static void Invoke(MonoBehaviour target, MethodInfo method, object[] args)

@@ -24,6 +24,6 @@ public class PhotonView : MonoBehaviour
 	{
 		if (target == PhotonTargets.Others) return;
 		GameObject go = gameObject;
-		PhotonHandler.NextFrame(() => PhotonHandler.SendRpc(go, methodName, parameters));
+		Host.Later(() => PhotonHandler.SendRpc(go, methodName, parameters));
 	}
 }

@@ -55,9 +55,9 @@ public class Room : RoomInfo
 			if (p.Value == null) CustomProperties.Remove(p.Key);
 			else CustomProperties[p.Key] = p.Value;
 		}
-		PhotonHandler.NextFrame(() =>
+		UnityEngine.Host.Later(() =>
 		{
-			if (PhotonNetwork.room == this) PhotonHandler.Send("OnPhotonCustomRoomPropertiesChanged", changed);
+			if (PhotonNetwork.room == this) UnityEngine.Host.Broadcast("OnPhotonCustomRoomPropertiesChanged", changed);
 		});
 	}
 }
@@ -83,9 +83,9 @@ public class PhotonPlayer
 			else CustomProperties[p.Key] = p.Value;
 		}
 		if (!PhotonNetwork.inRoom) return;
-		PhotonHandler.NextFrame(() =>
+		UnityEngine.Host.Later(() =>
 		{
-			if (PhotonNetwork.inRoom) PhotonHandler.Send("OnPhotonPlayerPropertiesChanged", new object[] { new object[] { this, changed } });
+			if (PhotonNetwork.inRoom) UnityEngine.Host.Broadcast("OnPhotonPlayerPropertiesChanged", new object[] { this, changed });
 		});
 	}
 }

@@ -1,51 +1,9 @@
-// Stand-in for TextMeshPro (TMPro) TMP_InputField: text with change and end-edit events.
-using System;
-using UnityEngine.Events;
+// Stand-in for TextMeshPro (TMPro) TMP_InputField: the same text, change and end-edit events as uGUI's InputField.
 using UnityEngine.UI;
 
 namespace TMPro
 {
-	public class TMP_InputField : Selectable
+	public class TMP_InputField : InputField
 	{
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string>
-		{
-		}
-
-		[Serializable]
-		public class OnChangeEvent : UnityEvent<string>
-		{
-		}
-
-		private string m_Text = string.Empty;
-
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-
-		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-
-		public int characterLimit { get; set; }
-
-		public string text
-		{
-			get { return m_Text; }
-			set
-			{
-				string newText = value ?? string.Empty;
-				if (characterLimit > 0 && newText.Length > characterLimit)
-				{
-					newText = newText.Substring(0, characterLimit);
-				}
-				if (m_Text == newText)
-				{
-					return;
-				}
-				m_Text = newText;
-				onValueChanged.Invoke(m_Text);
-			}
-		}
-
-		public void ActivateInputField()
-		{
-		}
 	}
 }

@@ -149,7 +149,7 @@ namespace UnityEngine.Purchasing
 
 		public void InitiatePurchase(Product product, string payload)
 		{
-			PurchasingRunner.NextFrame(() => Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
+			Host.Later(() => Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
 		}
 
 		public void ConfirmPendingPurchase(Product product) { }
@@ -158,7 +158,7 @@ namespace UnityEngine.Purchasing
 
 		public void RestoreTransactions(Action<bool> callback)
 		{
-			PurchasingRunner.NextFrame(() => callback(false));
+			Host.Later(() => callback(false));
 		}
 
 		public void SetPublicKey(string key) { PublicKey = key; }
@@ -183,7 +183,7 @@ namespace UnityEngine.Purchasing
 			store.Listener = listener;
 			store.products = new ProductCollection(builder.Products.Select(d => new Product(d)).ToArray());
 			s_store = store;
-			PurchasingRunner.NextFrame(() => listener.OnInitialized(store, store));
+			Host.Later(() => listener.OnInitialized(store, store));
 		}
 
 		// Test hook only: reports a purchase of a configured product to the listener, as a store would after payment.
@@ -191,35 +191,6 @@ namespace UnityEngine.Purchasing
 		{
 			if (s_store == null) throw new InvalidOperationException("UnityPurchasing.Initialize has not been called.");
 			return s_store.Purchase(productId, receipt);
-		}
-	}
-
-	internal sealed class PurchasingRunner : MonoBehaviour
-	{
-		static PurchasingRunner s_instance;
-		static readonly List<KeyValuePair<int, Action>> s_pending = new List<KeyValuePair<int, Action>>();
-
-		internal static void NextFrame(Action action)
-		{
-			if (s_instance == null)
-			{
-				var go = new GameObject("UnityPurchasing");
-				DontDestroyOnLoad(go);
-				s_instance = go.AddComponent<PurchasingRunner>();
-			s_pending.Clear();
-			}
-			s_pending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-		}
-
-		void Update()
-		{
-			int frame = Time.frameCount;
-			foreach (KeyValuePair<int, Action> item in s_pending.ToArray())
-			{
-				if (item.Key >= frame) continue;
-				s_pending.Remove(item);
-				item.Value();
-			}
 		}
 	}
 }

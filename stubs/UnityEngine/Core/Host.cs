@@ -79,6 +79,7 @@ namespace UnityEngine
 			s_routines.Clear();
 			s_destroyQueue.Clear();
 			s_timedDestroy.Clear();
+			s_later.Clear();
 			SceneManager.ResetScenes();
 			Time.Reset();
 			Input.s_Reset();
@@ -89,10 +90,23 @@ namespace UnityEngine
 		/// <summary>Work a stand-in does on the main loop at the start of each frame.</summary>
 		internal static event Action frameStart;
 
+		static readonly List<KeyValuePair<int, Action>> s_later = new List<KeyValuePair<int, Action>>();
+
+		/// <summary>Work a stand-in answers with on the main loop at the start of the next frame.</summary>
+		internal static void Later(Action action)
+		{
+			s_later.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
+		}
+
 		static void Frame()
 		{
 			Pace();
 			frameStart?.Invoke();
+			foreach (KeyValuePair<int, Action> item in s_later.Where(x => x.Key < Time.frameCount).ToList())
+			{
+				s_later.Remove(item);
+				item.Value();
+			}
 			SceneManager.ProcessPending();
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 			{
@@ -206,11 +220,11 @@ namespace UnityEngine
 
 		internal static object Call(MonoBehaviour mb, string name) { return Send(mb, name); }
 
-		/// <summary>Calls a message such as OnApplicationPause(bool) or OnApplicationQuit on every live MonoBehaviour.</summary>
+		/// <summary>Calls a message such as OnApplicationPause(bool) on every active and enabled MonoBehaviour.</summary>
 		public static void Broadcast(string message, object arg = null)
 		{
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-				if (mb) Send(mb, message, arg);
+				if (mb && mb.isActiveAndEnabled) Send(mb, message, arg);
 		}
 
 		internal static IEnumerator InvokeLater(MonoBehaviour mb, string name, float delay, float repeat)
