@@ -59,26 +59,20 @@ public class UITests
 	}
 
 	[Fact]
-	public void ClosedPopupHidesAndCallsItsCloseCallback()
+	public void CommonPopupClosedThroughItsButtonCallsBackAndHides()
 	{
 		Engine.Reset();
-		var parent = new GameObject("FrontCanvas").transform;
-		var popup = UIPopupBase.CreatePopup<PopupCommon>(PopupCommonPath, parent);
 		bool closed = false;
-		popup.SetOneButton("OK", btn => popup.OnClose(btn));
-		popup.setOnCloseCompleteCallback(() => closed = true);
+		PopupCommon popup = DialogUtility.ShowCommonPopup(new GameObject("FrontCanvas").transform, Vector3.zero, "title", "message", "OK", () => closed = true);
 		Host.Run(30);
 		Assert.Equal(Vector3.one, popup.transform.localScale);
 
 		popup.btn2.onClick.Invoke();
-		Assert.False(closed);
+		Assert.True(closed);
 		Host.Run(30);
 
-		Assert.True(closed);
-		Assert.False(popup.gameObject.activeSelf);
+		Assert.False(popup.gameObject.activeInHierarchy);
 	}
-
-	const string PopupCommonPath = "Prefabs/Popup/PopupCommon";
 
 	[Fact]
 	public void FadeRunsOverItsTimeThenCallsBack()
