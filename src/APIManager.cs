@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -255,13 +256,9 @@ namespace Lambda
 				}
 			}
 
-			if (open && !client.Open(NetEnv.instance.WSURLBase))
+			if (open)
 			{
-				lock (locker)
-				{
-					m_opening = false;
-					failAll();
-				}
+				StartCoroutine(openSocket(client));
 			}
 
 			foreach (Request request in m_sends)
@@ -274,6 +271,26 @@ namespace Lambda
 			{
 				// The server went silent: closing fails the unanswered requests through onWSClose.
 				client.Close();
+			}
+		}
+
+		/// <summary>
+		/// Opens the socket, asking for the hosts first when the start-up has not yet (the title's
+		/// account switch is sent before it).
+		/// </summary>
+		private IEnumerator openSocket(WebSocketAPIClient client)
+		{
+			if (string.IsNullOrEmpty(NetEnv.instance.WSURLBase))
+			{
+				yield return APICall.GetURL(null);
+			}
+			if (!client.Open(NetEnv.instance.WSURLBase))
+			{
+				lock (locker)
+				{
+					m_opening = false;
+					failAll();
+				}
 			}
 		}
 

@@ -46,7 +46,7 @@ public class StartTests : IDisposable
 	}
 
 	/// <summary>Runs from Logo to the title screen and taps next until the title takes the tap.</summary>
-	static void StartAndTapNext()
+	internal static void StartAndTapNext()
 	{
 		Host.LoadFirstScene(SceneName.Logo);
 		TitleMain title = null;

@@ -32,11 +32,11 @@ namespace GameServer
         internal const string UrlKind = "GetURL";
 
         // Empty Version: the client shows an update dialog for any non-empty version, critical or not.
-        private static readonly string SystemMessage = JsonConvert.SerializeObject(new
+        private static readonly object NoNotice = new
         {
             AppVersion = new { Version = string.Empty, IsCritical = false, DownloadURL = string.Empty },
             MaintenanceInfo = new { IsMaintenance = false, StartTime = string.Empty, EndTime = string.Empty, Message = string.Empty },
-        });
+        };
 
         private readonly object gate = new object();
         private readonly List<Received> received = new List<Received>();
@@ -56,6 +56,9 @@ namespace GameServer
         public string BaseUrl => string.Format("http://127.0.0.1:{0}/servers", Port);
 
         public Player Player { get; }
+
+        /// <summary>What every reply says in its SystemMessage (AppVersion, MaintenanceInfo): by default no notice.</summary>
+        public object SystemMessage { get; set; } = NoNotice;
 
         public IReadOnlyList<Received> Received
         {
@@ -183,7 +186,7 @@ namespace GameServer
             return false;
         }
 
-        private static string Envelope(string kind, string id, string body, string errorCD)
+        private string Envelope(string kind, string id, string body, string errorCD)
         {
             return JsonConvert.SerializeObject(new
             {
@@ -191,7 +194,7 @@ namespace GameServer
                 ID = id,
                 Body = body,
                 ErrorCD = errorCD ?? string.Empty,
-                SystemMessage,
+                SystemMessage = JsonConvert.SerializeObject(SystemMessage),
             });
         }
 

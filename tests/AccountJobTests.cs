@@ -1,0 +1,222 @@
+using System.IO;
+using System.Linq;
+using Lambda;
+using Lambda.UGUILibrary;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The account jobs: switching accounts and clearing the cache at the title, the tutorials, the app's system
+/// notices and the debug tools.</summary>
+public class AccountJobTests : GameFixture
+{
+	static TitleMain Title()
+	{
+		Host.LoadFirstScene(SceneName.Logo);
+		TitleMain title = null;
+		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null, 2000));
+		return title;
+	}
+
+	/// <summary>Taps the button until the title takes the tap (it waits for its intro) and what it opens is there.</summary>
+	static void TapUntil(Button button, System.Func<bool> opened)
+	{
+		Assert.True(Host.RunUntil(() =>
+		{
+			button.OnPointerClick(null);
+			return opened();
+		}, 2000));
+		Host.Run(60);
+	}
+
+	static T Child<T>(Component parent, string name) where T : Component
+	{
+		return parent.GetComponentsInChildren<T>(true).Single(c => c.name == name);
+	}
+
+	/// <summary>Waits for the dialog that shows this message and taps its one button, or its confirm button of two.</summary>
+	static void Confirm(string message)
+	{
+		DialogCommon dialog = null;
+		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectsOfType<DialogCommon>().FirstOrDefault(d => d.text_message.text.Contains(message))) != null, 3000));
+		Host.Run(60);
+		(dialog.btn2.gameObject.activeSelf ? dialog.btn2 : dialog.btn3).OnPointerClick(null);
+	}
+
+	[Fact]
+	public void SwitchUserAtTitleKeepsTheMovedAccountsUUIDAndRestartsAtLogo()
+	{
+		server.Player.UUID = "moved-uuid";
+		server.Player.UID = 100000001;
+		server.Player.Password = "Abcdefghijk1";
+
+		TapUntil(Title().m_migrationButton, () => Object.FindObjectOfType<SwitchUserDialog>() != null);
+		SwitchUserDialog dialog = Object.FindObjectOfType<SwitchUserDialog>();
+		void Send(string password)
+		{
+			Child<TMP_InputField>(dialog, "m_idInputField").text = "100000001";
+			Child<TMP_InputField>(dialog, "m_passwordInputField").text = password;
+			Child<CustomButton>(dialog, "m_confirmButton").OnPointerClick(null);
+		}
+
+		Send("Abcdefghijk2");
+		Confirm("引継ぎIDかパスワードが間違っています");
+		Send("Abcdefghijk1");
+		Confirm("引継ぎが完了しました");
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, 600));
+		Assert.Equal("moved-uuid", UserInfo.GetUUID());
+	}
+
+	[Fact]
+	public void CacheClearAtTitleDeletesTheMapTilesAndTheDownloadedBundles()
+	{
+		string tiles = Path.Combine(Application.temporaryCachePath, "m");
+		Directory.CreateDirectory(tiles);
+		File.WriteAllBytes(Path.Combine(tiles, "16_1_1.png"), new byte[1000]);
+		var bundle = new AssetBundleManifestInfo("bg^10005_01", new[] { "10005_01" }, default(Hash128), "0a1b2c", "0", null, null, 3);
+		ResourceCacheManager.instance.save(bundle, new byte[] { 1 });
+		TitleMain title = Title();
+
+		TapUntil(title.m_cacheButton, () => GameManager.getInstance.UI.uiDialog.m_isActiive);
+		GameManager.getInstance.UI.uiDialog.m_okButton.OnPointerClick(null);
+
+		Assert.True(Host.RunUntil(() => title.m_cacheButton.interactable, 600));
+		Host.Run(2);
+		Assert.False(Directory.Exists(tiles));
+		Assert.False(ResourceCacheManager.instance.isCached(bundle));
+	}
+
+	/// <summary>Taps through the scenario that the hub plays until it ends.</summary>
+	static void PlayScenario()
+	{
+		Assert.True(Host.RunUntil(() => AdventureController.isAlive, 3000));
+		Assert.True(Host.RunUntil(() =>
+		{
+			Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
+			return !AdventureController.isAlive;
+		}, 3000));
+	}
+
+	[Fact]
+	public void PrologueStartPlaysTheFirstScenarioThenSavesStep100AndGoesToTheFirstBattle()
+	{
+		KnownPlayer(0);
+		StartTests.StartAndTapNext();
+
+		PlayScenario();
+
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.BattleMain, 600));
+		Assert.Equal(BATTLETYPE.PROLOGUE_1, Object.FindObjectOfType<BattleMain>().tempBattleType);
+		Assert.Equal(100, server.Player.Tutorial["MAIN"]);
+	}
+
+	[Fact]
+	public void PrologueNameEntryTakesANameOfAtMostTenCharactersAndSavesItBeforeStep200()
+	{
+		KnownPlayer(110);
+		StartTests.StartAndTapNext();
+		UINameEntryPopup popup = null;
+		Assert.True(Host.RunUntil(() => (popup = Object.FindObjectOfType<UINameEntryPopup>()) != null, 3000));
+		Host.Run(10);
+
+		void Enter(string name, string answer)
+		{
+			popup.inputField.text = name;
+			popup.inputField.onEndEdit.Invoke(name);
+			popup.decideButton.OnPointerClick(null);
+			Confirm(answer);
+			Host.Run(30);
+		}
+		Enter("あいうえおかきくけこさ", "名前が長すぎます");
+		Enter("ばか殿", "不正な文字列が含まれます");
+		Enter("織田信長", "この名前で設定します");
+		Confirm("で設定しました");
+
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 200, 600));
+		Assert.Equal("織田信長", server.Player.Name);
+		Assert.Equal("織田信長", GameManager.getInstance.user.userInfo.userName);
+	}
+
+	[Fact]
+	public void PrologueAfterTheSecondBattlePlaysTheLastScenarioAndEndsTheBattleTutorial()
+	{
+		KnownPlayer(310);
+		StartTests.StartAndTapNext();
+
+		PlayScenario();
+
+		// The result screen that comes next (prefab UIBattleResultBase) did not ship: the hub stops there, short of 320.
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial.ContainsKey("BATTLE"), 600));
+		Assert.Equal(-1, server.Player.Tutorial["BATTLE"]);
+		Assert.Contains(GameManager.getInstance.user.userStoryList, story => story.episodeId == "EP_01000102" && !story.isClear);
+	}
+
+	[Fact]
+	public void MyPageEndsThePvPTutorialAtItsLastStepAndKeepsAndSendsTheSteps()
+	{
+		KnownPlayer(500);
+		server.Player.Tutorial["PVP"] = 50;
+
+		StartTests.StartAndTapNext();
+
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 600, 6000));
+		Assert.Equal(-1, server.Player.Tutorial["PVP"]);
+		Assert.Equal(600, GameManager.getInstance.user.TutorialStatus(TUTORIAL.MAIN));
+		Assert.Equal(-1, GameManager.getInstance.user.TutorialStatus(TUTORIAL.PVP));
+	}
+
+	[Fact]
+	public void MaintenanceNoticeInAReplyShowsItsMessageThenGoesBackToLogo()
+	{
+		KnownPlayer(600);
+		server.SystemMessage = new { MaintenanceInfo = new { IsMaintenance = true, Message = "12時に再開します" } };
+
+		StartTests.StartAndTapNext();
+
+		Confirm("12時に再開します");
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, 600));
+		Assert.False(AppManager.getInstance.inMaintenance);
+		Assert.Equal("known-uuid", UserInfo.GetUUID());
+	}
+
+	/// <summary>The debug overlay as the title scene holds it, with the system page its page list held (the scene did not ship).</summary>
+	static DebugView DebugViewAtTitle()
+	{
+		Title();
+		DebugView prefab = Resources.Load<DebugView>("DebugView");
+		prefab.m_prefab.Add(Resources.Load<GameObject>("DebugSystemPage"));
+		DebugView view = Object.Instantiate(prefab);
+		Host.Run(2);
+		return view;
+	}
+
+	[Fact]
+	public void DebugResetWipesThePrefsAndTheUUIDThenRestartsAtLogo()
+	{
+		KnownPlayer(600);
+		PlayerPrefs.SetInt("BGMVolume", 3);
+		DebugView view = DebugViewAtTitle();
+
+		view.resetButton.OnPointerClick(null);
+
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, 600));
+		Assert.Null(UserInfo.GetUUID());
+		Assert.False(PlayerPrefs.HasKey("BGMVolume"));
+	}
+
+	[Fact]
+	public void DebugMenuFromTheTitleLogsInLoadsTheUserThenOpensTheDebugMenu()
+	{
+		KnownPlayer(600);
+		DebugView view = DebugViewAtTitle();
+
+		view.debugMenuButton.OnPointerClick(null);
+
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.DebugMenu, 3000));
+		Assert.Equal("Player", GameManager.getInstance.user.userInfo.userName);
+		Assert.False(APIManager.instance.wsclient.connected);
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Base of the job tests: a fresh engine, the game server stand-in on 127.0.0.1 that the game asks for its hosts,
+/// and the start program's scene table.
+/// </summary>
+public abstract class GameFixture : IDisposable
+{
+	protected readonly GameServer.Server server;
+
+	protected GameFixture()
+	{
+		Engine.Reset();
+		Host.frameRate = 200;
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "masterfiles"))) dir = Path.GetDirectoryName(dir);
+		server = new GameServer.Server(Path.Combine(dir, "masterfiles"));
+		server.Start();
+		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
+		Scenes.Register();
+	}
+
+	public void Dispose()
+	{
+		server.Dispose();
+		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", null);
+	}
+
+	/// <summary>A player known to the server, at this step of the main tutorial, whose UUID the device keeps.</summary>
+	protected void KnownPlayer(int mainStep)
+	{
+		server.Player.UUID = "known-uuid";
+		server.Player.UID = 100000001;
+		server.Player.Tutorial["MAIN"] = mainStep;
+		PlayerPrefs.SetString("UUID", "known-uuid");
+	}
+}
