@@ -6,7 +6,6 @@ using UnityEngine;
 
 public enum LeanTweenType
 {
-	notUsed,
 	linear,
 	easeOutExpo,
 	easeInCirc,

@@ -20,22 +20,15 @@ namespace TMPro
 	public struct TMP_LinkInfo
 	{
 		private readonly string m_LinkId;
-		private readonly string m_LinkText;
 
-		internal TMP_LinkInfo(string linkId, string linkText)
+		internal TMP_LinkInfo(string linkId)
 		{
 			m_LinkId = linkId;
-			m_LinkText = linkText;
 		}
 
 		public string GetLinkID()
 		{
 			return m_LinkId ?? string.Empty;
-		}
-
-		public string GetLinkText()
-		{
-			return m_LinkText ?? string.Empty;
 		}
 	}
 
@@ -49,7 +42,6 @@ namespace TMPro
 	{
 		private static readonly Regex s_Link =
 			new Regex("<link=(?:\"([^\"]*)\"|'([^']*)'|([^>]*))>(.*?)</link>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-		private static readonly Regex s_Tags = new Regex("<[^<>]*>");
 
 		private string m_Text = string.Empty;
 		[NonSerialized] private TMP_TextInfo m_TextInfo;
@@ -95,11 +87,6 @@ namespace TMPro
 			}
 		}
 
-		public float preferredWidth
-		{
-			get { return TextMetrics.PreferredWidth(m_Text, fontSize); }
-		}
-
 		public float preferredHeight
 		{
 			get { return TextMetrics.PreferredHeight(m_Text, fontSize, rectTransform); }
@@ -118,7 +105,7 @@ namespace TMPro
 				string id = match.Groups[1].Success ? match.Groups[1].Value
 					: match.Groups[2].Success ? match.Groups[2].Value
 					: match.Groups[3].Value;
-				links.Add(new TMP_LinkInfo(id, s_Tags.Replace(match.Groups[4].Value, string.Empty)));
+				links.Add(new TMP_LinkInfo(id));
 			}
 			if (m_TextInfo == null)
 			{

@@ -5,14 +5,7 @@ namespace UnityEngine.AI
 	public enum NavMeshPathStatus
 	{
 		PathComplete,
-		PathPartial,
 		PathInvalid
-	}
-
-	public enum NavMeshObstacleShape
-	{
-		Capsule,
-		Box
 	}
 
 	public struct NavMeshHit
@@ -71,7 +64,5 @@ namespace UnityEngine.AI
 		public bool carving { get; set; }
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
-		public float radius { get; set; } = 0.5f;
-		public NavMeshObstacleShape shape { get; set; } = NavMeshObstacleShape.Box;
 	}
 }

@@ -11,12 +11,7 @@ namespace UnityEngine.AI
 		[NonSerialized] private Vector3 m_Velocity;
 
 		public float speed { get; set; } = 3.5f;
-		public float angularSpeed { get; set; } = 120f;
-		public float acceleration { get; set; } = 8f;
 		public float stoppingDistance { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public int avoidancePriority { get; set; } = 50;
-		public bool updateRotation { get; set; } = true;
 		public bool isStopped { get; set; }
 
 		public Vector3 velocity
@@ -28,28 +23,6 @@ namespace UnityEngine.AI
 		public bool hasPath
 		{
 			get { return m_HasPath; }
-		}
-
-		public bool pathPending
-		{
-			get { return false; }
-		}
-
-		public bool isOnNavMesh
-		{
-			get { return true; }
-		}
-
-		public Vector3 nextPosition
-		{
-			get { return transform.position; }
-			set { transform.position = value; }
-		}
-
-		public Vector3 destination
-		{
-			get { return m_HasDestination ? m_Destination : transform.position; }
-			set { SetDestination(value); }
 		}
 
 		public float remainingDistance
@@ -75,25 +48,6 @@ namespace UnityEngine.AI
 			m_Destination = target;
 			m_HasDestination = true;
 			m_HasPath = remainingDistance > stoppingDistance;
-			return true;
-		}
-
-		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
-		{
-			return NavMesh.CalculatePath(transform.position, targetPosition, NavMesh.AllAreas, path);
-		}
-
-		public void ResetPath()
-		{
-			m_HasDestination = false;
-			m_HasPath = false;
-			velocity = Vector3.zero;
-		}
-
-		public bool Warp(Vector3 newPosition)
-		{
-			transform.position = newPosition;
-			ResetPath();
 			return true;
 		}
 

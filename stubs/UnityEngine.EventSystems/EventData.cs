@@ -12,20 +12,15 @@ namespace UnityEngine.EventSystems
 	{
 		public enum InputButton
 		{
-			Left,
-			Right,
-			Middle
+			Left
 		}
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
 		{
 		}
 
-		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public int clickCount { get; set; }
 		public InputButton button { get; set; }
 		public Camera pressEventCamera { get; set; }
 	}

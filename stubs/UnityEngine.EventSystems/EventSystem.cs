@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.EventSystems.EventSystem and input modules (no raycasting: the pointer is never over UI).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -26,19 +25,7 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		[NonSerialized] private GameObject m_CurrentSelected;
-
 		public int pixelDragThreshold { get; set; } = 10;
-
-		public GameObject currentSelectedGameObject
-		{
-			get { return m_CurrentSelected; }
-		}
-
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			m_CurrentSelected = selected;
-		}
 
 		public BaseInputModule currentInputModule
 		{
@@ -81,9 +68,5 @@ namespace UnityEngine.EventSystems
 
 	public class StandaloneInputModule : BaseInputModule
 	{
-		protected GameObject GetCurrentFocusedGameObject()
-		{
-			return null;
-		}
 	}
 }

@@ -18,11 +18,6 @@ namespace UnityEngine.Events
 			m_Calls.Add(call);
 		}
 
-		protected void RemoveCall(Delegate call)
-		{
-			m_Calls.RemoveAll(c => Equals(c, call));
-		}
-
 		protected Delegate[] GetCalls()
 		{
 			return m_Calls.ToArray();
@@ -42,11 +37,6 @@ namespace UnityEngine.Events
 			AddCall(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveCall(call);
-		}
-
 		public void Invoke()
 		{
 			foreach (var call in GetCalls())
@@ -64,11 +54,6 @@ namespace UnityEngine.Events
 			AddCall(call);
 		}
 
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			RemoveCall(call);
-		}
-
 		public void Invoke(T0 arg0)
 		{
 			foreach (var call in GetCalls())
@@ -79,38 +64,11 @@ namespace UnityEngine.Events
 	}
 
 	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call)
-		{
-			AddCall(call);
-		}
-
-		public void RemoveListener(UnityAction<T0, T1> call)
-		{
-			RemoveCall(call);
-		}
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (var call in GetCalls())
-			{
-				((UnityAction<T0, T1>)call)?.Invoke(arg0, arg1);
-			}
-		}
-	}
-
-	[Serializable]
 	public class UnityEvent<T0, T1, T2> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call)
 		{
 			AddCall(call);
-		}
-
-		public void RemoveListener(UnityAction<T0, T1, T2> call)
-		{
-			RemoveCall(call);
 		}
 
 		public void Invoke(T0 arg0, T1 arg1, T2 arg2)

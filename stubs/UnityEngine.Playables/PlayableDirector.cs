@@ -37,11 +37,6 @@ namespace UnityEngine.Playables
 				m_Director.graphSpeed = value;
 			}
 		}
-
-		public double GetSpeed()
-		{
-			return m_Director != null ? m_Director.graphSpeed : 0;
-		}
 	}
 
 	public struct PlayableGraph
@@ -118,16 +113,6 @@ namespace UnityEngine.Playables
 			BuildGraph();
 			m_State = PlayState.Playing;
 			played?.Invoke(this);
-		}
-
-		public void Play(PlayableAsset asset)
-		{
-			if (asset != playableAsset)
-			{
-				Stop();
-				playableAsset = asset;
-			}
-			Play();
 		}
 
 		public void Pause()

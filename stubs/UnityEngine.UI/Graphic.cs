@@ -58,16 +58,12 @@ namespace UnityEngine.UI
 		{
 			Simple,
 			Sliced,
-			Tiled,
 			Filled
 		}
 
 		public enum FillMethod
 		{
 			Horizontal,
-			Vertical,
-			Radial90,
-			Radial180,
 			Radial360
 		}
 
@@ -78,8 +74,6 @@ namespace UnityEngine.UI
 		public Type type { get; set; }
 
 		public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-
-		public bool preserveAspect { get; set; }
 
 		public float fillAmount
 		{

@@ -7,9 +7,7 @@ namespace UnityEngine.UI
 	{
 		public enum ScreenMatchMode
 		{
-			MatchWidthOrHeight,
-			Expand,
-			Shrink
+			Expand
 		}
 
 		public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);

@@ -10,8 +10,7 @@ namespace UnityEngine.UI
 		public enum MovementType
 		{
 			Unrestricted,
-			Elastic,
-			Clamped
+			Elastic
 		}
 
 		[Serializable]
@@ -22,19 +21,8 @@ namespace UnityEngine.UI
 		private float m_HorizontalPosition;
 		private float m_VerticalPosition = 1f;
 		private Scrollbar m_HorizontalScrollbar;
-		private Scrollbar m_VerticalScrollbar;
-
-		public RectTransform content { get; set; }
-
-		public RectTransform viewport { get; set; }
-
-		public bool horizontal { get; set; } = true;
-
-		public bool vertical { get; set; } = true;
 
 		public MovementType movementType { get; set; } = MovementType.Elastic;
-
-		public Vector2 velocity { get; set; }
 
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
@@ -51,25 +39,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public Scrollbar verticalScrollbar
-		{
-			get { return m_VerticalScrollbar; }
-			set
-			{
-				m_VerticalScrollbar = value;
-				if (value != null)
-				{
-					value.value = m_VerticalPosition;
-				}
-			}
-		}
-
-		public float horizontalNormalizedPosition
-		{
-			get { return m_HorizontalPosition; }
-			set { SetPosition(value, m_VerticalPosition); }
-		}
-
 		public float verticalNormalizedPosition
 		{
 			get { return m_VerticalPosition; }
@@ -80,11 +49,6 @@ namespace UnityEngine.UI
 		{
 			get { return new Vector2(m_HorizontalPosition, m_VerticalPosition); }
 			set { SetPosition(value.x, value.y); }
-		}
-
-		public void StopMovement()
-		{
-			velocity = Vector2.zero;
 		}
 
 		private void SetPosition(float horizontalPosition, float verticalPosition)
@@ -103,10 +67,6 @@ namespace UnityEngine.UI
 			if (m_HorizontalScrollbar != null)
 			{
 				m_HorizontalScrollbar.value = horizontalPosition;
-			}
-			if (m_VerticalScrollbar != null)
-			{
-				m_VerticalScrollbar.value = verticalPosition;
 			}
 			onValueChanged.Invoke(normalizedPosition);
 		}

@@ -1,6 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI (uGUI) controls: Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField.
+// Stand-in for Unity's UnityEngine.UI (uGUI) controls: Selectable, Button, Toggle, Slider, Scrollbar, InputField.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -21,10 +20,6 @@ namespace UnityEngine.UI
 		public virtual bool IsInteractable()
 		{
 			return interactable;
-		}
-
-		public virtual void Select()
-		{
 		}
 	}
 
@@ -59,30 +54,8 @@ namespace UnityEngine.UI
 		}
 
 		private bool m_IsOn;
-		private ToggleGroup m_Group;
 
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set
-			{
-				if (m_Group != null)
-				{
-					m_Group.UnregisterToggle(this);
-				}
-				m_Group = value;
-				if (m_Group != null)
-				{
-					m_Group.RegisterToggle(this);
-					if (m_IsOn)
-					{
-						m_Group.NotifyToggleOn(this);
-					}
-				}
-			}
-		}
 
 		public bool isOn
 		{
@@ -96,15 +69,7 @@ namespace UnityEngine.UI
 			{
 				return;
 			}
-			if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.AnyOtherToggleOn(this))
-			{
-				return;
-			}
 			m_IsOn = value;
-			if (value && m_Group != null)
-			{
-				m_Group.NotifyToggleOn(this);
-			}
 			onValueChanged.Invoke(m_IsOn);
 		}
 
@@ -122,42 +87,6 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class ToggleGroup : UIBehaviour
-	{
-		private readonly List<Toggle> m_Toggles = new List<Toggle>();
-
-		public bool allowSwitchOff { get; set; }
-
-		internal void RegisterToggle(Toggle toggle)
-		{
-			if (!m_Toggles.Contains(toggle))
-			{
-				m_Toggles.Add(toggle);
-			}
-		}
-
-		internal void UnregisterToggle(Toggle toggle)
-		{
-			m_Toggles.Remove(toggle);
-		}
-
-		internal bool AnyOtherToggleOn(Toggle toggle)
-		{
-			return m_Toggles.Exists(other => other != toggle && other.isOn);
-		}
-
-		internal void NotifyToggleOn(Toggle toggle)
-		{
-			foreach (var other in m_Toggles.ToArray())
-			{
-				if (other != toggle && other.isOn)
-				{
-					other.isOn = false;
-				}
-			}
-		}
-	}
-
 	public class Slider : Selectable
 	{
 		[Serializable]
@@ -167,7 +96,6 @@ namespace UnityEngine.UI
 
 		private float m_MinValue;
 		private float m_MaxValue = 1f;
-		private bool m_WholeNumbers;
 		private float m_Value;
 
 		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
@@ -184,12 +112,6 @@ namespace UnityEngine.UI
 			set { m_MaxValue = value; Set(m_Value); }
 		}
 
-		public bool wholeNumbers
-		{
-			get { return m_WholeNumbers; }
-			set { m_WholeNumbers = value; Set(m_Value); }
-		}
-
 		public float value
 		{
 			get { return m_Value; }
@@ -201,10 +123,6 @@ namespace UnityEngine.UI
 			float low = Math.Min(m_MinValue, m_MaxValue);
 			float high = Math.Max(m_MinValue, m_MaxValue);
 			float newValue = Math.Clamp(input, low, high);
-			if (m_WholeNumbers)
-			{
-				newValue = (float)Math.Round(newValue);
-			}
 			if (m_Value == newValue)
 			{
 				return;
@@ -222,7 +140,6 @@ namespace UnityEngine.UI
 		}
 
 		private float m_Value;
-		private float m_Size = 0.2f;
 
 		public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
 
@@ -239,12 +156,6 @@ namespace UnityEngine.UI
 				m_Value = newValue;
 				onValueChanged.Invoke(newValue);
 			}
-		}
-
-		public float size
-		{
-			get { return m_Size; }
-			set { m_Size = Math.Clamp(value, 0f, 1f); }
 		}
 	}
 

@@ -18,7 +18,6 @@ namespace UnityEngine
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
 		public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
-		public byte[] bytes { get { return m_bytes; } }
 		public override string ToString() { return text; }
 	}
 
@@ -88,8 +87,6 @@ namespace UnityEngine
 			return assets;
 		}
 
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
 			var request = new ResourceRequest { asset = Load(path, type) };
@@ -103,35 +100,23 @@ namespace UnityEngine
 			op.SetDone();
 			return op;
 		}
-
-		public static void UnloadAsset(Object asset) { }
 	}
 
 	/// <summary>A bundle of assets. Unity's bundle format is not read here: a bundle holds no assets.</summary>
 	public class AssetBundle : Object
 	{
-		public static AssetBundle LoadFromMemory(byte[] binary) { return new AssetBundle(); }
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
 		{
 			var request = new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
 			request.SetDone();
 			return request;
 		}
-		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? new AssetBundle() : null; }
 
 		public bool Contains(string name) { return false; }
-		public string[] GetAllAssetNames() { return new string[0]; }
-		public T LoadAsset<T>(string name) where T : Object { return null; }
-		public Object LoadAsset(string name, Type type) { return null; }
-		public AssetBundleRequest LoadAssetAsync(string name) { return Done(); }
-		public AssetBundleRequest LoadAssetAsync<T>(string name) { return Done(); }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return Done(); }
 		public AssetBundleRequest LoadAllAssetsAsync() { return Done(); }
 		public AssetBundleRequest LoadAllAssetsAsync(Type type) { return Done(); }
-		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name) { return Done(); }
-		public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name) { return Done(); }
 		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type) { return Done(); }
-		public void Unload(bool unloadAllLoadedObjects) { }
 
 		static AssetBundleRequest Done()
 		{

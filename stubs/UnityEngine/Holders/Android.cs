@@ -21,10 +21,6 @@ namespace UnityEngine
 
 		public FieldType Get<FieldType>(string fieldName) => Blank<FieldType>();
 
-		public void CallStatic(string methodName, params object[] args)
-		{
-		}
-
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => Blank<ReturnType>();
 
 		public FieldType GetStatic<FieldType>(string fieldName) => Blank<FieldType>();

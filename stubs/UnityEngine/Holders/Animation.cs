@@ -8,7 +8,6 @@ namespace UnityEngine
 		public string name { get; internal set; }
 		public AnimationClip clip { get; internal set; }
 		public float length => clip == null ? 0f : clip.length;
-		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 	}
 
@@ -16,10 +15,6 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
 		private string m_playing;
-
-		public AnimationClip clip { get; set; }
-
-		public bool isPlaying => m_playing != null;
 
 		public AnimationState this[string name]
 		{
@@ -32,15 +27,6 @@ namespace UnityEngine
 				}
 				return state;
 			}
-		}
-
-		public bool Play()
-		{
-			if (clip == null)
-			{
-				return false;
-			}
-			return Play(clip.name);
 		}
 
 		public bool Play(string animation)

@@ -13,7 +13,6 @@ namespace UnityEngine
 	public struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
 	}
 
 	public struct AnimatorStateInfo
@@ -53,9 +52,6 @@ namespace UnityEngine
 		private static readonly uint[] s_crcTable = CreateCrcTable();
 
 		private readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
-		private readonly Dictionary<int, int> m_ints = new Dictionary<int, int>();
-		private readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
-		private readonly HashSet<int> m_triggers = new HashSet<int>();
 
 		private bool m_hasState;
 		private int m_fullPathHash;
@@ -79,15 +75,6 @@ namespace UnityEngine
 
 		public bool GetBool(string name) => m_bools.TryGetValue(StringToHash(name), out bool value) && value;
 		public void SetBool(string name, bool value) => m_bools[StringToHash(name)] = value;
-
-		public int GetInteger(string name) => m_ints.TryGetValue(StringToHash(name), out int value) ? value : 0;
-		public void SetInteger(string name, int value) => m_ints[StringToHash(name)] = value;
-
-		public float GetFloat(string name) => m_floats.TryGetValue(StringToHash(name), out float value) ? value : 0f;
-		public void SetFloat(string name, float value) => m_floats[StringToHash(name)] = value;
-
-		public void SetTrigger(string name) => m_triggers.Add(StringToHash(name));
-		public void ResetTrigger(string name) => m_triggers.Remove(StringToHash(name));
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{

@@ -4,9 +4,7 @@ namespace UnityEngine
 {
 	public enum RenderMode
 	{
-		ScreenSpaceOverlay = 0,
-		ScreenSpaceCamera = 1,
-		WorldSpace = 2
+		ScreenSpaceOverlay = 0
 	}
 
 	public enum TextAnchor
@@ -34,7 +32,6 @@ namespace UnityEngine
 		public float planeDistance { get; set; } = 100f;
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
 	}
 
 	public class CanvasGroup : Behaviour, ICanvasRaycastFilter

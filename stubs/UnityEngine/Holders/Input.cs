@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Input, LocationService, LocationInfo and LocationServiceStatus (no input and no
-// location unless the Host feeds them through the internal s_* members).
+// Stand-in for Unity's UnityEngine.Input, LocationService, LocationInfo and LocationServiceStatus (no input unless the
+// Host feeds it through the internal s_* members; the location service never has a fix).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,63 +14,32 @@ namespace UnityEngine
 
 	public struct LocationInfo
 	{
-		public float latitude { get; internal set; }
-		public float longitude { get; internal set; }
-		public float altitude { get; internal set; }
-		public float horizontalAccuracy { get; internal set; }
-		public float verticalAccuracy { get; internal set; }
-		public double timestamp { get; internal set; }
+		public float latitude { get; }
+		public float longitude { get; }
 	}
 
 	public class LocationService
 	{
-		private static bool s_hasLocation;
-		private static LocationInfo s_data;
-
 		private LocationServiceStatus m_status = LocationServiceStatus.Stopped;
 
 		internal LocationService()
 		{
 		}
 
-		public bool isEnabledByUser => s_hasLocation;
+		public bool isEnabledByUser => false;
 
 		public LocationServiceStatus status => m_status;
 
-		public LocationInfo lastData => m_status == LocationServiceStatus.Running ? s_data : default;
+		public LocationInfo lastData => default;
 
 		public void Start(float desiredAccuracyInMeters = 10f, float updateDistanceInMeters = 10f)
 		{
-			m_status = s_hasLocation ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
+			m_status = LocationServiceStatus.Failed;
 		}
 
 		public void Stop()
 		{
 			m_status = LocationServiceStatus.Stopped;
-		}
-
-		internal static void s_SetLocation(float latitude, float longitude, float altitude = 0f)
-		{
-			s_hasLocation = true;
-			s_data = new LocationInfo
-			{
-				latitude = latitude,
-				longitude = longitude,
-				altitude = altitude,
-				horizontalAccuracy = 10f,
-				verticalAccuracy = 10f,
-				timestamp = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0
-			};
-		}
-
-		internal static void s_ClearLocation()
-		{
-			s_hasLocation = false;
-			s_data = default;
-			if (Input.s_location.m_status == LocationServiceStatus.Running)
-			{
-				Input.s_location.m_status = LocationServiceStatus.Failed;
-			}
 		}
 	}
 
@@ -82,7 +51,6 @@ namespace UnityEngine
 		internal static readonly bool[] s_mouseButtonsDown = new bool[3];
 		internal static readonly bool[] s_mouseButtonsUp = new bool[3];
 		internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
-		internal static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
 		internal static LocationService s_location = new LocationService();
 
@@ -106,8 +74,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) => s_keys.Contains(key);
 
-		public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
-
 		public static bool GetKeyUp(KeyCode key) => s_keysUp.Contains(key);
 
 		public static void ResetInputAxes()
@@ -121,7 +87,6 @@ namespace UnityEngine
 		{
 			System.Array.Clear(s_mouseButtonsDown, 0, s_mouseButtonsDown.Length);
 			System.Array.Clear(s_mouseButtonsUp, 0, s_mouseButtonsUp.Length);
-			s_keysDown.Clear();
 			s_keysUp.Clear();
 		}
 
@@ -132,7 +97,6 @@ namespace UnityEngine
 			s_mousePosition = Vector3.zero;
 			multiTouchEnabled = true;
 			s_location = new LocationService();
-			LocationService.s_ClearLocation();
 		}
 
 		private static bool IsSet(bool[] flags, int button) => button >= 0 && button < flags.Length && flags[button];

@@ -65,18 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop(bool withChildren = true)
-		{
-			foreach (ParticleSystem system in Family(withChildren))
-			{
-				system.m_playing = false;
-			}
-		}
-
-		public void Clear(bool withChildren = true)
-		{
-		}
-
 		public bool IsAlive(bool withChildren = true)
 		{
 			foreach (ParticleSystem system in Family(withChildren))

@@ -93,12 +93,6 @@ namespace UnityEngine
 	{
 		private Mesh m_mesh;
 
-		public Mesh sharedMesh
-		{
-			get => m_mesh;
-			set => m_mesh = value;
-		}
-
 		public Mesh mesh
 		{
 			get

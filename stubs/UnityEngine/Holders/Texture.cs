@@ -1,12 +1,9 @@
-// Stand-in for Unity's UnityEngine.Texture, Texture2D, TextureFormat and TextureWrapMode (pixel holders; LoadImage
-// keeps the encoded bytes and reads the PNG/JPEG size).
-using System;
-
+// Stand-in for Unity's UnityEngine.Texture, Texture2D, TextureFormat and TextureWrapMode (size holders; LoadImage
+// keeps the encoded bytes and reads the PNG/JPEG size; every pixel reads as white).
 namespace UnityEngine
 {
 	public enum TextureFormat
 	{
-		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5
 	}
@@ -28,7 +25,6 @@ namespace UnityEngine
 	{
 		private int m_width;
 		private int m_height;
-		private Color[] m_pixels;
 
 		// Blank placeholder texture for assets that do not exist here.
 		public Texture2D() : this(1, 1)
@@ -62,51 +58,12 @@ namespace UnityEngine
 			encodedData = (byte[])data.Clone();
 			m_width = w;
 			m_height = h;
-			m_pixels = null;
 			return true;
 		}
 
 		public Color GetPixel(int x, int y)
 		{
-			if (m_pixels == null || m_width <= 0 || m_height <= 0)
-			{
-				return Color.white;
-			}
-			x = Math.Min(Math.Max(x, 0), m_width - 1);
-			y = Math.Min(Math.Max(y, 0), m_height - 1);
-			return m_pixels[y * m_width + x];
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= m_width || y >= m_height)
-			{
-				return;
-			}
-			EnsurePixels();
-			m_pixels[y * m_width + x] = color;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			EnsurePixels();
-			Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length));
-		}
-
-		public void Apply()
-		{
-		}
-
-		private void EnsurePixels()
-		{
-			if (m_pixels == null)
-			{
-				m_pixels = new Color[m_width * m_height];
-				for (int i = 0; i < m_pixels.Length; i++)
-				{
-					m_pixels[i] = Color.white;
-				}
-			}
+			return Color.white;
 		}
 
 		private static bool TryReadSize(byte[] data, out int width, out int height)

@@ -12,22 +12,6 @@ namespace UnityEngine
 		[SerializeField] private float m_InSlope;
 		[SerializeField] private float m_OutSlope;
 
-		public Keyframe(float time, float value)
-		{
-			m_Time = time;
-			m_Value = value;
-			m_InSlope = 0f;
-			m_OutSlope = 0f;
-		}
-
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			m_Time = time;
-			m_Value = value;
-			m_InSlope = inTangent;
-			m_OutSlope = outTangent;
-		}
-
 		public float time
 		{
 			get => m_Time;
@@ -62,26 +46,6 @@ namespace UnityEngine
 		{
 			m_Curve = new Keyframe[0];
 		}
-
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = keys;
-		}
-
-		public Keyframe[] keys
-		{
-			get => (Keyframe[])(m_Curve ?? new Keyframe[0]).Clone();
-			set
-			{
-				Keyframe[] copy = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(copy, (a, b) => a.time.CompareTo(b.time));
-				m_Curve = copy;
-			}
-		}
-
-		public int length => m_Curve == null ? 0 : m_Curve.Length;
-
-		public Keyframe this[int index] => m_Curve[index];
 
 		public float Evaluate(float time)
 		{

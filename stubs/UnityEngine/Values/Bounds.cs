@@ -15,24 +15,6 @@ namespace UnityEngine
 			m_Extents = size * 0.5f;
 		}
 
-		public Vector3 center
-		{
-			get => m_Center;
-			set => m_Center = value;
-		}
-
-		public Vector3 size
-		{
-			get => m_Extents * 2f;
-			set => m_Extents = value * 0.5f;
-		}
-
-		public Vector3 extents
-		{
-			get => m_Extents;
-			set => m_Extents = value;
-		}
-
 		public Vector3 min => m_Center - m_Extents;
 		public Vector3 max => m_Center + m_Extents;
 
@@ -54,9 +36,6 @@ namespace UnityEngine
 				Mathf.Clamp(point.y, lo.y, hi.y),
 				Mathf.Clamp(point.z, lo.z, hi.z));
 		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.center == rhs.center && lhs.extents == rhs.extents;
-		public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
 
 		public override bool Equals(object other) => other is Bounds b && Equals(b);
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Color32 (RGBA byte colour value, convertible to and from Color).
+// Stand-in for Unity's UnityEngine.Color32 (RGBA byte colour value, convertible to Color).
 using System;
 
 namespace UnityEngine
@@ -19,18 +19,11 @@ namespace UnityEngine
 			this.a = a;
 		}
 
-		public static implicit operator Color32(Color c)
-		{
-			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-		}
-
 		public static implicit operator Color(Color32 c)
 		{
 			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 		}
 
 		public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
-
-		private static byte ToByte(float value) => (byte)Math.Round(Mathf.Clamp01(value) * 255f);
 	}
 }

@@ -43,24 +43,6 @@ namespace UnityEngine
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
 
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = d;
-		}
-
-		public Vector3 normal
-		{
-			get => m_Normal;
-			set => m_Normal = value;
-		}
-
-		public float distance
-		{
-			get => m_Distance;
-			set => m_Distance = value;
-		}
-
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float vdot = Vector3.Dot(ray.direction, m_Normal);
@@ -78,20 +60,11 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
 		public Collider collider { get; internal set; }
-		public Transform transform => collider == null ? null : collider.transform;
 	}
 
 	public struct RaycastHit2D
 	{
-		public Vector2 point { get; set; }
-		public Vector2 normal { get; set; }
-		public float distance { get; set; }
 		public Collider2D collider { get; internal set; }
-		public Transform transform => collider == null ? null : collider.transform;
-
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 }

@@ -1,5 +1,4 @@
-// Stand-in for Unity's UnityEngine.Gradient, GradientColorKey and GradientAlphaKey (colour keys and alpha keys,
-// evaluated by linear blending).
+// Stand-in for Unity's UnityEngine.Gradient, GradientColorKey and GradientAlphaKey (holder of colour keys and alpha keys).
 using System;
 
 namespace UnityEngine
@@ -61,59 +60,6 @@ namespace UnityEngine
 		{
 			this.colorKeys = colorKeys;
 			this.alphaKeys = alphaKeys;
-		}
-
-		public Color Evaluate(float time)
-		{
-			Color c = EvaluateColor(time);
-			c.a = EvaluateAlpha(time);
-			return c;
-		}
-
-		private Color EvaluateColor(float time)
-		{
-			if (m_colorKeys.Length == 0)
-			{
-				return Color.white;
-			}
-			if (time <= m_colorKeys[0].time)
-			{
-				return m_colorKeys[0].color;
-			}
-			for (int i = 1; i < m_colorKeys.Length; i++)
-			{
-				GradientColorKey k1 = m_colorKeys[i];
-				if (time <= k1.time)
-				{
-					GradientColorKey k0 = m_colorKeys[i - 1];
-					float span = k1.time - k0.time;
-					return Color.Lerp(k0.color, k1.color, span > 0f ? (time - k0.time) / span : 1f);
-				}
-			}
-			return m_colorKeys[m_colorKeys.Length - 1].color;
-		}
-
-		private float EvaluateAlpha(float time)
-		{
-			if (m_alphaKeys.Length == 0)
-			{
-				return 1f;
-			}
-			if (time <= m_alphaKeys[0].time)
-			{
-				return m_alphaKeys[0].alpha;
-			}
-			for (int i = 1; i < m_alphaKeys.Length; i++)
-			{
-				GradientAlphaKey k1 = m_alphaKeys[i];
-				if (time <= k1.time)
-				{
-					GradientAlphaKey k0 = m_alphaKeys[i - 1];
-					float span = k1.time - k0.time;
-					return Mathf.Lerp(k0.alpha, k1.alpha, span > 0f ? (time - k0.time) / span : 1f);
-				}
-			}
-			return m_alphaKeys[m_alphaKeys.Length - 1].alpha;
 		}
 
 		private static T[] Sorted<T>(T[] keys, Func<T, float> time)

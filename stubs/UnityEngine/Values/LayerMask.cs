@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.LayerMask (layer bit mask and the layer name table).
+// Stand-in for Unity's UnityEngine.LayerMask (the layer name table).
 
 namespace UnityEngine
 {
@@ -8,18 +8,6 @@ namespace UnityEngine
 		private const int FirstUserLayer = 8;
 
 		private static readonly string[] s_names = CreateBuiltinNames();
-
-		private int m_Mask;
-
-		public int value
-		{
-			get => m_Mask;
-			set => m_Mask = value;
-		}
-
-		public static implicit operator int(LayerMask mask) => mask.m_Mask;
-
-		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
 		public static string LayerToName(int layer)
 		{
@@ -67,11 +55,6 @@ namespace UnityEngine
 				}
 			}
 			return mask;
-		}
-
-		internal static void s_SetLayerName(int layer, string layerName)
-		{
-			s_names[layer] = layerName;
 		}
 
 		private static string[] CreateBuiltinNames()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Matrix4x4 (4x4 matrix value; the game only uses identity).
+// Stand-in for Unity's UnityEngine.Matrix4x4 (the game only uses identity: the diagonal fields it sets).
 using System;
 
 namespace UnityEngine
@@ -7,24 +7,10 @@ namespace UnityEngine
 	public struct Matrix4x4
 	{
 		public float m00;
-		public float m10;
-		public float m20;
-		public float m30;
-		public float m01;
 		public float m11;
-		public float m21;
-		public float m31;
-		public float m02;
-		public float m12;
 		public float m22;
-		public float m32;
-		public float m03;
-		public float m13;
-		public float m23;
 		public float m33;
 
 		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
-
-		public static Matrix4x4 zero => new Matrix4x4();
 	}
 }
