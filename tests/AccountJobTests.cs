@@ -197,14 +197,14 @@ public class AccountJobTests : GameFixture
 	public void DebugResetWipesThePrefsAndTheUUIDThenRestartsAtLogo()
 	{
 		KnownPlayer(600);
-		PlayerPrefs.SetInt("BGMVolume", 3);
+		PlayerPrefs.SetString("GACHA_ID", "3");
 		DebugView view = DebugViewAtTitle();
 
 		view.resetButton.OnPointerClick(null);
 
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, 600));
 		Assert.Null(UserInfo.GetUUID());
-		Assert.False(PlayerPrefs.HasKey("BGMVolume"));
+		Assert.False(PlayerPrefs.HasKey("GACHA_ID"));
 	}
 
 	[Fact]
