@@ -184,7 +184,7 @@ namespace GameServer
                 { "CancelAllPurchase", b => { purchases.Clear(); return Purchase(true, string.Empty); } },
                 { "CommitPurchase", CommitPurchase },
                 { "CheckReceipt", b => Purchase(purchases.ContainsKey(Str(b, "PurchaseToken")), Str(b, "PurchaseToken")) },
-                { "GetSupportInfo", b => new { SupportInfo = new { SupportID = player.PrintableID, MailAddress = string.Empty } } },
+                { "GetSupportInfo", b => new { SupportInfo = new { SupportID = player.PrintableID, MailAddress = "support@game-server.example" } } },
                 { "RequestFriend", b => Empty },
                 { "AgreeFriend", b => Empty },
                 { "ShowSupport", b => Empty },

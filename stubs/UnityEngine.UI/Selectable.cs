@@ -18,6 +18,13 @@ namespace UnityEngine.UI
 			set { targetGraphic = value; }
 		}
 
+		// With no target graphic set, a control is drawn by the Graphic on its own object; a placeholder control (its
+		// prefab did not ship) by an Image.
+		protected override void Awake()
+		{
+			if (targetGraphic == null) targetGraphic = gameObject.m_placeholder ? GetComponent<Image>() : GetComponent<Graphic>();
+		}
+
 		public virtual bool IsInteractable()
 		{
 			return interactable;

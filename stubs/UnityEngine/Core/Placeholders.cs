@@ -213,7 +213,8 @@ namespace UnityEngine
 
 		/// <summary>
 		/// The component a placeholder object answers GetComponent with: added and filled as a prefab would hold it. A prefab
-		/// named after a component class that is the asked type or derives from it holds that class.
+		/// named after a component class that is the asked type or derives from it holds that class (a UI prefix on the
+		/// prefab's name, as in UISellItemIcon for SellItemIcon, may stand before the class name).
 		/// </summary>
 		internal static Component AddTo(GameObject go, Type type)
 		{
@@ -236,7 +237,8 @@ namespace UnityEngine
 				if (!s_typesByName.TryGetValue(name, out Type[] types))
 					s_typesByName[name] = types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
 						.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-						.Where(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract).ToArray();
+						.Where(t => (t.Name == name || "UI" + t.Name == name) && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+						.OrderBy(t => t.Name == name ? 0 : 1).ToArray();
 				return types.FirstOrDefault(baseType.IsAssignableFrom);
 			}
 		}
