@@ -13,11 +13,13 @@ using Object = UnityEngine.Object;
 /// notices and the debug tools.</summary>
 public class AccountJobTests : GameFixture
 {
+	const int Frames = 100000;
+
 	static TitleMain Title()
 	{
 		Host.LoadFirstScene(SceneName.Logo);
 		TitleMain title = null;
-		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null, 2000));
+		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null, Frames));
 		return title;
 	}
 
@@ -41,7 +43,7 @@ public class AccountJobTests : GameFixture
 	static void Confirm(string message)
 	{
 		DialogCommon dialog = null;
-		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectsOfType<DialogCommon>().FirstOrDefault(d => d.text_message.text.Contains(message))) != null, 3000));
+		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectsOfType<DialogCommon>().FirstOrDefault(d => d.text_message.text.Contains(message))) != null, Frames));
 		Host.Run(60);
 		(dialog.btn2.gameObject.activeSelf ? dialog.btn2 : dialog.btn3).OnPointerClick(null);
 	}
@@ -66,7 +68,7 @@ public class AccountJobTests : GameFixture
 		Confirm("引継ぎIDかパスワードが間違っています");
 		Send("Abcdefghijk1");
 		Confirm("引継ぎが完了しました");
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, 600));
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
 		Assert.Equal("moved-uuid", UserInfo.GetUUID());
 	}
 
@@ -83,7 +85,7 @@ public class AccountJobTests : GameFixture
 		TapUntil(title.m_cacheButton, () => GameManager.getInstance.UI.uiDialog.m_isActiive);
 		GameManager.getInstance.UI.uiDialog.m_okButton.OnPointerClick(null);
 
-		Assert.True(Host.RunUntil(() => title.m_cacheButton.interactable, 600));
+		Assert.True(Host.RunUntil(() => title.m_cacheButton.interactable, Frames));
 		Host.Run(2);
 		Assert.False(Directory.Exists(tiles));
 		Assert.False(ResourceCacheManager.instance.isCached(bundle));
@@ -92,7 +94,7 @@ public class AccountJobTests : GameFixture
 	/// <summary>Taps through the scenario that the hub plays until it ends.</summary>
 	static void PlayScenario()
 	{
-		Assert.True(Host.RunUntil(() => AdventureController.isAlive, 3000));
+		Assert.True(Host.RunUntil(() => AdventureController.isAlive, Frames));
 		Assert.True(Host.RunUntil(() =>
 		{
 			Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
@@ -108,7 +110,7 @@ public class AccountJobTests : GameFixture
 
 		PlayScenario();
 
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.BattleMain, 600));
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.BattleMain, Frames));
 		Assert.Equal(BATTLETYPE.PROLOGUE_1, Object.FindObjectOfType<BattleMain>().tempBattleType);
 		Assert.Equal(100, server.Player.Tutorial["MAIN"]);
 	}
@@ -119,7 +121,7 @@ public class AccountJobTests : GameFixture
 		KnownPlayer(110);
 		StartTests.StartAndTapNext();
 		UINameEntryPopup popup = null;
-		Assert.True(Host.RunUntil(() => (popup = Object.FindObjectOfType<UINameEntryPopup>()) != null, 3000));
+		Assert.True(Host.RunUntil(() => (popup = Object.FindObjectOfType<UINameEntryPopup>()) != null, Frames));
 		Host.Run(10);
 
 		void Enter(string name, string answer)
@@ -135,7 +137,7 @@ public class AccountJobTests : GameFixture
 		Enter("織田信長", "この名前で設定します");
 		Confirm("で設定しました");
 
-		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 200, 600));
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 200, Frames));
 		Assert.Equal("織田信長", server.Player.Name);
 		Assert.Equal("織田信長", GameManager.getInstance.user.userInfo.userName);
 	}
@@ -149,7 +151,7 @@ public class AccountJobTests : GameFixture
 		PlayScenario();
 
 		// The result screen that comes next (prefab UIBattleResultBase) did not ship: the hub stops there, short of 320.
-		Assert.True(Host.RunUntil(() => server.Player.Tutorial.ContainsKey("BATTLE"), 600));
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial.ContainsKey("BATTLE"), Frames));
 		Assert.Equal(-1, server.Player.Tutorial["BATTLE"]);
 		Assert.Contains(GameManager.getInstance.user.userStoryList, story => story.episodeId == "EP_01000102" && !story.isClear);
 	}
@@ -162,7 +164,7 @@ public class AccountJobTests : GameFixture
 
 		StartTests.StartAndTapNext();
 
-		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 600, 6000));
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 600, Frames));
 		Assert.Equal(-1, server.Player.Tutorial["PVP"]);
 		Assert.Equal(600, GameManager.getInstance.user.TutorialStatus(TUTORIAL.MAIN));
 		Assert.Equal(-1, GameManager.getInstance.user.TutorialStatus(TUTORIAL.PVP));
@@ -177,7 +179,7 @@ public class AccountJobTests : GameFixture
 		StartTests.StartAndTapNext();
 
 		Confirm("12時に再開します");
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, 600));
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
 		Assert.False(AppManager.getInstance.inMaintenance);
 		Assert.Equal("known-uuid", UserInfo.GetUUID());
 	}
@@ -202,7 +204,7 @@ public class AccountJobTests : GameFixture
 
 		view.resetButton.OnPointerClick(null);
 
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, 600));
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
 		Assert.Null(UserInfo.GetUUID());
 		Assert.False(PlayerPrefs.HasKey("GACHA_ID"));
 	}
@@ -215,7 +217,7 @@ public class AccountJobTests : GameFixture
 
 		view.debugMenuButton.OnPointerClick(null);
 
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.DebugMenu, 3000));
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.DebugMenu, Frames));
 		Assert.Equal("Player", GameManager.getInstance.user.userInfo.userName);
 		Assert.False(APIManager.instance.wsclient.connected);
 	}

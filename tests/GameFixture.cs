@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using Lambda;
 using UnityEngine;
 
 /// <summary>
@@ -13,7 +15,6 @@ public abstract class GameFixture : IDisposable
 	protected GameFixture()
 	{
 		Engine.Reset();
-		Host.frameRate = 200;
 		string dir = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(dir, "masterfiles"))) dir = Path.GetDirectoryName(dir);
 		server = new GameServer.Server(Path.Combine(dir, "masterfiles"));
@@ -22,8 +23,10 @@ public abstract class GameFixture : IDisposable
 		Scenes.Register();
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
+		APIManager.instance.clear();
+		APIManager.instance.disconnect();
 		server.Dispose();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", null);
 	}
@@ -35,5 +38,19 @@ public abstract class GameFixture : IDisposable
 		server.Player.UID = 100000001;
 		server.Player.Tutorial["MAIN"] = mainStep;
 		PlayerPrefs.SetString("UUID", "known-uuid");
+	}
+
+	/// <summary>Runs a request's coroutine on the API manager until it ends.</summary>
+	protected static bool Run(IEnumerator routine, int maxFrames = 100000)
+	{
+		bool done = false;
+		APIManager.instance.StartCoroutine(Then(routine, () => done = true));
+		return Host.RunUntil(() => done, maxFrames);
+	}
+
+	static IEnumerator Then(IEnumerator routine, Action after)
+	{
+		yield return routine;
+		after();
 	}
 }
