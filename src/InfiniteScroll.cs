@@ -44,6 +44,7 @@ public class InfiniteScroll : UIBehaviour
 	int m_rowCount = 1;
 	int m_currentIndex;
 	float m_diffPosition;
+	bool m_updating;
 
 	RectTransform rectTransform
 	{
@@ -102,10 +103,16 @@ public class InfiniteScroll : UIBehaviour
 
 	/// <summary>
 	/// Redraws every column from its current data rows and every icon's state, e.g. after the
-	/// selection changed.
+	/// selection changed. A call from an icon's own redraw (the soul list's icons ask for one)
+	/// does not redraw again.
 	/// </summary>
 	public void UpdateColumn()
 	{
+		if (m_updating)
+		{
+			return;
+		}
+		m_updating = true;
 		int index = m_currentIndex;
 		foreach (RectTransform column in m_columns)
 		{
@@ -114,6 +121,7 @@ public class InfiniteScroll : UIBehaviour
 			iconColumn.updateIcon();
 			index++;
 		}
+		m_updating = false;
 	}
 
 	/// <summary>

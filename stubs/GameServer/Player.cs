@@ -99,6 +99,7 @@ namespace GameServer
         // Item categories and value types as the game numbers them.
         internal const int CategoryMoney = 2000;
         internal const int CategoryStaminaHeal = 2030;
+        internal const int CategorySpeciality = 3000;
         internal const int CategorySpiritIron = 6000;
         internal const int CategorySpiritYarn = 6100;
         internal const int CategorySpiritGem = 6200;
@@ -186,7 +187,7 @@ namespace GameServer
             player.Decks.Add(deck);
             if (player.Heroes.Count > 0)
             {
-                player.FaviorHeroID = player.Heroes[0].HeroID;
+                player.FaviorHeroID = player.Heroes[0].UserHeroID;
             }
 
             var items = masters.Rows("m_item");
@@ -194,7 +195,7 @@ namespace GameServer
             {
                 player.AddItem(CategoryStaminaHeal, row.Str("item_id"), 3);
             }
-            foreach (int category in new[] { CategorySpiritIron, CategorySpiritYarn, CategorySpiritGem, CategoryAmulet })
+            foreach (int category in new[] { CategorySpeciality, CategorySpiritIron, CategorySpiritYarn, CategorySpiritGem, CategoryAmulet })
             {
                 MasterRow row = items.FirstOrDefault(r => r.Int("item_category") == category);
                 if (row != null)

@@ -10,7 +10,14 @@ namespace UnityEngine.UI
 	{
 		public bool interactable { get; set; } = true;
 
-		public Graphic targetGraphic { get; set; }
+		Graphic m_targetGraphic;
+
+		// A control made in the editor targets the Image on its own object; a control from a prefab has it.
+		public Graphic targetGraphic
+		{
+			get { return m_targetGraphic != null ? m_targetGraphic : m_targetGraphic = GetComponent<Image>(); }
+			set { m_targetGraphic = value; }
+		}
 
 		public Image image
 		{
