@@ -1,17 +1,16 @@
 using System;
 using System.Collections;
 using System.IO;
-using GameServer;
 using Lambda;
-using Lambda.Net;
-using Lambda.UGUILibrary;
 using UnityEngine;
-using Xunit;
 
-/// <summary>A known player whose prologue is done, logged in against the game server stand-in as the title does.</summary>
+/// <summary>
+/// Base of the job tests: a fresh engine, the game server stand-in on 127.0.0.1 that the game asks for its hosts,
+/// and the start program's scene table.
+/// </summary>
 public abstract class GameFixture : IDisposable
 {
-	protected readonly Server server;
+	protected readonly GameServer.Server server;
 
 	protected GameFixture()
 	{
@@ -19,22 +18,10 @@ public abstract class GameFixture : IDisposable
 		Host.frameRate = 200;
 		string dir = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(dir, "masterfiles"))) dir = Path.GetDirectoryName(dir);
-		server = new Server(Path.Combine(dir, "masterfiles"));
+		server = new GameServer.Server(Path.Combine(dir, "masterfiles"));
 		server.Start();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
-		server.Player.UUID = "known-uuid";
-		server.Player.Tutorial["MAIN"] = (int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished;
-		PlayerPrefs.SetString("UUID", "known-uuid");
-		NetEnv.instance.registsHosts(new GetURLMessage());
-		// The managers the Logo and Front scenes start.
-		GameController.Initialize();
-		LoadManager.Initialize();
-		UIResourceStorage.Initialize();
-		new GameObject("DialogManager", typeof(DialogManager));
-		GameManager.getInstance.initGame();
-		Assert.True(Run(InitialAPIs.call(true)));
-		// As the my page does on its start: the shared icons the hero screens show.
-		Assert.True(Run(UIResourceStorage.getInstance().firstLoad()));
+		Scenes.Register();
 	}
 
 	public void Dispose()
@@ -43,6 +30,15 @@ public abstract class GameFixture : IDisposable
 		APIManager.instance.disconnect();
 		server.Dispose();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", null);
+	}
+
+	/// <summary>A player known to the server, at this step of the main tutorial, whose UUID the device keeps.</summary>
+	protected void KnownPlayer(int mainStep)
+	{
+		server.Player.UUID = "known-uuid";
+		server.Player.UID = 100000001;
+		server.Player.Tutorial["MAIN"] = mainStep;
+		PlayerPrefs.SetString("UUID", "known-uuid");
 	}
 
 	/// <summary>Runs a coroutine on the API manager to its end, at most 2000 frames.</summary>

@@ -13,6 +13,20 @@ public class HeroJobTests : GameFixture
 {
 	static UserGameInfo User => GameManager.getInstance.user;
 
+	/// <summary>A player whose prologue is done, logged in as the title does, on the my page's shared icons.</summary>
+	public HeroJobTests()
+	{
+		KnownPlayer((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
+		// The managers the Logo and Front scenes start.
+		GameController.Initialize();
+		LoadManager.Initialize();
+		UIResourceStorage.Initialize();
+		new GameObject("DialogManager", typeof(DialogManager));
+		GameManager.getInstance.initGame();
+		Assert.True(Run(InitialAPIs.call(true)));
+		Assert.True(Run(UIResourceStorage.getInstance().firstLoad()));
+	}
+
 	static T Button<T>(Component popup, string name) where T : Component
 	{
 		return popup.GetComponentsInChildren<T>(true).Single(b => b.name == name);
