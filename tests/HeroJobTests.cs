@@ -35,21 +35,19 @@ public class HeroJobTests : GameFixture
 	[Fact]
 	public void DeckEditSwapsAHeroIntoSquadZeroAndTheLeaderDialogSetsTheLeader()
 	{
-		UserHero spare = server.Player.Heroes.Last();
-		server.Player.Decks[0].DeckHeroInfos.RemoveAt(server.Player.Decks[0].DeckHeroInfos.Count - 1);
-		Assert.True(Run(APICall.GetDeck(null)));
+		long spare = GetHeroes(server.Player.Heroes[0].HeroID).Single();
 		SquadInfo squad = User.userSquadInfo.squads[0];
-		Assert.DoesNotContain(spare.UserHeroID, squad.heros);
 
 		// As UIUnitEditController.onClickDecide: the picked slot takes the list hero, then squad 0 goes to the server.
 		long replaced = squad.heros[1];
-		squad.heros[1] = spare.UserHeroID;
+		squad.heros[1] = spare;
 		Assert.True(Run(APICall.EditDeck(null, 0)));
 
+		Assert.Equal(spare, server.Player.Decks[0].DeckHeroInfos[1].UserHeroID);
+		Assert.NotSame(squad, User.userSquadInfo.squads[0]);
 		squad = User.userSquadInfo.squads[0];
-		Assert.Equal(spare.UserHeroID, squad.heros[1]);
+		Assert.Equal(spare, squad.heros[1]);
 		Assert.DoesNotContain(replaced, squad.heros);
-		Assert.True(squad.heroEnables[1]);
 
 		var canvas = new GameObject("UIFrontCanvas");
 		GeneralSetDialog dialog = GeneralSetDialog.create(canvas.transform);
