@@ -41,7 +41,7 @@ public abstract class GameFixture : IDisposable
 	}
 
 	/// <summary>Runs a request's coroutine on the API manager until it ends.</summary>
-	protected static bool Run(IEnumerator routine, int maxFrames = 100000)
+	internal static bool Run(IEnumerator routine, int maxFrames = 100000)
 	{
 		bool done = false;
 		APIManager.instance.StartCoroutine(Then(routine, () => done = true));

@@ -9,19 +9,19 @@ namespace UnityEngine.UI
 	{
 		public bool interactable { get; set; } = true;
 
-		public Graphic targetGraphic { get; set; }
+		Graphic m_targetGraphic;
+
+		// A control made in the editor targets the Image on its own object; a control from a prefab has it.
+		public Graphic targetGraphic
+		{
+			get { return m_targetGraphic != null ? m_targetGraphic : m_targetGraphic = GetComponent<Image>(); }
+			set { m_targetGraphic = value; }
+		}
 
 		public Image image
 		{
 			get { return targetGraphic as Image; }
 			set { targetGraphic = value; }
-		}
-
-		// With no target graphic set, a control is drawn by the Graphic on its own object; a placeholder control (its
-		// prefab did not ship) by an Image.
-		protected override void Awake()
-		{
-			if (targetGraphic == null) targetGraphic = gameObject.m_placeholder ? GetComponent<Image>() : GetComponent<Graphic>();
 		}
 
 		public virtual bool IsInteractable()
