@@ -576,7 +576,7 @@ namespace Lambda
             // This check has an empty body and changes nothing; the result keeps a null sprite and
             // material when neither key is cached.
             if (key != dicDefaultKeys[resourceCategory] + dicResourceCategoryKeys[resourceCategory]
-                && key != dicLoadingKeys[resourceCategory] + dicResourceCategoryKeys[resourceCategory])
+                && key != dicLoadingKeys.GetValueOrDefault(resourceCategory) + dicResourceCategoryKeys[resourceCategory])
             { }
 
             return result;
@@ -606,7 +606,7 @@ namespace Lambda
             }
 
             if (key != dicDefaultKeys[resourceCategory] + dicResourceCategoryKeys[resourceCategory]
-                && key != dicLoadingKeys[resourceCategory] + dicResourceCategoryKeys[resourceCategory])
+                && key != dicLoadingKeys.GetValueOrDefault(resourceCategory) + dicResourceCategoryKeys[resourceCategory])
             { }
 
             return convertSpriteMaterial2Image(null, null);

@@ -8,7 +8,8 @@ using Xunit;
 
 /// <summary>
 /// Starts each test as a new process would start the game: an empty engine (no objects, time at zero, a fresh data
-/// folder, frames back to back) and none of the game's singletons (static fields holding an instance of their class).
+/// folder, frames back to back) and none of the game's singletons (static fields holding an instance of their class) or
+/// the services handed to them (static fields of an interface type, such as the store's controller).
 /// </summary>
 static class Engine
 {
@@ -16,7 +17,7 @@ static class Engine
 	{
 		foreach (Type type in typeof(Lambda.GameManager).Assembly.GetTypes())
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral && !type.ContainsGenericParameters) field.SetValue(null, null);
+				if ((field.FieldType == type || field.FieldType.IsInterface) && !field.IsInitOnly && !field.IsLiteral && !type.ContainsGenericParameters) field.SetValue(null, null);
 		Host.Reset();
 		Host.frameRate = 0;
 		Host.log = null;

@@ -9,6 +9,7 @@ using Lambda.Net;
 using Lambda.UGUILibrary;
 using UnityEngine;
 using Xunit;
+using static GameFixture;
 
 /// <summary>The game's requests and its start-up sequence against the game server stand-in on 127.0.0.1.</summary>
 public class NetworkTests : IDisposable
@@ -133,19 +134,6 @@ public class NetworkTests : IDisposable
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogLoading>());
 		APIManager.instance.CloseLoading();
 		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DialogLoading>().Length == 0, 400));
-	}
-
-	static bool Run(IEnumerator routine)
-	{
-		bool done = false;
-		APIManager.instance.StartCoroutine(Then(routine, () => done = true));
-		return Host.RunUntil(() => done, 2000);
-	}
-
-	static IEnumerator Then(IEnumerator routine, Action after)
-	{
-		yield return routine;
-		after();
 	}
 
 	static string MasterDir()

@@ -172,13 +172,13 @@ namespace GameServer
                 { "GetHeroSummary", b => new { HeroSummary = player.Summaries } },
                 { "GetShopItem", b => new { ShopItem = shopItems, ShopProduct = shopProducts } },
                 { "SendItemBuy", SendItemBuy },
-                { "GetGiftData", b => new { UserGift = new object[0] } },
-                { "OpenGift", b => new { Result = new { Opened = new long[0], Unopened = new long[0], Expired = new long[0], UserHeroIds = new long[0] }, Before = Common(), After = Common() } },
+                { "GetGiftData", b => new { UserGift = player.Gifts } },
+                { "OpenGift", OpenGift },
                 { "GetNewsList", b => new { NewsList = News().Select(NewsEntry).ToList() } },
                 { "GetNewsDetail", GetNewsDetail },
                 { "ReadNews", ReadNews },
                 { "GetLoginbonus", GetLoginbonus },
-                { "GetCurrentPurchaseTransaction", b => new { Result = new { IsExist = false, PurchaseToken = string.Empty, Status = 0 } } },
+                { "GetCurrentPurchaseTransaction", b => new { Result = new { IsExist = purchases.Count > 0, PurchaseToken = purchases.Keys.LastOrDefault() ?? string.Empty, Status = 0 } } },
                 { "StartPurchase", StartPurchase },
                 { "CancelPurchase", b => Purchase(true, CancelPurchase(Str(b, "PurchaseToken"))) },
                 { "CancelAllPurchase", b => { purchases.Clear(); return Purchase(true, string.Empty); } },
@@ -346,7 +346,7 @@ namespace GameServer
                 ChargedKoban = player.ChargedKoban,
                 FreeKoban = player.FreeKoban,
                 UnreadNewsCount = news.Count(id => !player.ReadNews.Contains(id)),
-                UnopenGiftCount = 0,
+                UnopenGiftCount = player.Gifts.Count(g => !g.IsOpen),
                 CompleteResearch = player.Facilities.Any(f => f.CompletionTime.Length > 0 && ParseTime(f.CompletionTime) <= now),
                 BlacksmithLevel = player.BlacksmithLevel,
                 BlacksmithEXP = player.BlacksmithEXP,
@@ -896,6 +896,31 @@ namespace GameServer
                 }
             }
             return Empty;
+        }
+
+        // ---- gifts ----
+
+        // A gift past its OpenLimit is expired and dropped; the others are opened and their items given.
+        private object OpenGift(JObject b)
+        {
+            object before = Common();
+            var ids = Longs(b, "GiftIDs");
+            var opened = new List<long>();
+            var expired = new List<long>();
+            foreach (UserGift gift in player.Gifts.Where(g => !g.IsOpen && ids.Contains(g.GiftID)))
+            {
+                if (gift.OpenLimit.Length > 0 && ParseTime(gift.OpenLimit) < DateTime.Now)
+                {
+                    expired.Add(gift.GiftID);
+                    continue;
+                }
+                gift.IsOpen = true;
+                gift.OpenDate = Time(DateTime.Now);
+                player.AddItem(gift.ItemCategory, gift.ItemID, gift.Num);
+                opened.Add(gift.GiftID);
+            }
+            player.Gifts.RemoveAll(g => expired.Contains(g.GiftID));
+            return new { Result = new { Opened = opened, Unopened = new long[0], Expired = expired, UserHeroIds = new long[0] }, Before = before, After = Common() };
         }
 
         // ---- news ----

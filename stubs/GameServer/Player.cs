@@ -85,6 +85,19 @@ namespace GameServer
         public bool IsCleared;
     }
 
+    public sealed class UserGift
+    {
+        public long GiftID;
+        public int ItemCategory;
+        public string ItemID = string.Empty;
+        public int Num;
+        public string Desc = string.Empty;
+        public bool IsOpen;
+        public string RcvDate = string.Empty;
+        public string OpenLimit = string.Empty;
+        public string OpenDate = string.Empty;
+    }
+
     public sealed class UserArena
     {
         public int ArenaCategory;
@@ -148,6 +161,7 @@ namespace GameServer
         public List<StoryProgress> Story = new List<StoryProgress>();
         public List<Facility> Facilities = new List<Facility>();
         public List<UserArena> Arenas = new List<UserArena>();
+        public List<UserGift> Gifts = new List<UserGift>();
         public HashSet<string> ReadNews = new HashSet<string>();
         public DateTime? LastLoginbonus;
 
