@@ -2,14 +2,11 @@ using System;
 using System.Collections;
 using System.IO;
 using Lambda;
-using Lambda.Net;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using Xunit;
 
 /// <summary>
-/// Base of the job tests: a fresh engine, the game server stand-in on 127.0.0.1 and a player it knows whose prologue is
-/// done. A test starts the game through to MyPage as the player would, and sends requests of its own through Run.
+/// Base of the job tests: a fresh engine, the game server stand-in on 127.0.0.1 that the game asks for its hosts,
+/// and the start program's scene table.
 /// </summary>
 public abstract class GameFixture : IDisposable
 {
@@ -18,46 +15,37 @@ public abstract class GameFixture : IDisposable
 	protected GameFixture()
 	{
 		Engine.Reset();
-		Host.frameRate = 200;
 		string dir = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(dir, "masterfiles"))) dir = Path.GetDirectoryName(dir);
 		server = new GameServer.Server(Path.Combine(dir, "masterfiles"));
 		server.Start();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
-		server.Player.UUID = "job-test-uuid";
-		server.Player.UID = 100000001;
-		server.Player.Tutorial["MAIN"] = (int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished;
-		PlayerPrefs.SetString("UUID", server.Player.UUID);
+		Scenes.Register();
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
+		APIManager.instance.clear();
+		APIManager.instance.disconnect();
 		server.Dispose();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", null);
 	}
 
-	/// <summary>Starts from Logo as the start program does, taps the title and waits until MyPage is shown.</summary>
-	protected static void StartAtMyPage()
+	/// <summary>A player known to the server, at this step of the main tutorial, whose UUID the device keeps.</summary>
+	protected void KnownPlayer(int mainStep)
 	{
-		Scenes.Register();
-		Host.LoadFirstScene(SceneName.Logo);
-		TitleMain title = null;
-		Assert.True(Host.RunUntil(() => (title = UnityEngine.Object.FindObjectOfType<TitleMain>()) != null, 2000));
-		Assert.True(Host.RunUntil(() =>
-		{
-			title.m_nextButton.OnPointerClick(null);
-			return !title.m_nextButton.interactable;
-		}, 2000));
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage
-			&& GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, 6000));
+		server.Player.UUID = "known-uuid";
+		server.Player.UID = 100000001;
+		server.Player.Tutorial["MAIN"] = mainStep;
+		PlayerPrefs.SetString("UUID", "known-uuid");
 	}
 
-	/// <summary>Runs a request (or any routine) on the game's API manager until it ends.</summary>
-	public static bool Run(IEnumerator routine)
+	/// <summary>Runs a request's coroutine on the API manager until it ends.</summary>
+	protected static bool Run(IEnumerator routine, int maxFrames = 100000)
 	{
 		bool done = false;
 		APIManager.instance.StartCoroutine(Then(routine, () => done = true));
-		return Host.RunUntil(() => done, 2000);
+		return Host.RunUntil(() => done, maxFrames);
 	}
 
 	static IEnumerator Then(IEnumerator routine, Action after)
