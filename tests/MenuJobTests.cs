@@ -26,7 +26,7 @@ public class MenuJobTests : GameFixture
 	}
 
 	/// <summary>Opens a home screen as its button does and puts the screen's controller on the base it opens.</summary>
-	static T Open<T>(UIControlBase.TYPE type, string screenBase) where T : Component
+	internal static T Open<T>(UIControlBase.TYPE type, string screenBase) where T : Component
 	{
 		GameManager.getInstance.UI.myPageMapMain.changeUI(type);
 		UIController screen = null;
