@@ -43,9 +43,9 @@ public static class Scenes
 		Host.RegisterScene(SceneName.MyPage, Layers.Concat(new[]
 		{
 			ControlledCamera, Object("Base", typeof(MyPageMapMain)), Object("Landscape", typeof(GenerateMapInfinite)),
-			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(CanvasGroup)),
+			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(UIGachaTopController), typeof(CanvasGroup)),
 			Object("UIMyPageFooter", typeof(UIMyPageFooter), typeof(CanvasGroup)), Object("UICommonHeader", typeof(UICommonHeader), typeof(CanvasGroup)),
-			Object("UIBackButton", typeof(UIBackButton)),
+			Object("UIBackButton", typeof(UIBackButton), typeof(CanvasGroup)),
 		}).ToArray());
 		Host.RegisterScene(SceneName.BattleMain, Battle);
 		Host.RegisterScene(SceneName.NetWorkBattle, Battle.Append(Object("BattleNetworkSystem", typeof(BattleNetworkSystem))).ToArray());

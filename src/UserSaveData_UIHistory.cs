@@ -6,7 +6,7 @@ namespace Lambda
 
         public string[] uilist;
 
-        public UserSaveData_UIHistory_Battle_PVP pvpBattle;
+        public UserSaveData_UIHistory_Battle_PVP pvpBattle = new UserSaveData_UIHistory_Battle_PVP();
 
         public UserSaveData_UIHistory() : base()
         {

@@ -63,6 +63,7 @@ namespace Lambda.Net
                 {APIConst.API.PvPBattleStart.ToString(), PvPBattleStartMessageProc},
                 {APIConst.API.PvPBattleEnd.ToString(), PvPBattleEndMessageProc},
                 {APIConst.API.BattleStart.ToString(), BattleStartMessageProc},
+                {APIConst.API.BattleEnd.ToString(), BattleEndMessageProc},
                 {APIConst.API.GetBattleResult.ToString(), GetBattleResultMessageProc},
                 {APIConst.API.SendBattleResult.ToString(), SendBattleResultMessageProc},
                 {APIConst.API.GetUserItemList.ToString(), GetUserItemListMessageProc},

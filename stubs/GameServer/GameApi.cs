@@ -140,7 +140,7 @@ namespace GameServer
                 { "UpdateCurrentPosition", b => new { SearchResult = new object[0], GachaPos = new object[0] } },
                 { "GetGachaRate", b => new { GachaRate = new object[0] } },
                 { "GetLastGachaResult", b => new { GachaResult = new object[0] } },
-                { "GetGachaList", b => new { GachaData = new object[0] } },
+                { "GetGachaList", b => new { GachaData = player.Gachas } },
                 { "EpisodeClear", EpisodeClear },
                 { "SetMissionStatus", SetMissionStatus },
                 { "SetStoryProgress", SetMissionStatus },

@@ -94,6 +94,23 @@ namespace GameServer
         public int MaxArenaRate;
     }
 
+    /// <summary>A gacha the server offers (none unless a test puts one in Player.Gachas).</summary>
+    public sealed class Gacha
+    {
+        public string GachaID = string.Empty;
+        public string GachaDetailID = string.Empty;
+        public string Name = string.Empty;
+        public string CurrencyItemID = string.Empty;
+        public int Price;
+        public int Step;
+        public int Priority;
+        public bool ShareFlg;
+        public int DrawTimes = 1;
+        public string WarningLabel = string.Empty;
+        public string StartTime = string.Empty;
+        public string EndTime = string.Empty;
+    }
+
     public sealed class Player
     {
         // Item categories and value types as the game numbers them.
@@ -148,6 +165,7 @@ namespace GameServer
         public List<StoryProgress> Story = new List<StoryProgress>();
         public List<Facility> Facilities = new List<Facility>();
         public List<UserArena> Arenas = new List<UserArena>();
+        public List<Gacha> Gachas = new List<Gacha>();
         public HashSet<string> ReadNews = new HashSet<string>();
         public DateTime? LastLoginbonus;
 
