@@ -20,12 +20,16 @@ public class StoryBattleJobTests : GameFixture
 {
 	const int Frames = 200000;
 
+	public StoryBattleJobTests()
+	{
+		KnownPlayer((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
+	}
+
 	static UserGameInfo User { get { return GameManager.getInstance.user; } }
 
 	static void StartToMyPage()
 	{
 		Host.log = null;
-		Scenes.Register();
 		Host.LoadFirstScene(SceneName.Logo);
 		TitleMain title = null;
 		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null, Frames));
