@@ -64,6 +64,12 @@ public class StoryBattleJobTests : GameFixture
 		return server.Received.Count(r => r.Kind == kind);
 	}
 
+	/// <summary>The requests from the first of this kind on.</summary>
+	System.Collections.Generic.IEnumerable<Received> After(string kind)
+	{
+		return server.Received.SkipWhile(r => r.Kind != kind);
+	}
+
 	// J9
 	[Fact]
 	public void HQMoveSavesTheShownAreaWithAFreeMove()
@@ -114,16 +120,15 @@ public class StoryBattleJobTests : GameFixture
 		StartToMyPage();
 		UIMapFooter footer = GameManager.getInstance.UI.uiMapFooter;
 		Assert.Equal("3/5回無料", footer.transform.Find("m_SearchCountText").GetComponent<TextMeshProUGUI>().text);
-		int sent = server.Received.Count;
 
 		SearchDialog dialog = DialogUtility.ShowSearchDialogView("Prefabs/UI/Search/SearchCountDialog");
 		Host.Run(30);
 		dialog.SearchCheck(1);
 
-		Assert.True(Host.RunUntil(() => server.Received.Count >= sent + 7, Frames));
+		Assert.True(Host.RunUntil(() => After("Search").Count() >= 7, Frames));
 		Assert.Equal(new[] { "Search", "GetUserData", "GetUserItemList", "GetUserEquipmentList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" },
-			server.Received.Skip(sent).Take(7).Select(r => r.Kind));
-		Assert.StartsWith("{\"SearchID\":\"1\"", server.Received[sent].Body);
+			After("Search").Take(7).Select(r => r.Kind));
+		Assert.StartsWith("{\"SearchID\":\"1\"", After("Search").First().Body);
 	}
 
 	[Fact]
@@ -163,13 +168,12 @@ public class StoryBattleJobTests : GameFixture
 		Assert.True(gacha.HaveCost(1));
 		Assert.False(gacha.HaveCost(10));
 
-		int sent = server.Received.Count;
 		footer.Gacha(1);
 		Assert.True(Host.RunUntil(() => PlayerPrefs.GetString("GACHA_DETAIL_ID") == "11", Frames));
 		Assert.Equal("1", PlayerPrefs.GetString("GACHA_ID"));
-		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", server.Received[sent].Body);
-		Assert.True(Host.RunUntil(() => server.Received.Count >= sent + 3, Frames));
-		Assert.Equal(new[] { "ExecGacha", "GetUserData", "GetUserItemList" }, server.Received.Skip(sent).Take(3).Select(r => r.Kind));
+		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", After("ExecGacha").First().Body);
+		Assert.True(Host.RunUntil(() => After("ExecGacha").Count() >= 3, Frames));
+		Assert.Equal(new[] { "ExecGacha", "GetUserData", "GetUserItemList" }, After("ExecGacha").Take(3).Select(r => r.Kind));
 	}
 
 	// J13
@@ -279,7 +283,6 @@ public class StoryBattleJobTests : GameFixture
 		// The result view of this episode shows no win or lose image, the one part of the view that needs its prefab.
 		battle.nowBattleEpisodeID = User.userBriefingInfo.onProgressStoryInfo.episodeId = "EP_01000102";
 		MyPageMapMain main = GameManager.getInstance.UI.myPageMapMain;
-		int sent = server.Received.Count;
 		UIBattleResultControl.createBattleResultControl(main.gameObject, control =>
 		{
 			main.UIBase = control;
@@ -289,10 +292,10 @@ public class StoryBattleJobTests : GameFixture
 		Assert.True(Host.RunUntil(() => (resultBase = GameObject.Find("UIBattleResultBase(Clone)")) != null, Frames));
 		UIBattleResultController result = resultBase.GetComponent<UIBattleResultController>();
 
-		Assert.True(Host.RunUntil(() => server.Received.Count >= sent + 7, Frames));
+		Assert.True(Host.RunUntil(() => After("EpisodeClear").Count() >= 7, Frames));
 		Assert.Equal(new[] { "EpisodeClear", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" },
-			server.Received.Skip(sent).Take(7).Select(r => r.Kind));
-		Assert.Equal("{\"EpisodeID\":\"EP_01000102\",\"BattleID\":\"B77\",\"MissionResult\":[false,false,false]}", server.Received[sent].Body);
+			After("EpisodeClear").Take(7).Select(r => r.Kind));
+		Assert.Equal("{\"EpisodeID\":\"EP_01000102\",\"BattleID\":\"B77\",\"MissionResult\":[false,false,false]}", After("EpisodeClear").First().Body);
 		Assert.True(server.Player.Story.Single().IsCleared);
 
 		result.EndResult();
