@@ -29,15 +29,7 @@ public class StoryBattleJobTests : GameFixture
 
 	static void StartToMyPage()
 	{
-		Host.log = null;
-		Host.LoadFirstScene(SceneName.Logo);
-		TitleMain title = null;
-		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null, Frames));
-		Assert.True(Host.RunUntil(() =>
-		{
-			title.m_nextButton.OnPointerClick(null);
-			return !title.m_nextButton.interactable;
-		}, Frames));
+		StartTests.StartAndTapNext();
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage && GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
 	}
 
