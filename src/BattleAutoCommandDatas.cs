@@ -7,7 +7,6 @@ namespace Lambda
 	/// エピソードごとの敵の台本コマンド
 	/// Resources/Debug_ScriptableObjects/BattleAutoCommandDatas
 	/// </summary>
-	[CreateAssetMenu(menuName = "Sengoku/BattleAutoCommandDatas", fileName = "BattleAutoCommandDatas")]
 	public class BattleAutoCommandDatas : ScriptableObject
 	{
 		public List<AutoCommandDatas> autoCommandDatas = new List<AutoCommandDatas>();

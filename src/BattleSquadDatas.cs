@@ -7,7 +7,6 @@ namespace Lambda
 	/// エピソードごとに決まっている自軍の部隊（チュートリアル、共闘）
 	/// Resources/Debug_ScriptableObjects/BattleSquadDatas
 	/// </summary>
-	[CreateAssetMenu(menuName = "Sengoku/BattleSquadDatas", fileName = "BattleSquadDatas")]
 	public class BattleSquadDatas : ScriptableObject
 	{
 		[System.Serializable]

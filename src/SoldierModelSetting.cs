@@ -7,7 +7,6 @@ namespace Lambda
 	/// 兵科ごとの兵士モデルの設定
 	/// Resources/Debug_ScriptableObjects/SoldierModelSetting
 	/// </summary>
-	[CreateAssetMenu(menuName = "Sengoku/SoldierModelSetting", fileName = "SoldierModelSetting")]
 	public class SoldierModelSetting : ScriptableObject
 	{
 		public List<ModelSetting> modelSettings = new List<ModelSetting>();

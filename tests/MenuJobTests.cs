@@ -196,7 +196,7 @@ public class MenuJobTests : GameFixture
 	[Fact]
 	public void DataConnectionCopiesTheTransferIdAndSetsAPasswordEnteredTwice()
 	{
-		const string password = "Sengoku2026Kai";
+		const string password = "Transfer2026Ab";
 		OpenMenu().dataConnectionBunner.onClick.Invoke();
 		UIMenuDataConnectionView view = Shown<UIMenuDataConnectionView>();
 		Assert.Equal("100000001", view.dataConnectionIdText.text);
