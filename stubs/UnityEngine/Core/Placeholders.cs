@@ -32,11 +32,11 @@ namespace UnityEngine
 			return list;
 		}
 
-		/// <summary>Fills the still-null serialized references of a component as a scene file would have set them.</summary>
 		// The root objects of the scene being built: a reference to a game component that one of them holds, or to an
 		// object by the root's name, is that root.
 		static List<GameObject> s_sceneRoots = new List<GameObject>();
 
+		/// <summary>Fills the still-null serialized references of a component as a scene file would have set them.</summary>
 		internal static void Fill(Component c, List<GameObject> sceneRoots)
 		{
 			s_made = 0;
