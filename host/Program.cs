@@ -4,6 +4,7 @@
 // starts in the main tutorial (e.g. 600: done), since the prologue battles need stage prefabs that do not ship.
 // The player's input comes on standard input, a command a line:
 //   click <name>   click the active button whose object has that name, else call the public handler of that name
+//   tap [x y]      tap the screen at x, y (default: its centre), for what the game reads as a touch
 //   frames <n>     run n frames
 //   show           print what the current scene shows
 //   quit
@@ -49,8 +50,13 @@ public static class Program
 					catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }
 					break;
 				case "frames": Host.Run(int.TryParse(words.Length > 1 ? words[1] : "", out int n) ? n : 1); break;
+				case "tap":
+					string[] xy = words.Length > 1 ? words[1].Split(' ') : new string[0];
+					Host.Tap(xy.Length == 2 && float.TryParse(xy[0], out float x) && float.TryParse(xy[1], out float y)
+						? new Vector2(x, y) : new Vector2(Screen.width / 2f, Screen.height / 2f));
+					break;
 				case "show": break;
-				default: Console.WriteLine("commands: click <name>, frames <n>, show, quit"); break;
+				default: Console.WriteLine("commands: click <name>, tap [x y], frames <n>, show, quit"); break;
 			}
 		}
 	}

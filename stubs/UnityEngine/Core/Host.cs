@@ -83,8 +83,28 @@ namespace UnityEngine
 			SceneManager.ResetScenes();
 			Time.Reset();
 			Input.s_Reset();
+			s_release = false;
 			Application.s_quit = false;
 			s_lastFrame = s_clock.Elapsed.TotalSeconds;
+		}
+
+		static bool s_release;
+
+		/// <summary>A tap at a screen position, as the mouse gives it where there are no touches: pressed in the next frame,
+		/// released in the one after.</summary>
+		public static void Tap(Vector2 position)
+		{
+			Input.s_mousePosition = position;
+			Input.s_mouseButtons[0] = Input.s_mouseButtonsDown[0] = true;
+			s_release = true;
+		}
+
+		static void Release()
+		{
+			if (!s_release) return;
+			Input.s_mouseButtons[0] = false;
+			Input.s_mouseButtonsUp[0] = true;
+			s_release = false;
 		}
 
 		/// <summary>Work a stand-in does on the main loop at the start of each frame.</summary>
@@ -127,6 +147,7 @@ namespace UnityEngine
 			foreach (Object o in s_destroyQueue.ToArray()) if (o) o.DestroyNow();
 			s_destroyQueue.Clear();
 			Input.s_EndFrame();
+			Release();
 		}
 
 		static void Pace()
