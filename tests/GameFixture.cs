@@ -27,11 +27,8 @@ public abstract class GameFixture : IDisposable
 	{
 		APIManager.instance.clear();
 		APIManager.instance.disconnect();
-		// The game stops first, so that no request of its own (map tiles ...) reaches the server while it stops:
-		// websocket-sharp's listener throws on a thread of its own, ending the test process, for a request it
-		// reads after its address was removed.
+		// The game stops first, so that no request of its own (map tiles ...) reaches the server while it stops.
 		Host.Reset();
-		System.Threading.Thread.Sleep(100);
 		server.Dispose();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", null);
 	}

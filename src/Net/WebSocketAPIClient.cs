@@ -161,8 +161,20 @@ namespace Lambda.Net
 			// Returns true right away: the result of the connection comes later through OnOpen,
 			// OnError or OnClose. The connect runs on a worker thread, as ConnectAsync would
 			// (websocket-sharp's ConnectAsync uses delegate BeginInvoke, which .NET does not have).
+			// websocket-sharp hands a message that arrives before Connect has returned to BeginInvoke
+			// too, so the socket counts as open, and is sent on, only once Connect has returned.
 			WebSocketSharp.WebSocket webSocket = m_webSocket;
-			System.Threading.ThreadPool.QueueUserWorkItem(_ => webSocket.Connect());
+			System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+			{
+				webSocket.Connect();
+				lock (locker)
+				{
+					if (m_webSocket == webSocket && webSocket.ReadyState == WebSocketSharp.WebSocketState.Open)
+					{
+						m_bOpenConnection = true;
+					}
+				}
+			});
 			return true;
 		}
 
@@ -299,7 +311,6 @@ namespace Lambda.Net
 		{
 			lock (locker)
 			{
-				m_bOpenConnection = true;
 				m_bOccuredError = false;
 				m_ServerMessageProc = new WebSocketServerMessageProc();
 			}

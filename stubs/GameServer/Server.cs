@@ -1,15 +1,17 @@
 // Stands in for the game's server (a plain in-process stand-in): one HTTP + WebSocket listener on
-// 127.0.0.1. GET /servers answers GetURL; /ws takes the client's {Kind, ID, Body} requests and
-// answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope.
+// 127.0.0.1 (.NET's HttpListener). GET /servers answers GetURL; /ws takes the client's {Kind, ID, Body}
+// requests and answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Net.WebSockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WebSocketSharp;
-using WebSocketSharp.Server;
 
 namespace GameServer
 {
@@ -42,7 +44,8 @@ namespace GameServer
         private readonly List<Received> received = new List<Received>();
         private readonly Dictionary<string, string> failNext = new Dictionary<string, string>();
         private readonly GameApi api;
-        private HttpServer http;
+        private HttpListener http;
+        private readonly CancellationTokenSource stopping = new CancellationTokenSource();
 
         public Server(string masterDir)
         {
@@ -78,10 +81,10 @@ namespace GameServer
                 return;
             }
             Port = port > 0 ? port : FreePort();
-            http = new HttpServer(IPAddress.Loopback, Port);
-            http.OnGet += OnGet;
-            http.AddWebSocketService<ApiSession>("/ws", session => session.Server = this);
+            http = new HttpListener();
+            http.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", Port));
             http.Start();
+            Task.Run(Listen);
         }
 
         public void Stop()
@@ -90,7 +93,8 @@ namespace GameServer
             {
                 return;
             }
-            http.Stop();
+            stopping.Cancel();
+            http.Close();
             http = null;
         }
 
@@ -138,16 +142,83 @@ namespace GameServer
             }
         }
 
-        private void OnGet(object sender, HttpRequestEventArgs e)
+        private async Task Listen()
         {
-            string path = e.Request.Url.AbsolutePath.TrimEnd('/');
-            if (path != "/servers")
+            HttpListener listener = http;
+            while (listener.IsListening)
             {
-                e.Response.StatusCode = 404;
-                return;
+                HttpListenerContext context;
+                try
+                {
+                    context = await listener.GetContextAsync();
+                }
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
+                {
+                    return;
+                }
+                _ = Task.Run(() => Serve(context));
             }
+        }
 
-            string query = e.Request.Url.Query.TrimStart('?');
+        private async Task Serve(HttpListenerContext context)
+        {
+            try
+            {
+                string path = context.Request.Url.AbsolutePath.TrimEnd('/');
+                if (path == "/ws" && context.Request.IsWebSocketRequest)
+                {
+                    WebSocket socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
+                    await Session(socket);
+                }
+                else if (path == "/servers" && context.Request.HttpMethod == "GET")
+                {
+                    OnGet(context.Request.Url.Query.TrimStart('?'), context.Response);
+                }
+                else
+                {
+                    context.Response.StatusCode = 404;
+                    context.Response.Close();
+                }
+            }
+            catch (Exception e) when (e is WebSocketException || e is HttpListenerException || e is IOException || e is ObjectDisposedException || e is OperationCanceledException)
+            {
+                // The client went away or the server stopped.
+            }
+        }
+
+        /// <summary>One client's socket: each message is answered in turn.</summary>
+        private async Task Session(WebSocket socket)
+        {
+            var buffer = new byte[64 * 1024];
+            var message = new MemoryStream();
+            using (socket)
+            {
+                while (socket.State == WebSocketState.Open)
+                {
+                    WebSocketReceiveResult part = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), stopping.Token);
+                    if (part.MessageType == WebSocketMessageType.Close)
+                    {
+                        await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+                        return;
+                    }
+                    message.Write(buffer, 0, part.Count);
+                    if (!part.EndOfMessage)
+                    {
+                        continue;
+                    }
+                    string text = Encoding.UTF8.GetString(message.ToArray());
+                    message.SetLength(0);
+                    string reply = string.IsNullOrEmpty(text) ? null : Answer(text);
+                    if (reply != null)
+                    {
+                        await socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(reply)), WebSocketMessageType.Text, true, stopping.Token);
+                    }
+                }
+            }
+        }
+
+        private void OnGet(string query, HttpListenerResponse response)
+        {
             string reply;
             lock (gate)
             {
@@ -157,9 +228,11 @@ namespace GameServer
                     ? Envelope(UrlKind, string.Empty, string.Empty, errorCD)
                     : Envelope(UrlKind, string.Empty, JsonConvert.SerializeObject(UrlMessage()), string.Empty);
             }
-            e.Response.ContentType = "application/json";
-            e.Response.ContentEncoding = Encoding.UTF8;
-            e.Response.WriteContent(Encoding.UTF8.GetBytes(reply));
+            byte[] bytes = Encoding.UTF8.GetBytes(reply);
+            response.ContentType = "application/json; charset=utf-8";
+            response.ContentLength64 = bytes.Length;
+            response.OutputStream.Write(bytes, 0, bytes.Length);
+            response.Close();
         }
 
         private object UrlMessage()
@@ -205,25 +278,6 @@ namespace GameServer
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-    }
-
-    internal sealed class ApiSession : WebSocketBehavior
-    {
-        internal Server Server { get; set; }
-
-        protected override void OnMessage(MessageEventArgs e)
-        {
-            string message = e.IsBinary ? Encoding.UTF8.GetString(e.RawData) : e.Data;
-            if (string.IsNullOrEmpty(message))
-            {
-                return;
-            }
-            string reply = Server.Answer(message);
-            if (reply != null)
-            {
-                Send(reply);
-            }
         }
     }
 }
