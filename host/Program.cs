@@ -1,13 +1,18 @@
 // The start program: does Unity's part for the game and no more. It starts the game server stand-in on 127.0.0.1
 // (port: LAMBDA_SERVER_PORT, else a free one) and points the game at it (LAMBDA_SERVER_URL, unless already set),
-// registers the scenes, loads Logo and runs the frame loop. LAMBDA_SERVER_TUTORIAL sets where the server's new player
-// starts in the main tutorial (e.g. 600: done), since the prologue battles need stage prefabs that do not ship.
+// registers the scenes and prefabs, loads Logo and runs the frame loop. LAMBDA_SERVER_TUTORIAL sets where the server's
+// new player starts in the main tutorial (e.g. 600: done).
 // The player's input comes on standard input, a command a line:
-//   click <name>   click the active button whose object has that name, else call the public handler of that name
-//   tap [x y]      tap the screen at x, y (default: its centre), for what the game reads as a touch
-//   frames <n>     run n frames
-//   show           print what the current scene shows
+//   click <name> [n]   click the shown button or toggle whose object has that name (of several, the n-th as shown,
+//                      else the last, which is on top), else call the public handler of that name
+//   type <name> <text> type into the shown input field of that name, and end the edit as the keyboard does
+//   key <key>          press a key (Escape: Android's back key)
+//   tap [x y]          tap the screen at x, y (default: its centre), for what the game reads as a touch
+//   hold x y <s>       touch the screen at x, y for s seconds
+//   frames <n>         run n frames
+//   show               print what the current scene shows
 //   quit
+// Screen positions are Unity's: pixels from the bottom-left corner.
 // With no input it runs until the scene waits for the player, prints what the scene shows, and waits.
 using System;
 using System.Collections;
@@ -33,6 +38,7 @@ public static class Program
 			Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
 
 		Scenes.Register();
+		Prefabs.Register();
 		Host.LoadFirstScene(Lambda.SceneName.Logo);
 		while (true)
 		{
@@ -42,22 +48,29 @@ public static class Program
 			string line = Console.ReadLine();
 			if (line == null || line.Trim() == "quit") return 0;
 			string[] words = line.Trim().Split(' ', 2);
-			switch (words[0])
+			string[] args = words.Length > 1 ? words[1].Split(' ') : new string[0];
+			// As Unity's event system: an exception in a handler is logged and the game goes on.
+			try
 			{
-				case "click":
-					// As Unity's event system: an exception in a handler is logged and the game goes on.
-					try { Console.WriteLine(Click(words.Length > 1 ? words[1] : "")); }
-					catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }
-					break;
-				case "frames": Host.Run(int.TryParse(words.Length > 1 ? words[1] : "", out int n) ? n : 1); break;
-				case "tap":
-					string[] xy = words.Length > 1 ? words[1].Split(' ') : new string[0];
-					Host.Tap(xy.Length == 2 && float.TryParse(xy[0], out float x) && float.TryParse(xy[1], out float y)
-						? new Vector2(x, y) : new Vector2(Screen.width / 2f, Screen.height / 2f));
-					break;
-				case "show": break;
-				default: Console.WriteLine("commands: click <name>, tap [x y], frames <n>, show, quit"); break;
+				switch (words[0])
+				{
+					case "click": Console.WriteLine(Click(args.Length > 0 ? args[0] : "", args.Length > 1 && int.TryParse(args[1], out int n) ? n : 0)); break;
+					case "type": Console.WriteLine(Type(args.Length > 0 ? args[0] : "", words.Length > 1 ? words[1].Substring(args[0].Length).Trim() : "")); break;
+					case "key": Host.Key(Enum.TryParse(args.Length > 0 ? args[0] : "", true, out KeyCode key) ? key : KeyCode.Escape); break;
+					case "frames": Host.Run(int.TryParse(args.Length > 0 ? args[0] : "", out int count) ? count : 1); break;
+					case "tap":
+						Host.Tap(args.Length == 2 && float.TryParse(args[0], out float x) && float.TryParse(args[1], out float y)
+							? new Vector2(x, y) : new Vector2(Screen.width / 2f, Screen.height / 2f));
+						break;
+					case "hold":
+						if (args.Length == 3 && float.TryParse(args[0], out float hx) && float.TryParse(args[1], out float hy) && float.TryParse(args[2], out float seconds))
+							Host.Tap(new Vector2(hx, hy), seconds);
+						break;
+					case "show": break;
+					default: Console.WriteLine("commands: click <name> [n], type <name> <text>, key <key>, tap [x y], hold x y <seconds>, frames <n>, show, quit"); break;
+				}
 			}
+			catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }
 		}
 	}
 
@@ -68,7 +81,8 @@ public static class Program
 		return Directory.GetCurrentDirectory();
 	}
 
-	/// <summary>Runs frames until no loading overlay shows and the scene has shown the same for two seconds.</summary>
+	/// <summary>Runs frames until no loading overlay shows and the scene has shown the same for two seconds (numbers aside,
+	/// so that a countdown on the screen does not keep the player waiting).</summary>
 	static void RunUntilIdle()
 	{
 		string last = null;
@@ -85,7 +99,7 @@ public static class Program
 	static string Snapshot()
 	{
 		var objects = Shown().ToList();
-		return SceneManager.GetActiveScene().name + ":" + objects.Count + ":" + string.Join("|", objects.Select(Describe));
+		return SceneManager.GetActiveScene().name + ":" + objects.Count + ":" + new string(string.Join("|", objects.Select(Describe)).Where(c => !char.IsDigit(c)).ToArray());
 	}
 
 	/// <summary>The active objects with a button or a text that no transparent canvas group hides.</summary>
@@ -114,24 +128,40 @@ public static class Program
 	static void Show()
 	{
 		Console.WriteLine("== scene " + SceneManager.GetActiveScene().name);
-		foreach (GameObject go in Shown()) Console.WriteLine("  " + Describe(go));
+		var shown = Shown().ToList();
+		foreach (GameObject go in shown)
+		{
+			int same = shown.Count(o => o.name == go.name);
+			Console.WriteLine("  " + Describe(go) + (same > 1 ? " #" + (shown.Where(o => o.name == go.name).ToList().IndexOf(go) + 1) : ""));
+		}
 	}
 
-	static string Click(string name)
+	static string Click(string name, int n)
 	{
-		Button button = Shown().SelectMany(go => go.GetComponents<Button>()).FirstOrDefault(b => b.name == name);
-		if (button != null)
+		var controls = Shown().SelectMany(go => go.GetComponents<Selectable>()).Where(s => s.name == name && (s is Button || s is Toggle)).ToList();
+		Selectable control = n > 0 ? controls.ElementAtOrDefault(n - 1) : controls.LastOrDefault();
+		if (control is IPointerClickHandler clickable)
 		{
-			button.OnPointerClick(new PointerEventData(EventSystem.current));
-			return "clicked " + name;
+			clickable.OnPointerClick(new PointerEventData(EventSystem.current));
+			return "clicked " + name + (control is Toggle toggle ? (toggle.isOn ? " (on)" : " (off)") : "");
 		}
 		foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
 		{
-			MethodInfo handler = mb.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+			MethodInfo handler = mb.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, System.Type.EmptyTypes, null);
 			if (handler == null) continue;
 			if (handler.Invoke(mb, null) is IEnumerator routine) mb.StartCoroutine(routine);
 			return "called " + mb.GetType().Name + "." + name;
 		}
 		return "nothing named " + name;
+	}
+
+	/// <summary>Types into a shown input field: its text is set and the edit ends, as when the keyboard closes.</summary>
+	static string Type(string name, string text)
+	{
+		InputField field = Shown().SelectMany(go => go.GetComponents<InputField>()).LastOrDefault(f => f.name == name);
+		if (field == null) return "no input field named " + name;
+		field.text = text;
+		field.onEndEdit.Invoke(field.text);
+		return "typed into " + name;
 	}
 }

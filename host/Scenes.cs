@@ -7,25 +7,25 @@ using UnityEngine;
 /// <summary>
 /// What each scene holds, as Unity's scene files would: the scene's Main component on a root object, beside the
 /// scene's main camera, and the objects the code finds by name or tag or that register themselves at their start.
-/// Their serialized fields get the engine's blank placeholders; no scene content is written here.
+/// Their serialized fields get the engine's blank placeholders, unless a Part says otherwise; no art is written here.
 /// </summary>
 public static class Scenes
 {
-	static (string, string, Type[]) Object(string path, params Type[] components) { return (path, null, components); }
+	static Part Object(string path, params Type[] components) { return new Part(path, components); }
 
-	static readonly (string, string, Type[]) Camera = ("Main Camera", "MainCamera", new[] { typeof(Camera) });
+	static readonly Part Camera = Object("Main Camera", typeof(Camera)).Tag("MainCamera");
 	// The battle and map scenes look their camera controller up on the main camera.
-	static readonly (string, string, Type[]) ControlledCamera = ("Main Camera", "MainCamera", new[] { typeof(Camera), typeof(CameraController) });
+	static readonly Part ControlledCamera = Object("Main Camera", typeof(Camera), typeof(CameraController)).Tag("MainCamera");
 
 	// The canvases that screens are put on, found by their names in the layer set tagged LayerSet.
-	static readonly (string, string, Type[])[] Layers =
+	static readonly Part[] Layers =
 	{
-		("LayerSet", GameTagName.LayerSet, new[] { typeof(LayerSet) }),
+		Object("LayerSet", typeof(LayerSet)).Tag(GameTagName.LayerSet),
 		Object("LayerSet/UIFrontCanvas", typeof(Canvas)), Object("LayerSet/FrontCanvas", typeof(Canvas)),
 		Object("LayerSet/TopCanvas", typeof(Canvas)), Object("LayerSet/UICanvas", typeof(Canvas)), Object("LayerSet/UICanvas/UIPanel"),
 	};
 
-	static readonly (string, string, Type[])[] Battle =
+	static readonly Part[] Battle =
 	{
 		ControlledCamera, Object("Base", typeof(BattleMain)),
 		Object("DamageTextGenerator", typeof(DamageTextGenerator)), Object("SkillNameGenerator", typeof(SkillNameGenerator)),

@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the job tests: a fresh engine, the game server stand-in on 127.0.0.1 that the game asks for its hosts,
-/// and the start program's scene table.
+/// and the start program's scene and prefab tables.
 /// </summary>
 public abstract class GameFixture : IDisposable
 {
@@ -21,6 +21,7 @@ public abstract class GameFixture : IDisposable
 		server.Start();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
 		Scenes.Register();
+		Prefabs.Register();
 	}
 
 	public virtual void Dispose()

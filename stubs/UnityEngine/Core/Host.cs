@@ -40,12 +40,27 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Registers the objects a scene holds: per object, its path from the scene root ("LayerSet/UICanvas"), its tag
-		/// (null: untagged) and the components on it.
+		/// (null: untagged), the components on it and what the scene file sets (see Part).
 		/// </summary>
-		public static void RegisterScene(string sceneName, params (string path, string tag, Type[] components)[] objects)
+		public static void RegisterScene(string sceneName, params Part[] objects)
 		{
 			SceneManager.s_registry[sceneName] = objects;
 		}
+
+		/// <summary>
+		/// Registers what a prefab file holds, under the path Resources.Load asks for ("Prefabs/UI/Menu/UIMenuBase"): per
+		/// object, its path from the prefab's root ("" is the root, named after the file), as RegisterScene.
+		/// </summary>
+		public static void RegisterPrefab(string path, params Part[] objects)
+		{
+			Resources.s_prefabs[path] = objects;
+		}
+
+		/// <summary>A value of Part.Set: the registered object at that path of the same scene or prefab.</summary>
+		public static object Ref(string path) { return new Placeholders.ObjectRef { path = path }; }
+
+		/// <summary>A value of Part.Set: the asset Resources.Load gives for that path (a prefab, not a live object).</summary>
+		public static object Asset(string path) { return new Placeholders.AssetRef { path = path }; }
 
 		public static void LoadFirstScene(string sceneName)
 		{
@@ -81,27 +96,45 @@ namespace UnityEngine
 			s_timedDestroy.Clear();
 			s_later.Clear();
 			SceneManager.ResetScenes();
+			Resources.Forget();
 			Time.Reset();
 			Input.s_Reset();
 			s_release = false;
+			s_key = null;
 			Application.s_quit = false;
 			s_lastFrame = s_clock.Elapsed.TotalSeconds;
 		}
 
 		static bool s_release;
+		static float s_releaseAt;
+		static KeyCode? s_key;
 
 		/// <summary>A tap at a screen position, as the mouse gives it where there are no touches: pressed in the next frame,
-		/// released in the one after.</summary>
-		public static void Tap(Vector2 position)
+		/// released in the one after, or, held, in the first frame after that many seconds of real time.</summary>
+		public static void Tap(Vector2 position, float holdSeconds = 0f)
 		{
 			Input.s_mousePosition = position;
 			Input.s_mouseButtons[0] = Input.s_mouseButtonsDown[0] = true;
 			s_release = true;
+			s_releaseAt = Realtime + holdSeconds;
+		}
+
+		/// <summary>A key pressed in the next frame and released in the one after (Escape is Android's back key).</summary>
+		public static void Key(KeyCode key)
+		{
+			Input.s_keys.Add(key);
+			s_key = key;
 		}
 
 		static void Release()
 		{
-			if (!s_release) return;
+			if (s_key.HasValue)
+			{
+				Input.s_keys.Remove(s_key.Value);
+				Input.s_keysUp.Add(s_key.Value);
+				s_key = null;
+			}
+			if (!s_release || Realtime < s_releaseAt) return;
 			Input.s_mouseButtons[0] = false;
 			Input.s_mouseButtonsUp[0] = true;
 			s_release = false;
@@ -361,5 +394,42 @@ namespace UnityEngine
 				return;
 			}
 		}
+	}
+
+	/// <summary>
+	/// What a scene or prefab file holds for one object: its path, tag and components, whether it starts inactive, the
+	/// values and references its fields are set to, and the clicks wired to its button in the Inspector. A serialized
+	/// reference that is not set refers to the registered object of the field's name in the same scene or prefab, then
+	/// to one that holds the field's game type; else it gets a blank placeholder.
+	/// </summary>
+	public sealed class Part
+	{
+		internal readonly string path;
+		internal string tag;
+		internal readonly Type[] components;
+		internal bool inactive;
+		internal readonly List<(string field, object value)> values = new List<(string, object)>();
+		internal readonly List<(string target, string method, object arg)> clicks = new List<(string, string, object)>();
+
+		public Part(string path, params Type[] components)
+		{
+			this.path = path;
+			this.components = components;
+		}
+
+		public static implicit operator Part((string path, string tag, Type[] components) o)
+		{
+			return new Part(o.path, o.components).Tag(o.tag);
+		}
+
+		public Part Tag(string tag) { this.tag = tag; return this; }
+
+		public Part Inactive() { inactive = true; return this; }
+
+		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, or an array of them.</summary>
+		public Part Set(string field, object value) { values.Add((field, value)); return this; }
+
+		/// <summary>A click of the object's button calls this public method of a component of the object at that path.</summary>
+		public Part OnClick(string target, string method, object arg = null) { clicks.Add((target, method, arg)); return this; }
 	}
 }

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -32,17 +33,139 @@ namespace UnityEngine
 			return list;
 		}
 
-		// The root objects of the scene being built: a reference to a game component that one of them holds, or to an
-		// object by the root's name, is that root.
+		// The root objects of the scene being built: a reference to an object by the root's name is that root. And the
+		// objects the scene or prefab registers: a reference to one by its name, or to a game component one holds, is it.
 		static List<GameObject> s_sceneRoots = new List<GameObject>();
+		static List<GameObject> s_registered = new List<GameObject>();
 
-		/// <summary>Fills the still-null serialized references of a component as a scene file would have set them.</summary>
-		internal static void Fill(Component c, List<GameObject> sceneRoots)
+		internal sealed class ObjectRef { internal string path; }
+		internal sealed class AssetRef { internal string path; }
+
+		/// <summary>
+		/// Builds what a scene or prefab file holds: the registered objects (under prefabRoot, or as new roots made by
+		/// make, inactive until the end), their tags and components, the values and clicks set, then the rest of the
+		/// references as placeholders; the objects registered inactive start so. Returns the roots.
+		/// </summary>
+		internal static List<GameObject> Build(Part[] parts, GameObject prefabRoot, Func<string, GameObject> make)
 		{
-			s_made = 0;
-			s_sceneRoots = sceneRoots;
-			FillFields(c, c.gameObject, 0, new HashSet<Type> { c.GetType() });
-			s_sceneRoots = new List<GameObject>();
+			var roots = new List<GameObject>();
+			if (prefabRoot != null) roots.Add(prefabRoot);
+			var built = new List<(Part part, GameObject go)>();
+			foreach (Part part in parts)
+			{
+				GameObject go = prefabRoot;
+				foreach (string name in part.path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+				{
+					GameObject parent = go;
+					go = (parent == null ? roots : parent.transform.m_children.Select(t => t.gameObject)).FirstOrDefault(o => o.name == name);
+					if (go != null) continue;
+					go = make(name);
+					if (parent != null) go.transform.SetParentRaw(parent.transform);
+					else
+					{
+						// A scene's roots wake only once the whole scene is there.
+						go.m_activeSelf = false;
+						roots.Add(go);
+					}
+				}
+				if (part.tag != null) go.tag = part.tag;
+				foreach (Type t in part.components) go.AddComponentRaw(t);
+				built.Add((part, go));
+			}
+			List<GameObject> outerRoots = s_sceneRoots, outerRegistered = s_registered;
+			s_sceneRoots = prefabRoot == null ? roots : new List<GameObject>();
+			s_registered = roots.SelectMany(r => Host.Walk(r.transform)).Select(t => t.gameObject).ToList();
+			foreach (var (part, go) in built)
+			{
+				foreach (var (field, value) in part.values) SetField(go, field, value, roots, prefabRoot);
+				foreach (var (target, method, arg) in part.clicks)
+				{
+					GameObject at = Find(roots, prefabRoot, target);
+					Component c = at?.m_components.FirstOrDefault(x => x.GetType().GetMethod(method) != null);
+					if (c == null) throw new ArgumentException("No component of '" + target + "' has a method " + method);
+					((Button)go.GetComponentRaw(typeof(Button))).onClick.m_PersistentCalls.Add((c, method, arg));
+				}
+			}
+			foreach (GameObject go in s_registered)
+				foreach (Component c in go.m_components.ToList())
+				{
+					s_made = 0;
+					FillFields(c, c.gameObject, 0, new HashSet<Type> { c.GetType() });
+				}
+			s_sceneRoots = outerRoots;
+			s_registered = outerRegistered;
+			if (prefabRoot == null) foreach (GameObject go in roots) go.m_activeSelf = true;
+			foreach (var (part, go) in built) if (part.inactive) go.m_activeSelf = false;
+			return roots;
+		}
+
+		static GameObject Find(List<GameObject> roots, GameObject prefabRoot, string path)
+		{
+			GameObject go = prefabRoot;
+			foreach (string name in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+			{
+				go = (go == null ? roots : go.transform.m_children.Select(t => t.gameObject)).FirstOrDefault(o => o.name == name);
+				if (go == null) return null;
+			}
+			return go;
+		}
+
+		static void SetField(GameObject go, string name, object value, List<GameObject> roots, GameObject prefabRoot)
+		{
+			foreach (Component c in go.m_components)
+			{
+				FieldInfo f = Fields(c.GetType(), null).FirstOrDefault(x => x.Name == name);
+				if (f == null) continue;
+				f.SetValue(c, Value(value, f.FieldType, roots, prefabRoot));
+				return;
+			}
+			throw new ArgumentException("No component of '" + go.name + "' has a field " + name);
+		}
+
+		static object Value(object value, Type type, List<GameObject> roots, GameObject prefabRoot)
+		{
+			switch (value)
+			{
+				case ObjectRef r:
+					GameObject go = Find(roots, prefabRoot, r.path) ?? throw new ArgumentException("Nothing registered at " + r.path);
+					return type == typeof(GameObject) ? go : (object)On(go, type);
+				case AssetRef a:
+					Object asset = Resources.Load(a.path, type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? typeof(GameObject) : type);
+					return asset is GameObject prefab && typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : asset;
+				case Array items when type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>):
+					Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+					Array array = Array.CreateInstance(element, items.Length);
+					for (int i = 0; i < items.Length; i++) array.SetValue(Value(items.GetValue(i), element, roots, prefabRoot), i);
+					return type.IsArray ? array : Activator.CreateInstance(type, array);
+				case null: return null;
+			}
+			if (type.IsEnum) return Enum.ToObject(type, value);
+			return type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type);
+		}
+
+		/// <summary>The component of that type on a registered object: added and filled if the object was listed without it.</summary>
+		static Component On(GameObject go, Type type)
+		{
+			Component c = go.GetComponentRaw(type);
+			if (c != null || type.IsAbstract) return c;
+			c = go.AddComponentRaw(type);
+			FillFields(c, go, 1, new HashSet<Type> { type });
+			return c;
+		}
+
+		/// <summary>The registered object of a field's name: first under the field's own object, then anywhere.</summary>
+		static GameObject Registered(GameObject owner, string name)
+		{
+			if (owner == null) return null;
+			return s_registered.FirstOrDefault(go => go.name == name && go != owner && IsUnder(go, owner))
+				?? s_registered.FirstOrDefault(go => go.name == name && go != owner);
+		}
+
+		static bool IsUnder(GameObject go, GameObject owner)
+		{
+			for (Transform t = go.transform.parent; t != null; t = t.parent)
+				if (t.gameObject == owner) return true;
+			return false;
 		}
 
 		static void FillFields(object target, GameObject owner, int depth, HashSet<Type> path)
@@ -63,12 +186,14 @@ namespace UnityEngine
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
 			if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters) return null;
+			GameObject named = Registered(owner, name);
 			if (type == typeof(GameObject))
-				return s_sceneRoots.FirstOrDefault(r => Plain(r.name) == Plain(name)) ?? Child(owner, name);
+				return named ?? s_sceneRoots.FirstOrDefault(r => Plain(r.name) == Plain(name)) ?? Child(owner, name);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
+				if (named != null) return type == typeof(Transform) || type == typeof(RectTransform) ? named.transform : On(named, type);
 				Component root = type.Assembly == typeof(Object).Assembly ? null
-					: s_sceneRoots.SelectMany(r => r.m_components).FirstOrDefault(type.IsInstanceOfType);
+					: s_registered.SelectMany(r => r.m_components).FirstOrDefault(type.IsInstanceOfType);
 				if (root != null) return root;
 				if (depth >= MaxDepth || path.Contains(type) || s_made >= Budget) return null;
 				GameObject go = Child(owner, name);
@@ -334,8 +459,15 @@ namespace UnityEngine
 				foreach (object item in (IList)value) list.Add(Convert(item, map, engineField, depth));
 				return list;
 			}
-			// Runtime listeners of engine events are not serialised: the copy starts with none.
-			if (IsEvent(type)) return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+			// Runtime listeners of engine events are not serialised: the copy starts with none, and the Inspector's calls.
+			if (IsEvent(type))
+			{
+				object copy = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+				if (copy is Events.UnityEventBase e)
+					e.m_PersistentCalls = ((Events.UnityEventBase)value).m_PersistentCalls
+						.Select(c => ((Object)Convert(c.target, map, engineField, depth), c.method, c.arg)).ToList();
+				return copy;
+			}
 			if ((type.IsSerializable || type.Assembly == typeof(Object).Assembly) && depth < 8)
 			{
 				object copy = Placeholders.New(type);

@@ -52,9 +52,31 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			if (s_cache.TryGetValue((path, type), out Object cached) && cached) return cached;
-			Object asset = FromFile(FindFile(path), type) ?? Placeholders.Asset(type, Path.GetFileName(path));
+			Object asset = FromFile(FindFile(path), type) ?? Prefab(path, type) ?? Placeholders.Asset(type, Path.GetFileName(path));
 			if (asset != null) s_cache[(path, type)] = asset;
 			return asset;
+		}
+
+		/// <summary>The prefabs the start program registers (Host.RegisterPrefab), by path, and those built from them.</summary>
+		internal static readonly Dictionary<string, Part[]> s_prefabs = new Dictionary<string, Part[]>();
+		static readonly Dictionary<string, GameObject> s_built = new Dictionary<string, GameObject>();
+
+		static Object Prefab(string path, Type type)
+		{
+			if (!s_prefabs.TryGetValue(path, out Part[] parts)) return null;
+			if (!s_built.TryGetValue(path, out GameObject root))
+			{
+				s_built[path] = root = new GameObject(Path.GetFileName(path), true);
+				Placeholders.Build(parts, root, name => new GameObject(name, true));
+			}
+			return type.IsAssignableFrom(typeof(GameObject)) ? root : typeof(Component).IsAssignableFrom(type) ? root.GetComponent(type) : null;
+		}
+
+		/// <summary>Forgets the loaded assets, which the game may have changed, as a new process would.</summary>
+		internal static void Forget()
+		{
+			s_cache.Clear();
+			s_built.Clear();
 		}
 
 		static Object FromFile(string file, Type type)

@@ -42,8 +42,7 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		internal static readonly Dictionary<string, (string path, string tag, Type[] components)[]> s_registry =
-			new Dictionary<string, (string path, string tag, Type[] components)[]>();
+		internal static readonly Dictionary<string, Part[]> s_registry = new Dictionary<string, Part[]>();
 		internal static readonly List<Scene> s_loaded = new List<Scene>();
 		static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> s_pending = new List<(string, LoadSceneMode, AsyncOperation)>();
 		static Scene s_active;
@@ -112,32 +111,7 @@ namespace UnityEngine.SceneManagement
 				s_loaded.Add(scene);
 				if (mode == LoadSceneMode.Single || !s_active.IsValid()) s_active = scene;
 				Time.SceneLoaded();
-				var roots = new List<GameObject>();
-				var built = new List<GameObject>();
-				foreach (var (path, tag, components) in s_registry[name])
-				{
-					GameObject go = null;
-					foreach (string part in path.Split('/'))
-					{
-						GameObject parent = go;
-						go = (parent == null ? roots : parent.transform.m_children.Select(t => t.gameObject)).FirstOrDefault(o => o.name == part);
-						if (go != null) continue;
-						go = new GameObject(part);
-						go.m_scene = scene;
-						if (parent == null)
-						{
-							go.m_activeSelf = false;
-							roots.Add(go);
-						}
-						else go.transform.SetParentRaw(parent.transform);
-					}
-					if (tag != null) go.tag = tag;
-					foreach (Type t in components) go.AddComponentRaw(t);
-					built.Add(go);
-				}
-				foreach (GameObject go in built)
-					foreach (Component c in go.m_components.ToList()) Placeholders.Fill(c, roots);
-				foreach (GameObject go in roots) go.m_activeSelf = true;
+				List<GameObject> roots = Placeholders.Build(s_registry[name], null, n => new GameObject(n) { m_scene = scene });
 				foreach (GameObject go in roots) go.Activate();
 				op.SetDone();
 				sceneLoaded?.Invoke(scene, mode);
