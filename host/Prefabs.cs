@@ -23,10 +23,4 @@ public static partial class Prefabs
 	{
 		Menu();
 	}
-
-	static void Menu()
-	{
-		Host.RegisterPrefab("Prefabs/UI/Menu/UIMenuBase", Screen(),
-			Object("UIMenuController", typeof(UIMenuController), typeof(UIMenuView)));
-	}
 }
