@@ -72,14 +72,10 @@ public class EconomyJobTests : GameFixture
 		Assert.True(called);
 	}
 
-	/// <summary>The store set up as the missing boot code would: no path of the game calls these two today.</summary>
-	static void InitialiseStore()
+	/// <summary>The store, which the start-up sets up with the server's products, is ready.</summary>
+	void InitialiseStore()
 	{
-		bool listed = false, ready = false;
-		IAPManager.getInstance.createProductList(ok => listed = ok);
-		Assert.True(Host.RunUntil(() => listed, Frames));
-		IAPManager.getInstance.initialize((ok, product, state) => ready = ok);
-		Assert.True(Host.RunUntil(() => ready, Frames));
+		Assert.True(Host.RunUntil(() => IAPManager.getInstance.isInitialized() && Kinds().Contains("GetCurrentPurchaseTransaction"), Frames));
 	}
 
 	static ShopItemIcon Pack(string shopProductId)

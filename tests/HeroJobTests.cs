@@ -23,6 +23,7 @@ public class HeroJobTests : GameFixture
 		GameController.Initialize();
 		LoadManager.Initialize();
 		UIResourceStorage.Initialize();
+		IAPManager.createIAPManager();
 		new GameObject("DialogManager", typeof(DialogManager));
 		GameManager.getInstance.initGame();
 		Assert.True(Run(InitialAPIs.call(true)));

@@ -26,6 +26,7 @@ public class NetworkTests : IDisposable
 		// Forget the hosts an earlier test's server gave.
 		NetEnv.instance.registsHosts(new GetURLMessage());
 		GameController.Initialize();
+		IAPManager.createIAPManager();
 		GameManager.getInstance.initGame();
 	}
 
@@ -43,9 +44,11 @@ public class NetworkTests : IDisposable
 		server.Player.Name = "Hideyoshi";
 
 		Assert.True(Run(InitialAPIs.call(true, true)));
+		Assert.True(Host.RunUntil(() => IAPManager.getInstance.isInitialized() && server.Received.Count == 16, 100000));
 
 		Assert.Equal(new[] { "GetURL", "CreateUser", "Login", "UpdateMaster", "GetTutorialStatus", "GetGameOption", "GetUserData",
-			"GetUserEquipmentList", "GetUserHeroList", "GetUserItemList", "GetUserHeroSoulList", "GetFacilityData", "GetDeck", "GetHeroSummary" },
+			"GetUserEquipmentList", "GetUserHeroList", "GetUserItemList", "GetUserHeroSoulList", "GetFacilityData", "GetDeck", "GetHeroSummary",
+			"GetShopItem", "GetCurrentPurchaseTransaction" },
 			server.Received.Select(r => r.Kind));
 		Assert.Equal(server.Player.UUID, UserInfo.GetUUID());
 		Assert.False(string.IsNullOrEmpty(GameManager.getInstance.master.Version));

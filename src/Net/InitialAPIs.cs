@@ -13,7 +13,7 @@ namespace Lambda.Net
 	{
 		/// <summary>
 		/// _isTitle: from the title, the user lists and the asset bundle manifest are loaded too
-		/// (the my page loads the lists itself right after). _isNewUser: there is no UUID yet, so
+		/// (the my page loads the lists itself right after), and the store is set up. _isNewUser: there is no UUID yet, so
 		/// the account is created and its UUID saved first.
 		/// </summary>
 		public static IEnumerator call(bool _isTitle, bool _isNewUser = false)
@@ -107,6 +107,9 @@ namespace Lambda.Net
 
 			//モンスター図鑑
 			yield return APICall.GetHeroSummary(null);
+
+			//課金アイテム: the store is set up with the products the server sells
+			IAPManager.getInstance.createProductList(_ => IAPManager.getInstance.initialize(null));
 
 			//アセットバンドルマニフェスト再読み込み
 			ResourceManager.instance.reloadAssetBundleManifest();
