@@ -151,8 +151,7 @@ public class AccountJobTests : GameFixture
 		PlayScenario();
 
 		// The result screen that comes next (prefab UIBattleResultBase) did not ship: the hub stops there, short of 320.
-		Assert.True(Host.RunUntil(() => server.Player.Tutorial.ContainsKey("BATTLE"), Frames));
-		Assert.Equal(-1, server.Player.Tutorial["BATTLE"]);
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial["BATTLE"] == -1, Frames));
 		Assert.Contains(GameManager.getInstance.user.userStoryList, story => story.episodeId == "EP_01000102" && !story.isClear);
 	}
 

@@ -58,14 +58,14 @@ public class EconomyJobTests : GameFixture
 	{
 		StartAtMyPage((int)TUTORIAL_MAIN_STEP.finished_v1);
 
-		// The server grants no campaign: the screen closes and the rewards are reloaded; the handler asks again and the
-		// server answers that today's bonus is taken.
+		// The server grants the first day of the open campaign, into the gift box, and the rewards are reloaded; the
+		// handler asks again and the server answers that today's bonus is taken.
 		LoginBonusController bonus = GameManager.getInstance.UI.myPageMapMain.m_LoginBonus;
 		Assert.True(Host.RunUntil(() => Kinds().SkipWhile(k => k != "GetLoginbonus").Count() == 6, Frames));
 		Assert.Equal(new[] { "GetLoginbonus", "GetLoginbonus", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList" },
 			Kinds().SkipWhile(k => k != "GetLoginbonus"));
-		Assert.False(bonus.gameObject.activeSelf);
-		Assert.True(GameManager.getInstance.UI.uiMyPageFooter.GetComponent<CanvasGroup>().interactable);
+		Assert.Equal(("LB0001", 1), (bonus.m_LoginBonusList.Single().m_LoginBonusID, bonus.m_LoginBonusList.Single().m_CurrentLoginCnt));
+		Assert.Contains(server.Player.Gifts, g => g.ItemID == "20001" && g.Num == 1000);
 		bool called = false;
 		// Asked again the same day (as the footer does before each menu), it calls back at once without a request.
 		bonus.CheckGetBonus(() => called = true);
@@ -263,6 +263,7 @@ public class EconomyJobTests : GameFixture
 	public void GiftBoxOpensTheGiftsAndDropsTheExpiredOnes()
 	{
 		string past = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
+		server.Player.Gifts.Clear();
 		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 1, ItemCategory = 2030, ItemID = "20301", Num = 2 });
 		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 2, ItemCategory = 6000, ItemID = "60001", Num = 5, OpenLimit = past });
 		StartAtMyPage();

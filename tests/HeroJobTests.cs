@@ -108,7 +108,8 @@ public class HeroJobTests : GameFixture
 
 		Assert.False(result.isError);
 		Assert.Equal(1, ((GrowHeroStatusRcvMessage)result.ResultMessage).Result.SuccessRank);
-		Assert.True(Host.RunUntil(() => User.userHeroInfo.getHero(hero.guid).level == hero.level + 1, Frames));
+		// 3,000 and 6,000 exp take Lv.1 past Lv.10, the cap before awakening.
+		Assert.True(Host.RunUntil(() => User.userHeroInfo.getHero(hero.guid).level == 10, Frames));
 		Assert.All(materials, id => Assert.Null(User.userHeroInfo.getHero(id)));
 	}
 
@@ -191,6 +192,7 @@ public class HeroJobTests : GameFixture
 	[Fact]
 	public void SoulListShowsOnlyHeldSoulsRarestFirst()
 	{
+		server.Player.Souls.Clear();
 		server.Player.Souls.AddRange(new[]
 		{
 			new UserSoul { HeroID = "300000001", Num = 2 }, new UserSoul { HeroID = "500000005", Num = 1 },

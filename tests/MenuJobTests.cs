@@ -20,6 +20,7 @@ public class MenuJobTests : GameFixture
 	public MenuJobTests()
 	{
 		KnownPlayer(600);
+		server.Player.Password = string.Empty;
 		StartTests.StartAndTapNext();
 		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
 		user = GameManager.getInstance.user;

@@ -146,9 +146,8 @@ public class StoryBattleJobTests : GameFixture
 	[Fact]
 	public void GachaListIsLoadedAndADrawTheKobanCoversIsSentAndKeptForReplay()
 	{
+		// The server offers gacha 1 for 300 koban (11) or 3,000 for ten (12), and the tutorial's (10).
 		server.Player.Tutorial["GACHA"] = -1;
-		server.Player.Gachas.Add(new Gacha { GachaID = "1", GachaDetailID = "11", Name = "召喚", CurrencyItemID = "10001", Price = 300, DrawTimes = 1 });
-		server.Player.Gachas.Add(new Gacha { GachaID = "1", GachaDetailID = "12", Name = "召喚", CurrencyItemID = "10001", Price = 3000, DrawTimes = 10 });
 		StartToMyPage();
 		UIMapFooter footer = GameManager.getInstance.UI.uiMapFooter;
 		GachaDataSetting gacha = footer.GetComponent<GachaDataSetting>();
@@ -316,7 +315,7 @@ public class StoryBattleJobTests : GameFixture
 	{
 		Player player = server.Player;
 		player.Tutorial["PVP"] = -1;
-		for (int i = player.Heroes.Count; i < 8; i++)
+		for (int i = player.Decks[0].DeckHeroInfos.Count; i < 8; i++)
 		{
 			var hero = new UserHero { UserHeroID = 2000000000 + i, HeroID = player.Heroes[0].HeroID };
 			player.Heroes.Add(hero);

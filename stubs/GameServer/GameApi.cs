@@ -84,9 +84,24 @@ namespace GameServer
         private const int RewardMission = 4;
         private const int EpisodeRewardMoney = 100;
         private const int DefaultArena = 100;
+        // UIStoryBriefingController.StoryStartStatus: NoProblem 0, OutOfTerm 1, NotEnoughtStamina 2.
+        private const int NotEnoughStamina = 2;
+        // MapDataSetting.SEARCH_COST: the money a search takes once the free ones are used.
+        private const int SearchCost = 2000;
         private const string AlreadyProceeded = "6";
+        private const string NeedLogin = "2";
         private const string NoUserData = "4";
+        private const string NotEnoughCost = "7";
         private const string InvalidParameters = "9";
+        // What the game shows for a hero by rarity (1 to 5): the experience it gives as a training
+        // material (UIHeroTraining) and the money it sells for (UIHeroListController).
+        private static readonly int[] TrainerExp = { 0, 500, 1000, 3000, 6000, 16500 };
+        private static readonly int[] SalePrice = { 0, 800, 1200, 2500, 5000, 12000 };
+        // The materials of an m_decompose_result row: category and column prefix.
+        private static readonly (int Category, string Column)[] DecomposeMaterials =
+        {
+            (Player.CategorySpiritIron, "iron"), (Player.CategorySpiritYarn, "yarn"), (Player.CategorySpiritGem, "gem"), (Player.CategoryAmulet, "amulet"),
+        };
 
         private static readonly JObject Empty = new JObject();
 
@@ -97,6 +112,7 @@ namespace GameServer
         private readonly List<ShopProduct> shopProducts = new List<ShopProduct>();
         private readonly Dictionary<string, string> purchases = new Dictionary<string, string>();
         private readonly Random random = new Random();
+        private readonly Dictionary<string, List<object>> lastGacha = new Dictionary<string, List<object>>();
         private int arenaCategory = DefaultArena;
 
         public GameApi(Player player, Masters masters, Func<object> urlMessage)
@@ -133,13 +149,13 @@ namespace GameServer
                 { "DecomposeEquipment", DecomposeEquipment },
                 { "GetUserEquipmentList", b => new { UserEquipment = player.Equipment } },
                 { "UpdateProtectEquipment", UpdateProtectEquipment },
-                { "ExecGacha", b => new { GachaResult = new object[0] } },
-                { "Search", b => new { SearchResult = new object[0] } },
+                { "ExecGacha", ExecGacha },
+                { "Search", Search },
                 { "UpdateHQ", UpdateHQ },
                 { "GetGeoInfo", b => new { GeoInfo = new { AreaID = 3, Address = "東京都" } } },
                 { "UpdateCurrentPosition", b => new { SearchResult = new object[0], GachaPos = new object[0] } },
-                { "GetGachaRate", b => new { GachaRate = new object[0] } },
-                { "GetLastGachaResult", b => new { GachaResult = new object[0] } },
+                { "GetGachaRate", GetGachaRate },
+                { "GetLastGachaResult", GetLastGachaResult },
                 { "GetGachaList", b => new { GachaData = player.Gachas } },
                 { "EpisodeClear", EpisodeClear },
                 { "SetMissionStatus", SetMissionStatus },
@@ -150,7 +166,7 @@ namespace GameServer
                 { "ExitRoom", b => Empty },
                 { "PvPBattleStart", PvPBattleStart },
                 { "PvPBattleEnd", PvPBattleEnd },
-                { "BattleStart", b => new { CheckResult = new { Result = 0, BattleID = "B" + player.NewId() }, UserData = UserData() } },
+                { "BattleStart", BattleStart },
                 { "BattleEnd", b => new { CheckResult = new { Result = 0, BattleID = Str(b, "BattleID") } } },
                 { "GetBattleResult", b => new { UserItem = new object[0], UserHero = new object[0], UserEquipment = new object[0] } },
                 { "SendBattleResult", b => new { BattleReward = new object[0], MissionReward = new object[0], FirstReward = new object[0] } },
@@ -219,9 +235,14 @@ namespace GameServer
 
         // ---- user ----
 
+        // ErrorCD 2 (Need Login) on Login tells the game the account has moved to another device.
         private object Login(JObject b)
         {
             string uuid = Str(b, "UUID");
+            if (player.Moved)
+            {
+                throw new ApiError(NeedLogin);
+            }
             if (string.IsNullOrEmpty(player.UUID) || uuid != player.UUID)
             {
                 throw new ApiError(NoUserData);
@@ -235,7 +256,7 @@ namespace GameServer
                     PrintableID = player.PrintableID,
                     BattleUserID = "U" + player.PrintableID,
                     SwitchingID = player.PrintableID,
-                    DontShowYahooMapIcon = 1,
+                    DontShowYahooMapIcon = 0,
                     DontShowMillativeIcon = 1,
                     FunctionStatus1 = 0,
                     FunctionStatus2 = 0,
@@ -247,6 +268,7 @@ namespace GameServer
 
         private object CreateUser(JObject b)
         {
+            player.Moved = false;
             player.UUID = Guid.NewGuid().ToString();
             if (player.UID == 0)
             {
@@ -447,14 +469,50 @@ namespace GameServer
             return equipment;
         }
 
+        // Each piece gives the materials m_decompose_result names for its category and rarity.
         private object DecomposeEquipment(JObject b)
         {
+            var gained = new List<UserItem>();
             foreach (long id in Longs(b, "UserEquipmentIDs"))
             {
-                player.Equipment.RemoveAll(e => e.UserEquipmentID == id);
+                UserEquipment equipment = player.Equipment.FirstOrDefault(e => e.UserEquipmentID == id);
+                if (equipment == null)
+                {
+                    throw new ApiError(InvalidParameters);
+                }
+                player.Equipment.Remove(equipment);
                 player.Heroes.ForEach(h => h.UserEquipmentIDs.Remove(id));
+                MasterRow row = masters.Rows("m_equipment").FirstOrDefault(r => r.Str("equipment_id") == equipment.EquipmentID);
+                int rarity = row != null ? row.Int("rarity") : 0;
+                MasterRow result = masters.Rows("m_decompose_result").FirstOrDefault(r => r.Int("equipment_category") == equipment.EquipmentCategory && r.Int("rarity") == rarity);
+                if (result == null)
+                {
+                    continue;
+                }
+                foreach (var material in DecomposeMaterials)
+                {
+                    int num = result.Int(material.Column + "_num");
+                    if (num <= 0)
+                    {
+                        continue;
+                    }
+                    UserItem item = player.AddItem(material.Category, result.Str(material.Column + "_id"), num);
+                    UserItem sum = gained.FirstOrDefault(g => g.UserItemID == item.UserItemID);
+                    if (sum == null)
+                    {
+                        sum = new UserItem { UserItemID = item.UserItemID, ItemCategory = item.ItemCategory, ItemID = item.ItemID };
+                        gained.Add(sum);
+                    }
+                    sum.Num += num;
+                }
             }
-            return new { ModifiedMaterial = new object[0], ResultMaterial = new object[0] };
+            var held = gained.Select(g => player.Items.First(i => i.UserItemID == g.UserItemID)).ToList();
+            return new { ModifiedMaterial = ByCategory(gained), ResultMaterial = ByCategory(held) };
+        }
+
+        private static List<object> ByCategory(List<UserItem> items)
+        {
+            return items.GroupBy(i => i.ItemCategory).Select(g => (object)new { MaterialCategory = g.Key, Detail = g.ToList() }).ToList();
         }
 
         private object UpdateProtectEquipment(JObject b)
@@ -500,7 +558,164 @@ namespace GameServer
             return new { Pos = new { Latitude = player.HQLat, Longitude = player.HQLon, HistoryGachaID = 0L }, Before = before, After = UserData() };
         }
 
+        /// <summary>A point of the request's area (SWLat/SWLon to NELat/NELon).</summary>
+        private object Position(JObject area)
+        {
+            double lat = Double(area, "SWLat") + (Double(area, "NELat") - Double(area, "SWLat")) * random.NextDouble();
+            double lon = Double(area, "SWLon") + (Double(area, "NELon") - Double(area, "SWLon")) * random.NextDouble();
+            return new { Latitude = lat, Longitude = lon, HistoryGachaID = 0L };
+        }
+
+        private MasterRow Pick(IEnumerable<MasterRow> rows)
+        {
+            var list = rows.ToList();
+            return list.Count > 0 ? list[random.Next(list.Count)] : null;
+        }
+
+        // A search takes a free one, else SearchCost money. It drops, in the searched area, a soul of a hero of
+        // m_hero and one of an item of m_item that the player holds as items.
+        private object Search(JObject b)
+        {
+            if (player.FreeSearch > 0)
+            {
+                player.FreeSearch--;
+            }
+            else if (player.Money >= SearchCost)
+            {
+                player.Money -= SearchCost;
+                player.MoneyLastUpdate = DateTime.Now;
+            }
+            else
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            var drops = new List<object>();
+            MasterRow hero = Pick(HeroRows());
+            if (hero != null)
+            {
+                player.AddSoul(hero, 1);
+                drops.Add(Placed(Player.CategorySoul, hero.Str("hero_id"), b));
+            }
+            MasterRow item = Pick(masters.Rows("m_item").Where(r => Player.ItemCategories.Contains(r.Int("item_category"))));
+            if (item != null)
+            {
+                player.AddItem(item.Int("item_category"), item.Str("item_id"), 1);
+                drops.Add(Placed(item.Int("item_category"), item.Str("item_id"), b));
+            }
+            return new { SearchResult = drops };
+        }
+
+        private object Placed(int category, string itemId, JObject area)
+        {
+            return new
+            {
+                PlacedItem = new { ItemCategory = category, ItemID = itemId, ObjectType = 0, UserObjectID = player.NewId(), Num = 1, event_effect_flg = false },
+                Pos = Position(area),
+            };
+        }
+
+        // ---- gacha ----
+
+        private Gacha FindGacha(JObject b)
+        {
+            Gacha gacha = player.Gachas.FirstOrDefault(g => g.GachaID == Str(b, "GachaID") && g.GachaDetailID == Str(b, "GachaDetailID"));
+            if (gacha == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            return gacha;
+        }
+
+        /// <summary>The heroes of m_hero: what a gacha draws, each as likely as the others, and whose souls a search finds.</summary>
+        private List<MasterRow> HeroRows()
+        {
+            return masters.Rows("m_hero").Where(r => r.Int("hero_id", -1) >= 0).ToList();
+        }
+
+        private object GetGachaRate(JObject b)
+        {
+            Gacha gacha = FindGacha(b);
+            var pool = HeroRows();
+            double rate = pool.Count > 0 ? 1.0 / pool.Count : 0;
+            return new
+            {
+                GachaRate = new[]
+                {
+                    new
+                    {
+                        Title = gacha.Name,
+                        RarityRate = pool.GroupBy(r => r.Int("rarity")).OrderBy(g => g.Key).Select(g => new { Rarity = g.Key, Rate = g.Count() * rate }).ToList(),
+                        ItemRate = pool.Select(r => new { ItemCategory = Player.CategoryHero, ItemID = r.Str("hero_id"), Rate = rate }).ToList(),
+                    },
+                },
+            };
+        }
+
+        // The price comes off the currency the gacha names (koban, or an item the player holds); each draw gives a
+        // hero of the pool, placed in the screen's area. The result is kept for GetLastGachaResult.
+        private object ExecGacha(JObject b)
+        {
+            Gacha gacha = FindGacha(b);
+            MasterRow currency = masters.Rows("m_item").FirstOrDefault(r => r.Str("item_id") == gacha.CurrencyItemID);
+            int category = currency != null ? currency.Int("item_category") : Player.CategoryKoban;
+            UserItem item = player.Items.FirstOrDefault(i => i.ItemID == gacha.CurrencyItemID);
+            bool koban = category == Player.CategoryKoban || category == Player.CategoryFreeKoban;
+            if ((koban ? player.FreeKoban + player.ChargedKoban : item != null ? item.Num : 0) < gacha.Price)
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            if (koban)
+            {
+                player.SpendKoban(gacha.Price);
+            }
+            else if (item != null)
+            {
+                item.Num -= gacha.Price;
+            }
+            var pool = HeroRows();
+            var result = new List<object>();
+            for (int i = 0; i < gacha.DrawTimes && pool.Count > 0; i++)
+            {
+                UserHero hero = player.AddHero(pool[random.Next(pool.Count)]);
+                result.Add(new
+                {
+                    PlacedItem = new { UserItemID = hero.UserHeroID, ItemCategory = Player.CategoryHero, ItemID = hero.HeroID.ToString(), Num = 1 },
+                    Pos = Position(b),
+                });
+            }
+            lastGacha[gacha.GachaID + "_" + gacha.GachaDetailID] = result;
+            return new { GachaResult = result };
+        }
+
+        private object GetLastGachaResult(JObject b)
+        {
+            List<object> result;
+            return new { GachaResult = lastGacha.TryGetValue(Str(b, "GachaID") + "_" + Str(b, "GachaDetailID"), out result) ? result : new List<object>() };
+        }
+
         // ---- story ----
+
+        // The episode's cost (m_episode) comes off the stamina, which has recovered as the game counts it.
+        private object BattleStart(JObject b)
+        {
+            MasterRow episode = masters.Rows("m_episode").FirstOrDefault(r => r.Str("episode_id") == Str(b, "Value"));
+            if (episode == null)
+            {
+                throw new ApiError(InvalidParameters);
+            }
+            int max = MaxStamina();
+            player.RecoverStamina(max);
+            if (player.Stamina < episode.Int("cost"))
+            {
+                return new { CheckResult = new { Result = NotEnoughStamina, BattleID = string.Empty }, UserData = UserData() };
+            }
+            if (player.Stamina >= max)
+            {
+                player.StaminaLastUpdate = DateTime.Now;
+            }
+            player.Stamina -= episode.Int("cost");
+            return new { CheckResult = new { Result = 0, BattleID = "B" + player.NewId() }, UserData = UserData() };
+        }
 
         private object EpisodeClear(JObject b)
         {
@@ -713,6 +928,7 @@ namespace GameServer
             item.Num--;
             if (item.ItemCategory == Player.CategoryStaminaHeal)
             {
+                player.RecoverStamina(MaxStamina());
                 player.Stamina += StaminaHeal(item.ItemID);
                 player.StaminaLastUpdate = DateTime.Now;
             }
@@ -729,11 +945,15 @@ namespace GameServer
             }
             if (row.Int("value_type") == 2)
             {
-                MasterRow level = masters.Rows("m_user_level").FirstOrDefault(r => r.Int("level") == player.Level);
-                int max = level != null ? level.Int("stamina") : 0;
-                return (int)Math.Ceiling(max * row.Int("value1") / 100.0);
+                return (int)Math.Ceiling(MaxStamina() * row.Int("value1") / 100.0);
             }
             return row.Int("value1");
+        }
+
+        private int MaxStamina()
+        {
+            MasterRow level = masters.Rows("m_user_level").FirstOrDefault(r => r.Int("level") == player.Level);
+            return level != null ? level.Int("stamina") : 0;
         }
 
         private object SendItemBuy(JObject b)
@@ -840,24 +1060,102 @@ namespace GameServer
             }
         }
 
+        private MasterRow HeroRow(string heroId)
+        {
+            return masters.Rows("m_hero").FirstOrDefault(r => r.Str("hero_id") == heroId);
+        }
+
+        private static int ByRarity(int[] table, MasterRow hero)
+        {
+            int rarity = hero != null ? hero.Int("rarity") : 0;
+            return rarity > 0 && rarity < table.Length ? table[rarity] : 0;
+        }
+
+        /// <summary>
+        /// Where exp, counted from the start of the level, takes a hero through its m_hero_exp_table rows, as the game
+        /// walks them (HeroInfo.getLevelInfoFromExp): the level, the exp into it and the exp of the levels passed.
+        /// </summary>
+        private (int Level, int Exp, int Passed) Walk(MasterRow hero, int level, int exp)
+        {
+            int tableId = hero != null ? hero.Int("exp_table_id") : 0;
+            int reached = level - 1;
+            int total = 0;
+            int passed = 0;
+            foreach (MasterRow row in masters.Rows("m_hero_exp_table").Where(r => r.Int("exp_table_id") == tableId && r.Int("current_level") >= level).OrderBy(r => r.Int("current_level")))
+            {
+                total += row.Int("req_next_exp");
+                reached++;
+                if (exp < total)
+                {
+                    return (reached, exp - passed, passed);
+                }
+                passed = total;
+            }
+            return (Math.Max(reached, level), 0, passed);
+        }
+
+        private MasterRow Evolve(int awakeNum)
+        {
+            return masters.Rows("m_character_evolve").FirstOrDefault(r => r.Int("evolveCount") == awakeNum);
+        }
+
+        private void SpendProvisions(int amount)
+        {
+            if (player.Provisions < amount)
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            player.Provisions -= amount;
+            player.ProvisionLastUpdate = DateTime.Now;
+        }
+
+        // Each hero sells for what the game shows (UIHeroListController.getSumMoney): its rarity's price and a
+        // twentieth of the experience of the levels it passed.
         private object RemoveHero(JObject b)
         {
-            RemoveHeroes(Longs(b, "UserHeroIDs"));
+            var heroes = Longs(b, "UserHeroIDs").Select(FindHero).ToList();
+            foreach (UserHero hero in heroes)
+            {
+                MasterRow row = HeroRow(hero.HeroID.ToString());
+                player.Money += ByRarity(SalePrice, row) + (hero.Level > 1 ? Walk(row, hero.Level, hero.Exp).Passed / 20 : 0);
+            }
+            player.MoneyLastUpdate = DateTime.Now;
+            RemoveHeroes(heroes.Select(h => h.UserHeroID).ToList());
             return new { UserData = UserData() };
         }
 
+        // The materials give the experience the game previews (UIHeroTraining.getExp): their rarity's, plus a fifth
+        // of the experience of the levels they passed, plus a fifth of that for the base hero's job; half of it is
+        // taken in provisions. The level stops at the awakening's cap (m_character_evolve).
         private object GrowHeroStatus(JObject b)
         {
             UserHero hero = FindHero(Long(b, "BaseUserHeroID"));
-            var materials = Longs(b, "SubUserHeroID").Where(id => id != hero.UserHeroID).ToList();
-            RemoveHeroes(materials);
-            hero.Level++;
+            MasterRow row = HeroRow(hero.HeroID.ToString());
+            var materials = Longs(b, "SubUserHeroID").Where(id => id != hero.UserHeroID).Select(FindHero).ToList();
+            int exp = 0;
+            foreach (UserHero material in materials)
+            {
+                MasterRow materialRow = HeroRow(material.HeroID.ToString());
+                int gain = ByRarity(TrainerExp, materialRow) + (material.Level > 1 ? Walk(materialRow, material.Level, material.Exp).Passed / 5 : 0);
+                bool sameJob = row != null && materialRow != null && row.Int("job_type") == materialRow.Int("job_type");
+                exp += sameJob ? gain * 120 / 100 : gain;
+            }
+            SpendProvisions(exp / 2);
+            RemoveHeroes(materials.Select(m => m.UserHeroID).ToList());
+            var reached = Walk(row, hero.Level, hero.Exp + exp);
+            MasterRow evolve = Evolve(hero.AwakeNum);
+            int cap = evolve != null ? evolve.Int("maxLevel") : int.MaxValue;
+            hero.Level = Math.Min(reached.Level, cap);
+            hero.Exp = reached.Level >= cap ? 0 : reached.Exp;
             return new { Result = new { SuccessRank = 1 }, UserHero = hero };
         }
 
+        // Takes the provisions the next awakening names (m_character_evolve conditions1).
         private object AwakenHero(JObject b)
         {
             UserHero hero = FindHero(Long(b, "BaseUserHeroID"));
+            MasterRow next = Evolve(hero.AwakeNum + 1);
+            SpendProvisions(next != null ? next.Int("conditions1") : 0);
             long material = Long(b, "SubUserHeroID");
             if (material != hero.UserHeroID)
             {
@@ -900,13 +1198,14 @@ namespace GameServer
 
         // ---- gifts ----
 
-        // A gift past its OpenLimit is expired and dropped; the others are opened and their items given.
+        // A gift past its OpenLimit is expired and dropped; the others are opened and what they hold is given.
         private object OpenGift(JObject b)
         {
             object before = Common();
             var ids = Longs(b, "GiftIDs");
             var opened = new List<long>();
             var expired = new List<long>();
+            var heroIds = new List<long>();
             foreach (UserGift gift in player.Gifts.Where(g => !g.IsOpen && ids.Contains(g.GiftID)))
             {
                 if (gift.OpenLimit.Length > 0 && ParseTime(gift.OpenLimit) < DateTime.Now)
@@ -916,11 +1215,54 @@ namespace GameServer
                 }
                 gift.IsOpen = true;
                 gift.OpenDate = Time(DateTime.Now);
-                player.AddItem(gift.ItemCategory, gift.ItemID, gift.Num);
+                int heroes = player.Heroes.Count;
+                Grant(gift.ItemCategory, gift.ItemID, gift.Num);
+                heroIds.AddRange(player.Heroes.Skip(heroes).Select(h => h.UserHeroID));
                 opened.Add(gift.GiftID);
             }
             player.Gifts.RemoveAll(g => expired.Contains(g.GiftID));
-            return new { Result = new { Opened = opened, Unopened = new long[0], Expired = expired, UserHeroIds = new long[0] }, Before = before, After = Common() };
+            return new { Result = new { Opened = opened, Unopened = new long[0], Expired = expired, UserHeroIds = heroIds }, Before = before, After = Common() };
+        }
+
+        /// <summary>Gives what a gift, reward or drop names: koban (free), money, provisions, heroes, souls, equipment or items.</summary>
+        private void Grant(int category, string itemId, int num)
+        {
+            MasterRow hero = HeroRow(itemId);
+            MasterRow equipment = masters.Rows("m_equipment").FirstOrDefault(r => r.Str("equipment_id") == itemId);
+            if (category == Player.CategoryKoban || category == Player.CategoryFreeKoban)
+            {
+                player.FreeKoban += num;
+            }
+            else if (category == Player.CategoryMoney)
+            {
+                player.Money += num;
+            }
+            else if (category == Player.CategoryFood)
+            {
+                player.Provisions += num;
+            }
+            else if (category == Player.CategorySoul && hero != null)
+            {
+                player.AddSoul(hero, num);
+            }
+            else if (category == Player.CategoryHero && hero != null)
+            {
+                for (int i = 0; i < num; i++)
+                {
+                    player.AddHero(hero);
+                }
+            }
+            else if (category == Player.CategoryEquipment && equipment != null)
+            {
+                for (int i = 0; i < num; i++)
+                {
+                    player.AddEquipment(equipment);
+                }
+            }
+            else
+            {
+                player.AddItem(category, itemId, num);
+            }
         }
 
         // ---- news ----
@@ -974,6 +1316,8 @@ namespace GameServer
             return new { NewsData = NewsEntry(row) };
         }
 
+        // Once a day, each m_loginbonus campaign open now gives the reward of its next day (m_loginbonus_reward),
+        // into the gift box when gift_flg says so; a campaign whose days are all taken is offered no more.
         // The client's handler asks again after every successful answer, so a second ask on the
         // same day is answered "Already Proceeded"; the client's error branch means "no bonus".
         private object GetLoginbonus(JObject b)
@@ -983,7 +1327,36 @@ namespace GameServer
                 throw new ApiError(AlreadyProceeded);
             }
             player.LastLoginbonus = DateTime.Now;
-            object details = new
+            object before = LoginbonusDetails();
+            var campaigns = new List<object>();
+            foreach (MasterRow campaign in masters.Rows("m_loginbonus").Where(r => Within(r.Str("start_time"), r.Str("end_time"))))
+            {
+                string id = campaign.Str("loginbonus_id");
+                int day;
+                player.LoginbonusDays.TryGetValue(id, out day);
+                day++;
+                MasterRow reward = masters.Rows("m_loginbonus_reward").FirstOrDefault(r => r.Str("loginbonus_id") == id && r.Int("login_cnt") == day);
+                if (reward == null)
+                {
+                    continue;
+                }
+                player.LoginbonusDays[id] = day;
+                if (reward.Int("gift_flg") == 1)
+                {
+                    player.Gifts.Add(new UserGift { GiftID = player.NewId(), ItemCategory = reward.Int("item_category"), ItemID = reward.Str("item_id"), Num = reward.Int("num"), Desc = "ログインボーナス", RcvDate = Time(DateTime.Now) });
+                }
+                else
+                {
+                    Grant(reward.Int("item_category"), reward.Str("item_id"), reward.Int("num"));
+                }
+                campaigns.Add(new { LoginbonusID = id, CurrentLoginCnt = day, MarkLoginCntList = Enumerable.Range(1, day).ToList() });
+            }
+            return new { LoginbonusData = campaigns, Before = before, After = LoginbonusDetails() };
+        }
+
+        private object LoginbonusDetails()
+        {
+            return new
             {
                 UserData = UserData(),
                 UsrtItem = new int[0],
@@ -993,7 +1366,12 @@ namespace GameServer
                 UserGift = new int[0],
                 HeroSummary = new int[0],
             };
-            return new { LoginbonusData = new object[0], Before = details, After = details };
+        }
+
+        private static bool Within(string start, string end)
+        {
+            DateTime now = DateTime.Now;
+            return (start.Length == 0 || ParseTime(start) <= now) && (end.Length == 0 || now <= ParseTime(end));
         }
 
         // ---- purchases ----

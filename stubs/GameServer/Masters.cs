@@ -1,6 +1,7 @@
 // Stands in for the game's server (a plain in-process stand-in): the master tables it hands out.
 // Reads every file of the master folder once (TSV text, row 0 = header), keeps the rows for the
-// replies that need them, and packs the files as the UpdateMaster zip.
+// replies that need them, and packs the files as the UpdateMaster zip; also the game's own
+// m_character_evolve (Resources/PreloadMaster), which is not zipped.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -62,6 +63,12 @@ namespace GameServer
             foreach (var file in files)
             {
                 tables[Path.GetFileNameWithoutExtension(file.Key)] = Parse(Encoding.UTF8.GetString(file.Value));
+            }
+            // The level cap of each awakening ships with the game (Resources/PreloadMaster beside the masters), not in the zip.
+            string evolve = Path.Combine(masterDir ?? string.Empty, "..", "Resources", "PreloadMaster", "m_character_evolve.txt");
+            if (File.Exists(evolve))
+            {
+                tables["m_character_evolve"] = Parse(File.ReadAllText(evolve));
             }
             Version = MakeVersion(files);
             ZipBase64 = Convert.ToBase64String(MakeZip(files));

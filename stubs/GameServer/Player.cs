@@ -107,7 +107,7 @@ namespace GameServer
         public int MaxArenaRate;
     }
 
-    /// <summary>A gacha the server offers (none unless a test puts one in Player.Gachas).</summary>
+    /// <summary>A gacha the server offers (Player.Gachas).</summary>
     public sealed class Gacha
     {
         public string GachaID = string.Empty;
@@ -127,19 +127,31 @@ namespace GameServer
     public sealed class Player
     {
         // Item categories and value types as the game numbers them.
+        internal const int CategoryKoban = 1000;
+        internal const int CategoryFreeKoban = 1010;
         internal const int CategoryMoney = 2000;
+        internal const int CategoryFood = 2010;
         internal const int CategoryStaminaHeal = 2030;
         internal const int CategorySpeciality = 3000;
         internal const int CategorySpiritIron = 6000;
         internal const int CategorySpiritYarn = 6100;
         internal const int CategorySpiritGem = 6200;
         internal const int CategoryAmulet = 6300;
+        internal const int CategoryEquipment = 4000;
+        internal const int CategorySoul = 5000;
+        internal const int CategoryHero = 5010;
+        internal const int HeroStatusSoul = 1;
         internal const int HeroStatusOwned = 2;
         internal const int HeroStatusAwakened = 3;
+        // The categories a player holds as items (UserItem).
+        internal static readonly int[] ItemCategories = { CategoryStaminaHeal, CategorySpeciality, CategorySpiritIron, CategorySpiritYarn, CategorySpiritGem, CategoryAmulet };
 
-        public string UUID = string.Empty;
-        public long UID;
-        public string Password = string.Empty;
+        // An account from the start, whose transfer ID (PrintableID) and password another device can take over.
+        public string UUID = Guid.NewGuid().ToString();
+        public long UID = 100000001;
+        public string Password = "Switch2026Abc";
+        /// <summary>The account has moved to another device: Login answers "moved" until the device starts anew (CreateUser).</summary>
+        public bool Moved;
         public DateTime CreatedAt = DateTime.Now;
 
         public string Name = "Player";
@@ -166,8 +178,9 @@ namespace GameServer
         public int FreeMoveHQ = 3;
         public int FreeSearch = 3;
 
-        /// <summary>Status per TUTORIAL name (e.g. "MAIN"); a new player is at MAIN 0.</summary>
-        public Dictionary<string, int> Tutorial = new Dictionary<string, int> { { "MAIN", 0 } };
+        /// <summary>Status per TUTORIAL name (e.g. "MAIN"), one for each tutorial; a new player is at 0 in each.</summary>
+        public Dictionary<string, int> Tutorial = new[] { "MAIN", "GACHA", "GACHA_TMP", "STORY1", "BLACKSMITH", "FACILITY", "BATTLE", "PVP", "MYPAGE_HERO" }
+            .ToDictionary(name => name, name => 0);
         public JObject GameOption = new JObject();
 
         public List<UserHero> Heroes = new List<UserHero>();
@@ -183,6 +196,8 @@ namespace GameServer
         public List<Gacha> Gachas = new List<Gacha>();
         public HashSet<string> ReadNews = new HashSet<string>();
         public DateTime? LastLoginbonus;
+        /// <summary>Days taken per login-bonus campaign (loginbonus_id).</summary>
+        public Dictionary<string, int> LoginbonusDays = new Dictionary<string, int>();
 
         private long nextId = 1000000000;
 
@@ -201,13 +216,16 @@ namespace GameServer
         {
             var player = new Player();
 
+            // Half the level's stamina: battles have spent some.
             MasterRow level1 = masters.Rows("m_user_level").FirstOrDefault(r => r.Int("level") == 1);
             if (level1 != null && level1.Int("stamina") > 0)
             {
-                player.Stamina = level1.Int("stamina");
+                player.Stamina = level1.Int("stamina") / 2;
             }
 
-            foreach (MasterRow row in masters.Rows("m_hero").Where(r => r.Int("hero_id", -1) >= 0).Take(5))
+            // Five heroes in deck 0; outside it, a second copy of the first two; the souls of the next hero.
+            var heroRows = masters.Rows("m_hero").Where(r => r.Int("hero_id", -1) >= 0).ToList();
+            foreach (MasterRow row in heroRows.Take(5))
             {
                 player.AddHero(row);
             }
@@ -221,19 +239,40 @@ namespace GameServer
             {
                 player.FaviorHeroID = player.Heroes[0].UserHeroID;
             }
+            foreach (MasterRow row in heroRows.Take(2))
+            {
+                player.AddHero(row);
+            }
+            foreach (MasterRow row in heroRows.Skip(5).Take(1))
+            {
+                player.AddSoul(row, 10);
+            }
 
             var items = masters.Rows("m_item");
             foreach (MasterRow row in items.Where(r => r.Int("item_category") == CategoryStaminaHeal).Take(2))
             {
                 player.AddItem(CategoryStaminaHeal, row.Str("item_id"), 3);
             }
-            foreach (int category in new[] { CategorySpeciality, CategorySpiritIron, CategorySpiritYarn, CategorySpiritGem, CategoryAmulet })
+            foreach (int category in ItemCategories.Where(c => c != CategoryStaminaHeal))
             {
                 MasterRow row = items.FirstOrDefault(r => r.Int("item_category") == category);
                 if (row != null)
                 {
                     player.AddItem(category, row.Str("item_id"), 10);
                 }
+            }
+            foreach (MasterRow row in items.Where(r => r.Int("item_category") == CategoryFreeKoban).Take(1))
+            {
+                player.Gifts.Add(new UserGift { GiftID = player.NewId(), ItemCategory = CategoryFreeKoban, ItemID = row.Str("item_id"), Num = 50, Desc = "運営からの贈り物", RcvDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+            }
+
+            // A summon paid in koban, once or ten times, and the free one of the gacha tutorial (gacha ID 10).
+            MasterRow koban = items.FirstOrDefault(r => r.Int("item_category") == CategoryKoban);
+            if (koban != null)
+            {
+                player.Gachas.Add(new Gacha { GachaID = "1", GachaDetailID = "11", Name = "召喚", CurrencyItemID = koban.Str("item_id"), Price = 300, ShareFlg = true, DrawTimes = 1 });
+                player.Gachas.Add(new Gacha { GachaID = "1", GachaDetailID = "12", Name = "召喚", CurrencyItemID = koban.Str("item_id"), Price = 3000, ShareFlg = true, DrawTimes = 10 });
+                player.Gachas.Add(new Gacha { GachaID = "10", GachaDetailID = "101", Name = "召喚", CurrencyItemID = koban.Str("item_id"), Price = 0, DrawTimes = 10 });
             }
 
             foreach (var group in masters.Rows("m_equipment").GroupBy(r => r.Int("equipment_category")).Where(g => g.Key >= 1 && g.Key <= 3).OrderBy(g => g.Key))
@@ -294,6 +333,27 @@ namespace GameServer
             return hero;
         }
 
+        /// <summary>Souls of the hero of this m_hero row; each need_piece of them become the hero.</summary>
+        internal void AddSoul(MasterRow row, int num)
+        {
+            string heroId = row.Str("hero_id");
+            UserSoul soul = Souls.FirstOrDefault(s => s.HeroID == heroId);
+            if (soul == null)
+            {
+                soul = new UserSoul { HeroID = heroId };
+                Souls.Add(soul);
+            }
+            soul.Num += num;
+            HeroSummary summary = Summary(heroId);
+            summary.HeroStatus = Math.Max(summary.HeroStatus, HeroStatusSoul);
+            int need = row.Int("need_piece");
+            while (need > 0 && soul.Num >= need)
+            {
+                soul.Num -= need;
+                AddHero(row);
+            }
+        }
+
         internal UserItem AddItem(int category, string itemId, int num)
         {
             UserItem item = Items.FirstOrDefault(i => i.ItemCategory == category && i.ItemID == itemId);
@@ -341,6 +401,32 @@ namespace GameServer
                 Story.Add(progress);
             }
             return progress;
+        }
+
+        /// <summary>
+        /// The tutorials the main tutorial has passed at its step read done (-1): the battle one with the prologue
+        /// (320), then the gacha (400), story (500) and arena (600) ones; all of them once it is over (below 0).
+        /// </summary>
+        public void FinishTutorialsBefore(int mainStep)
+        {
+            foreach (var passed in new Dictionary<string, int> { { "BATTLE", 320 }, { "GACHA", 400 }, { "STORY1", 500 }, { "PVP", 600 } })
+            {
+                if (mainStep < 0 || mainStep >= passed.Value)
+                {
+                    Tutorial[passed.Key] = -1;
+                }
+            }
+        }
+
+        /// <summary>Brings the stamina up to now as the game counts it: a point for each full five minutes, up to the maximum.</summary>
+        internal void RecoverStamina(int max)
+        {
+            int points = (int)((DateTime.Now - StaminaLastUpdate).TotalMinutes / 5);
+            if (Stamina < max && points > 0)
+            {
+                Stamina = Math.Min(Stamina + points, max);
+                StaminaLastUpdate = StaminaLastUpdate.AddMinutes(5 * points);
+            }
         }
 
         internal void SpendKoban(int amount)

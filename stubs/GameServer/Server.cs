@@ -33,13 +33,6 @@ namespace GameServer
     {
         internal const string UrlKind = "GetURL";
 
-        // Empty Version: the client shows an update dialog for any non-empty version, critical or not.
-        private static readonly object NoNotice = new
-        {
-            AppVersion = new { Version = string.Empty, IsCritical = false, DownloadURL = string.Empty },
-            MaintenanceInfo = new { IsMaintenance = false, StartTime = string.Empty, EndTime = string.Empty, Message = string.Empty },
-        };
-
         private readonly object gate = new object();
         private readonly List<Received> received = new List<Received>();
         private readonly Dictionary<string, string> failNext = new Dictionary<string, string>();
@@ -61,7 +54,20 @@ namespace GameServer
         public Player Player { get; }
 
         /// <summary>What every reply says in its SystemMessage (AppVersion, MaintenanceInfo): by default no notice.</summary>
-        public object SystemMessage { get; set; } = NoNotice;
+        public object SystemMessage { get; set; } = Notice(null, null, false);
+
+        /// <summary>
+        /// A SystemMessage: maintenance with this message (none if empty), and a new app version (none if empty),
+        /// critical (the update is forced) or not. The client shows an update dialog for any non-empty version.
+        /// </summary>
+        public static object Notice(string maintenance, string version, bool critical)
+        {
+            return new
+            {
+                AppVersion = new { Version = version ?? string.Empty, IsCritical = critical, DownloadURL = string.Empty },
+                MaintenanceInfo = new { IsMaintenance = !string.IsNullOrEmpty(maintenance), StartTime = string.Empty, EndTime = string.Empty, Message = maintenance ?? string.Empty },
+            };
+        }
 
         public IReadOnlyList<Received> Received
         {
