@@ -29,6 +29,10 @@ public static class Program
 		int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_PORT"), out int port);
 		server.Start(port);
 		if (int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_TUTORIAL"), out int step)) server.Player.Tutorial["MAIN"] = step;
+		server.Player.FinishTutorialsBefore(server.Player.Tutorial["MAIN"]);
+		string version = Environment.GetEnvironmentVariable("LAMBDA_SERVER_VERSION") ?? "";
+		server.SystemMessage = GameServer.Server.Notice(Environment.GetEnvironmentVariable("LAMBDA_SERVER_MAINTENANCE"), version.Split(',')[0], version.EndsWith(",critical"));
+		server.Player.Moved = Environment.GetEnvironmentVariable("LAMBDA_SERVER_MOVED") == "1";
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAMBDA_SERVER_URL")))
 			Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
 

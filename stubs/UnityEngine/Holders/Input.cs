@@ -1,6 +1,8 @@
 // Stand-in for Unity's UnityEngine.Input, LocationService, LocationInfo and LocationServiceStatus (no input unless the
-// Host feeds it through the internal s_* members; the location service never has a fix).
+// Host feeds it through the internal s_* members; the location service has a fix only where LAMBDA_DEVICE_LOCATION,
+// "latitude,longitude", gives the device one).
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -14,6 +16,12 @@ namespace UnityEngine
 
 	public struct LocationInfo
 	{
+		internal LocationInfo(float latitude, float longitude)
+		{
+			this.latitude = latitude;
+			this.longitude = longitude;
+		}
+
 		public float latitude { get; }
 		public float longitude { get; }
 	}
@@ -21,20 +29,27 @@ namespace UnityEngine
 	public class LocationService
 	{
 		private LocationServiceStatus m_status = LocationServiceStatus.Stopped;
+		private readonly LocationInfo? m_fix;
 
 		internal LocationService()
 		{
+			string[] parts = (System.Environment.GetEnvironmentVariable("LAMBDA_DEVICE_LOCATION") ?? "").Split(',');
+			if (parts.Length == 2 && float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float latitude)
+				&& float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float longitude))
+			{
+				m_fix = new LocationInfo(latitude, longitude);
+			}
 		}
 
-		public bool isEnabledByUser => false;
+		public bool isEnabledByUser => m_fix.HasValue;
 
 		public LocationServiceStatus status => m_status;
 
-		public LocationInfo lastData => default;
+		public LocationInfo lastData => m_status == LocationServiceStatus.Running ? m_fix.Value : default;
 
 		public void Start(float desiredAccuracyInMeters = 10f, float updateDistanceInMeters = 10f)
 		{
-			m_status = LocationServiceStatus.Failed;
+			m_status = m_fix.HasValue ? LocationServiceStatus.Running : LocationServiceStatus.Failed;
 		}
 
 		public void Stop()
