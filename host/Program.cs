@@ -9,6 +9,7 @@
 //   key <key>          press a key (Escape: Android's back key)
 //   tap [x y]          tap the screen at x, y (default: its centre), for what the game reads as a touch
 //   hold x y <s>       touch the screen at x, y for s seconds
+//   drag x1 y1 x2 y2   press at x1, y1, move to x2, y2 and release there (a card dragged from the hand onto the field)
 //   frames <n>         run n frames
 //   show               print what the current scene shows
 //   quit
@@ -70,8 +71,12 @@ public static class Program
 						if (args.Length == 3 && float.TryParse(args[0], out float hx) && float.TryParse(args[1], out float hy) && float.TryParse(args[2], out float seconds))
 							Host.Tap(new Vector2(hx, hy), seconds);
 						break;
+					case "drag":
+						float[] p = args.Select(a => float.TryParse(a, out float v) ? v : float.NaN).ToArray();
+						if (p.Length == 4 && !p.Any(float.IsNaN)) Host.Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+						break;
 					case "show": break;
-					default: Console.WriteLine("commands: click <name> [n], type <name> <text>, key <key>, tap [x y], hold x y <seconds>, frames <n>, show, quit"); break;
+					default: Console.WriteLine("commands: click <name> [n], type <name> <text>, key <key>, tap [x y], hold x y <seconds>, drag x1 y1 x2 y2, frames <n>, show, quit"); break;
 				}
 			}
 			catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }

@@ -3,6 +3,7 @@ using System.Linq;
 using Lambda;
 using Lambda.UGUILibrary;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// What each scene holds, as Unity's scene files would: the scene's Main component on a root object, beside the
@@ -25,14 +26,27 @@ public static class Scenes
 		Object("LayerSet/TopCanvas", typeof(Canvas)), Object("LayerSet/UICanvas", typeof(Canvas)), Object("LayerSet/UICanvas/UIPanel"),
 	};
 
-	static readonly Part[] Battle =
+	// The battle's HUD canvas holds the footer and the header menu that the code finds by name in HUDManager's list.
+	static readonly Part[] Battle = new[]
 	{
-		ControlledCamera, Object("Base", typeof(BattleMain)),
+		ControlledCamera, Object("Base", typeof(BattleMain)).Set("m_3DCamera", Host.Ref("Main Camera")).Set("m_HUDTransform", Host.Ref("HUD")).Set("m_hudManager", Host.Ref("HUD")),
 		Object("DamageTextGenerator", typeof(DamageTextGenerator)), Object("SkillNameGenerator", typeof(SkillNameGenerator)),
 		Object("BattleActorManager", typeof(BattleActorManager)), Object("TouchManager", typeof(TouchManager)),
-		Object("UIBattleHeader", typeof(UIBattleHeader)), Object("UIBattleFooter", typeof(UIBattleFooter)),
+		Object("DragDummySoldierSystem", typeof(DragDummySoldierSystem)),
+		Object("HUD", typeof(Canvas), typeof(CanvasScaler), typeof(HUDManager)).Set("m_uiList", new object[]
+		{
+			new { name = "Footer", ui = Host.Ref("HUD/UIBattleFooter"), anchor = TextAnchor.LowerCenter },
+			new { name = "Menu", ui = Host.Ref("HUD/UIBattleHeader/Menu"), anchor = TextAnchor.UpperCenter },
+		}),
+		Object("HUD/UIBattleHeader", typeof(UIBattleHeader)), Object("HUD/UIBattleHeader/Menu", typeof(UIBattleHeaderMenu)),
+		Object("HUD/UIBattleFooter", typeof(UIBattleFooter)).Set("_costIcons", Enumerable.Range(0, 10).Select(i => Host.Ref("HUD/UIBattleFooter/Cost/" + i)).ToArray())
+			.Set("_canvasRect", Host.Ref("HUD")).Set("_myHandObject", Host.Ref("HUD/UIBattleFooter/Hand")),
+		Object("HUD/UIBattleFooter/Hand", typeof(UIBattleMyHand)).Set("_iconPositions", new object[]
+		{
+			new Vector3(-240f, 70f, 0f), new Vector3(-150f, 100f, 0f), new Vector3(-50f, 100f, 0f), new Vector3(50f, 100f, 0f), new Vector3(150f, 100f, 0f),
+		}),
 		Object("UIActorSquadInfo", typeof(UIActorSquadInfo)),
-	};
+	}.Concat(Enumerable.Range(0, 10).Select(i => Object("HUD/UIBattleFooter/Cost/" + i, typeof(Image)))).ToArray();
 
 	public static void Register()
 	{

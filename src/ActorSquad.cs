@@ -32,7 +32,6 @@ namespace Lambda
 		[SerializeField] protected bool m_moving;
 		[SerializeField] protected bool m_arrival;
 		[SerializeField] protected bool m_moveToMove;
-		[SerializeField] private bool m_isStandby;
 		[SerializeField] private bool m_isStandbyState;
 		[SerializeField] private bool m_isSpawnOk;
 		[SerializeField] private bool m_searchAllTarget;
@@ -63,7 +62,7 @@ namespace Lambda
 			_attackAction = ActorActionBase.InitActorAttackAction(this, actorInfo.jobType);
 			actorAction = ActorActionBase.InitActorUpdateAction(this, actorInfo.jobType);
 
-			m_isStandby = true;
+			isStandby = true;
 			m_isStandbyState = false;
 			m_isSpawnOk = false;
 			m_isUseSkill = false;
@@ -309,7 +308,8 @@ namespace Lambda
 		public bool isMoving { get { return m_moving; } set { m_moving = value; } }
 		public bool isArrival { get { return m_arrival; } set { m_arrival = value; } }
 		public bool isJumping { get { return _moveSystem.isJumping; } }
-		public bool isStandby { get { return m_isStandby; } set { m_isStandby = value; } }
+		/// <summary>出陣待機中（戦場の探索や攻撃の対象にならない）：アクター情報のフラグ</summary>
+		public bool isStandby { get { return actorInfo.isStandby; } set { actorInfo.isStandby = value; } }
 		public bool isStandbyState { get { return m_isStandbyState; } set { m_isStandbyState = value; } }
 		public bool isSpawnOk { get { return m_isSpawnOk; } set { m_isSpawnOk = value; } }
 		public bool searchAllTarget { get { return m_searchAllTarget; } set { m_searchAllTarget = value; } }

@@ -1603,10 +1603,7 @@ public class BattleMain : MonoBehaviour
                 || m_gm.state.state == StateManager.STATE.RESULT) {
             return;
         }
-        // The NONE battle state returns here, so stepping happens only in states other than NONE,
-        // ENDBATTLE, UNITSELECT and PAUSE.
         if (m_gm.state.battleState == StateManager.BATTLESTATE.ENDBATTLE
-                || m_gm.state.battleState == StateManager.BATTLESTATE.NONE
            ) {
             return;
         }

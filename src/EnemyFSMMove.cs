@@ -50,9 +50,7 @@ namespace Lambda
             // moves nothing.
             for (i = Mathf.FloorToInt(BattleMain.GetPlaySpeedNow()); i > 0; --i)
             {   // １フレーム進める
-                // Enemies use the ally-style update, with fixed-step steering and an ALLY-target
-                // filter, not the enemy update.
-                SquadActorBaseFSM.UpdateMoveOneFrame(actorEnemy);
+                SquadActorBaseFSM.UpdateMoveOneFrame2(actorEnemy);
             }
         }
 

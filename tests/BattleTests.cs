@@ -1,24 +1,18 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Lambda;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
 {
 	/// <summary>
-	/// A battle scene as BattleMain runs it: BattleMain on "Base", the camera controller, the actor manager
-	/// and the text generators, with the job, hero and enemy tables of masterfiles/. Squads and castles are
-	/// made by the game's own factories. The animator controllers that run the squad FSMs are assets that do
-	/// not ship, so a test calls a state's behaviour as the animator would: OnStateEnter, then OnStateUpdate
-	/// once a frame.
+	/// The battle rules no job test reaches: the spawn areas seen from the enemy's side, the sync commands' header, the
+	/// prologue's data assets against the master tables (the battles themselves: PrologueBattleTests, StoryBattleJobTests).
 	/// </summary>
 	[Collection("GameManager")]
-	public class BattleTests : IDisposable
+	public class BattleTests
 	{
-		private static readonly JOBTYPE[] ModelJobs = { JOBTYPE.ASHIGARU, JOBTYPE.SAMURAI };
 
 		private static string MasterFiles
 		{
@@ -43,147 +37,6 @@ namespace Tests
 			{
 				MasterDataConverter.loadMaster(table, File.ReadAllText(Path.Combine(MasterFiles, table)));
 			}
-		}
-
-		/// <summary>
-		/// The scene, loaded before the battle type is set so that BattleMain.Start does not begin a whole
-		/// battle, then an offline battle's managers and the soldier models of the model settings.
-		/// </summary>
-		private static void StartBattleScene()
-		{
-			Engine.Reset();
-			LoadTables("m_job.txt", "m_hero.txt", "m_enemy.txt", "m_enemy_set.txt", "m_enemy_hq.txt");
-			GameManager gm = GameManager.getInstance;
-			gm.user.userSettingInfo = new UserSettingInfo();
-			gm.battleManager.battleType = BATTLETYPE.NONE;
-			Host.RegisterScene("BattleTest",
-				("Base", null, new[] { typeof(BattleMain) }),
-				("Main Camera", "MainCamera", new[] { typeof(Camera), typeof(CameraController) }),
-				("BattleActorManager", null, new[] { typeof(BattleActorManager) }),
-				("DamageTextGenerator", null, new[] { typeof(DamageTextGenerator) }),
-				("SkillNameGenerator", null, new[] { typeof(SkillNameGenerator) }),
-				("SoundManager", null, new[] { typeof(SoundManager) }));
-			SceneManager.LoadScene("BattleTest");
-			Host.Run(2);
-
-			gm.battleManager.battleType = BATTLETYPE.OFFLINE;
-			gm.battleManager.nowBattleEpisodeID = "EP_01000101";
-			gm.battleManager.init();
-			gm.state.setBattleState(StateManager.BATTLESTATE.NONE);
-
-			// The soldier frame's prefab lists the jobs it has soldiers for.
-			var frame = (GameObject)Resources.Load("Prefabs/BattleActor/SoldierController");
-			frame.GetComponent<SoldierController>().m_soldierJobList = new List<SoldierController.SoldierJobList>();
-
-			BattleResourceManager resources = gm.battleManager.resourceManager;
-			resources.initResourceLoad(null);
-			resources.InitSoliderModel();
-			foreach (JOBTYPE job in ModelJobs)
-			{
-				frame.GetComponent<SoldierController>().m_soldierJobList.Add(new SoldierController.SoldierJobList { jobType = job });
-				ModelSetting setting = gm.scriptable.GetSoldierModelSetting(job);
-				resources.SetSoldierModelObject(job, Resources.Load<GameObject>("battle/unitmodel/" + setting.prefabName));
-				resources.SetSoldierModelMaterial(ARMY.ALLY, job, Resources.Load<Material>("battle/unitmodel/materials/" + setting.allyMaterial));
-				resources.SetSoldierModelMaterial(ARMY.ENEMY, job, Resources.Load<Material>("battle/unitmodel/materials/" + setting.enemyMaterial));
-			}
-		}
-
-		public void Dispose()
-		{
-			BattleManager battleManager = GameManager.getInstance.battleManager;
-			battleManager.battleType = BATTLETYPE.OFFLINE;
-			battleManager.nowBattleEpisodeID = string.Empty;
-			GameManager.getInstance.state.setBattleState(StateManager.BATTLESTATE.NONE);
-		}
-
-		/// <summary>
-		/// A squad of the prologue's fixed deck, made as BattleUserData makes it (deck card 1 is the
-		/// ashigaru of hero 1).
-		/// </summary>
-		private static ActorAlly CreateAlly(int deckIndex, Vector3 position)
-		{
-			BattleSquadDatas.BattleSquadData squad = GameManager.getInstance.scriptable.GetBattleSquadData("EP_01000101");
-			HeroInfo hero = new HeroInfo();
-			hero.updateHeroInfoByMaster(squad.squadDatas[deckIndex]);
-			hero.isFixedDatas = true;
-			BattleActorInfo info = new BattleActorInfo(deckIndex, hero);
-			ActorAlly ally = null;
-			ActorAlly.createActorAlly(info, position, 0f, GameManager.getInstance.battleActorManager.m_parent.transform, (Actor actor) => ally = (ActorAlly)actor);
-			return ally;
-		}
-
-		/// <summary>
-		/// The castle's model asset holds the two meshes (own and enemy colours) that ActorCastle switches;
-		/// the blank placeholder model gets them here.
-		/// </summary>
-		private static ActorCastle CreateEnemyCastle(Vector3 position)
-		{
-			GameObject model = (GameObject)Resources.Load("Prefabs/BattleActorSample/UnitC0003");
-			model.GetComponent<ActorObjectInfo>().meshObjects = new[] { MeshChild(model, "Ally"), MeshChild(model, "Enemy") };
-
-			BuildInfo build = BuildInfo.createBuildCastleInfo(ARMY.ENEMY, 1, "0002", Vector3.zero);
-			ActorCastle castle = null;
-			ActorCastle.createActorCastle(new BattleActorInfo(build), ARMY.ENEMY, position, null, GameManager.getInstance.battleActorManager.m_parent.transform, (Actor actor) => castle = (ActorCastle)actor);
-			return castle;
-		}
-
-		private static GameObject MeshChild(GameObject model, string name)
-		{
-			var mesh = new GameObject(name, typeof(MeshRenderer));
-			mesh.transform.SetParent(model.transform, false);
-			return mesh;
-		}
-
-		[Fact]
-		public void SquadGivenADestinationWalksThereAndReportsArrival()
-		{
-			StartBattleScene();
-			ActorAlly ally = CreateAlly(1, Vector3.zero);
-			Animator animator = ally.GetAnimator();
-			var destination = new Vector3(0f, 0f, 6f);
-
-			ally.setMove(null, destination);
-			AllyFSMMove move = ScriptableObject.CreateInstance<AllyFSMMove>();
-			SquadActorBaseFSM.setState(ally, animator, "Move");
-			move.OnStateEnter(animator, default(AnimatorStateInfo), 0);
-			bool arrived = Host.RunUntil(() =>
-			{
-				move.OnStateUpdate(animator, default(AnimatorStateInfo), 0);
-				return !animator.GetBool("Move");
-			}, 600);
-
-			Assert.True(arrived);
-			Assert.True(ally.isArrival);
-			Assert.False(ally.isMoving);
-			Assert.True(Vector3.Distance(destination, ally.transform.position) < 0.15f);
-			Assert.True(animator.GetBool("Wait"));
-			Assert.Equal("Wait", ally.animatorState);
-		}
-
-		[Fact]
-		public void SoldierAttackLowersTheCastleByTheComputedDamageAndItsFallWinsTheBattle()
-		{
-			StartBattleScene();
-			ActorCastle castle = CreateEnemyCastle(new Vector3(0f, 0f, 2f));
-			ActorAlly ally = CreateAlly(1, Vector3.zero);
-			Host.Run(1);
-			ally.targetSystem.Search(ARMY.ENEMY);
-			Assert.Same(castle, ally.targetSystem.target);
-
-			int force = castle.actorInfo.nowForce;
-			int damage = DamageCalculation.calucDamageNormalAttack(ally, castle);
-			Assert.True(ally.attackAction.RunAttack());
-			Assert.Equal(force - damage, castle.actorInfo.nowForce);
-			Assert.False(castle.isDead);
-			Assert.Equal(BATTLERESULT.NONE, ally.battleResult);
-
-			castle.actorInfo.nowForce = damage;
-			Assert.True(ally.attackAction.RunAttack());
-			Assert.True(castle.isDead);
-			Assert.Equal(3, GameManager.getInstance.battleManager.allyGetPoint);
-			Assert.Equal(BATTLERESULT.WIN, ally.battleResult);
-			Assert.Equal(BATTLERESULT.WIN, castle.battleResult);
-			Assert.Equal(StateManager.BATTLESTATE.ENDBATTLE, GameManager.getInstance.state.battleState);
 		}
 
 		[Fact]
@@ -220,7 +73,12 @@ namespace Tests
 		[Fact]
 		public void SyncCommandHeaderCrossesAsBytes()
 		{
-			StartBattleScene();
+			// A battle scene whose BattleMain (the command's clock) does not start a battle.
+			Engine.Reset();
+			GameManager.getInstance.battleManager.battleType = BATTLETYPE.NONE;
+			Host.RegisterScene("BattleTest", ("Base", null, new[] { typeof(BattleMain) }), ("Main Camera", "MainCamera", new[] { typeof(Camera), typeof(CameraController) }));
+			UnityEngine.SceneManagement.SceneManager.LoadScene("BattleTest");
+			Host.Run(2);
 			var command = new BattleSyncCommand((byte)BattleSyncCommand.SynEventCode.ReceiveSortieData, new SortieCommand(), 1234567890123L, true, 3, 2, 7, 41);
 
 			var received = new BattleSyncCommandSenderHeader();

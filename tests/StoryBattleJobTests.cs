@@ -228,23 +228,55 @@ public class StoryBattleJobTests : GameFixture
 		Assert.Equal(SceneName.MyPage, SceneManager.GetActiveScene().name);
 	}
 
-	// J17
-	[Fact]
-	public void StoryBattleWonSendsBattleEndAndReturnsToMyPageForTheResult()
+	/// <summary>A deck of eight heroes, the deck a battle deals its hand from (the server's player has five in it).</summary>
+	void FullDeck()
 	{
+		Player player = server.Player;
+		for (int i = player.Decks[0].DeckHeroInfos.Count; i < 8; i++)
+		{
+			var hero = new UserHero { UserHeroID = 2000000000 + i, HeroID = player.Heroes[i % 4].HeroID };
+			player.Heroes.Add(hero);
+			player.Decks[0].DeckHeroInfos.Add(new DeckHero { Index = i, UserHeroID = hero.UserHeroID });
+		}
+	}
+
+	/// <summary>Waits for the battle to start; from there the enemy's draws are the same in every run.</summary>
+	static void BattleStarted()
+	{
+		Assert.True(Host.RunUntil(() => BattleMain.getInstance != null && BattleMain.getInstance.isBattleStart, Frames));
+		UnityEngine.Random.InitState(1);
+	}
+
+	// J17, J18
+	[Fact]
+	public void StoryBattleFromTheBriefingIsWonWithTheDraggedCardsAndItsResultClearsTheEpisode()
+	{
+		FullDeck();
 		StartToMyPage();
-		BattleManager battle = GameManager.getInstance.battleManager;
-		battle.battleType = BATTLETYPE.OFFLINE;
-		battle.nowBattleEpisodeID = User.userBriefingInfo.onProgressStoryInfo.episodeId = "EP_01000101";
-		battle.nowBattleServerID = "B77";
-		AppManager.getInstance.changeScene(SceneName.BattleMain);
-		Assert.True(Host.RunUntil(() => BattleMain.getInstance != null, Frames));
+		int stamina = User.userBaseInfo.stamina;
 
-		BattleMain.getInstance.resultWinProcess();
+		OpenBriefing("EP_01000103").goBattleBtn.OnPointerClick(null);
+		BattleStarted();
+		Assert.Equal(stamina - 5, User.userBaseInfo.stamina);
+		string battleId = GameManager.getInstance.battleManager.nowBattleServerID;
+		PrologueBattleTests.DragCardsUntilTheEnd(SceneName.BattleMain);
 
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage, Frames));
-		Assert.StartsWith("{\"BattleID\":\"B77\",\"BattleResult\":true,\"DeckNo\":0,", server.Received.Single(r => r.Kind == "BattleEnd").Body);
-		Assert.True(Host.RunUntil(() => GameObject.Find("UIBattleResultBase(Clone)") != null, Frames));
+		Assert.Equal(BattleManager.ResultType.Win, GameManager.getInstance.battleManager.resultType);
+		Assert.StartsWith("{\"BattleID\":\"" + battleId + "\",\"BattleResult\":true,\"DeckNo\":0,", server.Received.Single(r => r.Kind == "BattleEnd").Body);
+		Assert.True(Host.RunUntil(() => After("EpisodeClear").Count() >= 7, Frames));
+		Assert.Equal(new[] { "EpisodeClear", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" },
+			After("EpisodeClear").Take(7).Select(r => r.Kind));
+		Assert.StartsWith("{\"EpisodeID\":\"EP_01000103\",\"BattleID\":\"" + battleId + "\",", After("EpisodeClear").First().Body);
+		Assert.True(server.Player.Story.Single(p => p.EpisodeID == "EP_01000103").IsCleared);
+
+		// The player taps the result's next button, a second apart, through its views back to the story.
+		for (int i = 0; i < 10 && GameObject.Find("UIStoryBase(Clone)") == null; i++)
+		{
+			GameObject.Find("_nextButton")?.GetComponent<CustomButton>().OnPointerClick(null);
+			Host.Run(60);
+		}
+		Assert.Equal(OnProgressStoryInfo.OnProgress.AfterResult, User.userBriefingInfo.onProgressStoryInfo.onProgress);
+		Assert.True(Host.RunUntil(() => GameObject.Find("UIStoryBase(Clone)") != null, Frames));
 	}
 
 	[Fact]
@@ -262,65 +294,29 @@ public class StoryBattleJobTests : GameFixture
 		Assert.IsType<BattleEndRcvMessage>(result.ResultMessage);
 	}
 
-	// J18
-	[Fact]
-	public void BattleResultSendsEpisodeClearAndEndsTheStoryRun()
-	{
-		StartToMyPage();
-		BattleManager battle = GameManager.getInstance.battleManager;
-		battle.battleType = BATTLETYPE.OFFLINE;
-		battle.resultType = BattleManager.ResultType.Win;
-		battle.nowBattleServerID = "B77";
-		// The result view of this episode shows no win or lose image, the one part of the view that needs its prefab.
-		battle.nowBattleEpisodeID = User.userBriefingInfo.onProgressStoryInfo.episodeId = "EP_01000102";
-		MyPageMapMain main = GameManager.getInstance.UI.myPageMapMain;
-		UIBattleResultControl.createBattleResultControl(main.gameObject, control =>
-		{
-			main.UIBase = control;
-			control.openUI();
-		});
-		GameObject resultBase = null;
-		Assert.True(Host.RunUntil(() => (resultBase = GameObject.Find("UIBattleResultBase(Clone)")) != null, Frames));
-		UIBattleResultController result = resultBase.GetComponent<UIBattleResultController>();
-
-		Assert.True(Host.RunUntil(() => After("EpisodeClear").Count() >= 7, Frames));
-		Assert.Equal(new[] { "EpisodeClear", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" },
-			After("EpisodeClear").Take(7).Select(r => r.Kind));
-		Assert.Equal("{\"EpisodeID\":\"EP_01000102\",\"BattleID\":\"B77\",\"MissionResult\":[false,false,false]}", After("EpisodeClear").First().Body);
-		Assert.True(server.Player.Story.Single().IsCleared);
-
-		result.EndResult();
-		Assert.Equal(OnProgressStoryInfo.OnProgress.AfterResult, User.userBriefingInfo.onProgressStoryInfo.onProgress);
-	}
-
 	// J19
 	[Fact]
 	public void PracticeBattleRunsOfflineWithoutAnEpisodeAndReturnsToMyPage()
 	{
+		FullDeck();
 		StartToMyPage();
 		OpenScreen(UIControlBase.TYPE.BATTLE, "UINetworkBattleBase").GetComponent<UINetworkBattle>();
 		Host.Run(1);
 
 		GameObject.Find("_OfflineBattleStartButton").GetComponent<Button>().OnPointerClick(null);
-		Assert.True(Host.RunUntil(() => BattleMain.getInstance != null, Frames));
+		BattleStarted();
 		Assert.Equal((BATTLETYPE.OFFLINE, ""), (GameManager.getInstance.battleManager.battleType, GameManager.getInstance.battleManager.roomID));
-		BattleMain.getInstance.resultLoseProcess();
+		PrologueBattleTests.DragCardsUntilTheEnd(SceneName.BattleMain);
 
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage && GameManager.getInstance.state.state != StateManager.STATE.NONE, Frames));
-		Assert.StartsWith("{\"BattleID\":\"\",\"BattleResult\":false,", server.Received.Single(r => r.Kind == "BattleEnd").Body);
+		Assert.StartsWith("{\"BattleID\":\"\",\"BattleResult\":true,", server.Received.Single(r => r.Kind == "BattleEnd").Body);
 	}
 
 	/// <summary>The battle screen (決戦) of a player past the arena tutorial whose deck has all eight places filled.</summary>
 	GameObject OpenArena()
 	{
-		Player player = server.Player;
-		player.Tutorial["PVP"] = -1;
-		for (int i = player.Decks[0].DeckHeroInfos.Count; i < 8; i++)
-		{
-			var hero = new UserHero { UserHeroID = 2000000000 + i, HeroID = player.Heroes[0].HeroID };
-			player.Heroes.Add(hero);
-			player.Decks[0].DeckHeroInfos.Add(new DeckHero { Index = i, UserHeroID = hero.UserHeroID });
-		}
+		server.Player.Tutorial["PVP"] = -1;
+		FullDeck();
 		StartToMyPage();
 		OpenScreen(UIControlBase.TYPE.BATTLE, "UINetworkBattleBase").GetComponent<UINetworkBattle>();
 		Host.Run(1);
@@ -343,12 +339,16 @@ public class StoryBattleJobTests : GameFixture
 		Assert.Matches("^{\"RoomID\":\"U100000001_[0-9]+\",\"ArenaCategory\":100,\"MatchType\":0}$", room);
 		Assert.EndsWith(",\"IsNPCBattle\":true}", server.Received.Single(r => r.Kind == "PvPBattleStart").Body);
 
+		// The card dragged onto the field goes out as a sortie through the room and comes back as the player's squad.
+		BattleStarted();
+		PrologueBattleTests.DragCardsUntil(() => GameManager.getInstance.battleActorManager.allyActors.OfType<ActorAlly>().Any());
+		// An online battle keeps the clock's time: it runs past its time and its sudden death.
 		server.Player.Arenas.Single(a => a.ArenaCategory == 100).ArenaRate = 1234;
-		BattleMain.getInstance.resultWinProcess();
+		GameController.getInstance.ServerTimeDelta += 300;
 
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<BattleResultPVPDialog>() != null, Frames));
+		Assert.True(GameManager.getInstance.battleManager.isTimeOut);
 		Assert.StartsWith("{\"RoomID\":\"U100000001_", server.Received.Single(r => r.Kind == "PvPBattleEnd").Body);
-		Assert.Contains("\"Result\":1,", server.Received.Single(r => r.Kind == "PvPBattleEnd").Body);
 		Assert.Equal(1234, User.userBaseInfo.arenaInfo(100).ArenaRate);
 	}
 

@@ -56,6 +56,12 @@ namespace UnityEngine
 			Resources.s_prefabs[path] = objects;
 		}
 
+		/// <summary>Registers an asset file other than a prefab (a material ...) under the path Resources.Load asks for.</summary>
+		public static void RegisterAsset(string path, Object asset)
+		{
+			Resources.s_assets[path] = asset;
+		}
+
 		/// <summary>A value of Part.Set: the registered object at that path of the same scene or prefab.</summary>
 		public static object Ref(string path) { return new Placeholders.ObjectRef { path = path }; }
 
@@ -100,6 +106,9 @@ namespace UnityEngine
 			Time.Reset();
 			Input.s_Reset();
 			s_release = false;
+			s_path.Clear();
+			s_dragged = null;
+			s_dragging = false;
 			s_key = null;
 			Application.s_quit = false;
 			s_lastFrame = s_clock.Elapsed.TotalSeconds;
@@ -119,6 +128,41 @@ namespace UnityEngine
 			s_releaseAt = Realtime + holdSeconds;
 		}
 
+		static readonly Queue<Vector2> s_path = new Queue<Vector2>();
+		static MonoBehaviour s_dragged;
+		static bool s_dragging;
+
+		/// <summary>A drag as the mouse gives it: pressed at from in the next frame, moved towards to over the given number of
+		/// frames after it, and released there in the frame after the last move. The shown UI object under the press that
+		/// takes drags gets the drag's events, as the event system sends them.</summary>
+		public static void Drag(Vector2 from, Vector2 to, int frames = 10)
+		{
+			Tap(from);
+			for (int i = 1; i <= frames; i++) s_path.Enqueue(Vector2.Lerp(from, to, (float)i / frames));
+			s_dragged = Object.FindObjectsOfType<MonoBehaviour>().LastOrDefault(mb => mb is EventSystems.IBeginDragHandler && Under(mb.transform, from));
+		}
+
+		// The object's rectangle holds the point, and no canvas group above it hides it or lets rays through.
+		static bool Under(Transform t, Vector2 point)
+		{
+			var rt = (RectTransform)t;
+			Rect rect = rt.rect;
+			Vector3 p = rt.position, s = rt.lossyScale;
+			float x = (point.x - p.x) / s.x - rect.x, y = (point.y - p.y) / s.y - rect.y;
+			if (x < 0f || x > rect.width || y < 0f || y > rect.height) return false;
+			for (; t != null; t = t.parent)
+				if (t.gameObject.GetComponents<CanvasGroup>().Any(g => g.alpha <= 0f || !g.blocksRaycasts)) return false;
+			return true;
+		}
+
+		static void SendDrag(Vector2 position, bool begin, bool end)
+		{
+			var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = position };
+			if (begin) (s_dragged as EventSystems.IBeginDragHandler)?.OnBeginDrag(data);
+			if (!end) (s_dragged as EventSystems.IDragHandler)?.OnDrag(data);
+			else (s_dragged as EventSystems.IEndDragHandler)?.OnEndDrag(data);
+		}
+
 		/// <summary>A key pressed in the next frame and released in the one after (Escape is Android's back key).</summary>
 		public static void Key(KeyCode key)
 		{
@@ -134,7 +178,17 @@ namespace UnityEngine
 				Input.s_keysUp.Add(s_key.Value);
 				s_key = null;
 			}
+			if (s_path.Count > 0)
+			{
+				Input.s_mousePosition = s_path.Dequeue();
+				if (s_dragged) SendDrag(Input.s_mousePosition, !s_dragging, false);
+				s_dragging = true;
+				return;
+			}
 			if (!s_release || Realtime < s_releaseAt) return;
+			if (s_dragged) SendDrag(Input.s_mousePosition, false, true);
+			s_dragged = null;
+			s_dragging = false;
 			Input.s_mouseButtons[0] = false;
 			Input.s_mouseButtonsUp[0] = true;
 			s_release = false;
@@ -406,6 +460,7 @@ namespace UnityEngine
 	{
 		internal readonly string path;
 		internal string tag;
+		internal string layer;
 		internal readonly Type[] components;
 		internal bool inactive;
 		internal readonly List<(string field, object value)> values = new List<(string, object)>();
@@ -426,7 +481,11 @@ namespace UnityEngine
 
 		public Part Inactive() { inactive = true; return this; }
 
-		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, or an array of them.</summary>
+		/// <summary>The object's layer, by its name (LayerMask.NameToLayer).</summary>
+		public Part Layer(string name) { layer = name; return this; }
+
+		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, an array of them, or an
+		/// anonymous object holding those for the fields of a serializable class.</summary>
 		public Part Set(string field, object value) { values.Add((field, value)); return this; }
 
 		/// <summary>A click of the object's button calls this public method of a component of the object at that path.</summary>

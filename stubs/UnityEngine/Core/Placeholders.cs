@@ -69,6 +69,7 @@ namespace UnityEngine
 					}
 				}
 				if (part.tag != null) go.tag = part.tag;
+				if (part.layer != null) go.layer = LayerMask.NameToLayer(part.layer);
 				foreach (Type t in part.components) go.AddComponentRaw(t);
 				built.Add((part, go));
 			}
@@ -140,6 +141,17 @@ namespace UnityEngine
 				case null: return null;
 			}
 			if (type.IsEnum) return Enum.ToObject(type, value);
+			// An anonymous object gives the fields of a serializable class by name: new { name = "Footer", ui = Host.Ref("Footer") }.
+			if (!type.IsInstanceOfType(value) && value.GetType().Name.Contains("AnonymousType"))
+			{
+				object item = New(type);
+				foreach (PropertyInfo p in value.GetType().GetProperties())
+				{
+					FieldInfo f = Fields(type, null).First(x => x.Name == p.Name);
+					f.SetValue(item, Value(p.GetValue(value), f.FieldType, roots, prefabRoot));
+				}
+				return item;
+			}
 			return type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type);
 		}
 

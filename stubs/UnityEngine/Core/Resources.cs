@@ -52,10 +52,15 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			if (s_cache.TryGetValue((path, type), out Object cached) && cached) return cached;
-			Object asset = FromFile(FindFile(path), type) ?? Prefab(path, type) ?? Placeholders.Asset(type, Path.GetFileName(path));
+			Object asset = FromFile(FindFile(path), type) ?? Prefab(path, type)
+				?? (s_assets.TryGetValue(path, out Object registered) && type.IsInstanceOfType(registered) ? registered : null)
+				?? Placeholders.Asset(type, Path.GetFileName(path));
 			if (asset != null) s_cache[(path, type)] = asset;
 			return asset;
 		}
+
+		/// <summary>The other assets the start program registers (Host.RegisterAsset), by path.</summary>
+		internal static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
 		/// <summary>The prefabs the start program registers (Host.RegisterPrefab), by path, and those built from them.</summary>
 		internal static readonly Dictionary<string, Part[]> s_prefabs = new Dictionary<string, Part[]>();

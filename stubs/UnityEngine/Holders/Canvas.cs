@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Canvas, CanvasGroup, RenderMode, TextAnchor and ICanvasRaycastFilter (UI canvas
-// settings holders; draw nothing).
+// settings holders; draw nothing). A root canvas covers the screen, as Unity lays it out: its centre at the screen's,
+// so that its objects' positions are screen positions.
 namespace UnityEngine
 {
 	public enum RenderMode
@@ -32,6 +33,13 @@ namespace UnityEngine
 		public float planeDistance { get; set; } = 100f;
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
+
+		internal override void OnBecameActive()
+		{
+			if (transform.parent != null && transform.parent.GetComponentInParent<Canvas>() != null) return;
+			transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+			((RectTransform)transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+		}
 	}
 
 	public class CanvasGroup : Behaviour, ICanvasRaycastFilter
