@@ -10,8 +10,9 @@ using SpawnArea = Lambda.BattleGroundSetting.SpawnArea;
 
 /// <summary>
 /// The battles' prefabs: the stage (its ground and the arrangement of castles, forts, cameras and spawn areas; the ally
-/// side lies at negative z and faces +z, the enemy's at positive z) and the actors' models with their animator
-/// controllers, the state machines that run the squads, castles and forts.
+/// side lies at negative z and faces +z, the enemy's at positive z), the actors' models with their animator controllers
+/// (the state machines that run the squads, castles and forts) and clips, the soldier frame, the battle screen (決戦)
+/// and the story battle's result. The battle scene's HUD is in Scenes.cs.
 /// </summary>
 public static partial class Prefabs
 {
@@ -57,7 +58,7 @@ public static partial class Prefabs
 		return new Arrangement { unitID = unitID, army = army, actorType = actorType, position = new Vector3(x, 0f, z) };
 	}
 
-	static Arrangement Camera(string unitID, ARMY army, Vector3 position, Vector3 angle)
+	static Arrangement CameraAt(string unitID, ARMY army, Vector3 position, Vector3 angle)
 	{
 		return new Arrangement { unitID = unitID, army = army, type = BattleGroundSetting.CONFIGTYPE.CAMPOS, position = position, eulerAngle = angle };
 	}
@@ -108,8 +109,8 @@ public static partial class Prefabs
 				{
 					Place("a001", ARMY.ALLY, ACTORTYPE.CASTLE, 0f, -36f), Place("a002", ARMY.ALLY, ACTORTYPE.FORT, -9f, -24f), Place("a003", ARMY.ALLY, ACTORTYPE.FORT, 9f, -24f),
 					Place("e001", ARMY.ENEMY, ACTORTYPE.CASTLE, 0f, 36f), Place("e002", ARMY.ENEMY, ACTORTYPE.FORT, 9f, 24f), Place("e003", ARMY.ENEMY, ACTORTYPE.FORT, -9f, 24f),
-					Camera("allycam1", ARMY.ALLY, new Vector3(0f, 40f, -62f), new Vector3(40f, 0f, 0f)),
-					Camera("enecam1", ARMY.ENEMY, new Vector3(0f, 40f, 62f), new Vector3(40f, 180f, 0f)),
+					CameraAt("allycam1", ARMY.ALLY, new Vector3(0f, 40f, -62f), new Vector3(40f, 0f, 0f)),
+					CameraAt("enecam1", ARMY.ENEMY, new Vector3(0f, 40f, 62f), new Vector3(40f, 180f, 0f)),
 				})
 				.Set("spawnAreas", new[]
 				{

@@ -32,6 +32,17 @@ public class PrologueBattleTests : GameFixture
 		Assert.True(done());
 	}
 
+	/// <summary>Taps the result screen's next button, a second apart, until the condition holds.</summary>
+	internal static void TapNextUntil(Func<bool> done)
+	{
+		for (int i = 0; i < 20 && !done(); i++)
+		{
+			GameObject.Find("_nextButton")?.GetComponent<CustomButton>().OnPointerClick(null);
+			Host.Run(60);
+		}
+		Assert.True(done());
+	}
+
 	/// <summary>Drags the hand's cards onto the field until the battle scene is left.</summary>
 	internal static void DragCardsUntilTheEnd(string scene)
 	{
@@ -74,8 +85,7 @@ public class PrologueBattleTests : GameFixture
 		StartBattleAt(300, BATTLETYPE.PROLOGUE_2);
 		BattleActorInfo enemyCastle = Castle(ARMY.ENEMY);
 
-		Host.Drag(Card(0), Field);
-		Assert.True(Host.RunUntil(() => GameManager.getInstance.battleActorManager.allyActors.OfType<ActorAlly>().Any(), 600));
+		DragCardsUntil(() => GameManager.getInstance.battleActorManager.allyActors.OfType<ActorAlly>().Any());
 		ActorAlly first = GameManager.getInstance.battleActorManager.allyActors.OfType<ActorAlly>().First();
 		Assert.Contains(GameManager.getInstance.battleActorManager.spawnAreaActors, area => area.HitSpawnArea(first.transform.position));
 		Assert.True(Host.RunUntil(() => first.animatorState == "Move" || first.animatorState == "Attack", 600));
@@ -89,12 +99,8 @@ public class PrologueBattleTests : GameFixture
 			Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
 			return GameObject.Find("_nextButton") != null;
 		}, Frames));
-		Assert.True(Host.RunUntil(() =>
-		{
-			GameObject.Find("_nextButton")?.GetComponent<CustomButton>().OnPointerClick(null);
-			return Object.FindObjectOfType<DialogCommon>() != null;
-		}, Frames));
-		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 320, Frames));
+		TapNextUntil(() => server.Player.Tutorial["MAIN"] == 320);
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DialogCommon>() != null, Frames));
 		Host.Run(60);
 		Object.FindObjectOfType<DialogCommon>().btn2.OnPointerClick(null);
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage, Frames));

@@ -269,12 +269,7 @@ public class StoryBattleJobTests : GameFixture
 		Assert.StartsWith("{\"EpisodeID\":\"EP_01000103\",\"BattleID\":\"" + battleId + "\",", After("EpisodeClear").First().Body);
 		Assert.True(server.Player.Story.Single(p => p.EpisodeID == "EP_01000103").IsCleared);
 
-		// The player taps the result's next button, a second apart, through its views back to the story.
-		for (int i = 0; i < 10 && GameObject.Find("UIStoryBase(Clone)") == null; i++)
-		{
-			GameObject.Find("_nextButton")?.GetComponent<CustomButton>().OnPointerClick(null);
-			Host.Run(60);
-		}
+		PrologueBattleTests.TapNextUntil(() => GameObject.Find("UIStoryBase(Clone)") != null);
 		Assert.Equal(OnProgressStoryInfo.OnProgress.AfterResult, User.userBriefingInfo.onProgressStoryInfo.onProgress);
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIStoryBase(Clone)") != null, Frames));
 	}
@@ -350,6 +345,9 @@ public class StoryBattleJobTests : GameFixture
 		Assert.True(GameManager.getInstance.battleManager.isTimeOut);
 		Assert.StartsWith("{\"RoomID\":\"U100000001_", server.Received.Single(r => r.Kind == "PvPBattleEnd").Body);
 		Assert.Equal(1234, User.userBaseInfo.arenaInfo(100).ArenaRate);
+		Host.Run(600);
+		GameObject.Find("m_btn_goNext").GetComponent<Button>().OnPointerClick(null);
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage, Frames));
 	}
 
 	[Fact]

@@ -458,7 +458,8 @@ namespace UnityEngine
 				case Delegate _: return null;
 			}
 			Type type = value.GetType();
-			if (type.IsValueType) return value;
+			// A game's serializable struct may hold references to objects of the copy: its fields are copied as a class's.
+			if (type.IsValueType && (type.IsPrimitive || type.IsEnum || !type.IsSerializable || type.Assembly == typeof(Object).Assembly)) return value;
 			if (value is Array array)
 			{
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
