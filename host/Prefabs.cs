@@ -22,5 +22,6 @@ public static partial class Prefabs
 	public static void Register()
 	{
 		Menu();
+		Home();
 	}
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using Lambda;
 using Lambda.UGUILibrary;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// What each scene holds, as Unity's scene files would: the scene's Main component on a root object, beside the
@@ -34,11 +35,22 @@ public static class Scenes
 		Object("UIActorSquadInfo", typeof(UIActorSquadInfo)),
 	};
 
+	// The debug menu's buttons, each wired in the Inspector to change to its scene.
+	static Part SceneButton(string scene)
+	{
+		return Object("DebugMenu/" + scene, typeof(Button), typeof(DebugMenuButton)).Set("m_sceneName", scene).OnClick("DebugMenu/" + scene, "pushButton");
+	}
+
 	public static void Register()
 	{
 		Host.RegisterScene(SceneName.Logo, Camera, Object("LogoMain", typeof(LogoMain)), Object("logo"));
 		Host.RegisterScene(SceneName.Front, Object("FrontMain", typeof(FrontMain)), Object("DialogManager", typeof(DialogManager)));
-		Host.RegisterScene(SceneName.Title, Camera, Object("TitleMain", typeof(TitleMain)));
+		// The debug overlay opens on a long press in the top-left corner; its first page is the system page.
+		Host.RegisterScene(SceneName.Title, Camera, Object("TitleMain", typeof(TitleMain)),
+			Object("DebugView", typeof(DebugView)).Set("m_prefab", new object[] { Host.Asset("DebugSystemPage") }),
+			Object("DebugView/panelL", typeof(Image)), Object("DebugView/panelL/startToolButton", typeof(Button)), Object("DebugView/panelR/arrowLButton", typeof(Button)),
+			Object("DebugView/panelR/arrowRButton", typeof(Button)), Object("DebugView/panelR/pageText", typeof(Text)),
+			Object("DebugView/panelR/resetButton", typeof(Button)), Object("DebugView/panelR/debugMenuButton", typeof(Button)));
 		Host.RegisterScene(SceneName.TutorialHub, Layers.Prepend(Object("TutorialHub", typeof(TutorialHub))).Prepend(Camera).ToArray());
 		Host.RegisterScene(SceneName.MyPage, Layers.Concat(new[]
 		{
@@ -46,11 +58,19 @@ public static class Scenes
 			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(UIGachaTopController), typeof(CanvasGroup)),
 			Object("UIMyPageFooter", typeof(UIMyPageFooter), typeof(CanvasGroup)), Object("UICommonHeader", typeof(UICommonHeader), typeof(CanvasGroup)),
 			Object("UIBackButton", typeof(UIBackButton), typeof(CanvasGroup)),
-		}).ToArray());
+			// The home page: the favourite hero's holder, the persona's face, and the banners in a frame of their own (hidden
+			// while there are none), as is the map's banner.
+			Object("Base/m_myPageParent/MyPageHero").Tag("MyPageHero"),
+			Object("Base/m_myPageParent/m_Banner", typeof(UIMyPageBunner), typeof(CanvasGroup)).Set("_faceIndex", new object[] { Host.Asset("persona_face") }),
+			Object("Base/m_myPageParent/m_Banner/Banner/_gachaBunnerButton", typeof(CustomButton), typeof(Image)),
+			Object("UIMapFooter/Banner/m_bannarButton", typeof(CustomButton), typeof(Image)),
+			Object("UIMapFooter/m_baseMoveButton", typeof(CustomButton)).OnClick("UIMapFooter", "BaseMove"),
+		}).Concat(Prefabs.LoginBonus("Base/m_LoginBonus")).ToArray());
 		Host.RegisterScene(SceneName.BattleMain, Battle);
 		Host.RegisterScene(SceneName.NetWorkBattle, Battle.Append(Object("BattleNetworkSystem", typeof(BattleNetworkSystem))).ToArray());
 		Host.RegisterScene(SceneName.Adventure, Camera, Object("AdventureMain", typeof(AdventureMain)));
-		Host.RegisterScene(SceneName.DebugMenu, Camera, Object("DebugMenu", typeof(DebugMenu)));
+		Host.RegisterScene(SceneName.DebugMenu, Camera, Object("DebugMenu", typeof(DebugMenu)), SceneButton(SceneName.MyPage),
+			SceneButton(SceneName.BattleMain), SceneButton(SceneName.NetWorkBattle));
 		Host.RegisterScene(SceneName.Download, Camera, Object("DownloadMain", typeof(DownloadMain)));
 	}
 }

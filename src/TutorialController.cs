@@ -45,8 +45,8 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// Shows the mask of the given tutorial step, then hands it to pActiveCollider. The mask
-		/// stays until hideTutorialMask.
+		/// Shows the mask of the given tutorial step, records the step as the user's status, then
+		/// hands the mask to pActiveCollider. The mask stays until hideTutorialMask.
 		/// </summary>
 		public IEnumerator showTutorialMask(TUTORIAL pTutorialKey, int pPlusSize, Action<GameObject> pActiveCollider = null)
 		{
@@ -64,6 +64,7 @@ namespace Lambda
 			GameObject mask = prefab != null ? Instantiate(prefab, transform, false) : new GameObject(maskName);
 			mask.transform.SetParent(transform, false);
 			m_masks.Add(mask);
+			GameManager.getInstance.user.setTutorialStatus(pTutorialKey, pPlusSize);
 			if (pActiveCollider != null)
 			{
 				pActiveCollider(mask);

@@ -112,6 +112,12 @@ namespace Lambda.UGUILibrary
 
         IEnumerator closeCR()
         {
+            // A dialog closed before its Start (a loading overlay whose request is answered at
+            // once) shrinks its own transform.
+            if (m_animParentTrans == null)
+            {
+                m_animParentTrans = transform;
+            }
             yield return scaleAnimation(1f, HiddenScale);
             closeComplete();
         }

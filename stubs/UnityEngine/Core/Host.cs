@@ -400,7 +400,7 @@ namespace UnityEngine
 	/// What a scene or prefab file holds for one object: its path, tag and components, whether it starts inactive, the
 	/// values and references its fields are set to, and the clicks wired to its button in the Inspector. A serialized
 	/// reference that is not set refers to the registered object of the field's name in the same scene or prefab, then
-	/// to one that holds the field's game type; else it gets a blank placeholder.
+	/// to one that holds the field's game type (not for a button class); else it gets a blank placeholder.
 	/// </summary>
 	public sealed class Part
 	{

@@ -192,7 +192,8 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				if (named != null) return type == typeof(Transform) || type == typeof(RectTransform) ? named.transform : On(named, type);
-				Component root = type.Assembly == typeof(Object).Assembly ? null
+				// A control (a game's button class) is referred to by its name only: a scene holds many.
+				Component root = type.Assembly == typeof(Object).Assembly || typeof(Selectable).IsAssignableFrom(type) ? null
 					: s_registered.SelectMany(r => r.m_components).FirstOrDefault(type.IsInstanceOfType);
 				if (root != null) return root;
 				if (depth >= MaxDepth || path.Contains(type) || s_made >= Budget) return null;

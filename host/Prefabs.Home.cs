@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Lambda;
+using Lambda.UGUILibrary;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The home's and the map's screens, popups and dialogs, the story and its briefing, and the common dialog.</summary>
+public static partial class Prefabs
+{
+	static void Home()
+	{
+		// The common dialog: hidden, its buttons and texts are in the view whose group it fades.
+		Host.RegisterPrefab("Prefabs/UI/Dialog/UIDialog",
+			Object("", typeof(UIDialog)).Set("m_BGImage", Host.Ref("m_BGObject")).Set("m_viewGroup", Host.Ref("m_viewObject"))
+				.Set("m_dialogTrans", Host.Ref("m_viewObject")),
+			Object("m_BGObject", typeof(Image)), Object("m_viewObject", typeof(CanvasGroup)),
+			Object("m_viewObject/m_headText", typeof(TextMeshProUGUI)), Object("m_viewObject/m_mainText", typeof(TextMeshProUGUI)),
+			Object("m_viewObject/m_okButton/m_okButtonText", typeof(TextMeshProUGUI)),
+			Object("m_viewObject/m_cancelButton/m_cancelButtonText", typeof(TextMeshProUGUI)),
+			Object("m_viewObject/m_confirmButton/m_confirmButtonText", typeof(TextMeshProUGUI)),
+			Object("m_viewObject/m_closeButton", typeof(CustomButton)).Inactive());
+
+		// The scenario player: its log starts hidden, its lines are made from a hidden item as they are read.
+		const string log = "m_logControllrer/m_logObject";
+		Host.RegisterPrefab("Adventure/Prefab/Adventure", Object("", typeof(AdventureController), typeof(CanvasGroup)),
+			Object("m_logControllrer", typeof(ScenarioLogController)), Object(log).Inactive(), Object(log + "/m_scroll", typeof(ScrollRect)),
+			Object(log + "/m_scroll/m_contentParent/m_originItem", typeof(ScenarioLogItem)).Inactive(), Object(log + "/m_closeButton", typeof(CustomButton)));
+
+		// The map's dialogs, whose buttons are wired in the Inspector: the HQ move (its question is written by the code),
+		// its note and the shortfall, the search's count, and the map's summon with the parts the code fills.
+		const string move = "animParent/BaseMoveDialog/baseFlm/baseWindow/";
+		Host.RegisterPrefab("Prefabs/UI/Search/BaseMoveDialog", Object("", typeof(SearchDialog)), Object(move + "text", typeof(TextMeshProUGUI)),
+			Wired(move + "yesButton", "BaseMove"), Wired(move + "noButton", "BaseMoveCancel"));
+		Host.RegisterPrefab("Prefabs/UI/Search/BaseMoveCountMaxDialog", Object("", typeof(SearchDialog)), Wired("yesButton", "BaseCountUp"),
+			Wired("noButton", "BaseMoveCancel"));
+		Host.RegisterPrefab("Prefabs/UI/Search/BaseMoveedDialog", Object("", typeof(SearchDialog)), Wired("closeButton", "CloseAction"));
+		Host.RegisterPrefab("Prefabs/UI/Search/MaterialErrorDialog", Object("", typeof(SearchDialog)), Wired("closeButton", "CloseAction"));
+		Host.RegisterPrefab("Prefabs/UI/Search/SearchCountDialog", Object("", typeof(SearchDialog)), Wired("searchButton", "SearchCheck", 1),
+			Wired("search10Button", "SearchCheck", 10), Wired("closeButton", "CloseAction"));
+		Host.RegisterPrefab("Prefabs/UI/Search/MoneyErrorDialog", Object("", typeof(SearchDialog)), Wired("shopButton", "AddMoney"),
+			Wired("closeButton", "CloseAction"));
+		const string summon = "animParent/baseFlm/";
+		Host.RegisterPrefab("Prefabs/UI/Search/MapGachaDialog", Object("", typeof(SearchDialog)), Object("DialogBgMask(Clone)"),
+			Object(summon + "Plate/text", typeof(TextMeshProUGUI)), Object(summon + "banner", typeof(Image)),
+			Object(summon + "btn/Koban1/count", typeof(TextMeshProUGUI)), Object(summon + "btn/Koban1/icon", typeof(Image)),
+			Object(summon + "btn/Koban10/count", typeof(TextMeshProUGUI)), Object(summon + "btn/Koban10/icon", typeof(Image)),
+			Wired(summon + "btn/BtnR1/btnR", "CloseAction"), Wired(summon + "btn/BtnR10/btnR", "CloseAction"),
+			Object(summon + "Arrows/arrowR", typeof(CustomButton)), Object(summon + "Arrows/arrowL", typeof(CustomButton)));
+		// The search's finds, ten places on a shelf a page (an icon, a character's face, a count), the button that pages
+		// on to the souls, whose dialog pages on from soul to soul.
+		Host.RegisterPrefab("Prefabs/UI/Search/GetActorResultDialog", Enumerable.Range(0, 10).SelectMany(i => new[]
+			{
+				Object("m_Plate/" + i, typeof(Image)), Object("m_Plate/" + i + "/chara/icon", typeof(Image)), Object("m_Plate/" + i + "/text", typeof(TextMeshProUGUI)),
+			}).Concat(new[]
+			{
+				Object("", typeof(SearchDialog)), Wired("nextButton", "ItemOverDialog"), Object("nextButton/m_textItemComent", typeof(TextMeshProUGUI)),
+				Object("m_errorText", typeof(TextMeshProUGUI)).Inactive(),
+			}).ToArray());
+		Host.RegisterPrefab("Prefabs/UI/Search/GetActorDialog", Object("", typeof(SearchDialog)), Wired("nextButton", "GetActorDialog"));
+		// The search's result: the canvases it puts the finds on, by index (the souls' up to 8), the last one on top.
+		Host.RegisterPrefab("Assets/ui/cutin/lootbox/SearchSub3Demo", Series("canvas", 9, typeof(Canvas))
+			.Append(Object("", typeof(SearchSub1Demo)).Set("m_canvasList", SeriesRefs("canvas", 9))).ToArray());
+
+		// The story's three tabs and the briefing, each screen's manager first in its list.
+		Host.RegisterPrefab("Prefabs/UI/Story/UIStoryBase", Screen().Set("m_ControllerOrManagerObj", new object[] { Host.Ref("UIStoryManager") }),
+			Object("UIStoryManager", typeof(UIStoryManager)), Object("UIStoryManager/_mainStoryController", typeof(UIStoryController)),
+			Object("UIStoryManager/_subStoryController", typeof(UIStoryController)),
+			Object("UIStoryManager/_eventStoryController", typeof(UIStoryController)));
+		// The briefing's icons: one per job of the enemies, one per place of the deck, each with its leader mark.
+		const string briefing = "UIBriefingManager/_briefingController/_briefingView";
+		Host.RegisterPrefab("Prefabs/UI/Story/UIBriefingBase", Series(briefing + "/_enemyUnitIcons/", 6, typeof(Image))
+			.Concat(Series(briefing + "/_charaUnitObj/", 8, typeof(Image))).Concat(Series(briefing + "/_charaGeneralIconObj/", 8)).Concat(new[]
+			{
+				Screen().Set("m_ControllerOrManagerObj", new object[] { Host.Ref("UIBriefingManager") }), Object("UIBriefingManager", typeof(UIBriefingManager)),
+				Object(briefing, typeof(UIStoryBriefing)).Set("_enemyUnitIcons", SeriesRefs(briefing + "/_enemyUnitIcons/", 6))
+					.Set("_charaUnitIcons", SeriesRefs(briefing + "/_charaUnitObj/", 8)).Set("_charaUnitObj", SeriesRefs(briefing + "/_charaUnitObj/", 8))
+					.Set("_charaGeneralIconObj", SeriesRefs(briefing + "/_charaGeneralIconObj/", 8)),
+			}).ToArray());
+	}
+
+	/// <summary>
+	/// The login bonus sheet of MyPage, shown while it is checked: the plates of each size, the icon, and the icons' places
+	/// for each length of the last row, which it copies from hidden templates.
+	/// </summary>
+	internal static IEnumerable<Part> LoginBonus(string path)
+	{
+		string templates = path + "/Templates/";
+		return Series(templates + "m_WhiteBG/", 4).Concat(Enumerable.Range(0, 5).SelectMany(i => Series(templates + "m_IconPositionTemplate/" + i + "/", 5)))
+			.Concat(new[]
+			{
+				Object(path, typeof(LoginBonusController)).Inactive().Set("m_WhiteBG", SeriesRefs(templates + "m_WhiteBG/", 4))
+					.Set("m_IconPositionTemplate", SeriesRefs(templates + "m_IconPositionTemplate/", 5)),
+				Object(path + "/m_exitButon", typeof(CustomButton)), Object(path + "/Templates").Inactive(),
+				Object(templates + "m_TemplateIcon", typeof(Image)), Object(templates + "m_TemplateIcon/Image", typeof(Image)),
+				Object(templates + "m_TemplateIcon/count/textItemComent", typeof(TextMeshProUGUI)),
+				Object(templates + "m_TemplateIcon/day/textItemComent", typeof(TextMeshProUGUI)), Object(templates + "m_TemplateIcon/clear1"),
+			});
+	}
+
+	/// <summary>A button whose click the Inspector wires to a method of the prefab's root.</summary>
+	static Part Wired(string path, string method, object arg = null)
+	{
+		return Object(path, typeof(CustomButton)).OnClick("", method, arg);
+	}
+
+	/// <summary>Objects numbered from 0 under one path, as a list of the prefab holds them, and the references to them.</summary>
+	static IEnumerable<Part> Series(string path, int count, params Type[] components)
+	{
+		return Enumerable.Range(0, count).Select(i => Object(path + i, components));
+	}
+
+	static object[] SeriesRefs(string path, int count)
+	{
+		return Enumerable.Range(0, count).Select(i => Host.Ref(path + i)).ToArray();
+	}
+}
