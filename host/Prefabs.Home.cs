@@ -64,6 +64,38 @@ public static partial class Prefabs
 		Host.RegisterPrefab("Assets/ui/cutin/lootbox/SearchSub3Demo", Series("canvas", 9, typeof(Canvas))
 			.Append(Object("", typeof(SearchSub1Demo)).Set("m_canvasList", SeriesRefs("canvas", 9))).ToArray());
 
+		// The summon's cut-ins, which play as they are made; the opening's rare marks, one a box.
+		Host.RegisterPrefab("Assets/ui/cutin/lootbox/LootBoxStartDemo", Object("", typeof(LootBoxStartDemo)).Set("m_playOnAwake", true));
+		foreach (int boxes in new[] { 1, 10 })
+			foreach (string open in new[] { "LootBoxOpen" + boxes + "Demo", "LootBoxOpen" + boxes + "DemoContinuation" })
+				Host.RegisterPrefab("Assets/ui/cutin/lootbox/" + open, Series("m_resultRares/", boxes)
+					.Append(Object("", typeof(LootBoxOpenDemo)).Set("m_playOnAwake", true).Set("m_resultRares", SeriesRefs("m_resultRares/", boxes))).ToArray());
+
+		// The summon's result: a place for each of ten draws (with its new mark), the face of the one picked with its stars
+		// and figures, closing and once more.
+		const string result = "animParent/baseFlm/", face = result + "generalPlate/face_set/";
+		Host.RegisterPrefab("Prefabs/HUD/commonUi/GachaResult", Enumerable.Range(0, 10)
+			.SelectMany(i => new[] { Object(result + "generalPlate/Contents/basePlate/Plate/" + i, typeof(Image)), Object(result + "generalPlate/Contents/basePlate/Plate/" + i + "/new") })
+			.Concat(Enumerable.Range(1, 5).Select(i => Object(face + "set/plate/star/star" + i))).Concat(new[]
+			{
+				Object("", typeof(SearchDialog)), Wired(result + "btn/BtnR1/btnY", "CloseAction"), Object(result + "btn/BtnR10/One_more_button", typeof(CustomButton)),
+				Object(result + "btn/Koban10/One_more_money", typeof(TextMeshProUGUI)), Object(result + "btn/Koban10/icon1", typeof(Image)),
+				Object(result + "text", typeof(TextMeshProUGUI)), Object(face + "set/plate/text", typeof(TextMeshProUGUI)), Object(face + "set/plate/type", typeof(Image)),
+				Object(face + "set2/face/image", typeof(Image)), Object(face + "set3/plate/powerSet/countBase3/text", typeof(TextMeshProUGUI)),
+				Object(face + "set3/plate/powerSet/countBase/text", typeof(TextMeshProUGUI)),
+			}).ToArray());
+
+		// The koban shop: the offers' list (the icon is the shop's prefab) and its hidden steps, the age bands' buttons.
+		Host.RegisterPrefab("Prefabs/UI/Shop/BuyKobanPopup",
+			Object("", typeof(BuyKobanPopup)).Set("m_buyKobanIconPref", Host.Asset("Prefabs/UI/Shop/ShopItemIcon")),
+			Object("m_itemList/_infinityScroll", typeof(InfiniteScroll)), Object("m_buyKobanConfirm", typeof(BuyKobanConfirm)).Inactive(),
+			Object("m_selectAge", typeof(SelectAge)).Inactive().Set("m_ageSegumentBtns", Enum.GetValues(typeof(SelectAge.AgeSegment)).Cast<object>()
+				.Select(age => new Dictionary<string, object> { ["segment"] = age, ["btn"] = Host.Ref("m_selectAge/" + age) }).ToArray()),
+			Object("m_selectAge/" + SelectAge.AgeSegment.Under15, typeof(CustomButton)),
+			Object("m_selectAge/" + SelectAge.AgeSegment.Between16to19, typeof(CustomButton)),
+			Object("m_selectAge/" + SelectAge.AgeSegment.Over20, typeof(CustomButton)),
+			Object("m_confirmAge", typeof(ConfirmAge)).Inactive(), Object("m_cantBuyBecauseAge", typeof(CantBuyBecauseAge)).Inactive());
+
 		// The story's three tabs and the briefing, each screen's manager first in its list.
 		Host.RegisterPrefab("Prefabs/UI/Story/UIStoryBase", Screen().Set("m_ControllerOrManagerObj", new object[] { Host.Ref("UIStoryManager") }),
 			Object("UIStoryManager", typeof(UIStoryManager)), Object("UIStoryManager/_mainStoryController", typeof(UIStoryController)),

@@ -426,7 +426,8 @@ namespace UnityEngine
 
 		public Part Inactive() { inactive = true; return this; }
 
-		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, or an array of them.</summary>
+		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, an array of them, or
+		/// a data object (a serializable struct or class) given as a dictionary of its fields' values.</summary>
 		public Part Set(string field, object value) { values.Add((field, value)); return this; }
 
 		/// <summary>A click of the object's button calls this public method of a component of the object at that path.</summary>

@@ -137,6 +137,14 @@ namespace UnityEngine
 					Array array = Array.CreateInstance(element, items.Length);
 					for (int i = 0; i < items.Length; i++) array.SetValue(Value(items.GetValue(i), element, roots, prefabRoot), i);
 					return type.IsArray ? array : Activator.CreateInstance(type, array);
+				case IDictionary<string, object> fields when !typeof(Object).IsAssignableFrom(type):
+					object data = New(type);
+					foreach (var field in fields)
+					{
+						FieldInfo f = Fields(type, null).First(x => x.Name == field.Key);
+						f.SetValue(data, Value(field.Value, f.FieldType, roots, prefabRoot));
+					}
+					return data;
 				case null: return null;
 			}
 			if (type.IsEnum) return Enum.ToObject(type, value);
@@ -447,7 +455,8 @@ namespace UnityEngine
 				case Delegate _: return null;
 			}
 			Type type = value.GetType();
-			if (type.IsValueType) return value;
+			// A game's serializable struct may hold references: it is copied below as a class is.
+			if (type.IsValueType && (!type.IsSerializable || type.IsPrimitive || type.IsEnum || type.Assembly == typeof(Object).Assembly)) return value;
 			if (value is Array array)
 			{
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
