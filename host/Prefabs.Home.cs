@@ -60,9 +60,14 @@ public static partial class Prefabs
 				Object("m_errorText", typeof(TextMeshProUGUI)).Inactive(),
 			}).ToArray());
 		Host.RegisterPrefab("Prefabs/UI/Search/GetActorDialog", Object("", typeof(SearchDialog)), Wired("nextButton", "GetActorDialog"));
-		// The search's result: the canvases it puts the finds on, by index (the souls' up to 8), the last one on top.
+		// The search's result: the canvases it puts the finds on, by index (the souls' up to 8), the last one on top; a hidden
+		// place for each of ten finds, and the souls' effects whose last child shows the soul.
 		Host.RegisterPrefab("Assets/ui/cutin/lootbox/SearchSub3Demo", Series("canvas", 9, typeof(Canvas))
-			.Append(Object("", typeof(SearchSub1Demo)).Set("m_canvasList", SeriesRefs("canvas", 9))).ToArray());
+			.Concat(new[] { "m_Items/", "m_EventItems/" }.SelectMany(items => Enumerable.Range(0, 10)
+				.SelectMany(i => new[] { Object(items + i).Inactive(), Object(items + i + "/item", typeof(Image)) })))
+			.Concat(new[] { "m_RareEffect", "m_MaxRareEffect", "m_EventSoul" }.SelectMany(effect => new[] { Object(effect).Inactive(), Object(effect + "/image", typeof(Image)) }))
+			.Append(Object("", typeof(SearchSub1Demo)).Set("m_canvasList", SeriesRefs("canvas", 9)).Set("m_Items", SeriesRefs("m_Items/", 10))
+				.Set("m_EventItems", SeriesRefs("m_EventItems/", 10))).ToArray());
 
 		// The summon's cut-ins, which play as they are made; the opening's rare marks, one a box.
 		Host.RegisterPrefab("Assets/ui/cutin/lootbox/LootBoxStartDemo", Object("", typeof(LootBoxStartDemo)).Set("m_playOnAwake", true));

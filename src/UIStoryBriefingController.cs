@@ -138,7 +138,7 @@ namespace Lambda
                     var userHeroInfo = GameManager.getInstance.user.userHeroInfo.heros
                         .Where(x => x.guid == squad)
                         .FirstOrDefault();
-                    // A guid with no owned hero adds null, and setCharaUnit does not check for it.
+                    // A guid with no owned hero (an empty place) adds null, which setCharaUnit skips.
                     userEquipUnitSet.Add(userHeroInfo);
                 }
                 generalIndex = _squad.generalIndex;
@@ -518,6 +518,7 @@ namespace Lambda
             List<HeroInfo> userEquipUnitList = userEquipUnitSet;
             for (int i = 0; i < userEquipUnitList.Count; i++)
             {
+                if (userEquipUnitList[i] == null) continue;
                 var place = i;
                 var resourceCat = userEquipUnitList[i].isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
                 //キャラアイコン

@@ -170,6 +170,30 @@ public class AccountJobTests : GameFixture
 	}
 
 	[Fact]
+	public void BackKeyAtTheTitleAsksBeforeQuittingTheApp()
+	{
+		Title();
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.UI.isFrontInitialize, Frames));
+		UIDialog dialog = GameManager.getInstance.UI.uiDialog;
+		Host.Key(KeyCode.Escape);
+		Assert.True(Host.RunUntil(() => dialog.m_isActiive, Frames));
+		Assert.Equal("アプリケーション終了", dialog.m_headText.text);
+
+		// Kept on cancel, asked again on the next back key; quit on yes.
+		Host.Run(60);
+		dialog.m_cancelButton.OnPointerClick(null);
+		Assert.True(Host.RunUntil(() => !dialog.m_isActiive, Frames));
+		Host.Key(KeyCode.Escape);
+		Assert.True(Host.RunUntil(() => dialog.m_isActiive, Frames));
+		Host.Run(60);
+		dialog.m_okButton.OnPointerClick(null);
+		Host.Run(60);
+		int frame = Time.frameCount;
+		Host.Run(1);
+		Assert.Equal(frame, Time.frameCount);
+	}
+
+	[Fact]
 	public void MaintenanceNoticeInAReplyShowsItsMessageThenGoesBackToLogo()
 	{
 		KnownPlayer(600);
@@ -183,14 +207,18 @@ public class AccountJobTests : GameFixture
 		Assert.Equal("known-uuid", UserInfo.GetUUID());
 	}
 
-	/// <summary>The debug overlay as the title scene holds it, with the system page its page list held (the scene did not ship).</summary>
-	static DebugView DebugViewAtTitle()
+	/// <summary>
+	/// The title's debug view, opened as a player opens it: a long press in the top-left corner of the screen, timed in
+	/// real time, as the start program paces its frames.
+	/// </summary>
+	static DebugView OpenDebugView()
 	{
 		Title();
-		DebugView prefab = Resources.Load<DebugView>("DebugView");
-		prefab.m_prefab.Add(Resources.Load<GameObject>("DebugSystemPage"));
-		DebugView view = Object.Instantiate(prefab);
-		Host.Run(2);
+		DebugView view = Object.FindObjectOfType<DebugView>();
+		Host.frameRate = 60;
+		Host.Tap(new Vector2(10, 950), view.LongPressTime + 0.1f);
+		Assert.True(Host.RunUntil(() => view.bDispDebug, 600));
+		Host.frameRate = 0;
 		return view;
 	}
 
@@ -199,7 +227,7 @@ public class AccountJobTests : GameFixture
 	{
 		KnownPlayer(600);
 		PlayerPrefs.SetString("GACHA_ID", "3");
-		DebugView view = DebugViewAtTitle();
+		DebugView view = OpenDebugView();
 
 		view.resetButton.OnPointerClick(null);
 
@@ -212,11 +240,13 @@ public class AccountJobTests : GameFixture
 	public void DebugMenuFromTheTitleLogsInLoadsTheUserThenOpensTheDebugMenu()
 	{
 		KnownPlayer(600);
-		DebugView view = DebugViewAtTitle();
+		DebugView view = OpenDebugView();
 
 		view.debugMenuButton.OnPointerClick(null);
 
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.DebugMenu, Frames));
+		Assert.Equal(new[] { SceneName.BattleMain, SceneName.MyPage, SceneName.NetWorkBattle },
+			Object.FindObjectsOfType<DebugMenuButton>().Select(b => b.m_sceneName).OrderBy(n => n));
 		Assert.Equal("Player", GameManager.getInstance.user.userInfo.userName);
 		Assert.False(APIManager.instance.wsclient.connected);
 	}

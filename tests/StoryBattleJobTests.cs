@@ -4,7 +4,6 @@ using GameServer;
 using Lambda;
 using Lambda.Net;
 using Lambda.UGUILibrary;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -12,9 +11,10 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The map, gacha, story, battle and arena jobs of a known player, started as the start program starts the game (Logo,
-/// Title, MyPage) against the game server stand-in. Screens whose content lives in prefabs are opened by the game and
-/// given their script as the prefab would hold it (a placeholder answers GetComponent with it).
+/// The battle and arena jobs of a known player (the map, gacha and story ones: HomeJobTests), started as the start
+/// program starts the game (Logo, Title, MyPage) against the game server stand-in. Screens whose content lives in
+/// prefabs are opened by the game and given their script as the prefab would hold it (a placeholder answers
+/// GetComponent with it).
 /// </summary>
 public class StoryBattleJobTests : GameFixture
 {
@@ -31,15 +31,6 @@ public class StoryBattleJobTests : GameFixture
 	{
 		StartTests.StartAndTapNext();
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage && GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
-	}
-
-	/// <summary>The dialog of that prefab name once it is open (its open animation done).</summary>
-	static SearchDialog OpenSearchDialog(string name)
-	{
-		SearchDialog dialog = null;
-		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectsOfType<SearchDialog>().FirstOrDefault(d => d.name == name + "(Clone)")) != null, Frames));
-		Host.Run(30);
-		return dialog;
 	}
 
 	/// <summary>Opens a MyPage screen and returns its base object, which the game names after the prefab.</summary>
@@ -60,172 +51,6 @@ public class StoryBattleJobTests : GameFixture
 	System.Collections.Generic.IEnumerable<Received> After(string kind)
 	{
 		return server.Received.SkipWhile(r => r.Kind != kind);
-	}
-
-	// J9
-	[Fact]
-	public void HQMoveSavesTheShownAreaWithAFreeMove()
-	{
-		StartToMyPage();
-		UIMapFooter footer = GameManager.getInstance.UI.uiMapFooter;
-		MapDataSetting map = footer.GetComponent<MapDataSetting>();
-		map.displayArea = MapDataSetting.AreaType.Now;
-		map.nowAreaInfo.lat = 34.69;
-		map.nowAreaInfo.lon = 135.5;
-
-		footer.GetComponent<UIMapEffect>().BaseMove();
-		OpenSearchDialog("BaseMoveDialog").BaseMove();
-
-		OpenSearchDialog("BaseMoveedDialog");
-		Assert.True(Host.RunUntil(() => map.displayArea == MapDataSetting.AreaType.Base && map.baseAreaInfo.location == "東京都", Frames));
-		Assert.Equal((34.69, 135.5), (server.Player.HQLat, server.Player.HQLon));
-		Assert.Equal((34.69, 135.5), (User.userHeadQuarters.basePosition.lat, User.userHeadQuarters.basePosition.lon));
-		Assert.Equal(2, User.userHeadQuarters.moveCount);
-		Assert.Equal((10000, 10000), (User.userBaseInfo.money, User.userBaseInfo.provisions));
-	}
-
-	[Fact]
-	public void HQMoveWithoutFreeMovesCostsMoneyAndProvisionsAndNeedsBoth()
-	{
-		server.Player.FreeMoveHQ = 0;
-		server.Player.Money = 20000;
-		StartToMyPage();
-		UIMapEffect effect = GameManager.getInstance.UI.uiMapFooter.GetComponent<UIMapEffect>();
-
-		effect.BaseMove();
-		OpenSearchDialog("BaseMoveCountMaxDialog").BaseCountUp();
-		Assert.True(Host.RunUntil(() => Sent("UpdateHQ") == 1, Frames));
-		Assert.Equal((10000, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
-
-		OpenSearchDialog("BaseMoveedDialog");
-		effect.BaseMove();
-		OpenSearchDialog("BaseMoveCountMaxDialog").BaseCountUp();
-		OpenSearchDialog("MaterialErrorDialog");
-		Assert.Equal(1, Sent("UpdateHQ"));
-		Assert.Equal((10000, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
-	}
-
-	// J10
-	[Fact]
-	public void SearchIsSentWithAFreeSearchAndRefreshesTheLists()
-	{
-		StartToMyPage();
-		UIMapFooter footer = GameManager.getInstance.UI.uiMapFooter;
-		Assert.Equal("3/5回無料", footer.transform.Find("m_SearchCountText").GetComponent<TextMeshProUGUI>().text);
-
-		SearchDialog dialog = DialogUtility.ShowSearchDialogView("Prefabs/UI/Search/SearchCountDialog");
-		Host.Run(30);
-		dialog.SearchCheck(1);
-
-		Assert.True(Host.RunUntil(() => After("Search").Count() >= 7, Frames));
-		Assert.Equal(new[] { "Search", "GetUserData", "GetUserItemList", "GetUserEquipmentList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" },
-			After("Search").Take(7).Select(r => r.Kind));
-		Assert.StartsWith("{\"SearchID\":\"1\"", After("Search").First().Body);
-	}
-
-	[Fact]
-	public void SearchWithTooLittleMoneyIsRefusedUnlessAFreeSearchCoversASingleOne()
-	{
-		server.Player.Money = 1999;
-		server.Player.FreeSearch = 1;
-		StartToMyPage();
-
-		SearchDialog tenSearches = DialogUtility.ShowSearchDialogView("Prefabs/UI/Search/SearchCountDialog");
-		Host.Run(30);
-		tenSearches.SearchCheck(10);
-		OpenSearchDialog("MoneyErrorDialog");
-		Assert.Equal(0, Sent("Search"));
-
-		SearchDialog oneSearch = DialogUtility.ShowSearchDialogView("Prefabs/UI/Search/SearchCountDialog");
-		Host.Run(30);
-		oneSearch.SearchCheck(1);
-		Assert.True(Host.RunUntil(() => Sent("Search") == 1, Frames));
-	}
-
-	// J12
-	[Fact]
-	public void GachaListIsLoadedAndADrawTheKobanCoversIsSentAndKeptForReplay()
-	{
-		// The server offers gacha 1 for 300 koban (11) or 3,000 for ten (12), and the tutorial's (10).
-		server.Player.Tutorial["GACHA"] = -1;
-		StartToMyPage();
-		UIMapFooter footer = GameManager.getInstance.UI.uiMapFooter;
-		GachaDataSetting gacha = footer.GetComponent<GachaDataSetting>();
-
-		int lists = Sent("GetGachaList");
-		footer.DrawGacha();
-		Assert.True(Host.RunUntil(() => Sent("GetGachaList") > lists && gacha.m_GachaList.Count == 2, Frames));
-		Assert.Equal(new[] { "1" }, gacha.GachaIDList);
-		Assert.True(gacha.HaveCost(1));
-		Assert.False(gacha.HaveCost(10));
-
-		footer.Gacha(1);
-		Assert.True(Host.RunUntil(() => PlayerPrefs.GetString("GACHA_DETAIL_ID") == "11", Frames));
-		Assert.Equal("1", PlayerPrefs.GetString("GACHA_ID"));
-		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", After("ExecGacha").First().Body);
-		Assert.True(Host.RunUntil(() => After("ExecGacha").Count() >= 3, Frames));
-		Assert.Equal(new[] { "ExecGacha", "GetUserData", "GetUserItemList" }, After("ExecGacha").Take(3).Select(r => r.Kind));
-	}
-
-	// J13
-	[Fact]
-	public void StoryScreenLoadsTheProgressAndOpensEpisodesByTheirConditions()
-	{
-		server.Player.Story.Add(new StoryProgress { EpisodeID = "EP_01000101", IsCleared = true, MissionStatus = new System.Collections.Generic.List<bool> { true, false, true } });
-		StartToMyPage();
-
-		OpenScreen(UIControlBase.TYPE.SCENARIO, "UIStoryBase").GetComponent<UIStoryManager>();
-		UIChapterBunner chapter = null;
-		Assert.True(Host.RunUntil(() => (chapter = Object.FindObjectOfType<UIChapterBunner>()) != null, Frames));
-		chapter.onClickBunner();
-		Object.FindObjectOfType<UISectionBunner>().onClickBunner();
-
-		UserStoryInfo cleared = User.userStoryList.Single();
-		Assert.Equal(("EP_01000101", true), (cleared.episodeId, cleared.isClear));
-		Assert.Equal(new[] { true, false, true }, cleared.GetClears());
-		StoryEpisodeData[] episodes = Object.FindObjectsOfType<UIEpisodeBunner>().Select(b => b.getEpisodeData()).OrderBy(e => e.userStoryInfo.episodeId).ToArray();
-		Assert.Equal(new[] { "EP_01000101", "EP_01000102", "EP_01000103" }, episodes.Select(e => e.userStoryInfo.episodeId));
-		Assert.Equal(new[] { true, true, false }, episodes.Select(e => e.isOpen));
-		Assert.Equal(new[] { StoryEpisodeData.CloseReason.NotClearOneBefore }, episodes[2].listCloseReasons);
-	}
-
-	/// <summary>The briefing of the episode the player tapped, opened as the story screen opens it.</summary>
-	static UIStoryBriefing OpenBriefing(string episodeId)
-	{
-		User.userBriefingInfo.onProgressStoryInfo.episodeId = episodeId;
-		OpenScreen(UIControlBase.TYPE.BRIEFING, "UIBriefingBase").GetComponent<UIBriefingManager>();
-		UIStoryBriefing view = null;
-		Assert.True(Host.RunUntil(() => (view = Object.FindObjectOfType<UIStoryBriefing>()) != null && view.goBattleBtn.interactable, Frames));
-		return view;
-	}
-
-	// J14
-	[Fact]
-	public void BriefingStartsTheBattleWithTheServersBattleId()
-	{
-		StartToMyPage();
-
-		OpenBriefing("EP_01000101").goBattleBtn.OnPointerClick(null);
-
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.BattleMain, Frames));
-		Assert.Equal("{\"Value\":\"EP_01000101\"}", server.Received.Single(r => r.Kind == "BattleStart").Body);
-		Assert.Equal(OnProgressStoryInfo.OnProgress.InBattle, User.userBriefingInfo.onProgressStoryInfo.onProgress);
-		Assert.Matches("^B[0-9]+$", GameManager.getInstance.battleManager.nowBattleServerID);
-		Assert.Equal(GameManager.getInstance.battleManager.nowBattleServerID, User.userBriefingInfo.onProgressStoryInfo.battleId);
-		Assert.Equal((BATTLETYPE.OFFLINE, "EP_01000101"), (GameManager.getInstance.battleManager.battleType, GameManager.getInstance.battleManager.nowBattleEpisodeID));
-	}
-
-	[Fact]
-	public void BriefingWithLessStaminaThanTheEpisodeCostsOpensTheHealPopupInstead()
-	{
-		server.Player.Stamina = 4;
-		StartToMyPage();
-
-		OpenBriefing("EP_01000103").goBattleBtn.OnPointerClick(null);
-
-		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<StaminaHealPopup>() != null, Frames));
-		Assert.Equal(0, Sent("BattleStart"));
-		Assert.Equal(SceneName.MyPage, SceneManager.GetActiveScene().name);
 	}
 
 	// J17

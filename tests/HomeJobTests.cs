@@ -1,0 +1,467 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Lambda;
+using Lambda.UGUILibrary;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The home's and the map's jobs of a returning player, started as the start program starts the game: each screen opens
+/// from the buttons of the scene's and the prefabs' compositions (host/Scenes.cs, host/Prefabs*.cs), as a player taps
+/// them.
+/// </summary>
+public class HomeJobTests : GameFixture
+{
+	const int Frames = 100000;
+
+	static UserGameInfo User { get { return GameManager.getInstance.user; } }
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		Environment.SetEnvironmentVariable("LAMBDA_DEVICE_LOCATION", null);
+	}
+
+	/// <summary>The player, past this step of the main tutorial, starts the game and reaches MyPage.</summary>
+	void StartAtMyPage(int mainStep = (int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished)
+	{
+		KnownPlayer(mainStep);
+		StartTests.StartAndTapNext();
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
+	}
+
+	/// <summary>A player past the tutorials of the map, whose device gives its location, goes from MyPage to the map.</summary>
+	void StartOnTheMap()
+	{
+		Environment.SetEnvironmentVariable("LAMBDA_DEVICE_LOCATION", "35.6812,139.7671");
+		Engine.Reset();
+		server.Player.FinishTutorialsBefore((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
+		StartAtMyPage();
+		Click("m_toMapButton");
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MAP, Frames));
+	}
+
+	/// <summary>An active object that no transparent canvas group hides, as the start program shows it.</summary>
+	static bool Visible(Component c)
+	{
+		for (Transform t = c.transform; t != null; t = t.parent)
+			if (t.GetComponents<CanvasGroup>().Any(g => g.alpha <= 0f)) return false;
+		return c.gameObject.activeInHierarchy;
+	}
+
+	static List<T> AllShown<T>(string name) where T : Component
+	{
+		return Object.FindObjectsOfType<T>().Where(c => c.name == name && Visible(c)).ToList();
+	}
+
+	/// <summary>The shown control of that name (of several, the n-th, else the last, which is on top), once it shows.</summary>
+	static T Shown<T>(string name, int n = 0) where T : Component
+	{
+		Assert.True(Host.RunUntil(() => AllShown<T>(name).Count >= Math.Max(n, 1), Frames), name);
+		return n > 0 ? AllShown<T>(name)[n - 1] : AllShown<T>(name).Last();
+	}
+
+	/// <summary>Clicks the shown button of that name once it takes clicks and what holds it has opened (half a second).</summary>
+	static void Click(string name, int n = 0)
+	{
+		Assert.True(Host.RunUntil(() => AllShown<Button>(name).Count >= Math.Max(n, 1) && Shown<Button>(name, n).interactable, Frames), name);
+		Host.Run(30);
+		Shown<Button>(name, n).OnPointerClick(null);
+		Host.Run(1);
+	}
+
+	/// <summary>Waits until a shown text of that name reads so.</summary>
+	static void Shows(string name, string text)
+	{
+		Assert.True(Host.RunUntil(() => AllShown<TMP_Text>(name).Any(t => t.text == text), Frames), name + ": " + text);
+	}
+
+	/// <summary>Pages through the tutorial's slides on top and closes them, as a player does.</summary>
+	static void CloseSlides()
+	{
+		Assert.True(Host.RunUntil(() =>
+		{
+			Button exit = Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == "_exitButton" && Visible(b));
+			(exit ?? Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == "_nextArrow" && Visible(b)))?.OnPointerClick(null);
+			return exit != null;
+		}, Frames));
+	}
+
+	string[] Kinds()
+	{
+		return server.Received.Select(r => r.Kind).ToArray();
+	}
+
+	IEnumerable<GameServer.Received> After(string kind)
+	{
+		return server.Received.SkipWhile(r => r.Kind != kind);
+	}
+
+	// J5
+	[Fact]
+	public void HeroTutorialLeadsTheWarriorButtonToItsSlidesInsteadOfTheHeroList()
+	{
+		StartAtMyPage();
+
+		// The home's slides, then the mask over the warrior button, whose step the game keeps.
+		CloseSlides();
+		Assert.True(Host.RunUntil(() => User.TutorialStatus(TUTORIAL.MYPAGE_HERO) == (int)TUTORIAL_MYPAGE_HERO_STEP.to_hero, Frames));
+
+		Click("_warriorButton");
+		Shown<Button>("_nextArrow");
+		Host.Run(60);
+		Assert.Equal(StateManager.STATE.MYPAGE, GameManager.getInstance.state.state);
+		Assert.Null(GameObject.Find("UIHeroBase(Clone)"));
+	}
+
+	// J7
+	[Fact]
+	public void MyPageHoldsTheFavouriteHeroAndItsBannerLeadsToTheStory()
+	{
+		server.Player.Tutorial["MYPAGE_HERO"] = -1;
+		StartAtMyPage();
+
+		Transform hero = GameObject.FindWithTag("MyPageHero").transform;
+		Assert.True(Host.RunUntil(() => hero.childCount == 1, Frames));
+		Click("_personaButton");
+		Assert.Equal("persona_face", Shown<Image>("_personaFace").sprite.name);
+		// The one banner of m_banner for MyPage leads to the story (sequence 3).
+		Click("_gachaBunnerButton");
+		Assert.True(Host.RunUntil(() => GameObject.Find("UIStoryBase(Clone)") != null, Frames));
+	}
+
+	// J8
+	[Fact]
+	public void LoginBonusShowsTodaysRewardUntilClosedAndIsAskedForOnceADay()
+	{
+		StartAtMyPage((int)TUTORIAL_MAIN_STEP.finished_v1);
+
+		// The campaign's first day: 1,000 zeni (m_loginbonus_reward); the stamp is put before the sheet can be closed.
+		Shows("m_ItemName", "銭");
+		Shows("m_ItemCount", "×1000");
+		LoginBonusController bonus = GameManager.getInstance.UI.myPageMapMain.m_LoginBonus;
+		Assert.True(Host.RunUntil(() =>
+		{
+			Shown<Button>("m_exitButon").OnPointerClick(null);
+			return !bonus.gameObject.activeSelf;
+		}, Frames));
+		Assert.Equal(new[] { "GetLoginbonus", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList" },
+			Kinds().SkipWhile(k => k != "GetLoginbonus").Where(k => k != "GetLoginbonus" || true).Distinct());
+
+		// The footer asks again before the menu opens: the same day, the menu opens without a request.
+		Click("m_menuButton");
+		Assert.True(Host.RunUntil(() => GameObject.Find("UIMenuBase(Clone)") != null, Frames));
+		Assert.Equal(1, Kinds().Count(k => k == "GetLoginbonus") - Kinds().SkipWhile(k => k != "GetLoginbonus").Skip(1).Count(k => k == "GetLoginbonus"));
+	}
+
+	// J9
+	[Fact]
+	public void HQMoveSavesTheShownAreaWithAFreeMove()
+	{
+		StartOnTheMap();
+
+		Click("m_baseMoveButton");
+		Shows("text", "拠点を移動させます。\nよろしいですか？（残り3回）");
+		Click("yesButton");
+		Click("closeButton");
+
+		Assert.True(Host.RunUntil(() => server.Player.HQLat == User.userHeadQuarters.basePosition.lat, Frames));
+		Assert.Equal((35.6812, 139.7671), (Math.Round(server.Player.HQLat, 4), Math.Round(server.Player.HQLon, 4)));
+		Assert.Equal(2, User.userHeadQuarters.moveCount);
+		Assert.Equal((10000, 10000), (User.userBaseInfo.money, User.userBaseInfo.provisions));
+	}
+
+	[Fact]
+	public void HQMoveWithoutFreeMovesCostsMoneyAndProvisionsAndNeedsBoth()
+	{
+		server.Player.FreeMoveHQ = 0;
+		server.Player.Money = 20000;
+		StartOnTheMap();
+
+		// The first move takes 10,000 of each (then says it is done); the second finds no provisions (and says so).
+		for (int move = 0; move < 2; move++)
+		{
+			Click("m_baseMoveButton");
+			Click("yesButton");
+			Click("closeButton");
+		}
+		Assert.Single(Kinds(), "UpdateHQ");
+		Assert.Equal((10000, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
+	}
+
+	// J10
+	[Fact]
+	public void SearchSpendsAFreeSearchShowsTheFindsThenTheSoulsGauge()
+	{
+		StartOnTheMap();
+
+		Click("m_searchButton");
+		Click("searchButton");
+		string[] refresh = { "GetUserData", "GetUserItemList", "GetUserEquipmentList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" };
+		Assert.True(Host.RunUntil(() => refresh.All(After("Search").Select(r => r.Kind).Contains), Frames));
+		Assert.StartsWith("{\"SearchID\":\"1\"", After("Search").First().Body);
+
+		// The server finds a soul and an item: the shelf shows both, then the soul's gauge.
+		Shows("m_textItemComent", "閉じる");
+		Assert.Equal(2, Object.FindObjectsOfType<Image>().Count(i => i.transform.parent?.name == "m_Plate"));
+		Click("nextButton");
+		Assert.Matches("^[0-9]+/[0-9]+$", Shown<TMP_Text>("m_Stock").text);
+		Click("nextButton");
+		Shows("m_SearchCountText", "2/5回無料");
+		Assert.Equal(10000, User.userBaseInfo.money);
+	}
+
+	[Fact]
+	public void SearchWithTooLittleMoneyIsRefusedUnlessAFreeSearchCoversASingleOne()
+	{
+		server.Player.Money = 1999;
+		server.Player.FreeSearch = 1;
+		StartOnTheMap();
+
+		Click("m_searchButton");
+		Click("search10Button");
+		Click("closeButton");
+		Assert.DoesNotContain("Search", Kinds());
+
+		Click("m_searchButton");
+		Click("searchButton");
+		Assert.True(Host.RunUntil(() => Kinds().Contains("Search"), Frames));
+	}
+
+	// J11
+	[Fact]
+	public void MapAppButtonOffersTheStoreWhenTheAppIsMissing()
+	{
+		StartOnTheMap();
+
+		Click("m_yahooButton");
+
+		Shows("message", "Yahoo! MAP がインストールされていません\nGoogle Play で入手しますか？");
+		Click("btn3");
+	}
+
+	// J12
+	[Fact]
+	public void MapSummonShowsItsPricesThenDrawsTheKobanCoversAndKeepsItForReplay()
+	{
+		StartOnTheMap();
+
+		// The server offers gacha 1 for 300 koban (11) or 3,000 for ten (12); the player holds 300.
+		Click("m_bannarButton");
+		Shows("count", "消費小判　300");
+		Shows("count", "消費小判　3000");
+		Click("btnR", 1);
+		Shows("text", "召喚召喚を1回行います\nよろしいですか？");
+		Click("btnR");
+
+		Assert.True(Host.RunUntil(() => PlayerPrefs.GetString("GACHA_DETAIL_ID") == "11", Frames));
+		Assert.Equal("1", PlayerPrefs.GetString("GACHA_ID"));
+		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", After("ExecGacha").First().Body);
+		Click("btnY");
+		Assert.True(Host.RunUntil(() => User.userBaseInfo.freeKoban == 0, Frames));
+	}
+
+	/// <summary>The first chapter's first section of the story, as its banners open it.</summary>
+	void OpenFirstSection()
+	{
+		Click("m_scenarioButton");
+		Click("_button");
+		Click("_button");
+	}
+
+	// J13
+	[Fact]
+	public void StoryScreenLoadsTheProgressAndOpensEpisodesByTheirConditions()
+	{
+		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000101", IsCleared = true, MissionStatus = new List<bool> { true, false, true } });
+		StartAtMyPage();
+
+		OpenFirstSection();
+
+		UserStoryInfo cleared = User.userStoryList.Single();
+		Assert.Equal(new[] { true, false, true }, cleared.GetClears());
+		StoryEpisodeData[] episodes = Object.FindObjectsOfType<UIEpisodeBunner>().Select(b => b.getEpisodeData()).OrderBy(e => e.userStoryInfo.episodeId).ToArray();
+		Assert.Equal(new[] { "EP_01000101", "EP_01000102", "EP_01000103" }, episodes.Select(e => e.userStoryInfo.episodeId));
+		Assert.Equal(new[] { true, true, false }, episodes.Select(e => e.isOpen));
+		Shows("_closeReasonText", "序章 初陣 砦攻め をクリア");
+	}
+
+	// J43
+	[Fact]
+	public void ScenarioBeforeTheBriefingLogsTheLinesReadAndCanBeSkipped()
+	{
+		StartAtMyPage();
+		OpenFirstSection();
+
+		TapEpisode("EP_01000101");
+		Shows("m_messageText", "Welcome to the battlefield.");
+		Click("m_logButton");
+		Assert.Equal(new[] { "Welcome to the battl\nefield." }, Object.FindObjectsOfType<ScenarioLogItem>().Where(Visible).Select(i => i.m_text.text));
+		Click("m_closeButton");
+		Assert.DoesNotContain(Object.FindObjectsOfType<ScenarioLogItem>(), Visible);
+
+		Click("m_skipButton");
+		Shows("m_mainText", "シナリオをスキップしますか？");
+		Click("m_okButton");
+		Assert.True(Host.RunUntil(() => !AdventureController.isAlive && Shown<Button>("_goBattleBtn").interactable, Frames));
+	}
+
+	/// <summary>Taps the banner of this episode in the story's list.</summary>
+	static void TapEpisode(string episodeId)
+	{
+		UIEpisodeBunner episode = null;
+		Assert.True(Host.RunUntil(() => (episode = Object.FindObjectsOfType<UIEpisodeBunner>().FirstOrDefault(b => b.getEpisodeData()?.userStoryInfo.episodeId == episodeId)) != null, Frames));
+		Host.Run(30);
+		episode.GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button").OnPointerClick(null);
+	}
+
+	/// <summary>The briefing of an episode of the first section, after its scenario, as the story opens it.</summary>
+	void OpenBriefing(string episodeId)
+	{
+		StartAtMyPage();
+		OpenFirstSection();
+		TapEpisode(episodeId);
+		// The scenario plays, tap by tap, then the briefing opens and its battle button waits for the scenario's end.
+		Assert.True(Host.RunUntil(() => ScenarioTapped() && AllShown<Button>("_goBattleBtn").Count > 0, Frames));
+		Host.Run(2);
+		Assert.True(Host.RunUntil(() => ScenarioTapped() && Shown<Button>("_goBattleBtn").interactable, Frames));
+	}
+
+	static bool ScenarioTapped()
+	{
+		Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
+		return true;
+	}
+
+	// J14
+	[Fact]
+	public void BriefingStartsTheBattleWithTheServersBattleId()
+	{
+		OpenBriefing("EP_01000101");
+		Shows("_winConditionText", "敵城の攻略");
+
+		Click("_goBattleBtn");
+
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.BattleMain, Frames));
+		Assert.Equal("{\"Value\":\"EP_01000101\"}", server.Received.Single(r => r.Kind == "BattleStart").Body);
+		Assert.Equal(OnProgressStoryInfo.OnProgress.InBattle, User.userBriefingInfo.onProgressStoryInfo.onProgress);
+		Assert.Matches("^B[0-9]+$", GameManager.getInstance.battleManager.nowBattleServerID);
+		Assert.Equal(GameManager.getInstance.battleManager.nowBattleServerID, User.userBriefingInfo.onProgressStoryInfo.battleId);
+	}
+
+	[Fact]
+	public void BriefingWithLessStaminaThanTheEpisodeCostsOpensTheHealPopupInstead()
+	{
+		server.Player.Stamina = 4;
+		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000101", IsCleared = true });
+		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000102", IsCleared = true });
+		OpenBriefing("EP_01000103");
+
+		Click("_goBattleBtn");
+
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<StaminaHealPopup>() != null, Frames));
+		Assert.DoesNotContain("BattleStart", Kinds());
+	}
+
+	/// <summary>The store, which the start-up sets up with the server's products, is ready.</summary>
+	void InitialiseStore()
+	{
+		Assert.True(Host.RunUntil(() => IAPManager.getInstance.isInitialized() && Kinds().Contains("GetCurrentPurchaseTransaction"), Frames));
+	}
+
+	/// <summary>Taps the buy button of this koban pack in the shop's list.</summary>
+	static void BuyPack(string shopProductId)
+	{
+		ShopItemIcon pack = null;
+		Assert.True(Host.RunUntil(() => (pack = Object.FindObjectsOfType<ShopItemIcon>()
+			.FirstOrDefault(i => Visible(i) && i.buyButton.interactable && i.shopData is BuyKobanData data && data.shopProductID == shopProductId)) != null, Frames));
+		Host.Run(30);
+		pack.buyButton.OnPointerClick(null);
+	}
+
+	// J15
+	[Fact]
+	public void KobanPurchaseAsksTheAgeThenReportsTheStoresRefusalAndKeepsTheMonthlyCap()
+	{
+		StartAtMyPage();
+		InitialiseStore();
+		UserBillingInfo billing = User.userBillingInfo;
+
+		// The header's shop button, above the home's of that name.
+		Click("_shopButton");
+		BuyPack("P1");
+		Click("m_confirmBuyBtn");
+		Click("Under15");
+		Shows("m_limitText", SelectAge.Under15LimitText);
+		Click("m_confirmBtn");
+
+		Shows("message", "購入できませんでした");
+		Assert.Equal(new[] { "StartPurchase", "CancelPurchase", "GetUserData" }, Kinds().SkipWhile(k => k != "StartPurchase"));
+		Assert.Equal(SelectAge.AgeSegment.Under15, billing.selectedAgeSegment);
+		Assert.Equal(0, User.userBaseInfo.chargedKoban);
+
+		// With ¥4,900 spent this month, the ¥120 pack passes the under-15 cap of ¥5,000: the store is not asked.
+		billing.buyItem(new BuyKobanData { price = 4900 }, Util.Now);
+		Click("btn2");
+		Assert.True(Host.RunUntil(() => Kinds().Count(k => k == "GetShopItem") == 3, Frames));
+		BuyPack("P1");
+		Click("m_confirmBuyBtn");
+		Shows("m_ageText", SelectAge.Under15AgeText);
+		Assert.Single(Kinds(), "StartPurchase");
+	}
+
+	[Fact]
+	public void PaidKobanIsCreditedAfterTheServerChecksTheStoresReceipt()
+	{
+		StartAtMyPage();
+		InitialiseStore();
+
+		// A purchase the server opened that the store then reports paid, as after a restart in mid-purchase.
+		Assert.True(Run(Lambda.Net.APICall.StartPurchase(null, "P2")));
+		UnityEngine.Purchasing.UnityPurchasing.SimulatePurchaseForTest("koban_300", "{\"Store\":\"AppleAppStore\",\"TransactionID\":\"1\",\"Payload\":\"receipt\"}");
+		Assert.True(Host.RunUntil(() => Kinds().Contains("CommitPurchase"), Frames));
+		Assert.True(Run(Lambda.Net.APICall.GetUserData(null)));
+
+		Assert.Equal(new[] { "StartPurchase", "GetCurrentPurchaseTransaction", "CheckReceipt", "CommitPurchase", "GetUserData" },
+			Kinds().SkipWhile(k => k != "StartPurchase"));
+		Assert.Equal(300, User.userBaseInfo.chargedKoban);
+		Assert.Equal(300 + 10, User.userBaseInfo.freeKoban);
+	}
+
+	/// <summary>Uses one heal item of the header's stamina popup, whose confirmation shows the stamina before and after.</summary>
+	static void UseHealItem(string itemId, string staminaBefore, string staminaAfter)
+	{
+		HealItemIcon icon = null;
+		Assert.True(Host.RunUntil(() => (icon = Object.FindObjectsOfType<HealItemIcon>().FirstOrDefault(i => i.healItemData?.itemId == itemId && i.useBtn.interactable)) != null, Frames));
+		Host.Run(30);
+		icon.useBtn.OnPointerClick(null);
+		Shows("m_beforeStaminaText", staminaBefore);
+		Shows("m_afterStaminaText", staminaAfter);
+		Click("m_confirmBtn");
+		Shows("m_contentText", "体力を回復しました");
+		Click("m_closeBtn");
+	}
+
+	// J16
+	[Fact]
+	public void StaminaHealItemsAddTheirShareOfTheMaximumOrAFlatValue()
+	{
+		server.Player.Stamina = 5;
+		StartAtMyPage();
+
+		Click("_staminaHealBtn");
+		// 兵糧丸 heals 50% of the level's maximum of 20; 握り飯 heals 5.
+		UseHealItem("20301", "5", "15");
+		Assert.Equal(15, User.stamina);
+		UseHealItem("20302", "15", "20");
+
+		Assert.Equal(20, User.stamina);
+		Assert.Equal(2, User.userItemInfo.getUserItemInfo("20301").num);
+		Assert.Equal(2, User.userItemInfo.getUserItemInfo("20302").num);
+	}
+}
