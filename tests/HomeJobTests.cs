@@ -150,13 +150,16 @@ public class HomeJobTests : GameFixture
 			Shown<Button>("m_exitButon").OnPointerClick(null);
 			return !bonus.gameObject.activeSelf;
 		}, Frames));
-		Assert.Equal(new[] { "GetLoginbonus", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList" },
-			Kinds().SkipWhile(k => k != "GetLoginbonus").Where(k => k != "GetLoginbonus" || true).Distinct());
+		// The reward goes to the gift box and the user's lists are reloaded; the handler asks again and hears that
+		// today's bonus is taken.
+		Assert.Equal(new[] { "GetLoginbonus", "GetLoginbonus", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList" },
+			Kinds().SkipWhile(k => k != "GetLoginbonus").Take(6));
+		Assert.Contains(server.Player.Gifts, g => g.ItemID == "20001" && g.Num == 1000);
 
 		// The footer asks again before the menu opens: the same day, the menu opens without a request.
 		Click("m_menuButton");
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIMenuBase(Clone)") != null, Frames));
-		Assert.Equal(1, Kinds().Count(k => k == "GetLoginbonus") - Kinds().SkipWhile(k => k != "GetLoginbonus").Skip(1).Count(k => k == "GetLoginbonus"));
+		Assert.Equal(2, Kinds().Count(k => k == "GetLoginbonus"));
 	}
 
 	// J9
@@ -242,7 +245,6 @@ public class HomeJobTests : GameFixture
 		Click("m_yahooButton");
 
 		Shows("message", "Yahoo! MAP がインストールされていません\nGoogle Play で入手しますか？");
-		Click("btn3");
 	}
 
 	// J12
