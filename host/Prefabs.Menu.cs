@@ -8,5 +8,12 @@ public static partial class Prefabs
 	{
 		Host.RegisterPrefab("Prefabs/UI/Menu/UIMenuBase", Screen(),
 			Object("UIMenuController", typeof(UIMenuController), typeof(UIMenuView)));
+		// The belongings' four tabs; three share a controller type, so each field finds the object of its name.
+		Host.RegisterPrefab("Prefabs/UI/Menu/UIMenuBelongings", Object("", typeof(UIMenuBelongingsController)),
+			Object("_belongingsView", typeof(UIMenuBelongingsView)),
+			Object("_belongingsView/_equipmentController", typeof(UIMenuEquipmentController)),
+			Object("_belongingsView/_localSpecialityController", typeof(UIMenuBelongingItemController)),
+			Object("_belongingsView/_materialController", typeof(UIMenuBelongingItemController)),
+			Object("_belongingsView/_belongingItemController", typeof(UIMenuBelongingItemController)));
 	}
 }

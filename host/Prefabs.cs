@@ -19,8 +19,21 @@ public static partial class Prefabs
 		return Object("", components.Prepend(typeof(CanvasGroup)).Prepend(typeof(UIController)).ToArray()).Tag("UI").Set("m_mainGroup", Host.Ref(""));
 	}
 
+	/// <summary>
+	/// The owner with list fields of that many slots, made under path: each (field, child, component) lists the child of
+	/// every slot ("" the slot itself), holding that component.
+	/// </summary>
+	static Part[] Slots(Part owner, string path, int count, params (string field, string child, Type component)[] lists)
+	{
+		string At(int i, string child) => path + "/" + i + (child == "" ? "" : "/" + child);
+		foreach (var (field, child, _) in lists) owner.Set(field, Enumerable.Range(0, count).Select(i => Host.Ref(At(i, child))).ToArray());
+		return Enumerable.Range(0, count).SelectMany(i => lists.Select(l => Object(At(i, l.child), l.component))).Prepend(owner).ToArray();
+	}
+
 	public static void Register()
 	{
 		Menu();
+		Heroes();
+		Shop();
 	}
 }
