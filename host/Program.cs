@@ -107,7 +107,7 @@ public static class Program
 	}
 
 	/// <summary>The active objects with a button or a text that no transparent canvas group hides.</summary>
-	static System.Collections.Generic.IEnumerable<GameObject> Shown()
+	public static System.Collections.Generic.IEnumerable<GameObject> Shown()
 	{
 		return Object.FindObjectsOfType<Selectable>().Select(s => s.gameObject)
 			.Concat(Object.FindObjectsOfType<Text>().Select(t => t.gameObject))
@@ -140,7 +140,7 @@ public static class Program
 		}
 	}
 
-	static string Click(string name, int n)
+	public static string Click(string name, int n)
 	{
 		var controls = Shown().SelectMany(go => go.GetComponents<Selectable>()).Where(s => s.name == name && (s is Button || s is Toggle)).ToList();
 		Selectable control = n > 0 ? controls.ElementAtOrDefault(n - 1) : controls.LastOrDefault();
@@ -160,7 +160,7 @@ public static class Program
 	}
 
 	/// <summary>Types into a shown input field: its text is set and the edit ends, as when the keyboard closes.</summary>
-	static string Type(string name, string text)
+	public static string Type(string name, string text)
 	{
 		InputField field = Shown().SelectMany(go => go.GetComponents<InputField>()).LastOrDefault(f => f.name == name);
 		if (field == null) return "no input field named " + name;

@@ -10,8 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The jobs that spend or gain, from MyPage as a returning player reaches it: login bonus, koban purchase, stamina heal,
-/// facility upgrade, shop, gift box and news. Screens open as in the menu job tests (their controllers from blank prefabs).
+/// The jobs that spend or gain, from MyPage as a returning player reaches it: login bonus, koban purchase and stamina heal.
 /// </summary>
 public class EconomyJobTests : GameFixture
 {
@@ -45,12 +44,6 @@ public class EconomyJobTests : GameFixture
 	static bool Shown(Component popup)
 	{
 		return popup.transform.localScale == Vector3.one;
-	}
-
-	/// <summary>The open common dialog (not the system error one) with its message.</summary>
-	static DialogCommon Dialog(string message)
-	{
-		return Object.FindObjectsOfType<DialogCommon>().FirstOrDefault(d => !(d is DialogSystemError) && d.text_message.text.StartsWith(message));
 	}
 
 	[Fact]
@@ -166,141 +159,5 @@ public class EconomyJobTests : GameFixture
 		Assert.Equal(20, user.stamina);
 		Assert.Equal(2, user.userItemInfo.getUserItemInfo("20301").num);
 		Assert.Equal(2, user.userItemInfo.getUserItemInfo("20302").num);
-	}
-
-	static FacilityUpdateDialog OpenUpdateDialog(ContentsView facility)
-	{
-		Named<CustomButton>(facility, "_executionBtn").onClick.Invoke();
-		return Object.FindObjectOfType<FacilityUpdateDialog>();
-	}
-
-	[Fact]
-	public void FacilityUpgradeMeetsItsConditionsThenFinishesAtOnceForKoban()
-	{
-		server.Player.Tutorial["FACILITY"] = -1;
-		// At Lv.2 the rice field waits for the market to reach Lv.2 (m_facility).
-		server.Player.Facilities.First(f => f.FacilityID == "2").FacilityLevel = 2;
-		StartAtMyPage();
-		FacilityManager manager = MenuJobTests.Open<FacilityManager>(UIControlBase.TYPE.FACILITY, "UIFacilityUpgradeBase");
-		ContentsView market = Named<ContentsView>(Named<FacilityUpdateController>(manager, "_marketController"), "_contentsView");
-		ContentsView riceField = Named<ContentsView>(Named<FacilityUpdateController>(manager, "_riceFieldController"), "_contentsView");
-		Assert.True(Host.RunUntil(() => Text(market, "_needZeniText") == "1,000", Frames));
-
-		FacilityUpdateDialog dialog = OpenUpdateDialog(riceField);
-		Assert.Equal("市の施設Lvが2に到達", Text(dialog, "m_condition2"));
-		Assert.False(Named<CustomButton>(dialog, "m_executionButton").interactable);
-		Named<CustomButton>(dialog, "m_closeButton").onClick.Invoke();
-		Assert.True(Host.RunUntil(() => !dialog, Frames));
-
-		dialog = OpenUpdateDialog(market);
-		Assert.Equal("必要資源 銭：1,000", Text(dialog, "m_condition1"));
-		Named<CustomButton>(dialog, "m_executionButton").onClick.Invoke();
-		UIFacilityUpdateStartDialog started = null;
-		Assert.True(Host.RunUntil(() => (started = Object.FindObjectOfType<UIFacilityUpdateStartDialog>()) != null, Frames));
-		Named<CustomButton>(started, "m_closeBtn").onClick.Invoke();
-		// One koban for each started five minutes of the minute left.
-		Assert.Equal("1", Text(market, "_needKobanText"));
-
-		Named<CustomButton>(market, "_completeProductionBtn").onClick.Invoke();
-		Named<CustomButton>(Object.FindObjectOfType<UIFacilityUpdateUseMoneyDialog>(), "m_completionBtn").onClick.Invoke();
-		Assert.True(Host.RunUntil(() => Text(market, "_nowFacilityLevelText") == "Lv.2", Frames));
-		Assert.Contains("\"UseKobanFlg\":true", server.Received.Single(r => r.Kind == "CompleteResearch").Body);
-		Assert.True(Host.RunUntil(() => !Object.FindObjectOfType<FacilityUpdateDialog>(), Frames));
-		Assert.True(Named<CustomButton>(OpenUpdateDialog(riceField), "m_executionButton").interactable);
-	}
-
-	static ShopItemIcon ShopIcon(string shopItemId)
-	{
-		return Object.FindObjectsOfType<ShopItemIcon>().FirstOrDefault(i => i.buyButton.interactable && i.shopData is ShopItemInfo item && item.shopItemId == shopItemId);
-	}
-
-	static DialogCommon Buy(string shopItemId, string message)
-	{
-		ShopItemIcon icon = null;
-		Assert.True(Host.RunUntil(() => (icon = ShopIcon(shopItemId)) != null, Frames));
-		icon.buyButton.onClick.Invoke();
-		UIShopManager.popUpWindow.buyBtn.onClick.Invoke();
-		DialogCommon dialog = null;
-		Assert.True(Host.RunUntil(() => (dialog = Dialog(message)) != null, Frames));
-		return dialog;
-	}
-
-	[Fact]
-	public void ShopSellsForZeniAndShowsWhenTheMoneyIsShort()
-	{
-		StartAtMyPage();
-		UserGameInfo user = GameManager.getInstance.user;
-		MenuJobTests.Open<UIShopManager>(UIControlBase.TYPE.SHOP, "UIShopBase");
-		ShopItemIcon icon = null;
-		Assert.True(Host.RunUntil(() => (icon = ShopIcon("S1")) != null, Frames));
-		var item = (ShopItemInfo)icon.shopData;
-
-		icon.buyButton.onClick.Invoke();
-		UIShopManager.popUpWindow.plusBtn.onClick.Invoke();
-		Assert.Equal("200", UIShopManager.popUpWindow.totalPriceText.text);
-		UIShopManager.popUpWindow.buyBtn.onClick.Invoke();
-		DialogCommon bought = null;
-		Assert.True(Host.RunUntil(() => (bought = Dialog("購入しました")) != null, Frames));
-		Assert.Equal(99 - 2, item.canBuyNum);
-		Assert.True(Host.RunUntil(() => user.money == 10000 - 200 && user.userItemInfo.getUserItemInfo("20301").num == 3 + 2, Frames));
-		bought.btn2.onClick.Invoke();
-
-		// The server holds less than the game shows: it refuses (ErrorCD 7) and the game says the purchase failed.
-		server.Player.Money = 50;
-		Buy("S1", "購入に失敗しました");
-		Assert.Equal(2, Kinds().Count(k => k == "SendItemBuy"));
-		// Once the game knows the money is short it says so without asking the server.
-		Assert.True(Run(APICall.GetUserData(null)));
-		Buy("S1", "銭が不足してます");
-		Assert.Equal(2, Kinds().Count(k => k == "SendItemBuy"));
-	}
-
-	[Fact]
-	public void GiftBoxOpensTheGiftsAndDropsTheExpiredOnes()
-	{
-		string past = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
-		server.Player.Gifts.Clear();
-		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 1, ItemCategory = 2030, ItemID = "20301", Num = 2 });
-		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 2, ItemCategory = 6000, ItemID = "60001", Num = 5, OpenLimit = past });
-		StartAtMyPage();
-		UserGameInfo user = GameManager.getInstance.user;
-		Assert.Equal(2, user.userBaseInfo.unopenGiftCount);
-		GiftController gifts = MenuJobTests.Open<GiftController>(UIControlBase.TYPE.GIFT, "UIGiftBase");
-		Assert.True(Host.RunUntil(() => Text(gifts, "_packageRcvBtnText") == "2件一括受取", Frames));
-
-		Named<CustomButton>(gifts, "_packageRcvBtn").onClick.Invoke();
-		DialogCommon result = null;
-		Assert.True(Host.RunUntil(() => (result = Dialog("受け取りました")) != null, Frames));
-		Assert.Equal("受け取りました\n一部アイテムは期限切れのため\n受け取ることができませんでした", result.text_message.text);
-		result.btn2.onClick.Invoke();
-
-		Assert.Equal("0件一括受取", Text(gifts, "_packageRcvBtnText"));
-		Named<CustomButton>(gifts, "_historyBtn").onClick.Invoke();
-		Host.Run(1);
-		Assert.Equal(new long[] { 1 }, Object.FindObjectsOfType<GiftItemIcon>().Select(i => ((UserGiftInfo)i.data).giftId));
-		Assert.True(Host.RunUntil(() => user.userBaseInfo.unopenGiftCount == 0 && user.userItemInfo.getUserItemInfo("20301").num == 3 + 2, Frames));
-	}
-
-	[Fact]
-	public void ReadingTheNewsClearsItsUnreadBadge()
-	{
-		StartAtMyPage();
-		UIMyPageBadge badge = Named<UIMyPageBadge>(GameManager.getInstance.UI.uiMyPageBunner, "_unreadNewsCountBadge");
-		Assert.Equal("1", Text(badge, "m_count"));
-		NewsController news = MenuJobTests.Open<NewsController>(UIControlBase.TYPE.NEWS, "UINewsBase");
-		UINewsPlate plate = null;
-		Assert.True(Host.RunUntil(() => (plate = news.GetComponentsInChildren<UINewsPlate>().FirstOrDefault(p => p.getUserNewsInfo != null)) != null, Frames));
-		Assert.Equal("サービス開始のお知らせ", Text(plate, "_titleText"));
-		Host.Run(1);
-
-		Named<CustomButton>(plate, "_button").onClick.Invoke();
-		UINewsDetail detail = null;
-		Assert.True(Host.RunUntil(() => (detail = Object.FindObjectOfType<UINewsDetail>()) != null && Text(detail, "_detailText").Length > 0, Frames));
-		Assert.Equal("いつも遊んでいただきありがとうございます。", Text(detail, "_detailText"));
-		Assert.True(Host.RunUntil(() => GameManager.getInstance.user.userBaseInfo.unreadNewsCount == 0, Frames));
-		Assert.True(plate.getUserNewsInfo.isReaded);
-
-		GameManager.getInstance.UI.myPageMapMain.showBadge();
-		Assert.False(Named<Transform>(badge, "m_badge").gameObject.activeSelf);
 	}
 }

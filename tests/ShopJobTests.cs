@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using Lambda;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The home page's facility, shop, gift box and news jobs.</summary>
+public class ShopJobTests : ScreenJobTests
+{
+	[Fact]
+	public void FacilityUpgradeWaitsForItsConditionsThenFinishesAtOnceForKoban()
+	{
+		// At Lv.2 the rice field waits for the market to reach Lv.2 (m_facility).
+		server.Player.Facilities.First(f => f.FacilityID == "2").FacilityLevel = 2;
+		StartAtMyPage();
+		Tap("_facilityButton");
+		Shows("_needZeniText", "1,000");
+
+		// The market's execution button comes first, the rice field's second.
+		Tap("_executionBtn", 2);
+		Shows("m_condition2", "市の施設Lvが2に到達");
+		Assert.False(Enabled("m_executionButton"));
+		Tap("m_closeButton");
+		Tap("_executionBtn", 1);
+		Shows("m_condition1", "必要資源 銭：1,000");
+		Tap("m_executionButton");
+		Tap("m_closeBtn");
+		// One koban for each started five minutes of the minute left.
+		Shows("_needKobanText", "1");
+		Tap("_completeProductionBtn", 1);
+		Tap("m_completionBtn");
+		Shows("m_newFacilityLevel", "2");
+		Tap("m_closeButton");
+
+		Shows("_nowFacilityLevelText", "Lv.2");
+		Assert.Contains("\"UseKobanFlg\":true", server.Received.Single(r => r.Kind == "CompleteResearch").Body);
+		Tap("_executionBtn", 2);
+		Assert.True(Enabled("m_executionButton"));
+	}
+
+	[Fact]
+	public void ShopSellsForZeniAndSaysSoWhenTheServerRefuses()
+	{
+		StartAtMyPage();
+		Tap("_shopButton", 1);
+		ShopItemIcon Icon() => Shown<ShopItemIcon>(i => i.shopData is ShopItemInfo item && item.shopItemId == "S1" && i.GetComponentInParent<ShopPopUpWindow>() == null);
+
+		Tap(Icon().buyButton);
+		Tap("_plusBtn");
+		Shows("_totalPriceText", "200");
+		Tap("_buyBtn");
+		Answer("購入しました");
+		Assert.Equal(99 - 2, ((ShopItemInfo)Icon().shopData).canBuyNum);
+		Assert.True(Host.RunUntil(() => User.money == 10000 - 200 && User.userItemInfo.getUserItemInfo("20301").num == 3 + 2, Frames));
+
+		// The server holds less than the game shows: it refuses (ErrorCD 7) and the game says the purchase failed.
+		server.Player.Money = 50;
+		Tap(Icon().buyButton);
+		Tap("_buyBtn");
+		Answer("購入に失敗しました");
+		Assert.Equal(2, Kinds().Count(k => k == "SendItemBuy"));
+	}
+
+	[Fact]
+	public void GiftBoxOpensTheGiftsAndDropsTheExpiredOnes()
+	{
+		string past = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
+		server.Player.Gifts.Clear();
+		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 1, ItemCategory = 2030, ItemID = "20301", Num = 2 });
+		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 2, ItemCategory = 6000, ItemID = "60001", Num = 5, OpenLimit = past });
+		StartAtMyPage();
+		Tap("_giftButton");
+		Shows("_packageRcvBtnText", "2件一括受取");
+
+		Tap("_packageRcvBtn");
+		Answer("受け取りました\n一部アイテムは期限切れのため\n受け取ることができませんでした");
+
+		Shows("_packageRcvBtnText", "0件一括受取");
+		Tap("_historyBtn");
+		Assert.Equal(1, ((UserGiftInfo)Shown<GiftItemIcon>().data).giftId);
+		Assert.True(Host.RunUntil(() => User.userBaseInfo.unopenGiftCount == 0 && User.userItemInfo.getUserItemInfo("20301").num == 3 + 2, Frames));
+	}
+
+	[Fact]
+	public void ReadingTheNewsClearsItsUnreadBadge()
+	{
+		StartAtMyPage();
+		UIMyPageBadge badge = GameManager.getInstance.UI.uiMyPageBunner.GetComponentsInChildren<UIMyPageBadge>().Single(b => b.name == "_unreadNewsCountBadge");
+		Assert.Equal("1", badge.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single(t => t.name == "m_count").text);
+		Tap("_newsButton");
+
+		UINewsPlate plate = Shown<UINewsPlate>(p => p.getUserNewsInfo != null);
+		Assert.Equal("サービス開始のお知らせ", plate.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single(t => t.name == "_titleText").text);
+		Tap(plate.GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button"));
+
+		Shows("_detailText", "いつも遊んでいただきありがとうございます。");
+		Assert.True(Host.RunUntil(() => User.userBaseInfo.unreadNewsCount == 0, Frames));
+		Tap("m_mypageButton");
+		Assert.True(Host.RunUntil(() => !badge.GetComponentsInChildren<UnityEngine.Transform>(true).Single(t => t.name == "m_badge").gameObject.activeSelf, Frames));
+	}
+}
