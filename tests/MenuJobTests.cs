@@ -138,7 +138,7 @@ public class MenuJobTests : ScreenJobTests
 		// There is no friend list request: the menu waits on a Ping and shows the local lists, which nothing fills.
 		Assert.Equal(new[] { "Ping" }, server.Received.Skip(sent).Select(r => r.Kind).Distinct());
 		Assert.Empty(friends.GetComponentsInChildren<UIFriendsBunner>());
-		Assert.Empty(Program.Shown().Where(go => go.name == "_profileBunner"));
+		Assert.DoesNotContain(Program.Shown(), go => go.name == "_profileBunner");
 	}
 
 	[Fact]
@@ -186,15 +186,17 @@ public class MenuJobTests : ScreenJobTests
 	}
 
 	[Fact]
-	public void BulkDownloadFromTheMenuEndsWithItsCompletionDialog()
+	public void BulkDownloadAndCacheClearFromTheMenuEndWithTheirCompletionDialogs()
 	{
 		OpenMenu();
 		Tap("_dataManagementBunner");
 
 		Tap("_allDownLoadBtn");
 		Answer("一括ダウンロードを行いますか？");
-
 		Answer("一括ダウンロードが完了しました");
+		Tap("_cashClearBtn");
+		Answer("画像が正常に表示されないなど");
+		Answer("キャッシュクリアが完了しました");
 	}
 
 	[Fact]

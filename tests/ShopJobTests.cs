@@ -3,7 +3,6 @@ using System.Linq;
 using Lambda;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 /// <summary>The home page's facility, shop, gift box and news jobs.</summary>
 public class ShopJobTests : ScreenJobTests
