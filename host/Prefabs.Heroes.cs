@@ -20,12 +20,12 @@ public static partial class Prefabs
 				"UIHeroManager/_unitEditWindow/_unitEditController/_unitEditView/Slots", 5,
 				("_sortieCharaList", "", typeof(UIEditUnitIcon)), ("_generalSelectFrames", "GeneralFrame", typeof(Transform)))).ToArray());
 		Host.RegisterPrefab("Prefabs/UI/Hero/EditCharaIcon", Object("", typeof(UIEditCharaIcon)));
-		// The dialog hides itself through its own canvas group while the training demo plays; one icon per trainer.
 		// The gear list's icon (its list asks the prefab for the icon's base class).
 		Host.RegisterPrefab("Prefabs/UI/UIItem/EquipmentIcon", Object("", typeof(UIEquipmentIcon)));
 		// The training and present demos (from the bundles' fallback) play as soon as they are made.
 		Host.RegisterPrefab("Assets/ui/cutin/synthesis/SynthesisDemo", Object("", typeof(SynthesisDemo)).Set("m_playOnAwake", true));
 		Host.RegisterPrefab("Assets/ui/cutin/present/PresentDemo", Object("", typeof(PresentDemo)).Set("m_playOnAwake", true));
+		// The training dialog hides itself through its own canvas group while the demo plays; one icon per trainer.
 		Host.RegisterPrefab("Prefabs/UI/Hero/HeroTrainingDialog", Slots(Object("", typeof(UIHeroTrainingDialog), typeof(CanvasGroup)), "Trainers", 10, ("_trainerList", "", typeof(Image))));
 		// Ten slots of chosen gifts: each shown with its icon, count and the mark of the hero's region.
 		Host.RegisterPrefab("Prefabs/UI/Hero/HeroConcededDialog", Slots(Object("", typeof(UIHeroConcededDialog), typeof(CanvasGroup)), "Items", 10,
