@@ -62,19 +62,18 @@ public static partial class Prefabs
 		Host.RegisterPrefab("Prefabs/UI/Search/GetActorDialog", Object("", typeof(SearchDialog)), Wired("nextButton", "GetActorDialog"));
 		// The search's result: the canvases it puts the finds on, by index (the souls' up to 8), the last one on top; a hidden
 		// place for each of ten finds, and the souls' effects whose last child shows the soul.
-		Host.RegisterPrefab("Assets/ui/cutin/lootbox/SearchSub3Demo", Series("canvas", 9, typeof(Canvas))
-			.Concat(new[] { "m_Items/", "m_EventItems/" }.SelectMany(items => Enumerable.Range(0, 10)
-				.SelectMany(i => new[] { Object(items + i).Inactive(), Object(items + i + "/item", typeof(Image)) })))
+		Host.RegisterPrefab("Assets/ui/cutin/lootbox/SearchSub3Demo", Slots(Object("", typeof(SearchSub1Demo)), "canvas", 9, ("m_canvasList", "", typeof(Canvas)))
+			.Concat(new[] { "m_Items", "m_EventItems" }.SelectMany(items => Slots(Object(""), items, 10, (items, "", typeof(Image)))
+				.Concat(Enumerable.Range(0, 10).SelectMany(i => new[] { Object(items + "/" + i).Inactive(), Object(items + "/" + i + "/item", typeof(Image)) }))))
 			.Concat(new[] { "m_RareEffect", "m_MaxRareEffect", "m_EventSoul" }.SelectMany(effect => new[] { Object(effect).Inactive(), Object(effect + "/image", typeof(Image)) }))
-			.Append(Object("", typeof(SearchSub1Demo)).Set("m_canvasList", SeriesRefs("canvas", 9)).Set("m_Items", SeriesRefs("m_Items/", 10))
-				.Set("m_EventItems", SeriesRefs("m_EventItems/", 10))).ToArray());
+			.ToArray());
 
 		// The summon's cut-ins, which play as they are made; the opening's rare marks, one a box.
 		Host.RegisterPrefab("Assets/ui/cutin/lootbox/LootBoxStartDemo", Object("", typeof(LootBoxStartDemo)).Set("m_playOnAwake", true));
 		foreach (int boxes in new[] { 1, 10 })
 			foreach (string open in new[] { "LootBoxOpen" + boxes + "Demo", "LootBoxOpen" + boxes + "DemoContinuation" })
-				Host.RegisterPrefab("Assets/ui/cutin/lootbox/" + open, Series("m_resultRares/", boxes)
-					.Append(Object("", typeof(LootBoxOpenDemo)).Set("m_playOnAwake", true).Set("m_resultRares", SeriesRefs("m_resultRares/", boxes))).ToArray());
+				Host.RegisterPrefab("Assets/ui/cutin/lootbox/" + open,
+					Slots(Object("", typeof(LootBoxOpenDemo)).Set("m_playOnAwake", true), "m_resultRares", boxes, ("m_resultRares", "", typeof(Image))));
 
 		// The summon's result: a place for each of ten draws (with its new mark), the face of the one picked with its stars
 		// and figures, closing and once more.
@@ -108,14 +107,10 @@ public static partial class Prefabs
 			Object("UIStoryManager/_eventStoryController", typeof(UIStoryController)));
 		// The briefing's icons: one per job of the enemies, one per place of the deck, each with its leader mark.
 		const string briefing = "UIBriefingManager/_briefingController/_briefingView";
-		Host.RegisterPrefab("Prefabs/UI/Story/UIBriefingBase", Series(briefing + "/_enemyUnitIcons/", 6, typeof(Image))
-			.Concat(Series(briefing + "/_charaUnitObj/", 8, typeof(Image))).Concat(Series(briefing + "/_charaGeneralIconObj/", 8)).Concat(new[]
-			{
-				Screen().Set("m_ControllerOrManagerObj", new object[] { Host.Ref("UIBriefingManager") }), Object("UIBriefingManager", typeof(UIBriefingManager)),
-				Object(briefing, typeof(UIStoryBriefing)).Set("_enemyUnitIcons", SeriesRefs(briefing + "/_enemyUnitIcons/", 6))
-					.Set("_charaUnitIcons", SeriesRefs(briefing + "/_charaUnitObj/", 8)).Set("_charaUnitObj", SeriesRefs(briefing + "/_charaUnitObj/", 8))
-					.Set("_charaGeneralIconObj", SeriesRefs(briefing + "/_charaGeneralIconObj/", 8)),
-			}).ToArray());
+		Host.RegisterPrefab("Prefabs/UI/Story/UIBriefingBase", Slots(Object(briefing, typeof(UIStoryBriefing)), briefing + "/enemies", 6, ("_enemyUnitIcons", "", typeof(Image)))
+			.Concat(Slots(Object(briefing), briefing + "/units", 8, ("_charaUnitIcons", "", typeof(Image)), ("_charaGeneralIconObj", "general", typeof(Image))))
+			.Append(Screen().Set("m_ControllerOrManagerObj", new object[] { Host.Ref("UIBriefingManager") })).Append(Object("UIBriefingManager", typeof(UIBriefingManager)))
+			.ToArray());
 	}
 
 	/// <summary>
@@ -125,11 +120,11 @@ public static partial class Prefabs
 	internal static IEnumerable<Part> LoginBonus(string path)
 	{
 		string templates = path + "/Templates/";
-		return Series(templates + "m_WhiteBG/", 4).Concat(Enumerable.Range(0, 5).SelectMany(i => Series(templates + "m_IconPositionTemplate/" + i + "/", 5)))
+		return Slots(Object(path, typeof(LoginBonusController)).Inactive(), templates + "m_WhiteBG", 4, ("m_WhiteBG", "", typeof(Image)))
+			.Concat(Enumerable.Range(0, 5).SelectMany(i => Enumerable.Range(0, 5).Select(j => Object(templates + "m_IconPositionTemplate/" + i + "/" + j))))
 			.Concat(new[]
 			{
-				Object(path, typeof(LoginBonusController)).Inactive().Set("m_WhiteBG", SeriesRefs(templates + "m_WhiteBG/", 4))
-					.Set("m_IconPositionTemplate", SeriesRefs(templates + "m_IconPositionTemplate/", 5)),
+				Object(path).Set("m_IconPositionTemplate", Enumerable.Range(0, 5).Select(i => Host.Ref(templates + "m_IconPositionTemplate/" + i)).ToArray()),
 				Object(path + "/m_exitButon", typeof(CustomButton)), Object(path + "/Templates").Inactive(),
 				Object(templates + "m_TemplateIcon", typeof(Image)), Object(templates + "m_TemplateIcon/Image", typeof(Image)),
 				Object(templates + "m_TemplateIcon/count/textItemComent", typeof(TextMeshProUGUI)),
@@ -141,16 +136,5 @@ public static partial class Prefabs
 	static Part Wired(string path, string method, object arg = null)
 	{
 		return Object(path, typeof(CustomButton)).OnClick("", method, arg);
-	}
-
-	/// <summary>Objects numbered from 0 under one path, as a list of the prefab holds them, and the references to them.</summary>
-	static IEnumerable<Part> Series(string path, int count, params Type[] components)
-	{
-		return Enumerable.Range(0, count).Select(i => Object(path + i, components));
-	}
-
-	static object[] SeriesRefs(string path, int count)
-	{
-		return Enumerable.Range(0, count).Select(i => Host.Ref(path + i)).ToArray();
 	}
 }

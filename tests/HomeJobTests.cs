@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Lambda;
 using Lambda.UGUILibrary;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -11,74 +10,41 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The home's and the map's jobs of a returning player, started as the start program starts the game: each screen opens
-/// from the buttons of the scene's and the prefabs' compositions (host/Scenes.cs, host/Prefabs*.cs), as a player taps
-/// them.
+/// The home's and the map's jobs of a returning player: each screen opens from the buttons of the scene's and the
+/// prefabs' compositions (host/Scenes.cs, host/Prefabs.Home.cs), tapped as the start program's click command does.
 /// </summary>
-public class HomeJobTests : GameFixture
+public class HomeJobTests : ScreenJobTests
 {
-	const int Frames = 100000;
-
-	static UserGameInfo User { get { return GameManager.getInstance.user; } }
-
 	public override void Dispose()
 	{
 		base.Dispose();
 		Environment.SetEnvironmentVariable("LAMBDA_DEVICE_LOCATION", null);
 	}
 
-	/// <summary>The player, past this step of the main tutorial, starts the game and reaches MyPage.</summary>
-	void StartAtMyPage(int mainStep = (int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished)
-	{
-		KnownPlayer(mainStep);
-		StartTests.StartAndTapNext();
-		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
-	}
-
-	/// <summary>A player past the tutorials of the map, whose device gives its location, goes from MyPage to the map.</summary>
+	/// <summary>The player, whose device gives its location (the map needs one past its tutorial), goes from MyPage to the map.</summary>
 	void StartOnTheMap()
 	{
 		Environment.SetEnvironmentVariable("LAMBDA_DEVICE_LOCATION", "35.6812,139.7671");
 		Engine.Reset();
-		server.Player.FinishTutorialsBefore((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
 		StartAtMyPage();
-		Click("m_toMapButton");
+		Tap("m_toMapButton");
 		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MAP, Frames));
 	}
 
-	/// <summary>An active object that no transparent canvas group hides, as the start program shows it.</summary>
-	static bool Visible(Component c)
+	/// <summary>
+	/// Waits until no screen fades and no dialog opens or closes, as a player waits: a screen changes only from one that
+	/// has faded in, a dialog takes its buttons once open.
+	/// </summary>
+	static void Settle()
 	{
-		for (Transform t = c.transform; t != null; t = t.parent)
-			if (t.GetComponents<CanvasGroup>().Any(g => g.alpha <= 0f)) return false;
-		return c.gameObject.activeInHierarchy;
+		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<UIController>().All(c => c.m_state != UIController.UISTATE.IN && c.m_state != UIController.UISTATE.OUT)
+			&& Object.FindObjectsOfType<UIDialogBase>().All(d => d.animParentTrans != null && d.animParentTrans.localScale == Vector3.one), Frames));
 	}
 
-	static List<T> AllShown<T>(string name) where T : Component
+	static void TapOpen(string name, int n = 0)
 	{
-		return Object.FindObjectsOfType<T>().Where(c => c.name == name && Visible(c)).ToList();
-	}
-
-	/// <summary>The shown control of that name (of several, the n-th, else the last, which is on top), once it shows.</summary>
-	static T Shown<T>(string name, int n = 0) where T : Component
-	{
-		Assert.True(Host.RunUntil(() => AllShown<T>(name).Count >= Math.Max(n, 1), Frames), name);
-		return n > 0 ? AllShown<T>(name)[n - 1] : AllShown<T>(name).Last();
-	}
-
-	/// <summary>Clicks the shown button of that name once it takes clicks and what holds it has opened (half a second).</summary>
-	static void Click(string name, int n = 0)
-	{
-		Assert.True(Host.RunUntil(() => AllShown<Button>(name).Count >= Math.Max(n, 1) && Shown<Button>(name, n).interactable, Frames), name);
-		Host.Run(30);
-		Shown<Button>(name, n).OnPointerClick(null);
-		Host.Run(1);
-	}
-
-	/// <summary>Waits until a shown text of that name reads so.</summary>
-	static void Shows(string name, string text)
-	{
-		Assert.True(Host.RunUntil(() => AllShown<TMP_Text>(name).Any(t => t.text == text), Frames), name + ": " + text);
+		Settle();
+		Tap(name, n);
 	}
 
 	/// <summary>Pages through the tutorial's slides on top and closes them, as a player does.</summary>
@@ -86,15 +52,10 @@ public class HomeJobTests : GameFixture
 	{
 		Assert.True(Host.RunUntil(() =>
 		{
-			Button exit = Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == "_exitButton" && Visible(b));
-			(exit ?? Object.FindObjectsOfType<Button>().LastOrDefault(b => b.name == "_nextArrow" && Visible(b)))?.OnPointerClick(null);
-			return exit != null;
+			bool last = Program.Shown().Any(go => go.name == "_exitButton");
+			Program.Click(last ? "_exitButton" : "_nextArrow", 0);
+			return last;
 		}, Frames));
-	}
-
-	string[] Kinds()
-	{
-		return server.Received.Select(r => r.Kind).ToArray();
 	}
 
 	IEnumerable<GameServer.Received> After(string kind)
@@ -112,8 +73,8 @@ public class HomeJobTests : GameFixture
 		CloseSlides();
 		Assert.True(Host.RunUntil(() => User.TutorialStatus(TUTORIAL.MYPAGE_HERO) == (int)TUTORIAL_MYPAGE_HERO_STEP.to_hero, Frames));
 
-		Click("_warriorButton");
-		Shown<Button>("_nextArrow");
+		Tap("_warriorButton");
+		Assert.True(Enabled("_nextArrow"));
 		Host.Run(60);
 		Assert.Equal(StateManager.STATE.MYPAGE, GameManager.getInstance.state.state);
 		Assert.Null(GameObject.Find("UIHeroBase(Clone)"));
@@ -128,10 +89,10 @@ public class HomeJobTests : GameFixture
 
 		Transform hero = GameObject.FindWithTag("MyPageHero").transform;
 		Assert.True(Host.RunUntil(() => hero.childCount == 1, Frames));
-		Click("_personaButton");
-		Assert.Equal("persona_face", Shown<Image>("_personaFace").sprite.name);
+		Tap("_personaButton");
+		Assert.Equal("persona_face", Object.FindObjectsOfType<Image>().Single(i => i.name == "_personaFace").sprite.name);
 		// The one banner of m_banner for MyPage leads to the story (sequence 3).
-		Click("_gachaBunnerButton");
+		Tap("_gachaBunnerButton");
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIStoryBase(Clone)") != null, Frames));
 	}
 
@@ -139,17 +100,15 @@ public class HomeJobTests : GameFixture
 	[Fact]
 	public void LoginBonusShowsTodaysRewardUntilClosedAndIsAskedForOnceADay()
 	{
-		StartAtMyPage((int)TUTORIAL_MAIN_STEP.finished_v1);
+		KnownPlayer((int)TUTORIAL_MAIN_STEP.finished_v1);
+		server.Player.FinishTutorialsBefore((int)TUTORIAL_MAIN_STEP.finished_v1);
+		StartTests.StartAndTapNext();
 
 		// The campaign's first day: 1,000 zeni (m_loginbonus_reward); the stamp is put before the sheet can be closed.
 		Shows("m_ItemName", "銭");
 		Shows("m_ItemCount", "×1000");
 		LoginBonusController bonus = GameManager.getInstance.UI.myPageMapMain.m_LoginBonus;
-		Assert.True(Host.RunUntil(() =>
-		{
-			Shown<Button>("m_exitButon").OnPointerClick(null);
-			return !bonus.gameObject.activeSelf;
-		}, Frames));
+		Assert.True(Host.RunUntil(() => Program.Click("m_exitButon", 0) != null && !bonus.gameObject.activeSelf, Frames));
 		// The reward goes to the gift box and the user's lists are reloaded; the handler asks again and hears that
 		// today's bonus is taken.
 		Assert.Equal(new[] { "GetLoginbonus", "GetLoginbonus", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList" },
@@ -157,7 +116,7 @@ public class HomeJobTests : GameFixture
 		Assert.Contains(server.Player.Gifts, g => g.ItemID == "20001" && g.Num == 1000);
 
 		// The footer asks again before the menu opens: the same day, the menu opens without a request.
-		Click("m_menuButton");
+		Tap("m_menuButton");
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIMenuBase(Clone)") != null, Frames));
 		Assert.Equal(2, Kinds().Count(k => k == "GetLoginbonus"));
 	}
@@ -168,10 +127,10 @@ public class HomeJobTests : GameFixture
 	{
 		StartOnTheMap();
 
-		Click("m_baseMoveButton");
+		Tap("m_baseMoveButton");
 		Shows("text", "拠点を移動させます。\nよろしいですか？（残り3回）");
-		Click("yesButton");
-		Click("closeButton");
+		TapOpen("yesButton");
+		TapOpen("closeButton");
 
 		Assert.True(Host.RunUntil(() => server.Player.HQLat == User.userHeadQuarters.basePosition.lat, Frames));
 		Assert.Equal((35.6812, 139.7671), (Math.Round(server.Player.HQLat, 4), Math.Round(server.Player.HQLon, 4)));
@@ -189,9 +148,9 @@ public class HomeJobTests : GameFixture
 		// The first move takes 10,000 of each (then says it is done); the second finds no provisions (and says so).
 		for (int move = 0; move < 2; move++)
 		{
-			Click("m_baseMoveButton");
-			Click("yesButton");
-			Click("closeButton");
+			Tap("m_baseMoveButton");
+			TapOpen("yesButton");
+			TapOpen("closeButton");
 		}
 		Assert.Single(Kinds(), "UpdateHQ");
 		Assert.Equal((10000, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
@@ -203,8 +162,8 @@ public class HomeJobTests : GameFixture
 	{
 		StartOnTheMap();
 
-		Click("m_searchButton");
-		Click("searchButton");
+		Tap("m_searchButton");
+		TapOpen("searchButton");
 		string[] refresh = { "GetUserData", "GetUserItemList", "GetUserEquipmentList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" };
 		Assert.True(Host.RunUntil(() => refresh.All(After("Search").Select(r => r.Kind).Contains), Frames));
 		Assert.StartsWith("{\"SearchID\":\"1\"", After("Search").First().Body);
@@ -212,9 +171,9 @@ public class HomeJobTests : GameFixture
 		// The server finds a soul and an item: the shelf shows both, then the soul's gauge.
 		Shows("m_textItemComent", "閉じる");
 		Assert.Equal(2, Object.FindObjectsOfType<Image>().Count(i => i.transform.parent?.name == "m_Plate"));
-		Click("nextButton");
-		Assert.Matches("^[0-9]+/[0-9]+$", Shown<TMP_Text>("m_Stock").text);
-		Click("nextButton");
+		TapOpen("nextButton");
+		Assert.Matches("^[0-9]+/[0-9]+$", Texts("m_Stock").Single());
+		TapOpen("nextButton");
 		Shows("m_SearchCountText", "2/5回無料");
 		Assert.Equal(10000, User.userBaseInfo.money);
 	}
@@ -226,13 +185,13 @@ public class HomeJobTests : GameFixture
 		server.Player.FreeSearch = 1;
 		StartOnTheMap();
 
-		Click("m_searchButton");
-		Click("search10Button");
-		Click("closeButton");
+		Tap("m_searchButton");
+		TapOpen("search10Button");
+		TapOpen("closeButton");
 		Assert.DoesNotContain("Search", Kinds());
 
-		Click("m_searchButton");
-		Click("searchButton");
+		Tap("m_searchButton");
+		TapOpen("searchButton");
 		Assert.True(Host.RunUntil(() => Kinds().Contains("Search"), Frames));
 	}
 
@@ -242,7 +201,7 @@ public class HomeJobTests : GameFixture
 	{
 		StartOnTheMap();
 
-		Click("m_yahooButton");
+		Tap("m_yahooButton");
 
 		Shows("message", "Yahoo! MAP がインストールされていません\nGoogle Play で入手しますか？");
 	}
@@ -254,26 +213,33 @@ public class HomeJobTests : GameFixture
 		StartOnTheMap();
 
 		// The server offers gacha 1 for 300 koban (11) or 3,000 for ten (12); the player holds 300.
-		Click("m_bannarButton");
+		Tap("m_bannarButton");
 		Shows("count", "消費小判　300");
 		Shows("count", "消費小判　3000");
-		Click("btnR", 1);
+		TapOpen("btnR", 1);
 		Shows("text", "召喚召喚を1回行います\nよろしいですか？");
-		Click("btnR");
+		TapOpen("btnR");
 
 		Assert.True(Host.RunUntil(() => PlayerPrefs.GetString("GACHA_DETAIL_ID") == "11", Frames));
 		Assert.Equal("1", PlayerPrefs.GetString("GACHA_ID"));
 		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", After("ExecGacha").First().Body);
-		Click("btnY");
+		TapOpen("btnY");
 		Assert.True(Host.RunUntil(() => User.userBaseInfo.freeKoban == 0, Frames));
 	}
 
 	/// <summary>The first chapter's first section of the story, as its banners open it.</summary>
 	void OpenFirstSection()
 	{
-		Click("m_scenarioButton");
-		Click("_button");
-		Click("_button");
+		Tap("m_scenarioButton");
+		Tap("_button");
+		Tap("_button");
+	}
+
+	/// <summary>Taps the banner of this episode in the story's list.</summary>
+	static void TapEpisode(string episodeId)
+	{
+		Settle();
+		Tap(Shown<UIEpisodeBunner>(b => b.getEpisodeData()?.userStoryInfo.episodeId == episodeId).GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button"));
 	}
 
 	// J13
@@ -302,24 +268,16 @@ public class HomeJobTests : GameFixture
 
 		TapEpisode("EP_01000101");
 		Shows("m_messageText", "Welcome to the battlefield.");
-		Click("m_logButton");
-		Assert.Equal(new[] { "Welcome to the battl\nefield." }, Object.FindObjectsOfType<ScenarioLogItem>().Where(Visible).Select(i => i.m_text.text));
-		Click("m_closeButton");
-		Assert.DoesNotContain(Object.FindObjectsOfType<ScenarioLogItem>(), Visible);
+		Tap("m_logButton");
+		Assert.Equal(new[] { "Welcome to the battl\nefield." }, Texts("m_text"));
+		Tap("m_closeButton");
+		Assert.DoesNotContain(Program.Shown(), go => go.name == "m_text");
 
-		Click("m_skipButton");
+		Tap("m_skipButton");
 		Shows("m_mainText", "シナリオをスキップしますか？");
-		Click("m_okButton");
-		Assert.True(Host.RunUntil(() => !AdventureController.isAlive && Shown<Button>("_goBattleBtn").interactable, Frames));
-	}
-
-	/// <summary>Taps the banner of this episode in the story's list.</summary>
-	static void TapEpisode(string episodeId)
-	{
-		UIEpisodeBunner episode = null;
-		Assert.True(Host.RunUntil(() => (episode = Object.FindObjectsOfType<UIEpisodeBunner>().FirstOrDefault(b => b.getEpisodeData()?.userStoryInfo.episodeId == episodeId)) != null, Frames));
-		Host.Run(30);
-		episode.GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button").OnPointerClick(null);
+		Tap("m_okButton");
+		Assert.True(Host.RunUntil(() => !AdventureController.isAlive, Frames));
+		Assert.True(Host.RunUntil(() => Enabled("_goBattleBtn"), Frames));
 	}
 
 	/// <summary>The briefing of an episode of the first section, after its scenario, as the story opens it.</summary>
@@ -328,10 +286,10 @@ public class HomeJobTests : GameFixture
 		StartAtMyPage();
 		OpenFirstSection();
 		TapEpisode(episodeId);
-		// The scenario plays, tap by tap, then the briefing opens and its battle button waits for the scenario's end.
-		Assert.True(Host.RunUntil(() => ScenarioTapped() && AllShown<Button>("_goBattleBtn").Count > 0, Frames));
+		// The scenario plays, tap by tap, then the briefing's battle button waits for its end.
+		Assert.True(Host.RunUntil(() => ScenarioTapped() && Program.Shown().Any(go => go.name == "_goBattleBtn"), Frames));
 		Host.Run(2);
-		Assert.True(Host.RunUntil(() => ScenarioTapped() && Shown<Button>("_goBattleBtn").interactable, Frames));
+		Assert.True(Host.RunUntil(() => ScenarioTapped() && Enabled("_goBattleBtn"), Frames));
 	}
 
 	static bool ScenarioTapped()
@@ -347,7 +305,7 @@ public class HomeJobTests : GameFixture
 		OpenBriefing("EP_01000101");
 		Shows("_winConditionText", "敵城の攻略");
 
-		Click("_goBattleBtn");
+		Tap("_goBattleBtn");
 
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.BattleMain, Frames));
 		Assert.Equal("{\"Value\":\"EP_01000101\"}", server.Received.Single(r => r.Kind == "BattleStart").Body);
@@ -364,9 +322,9 @@ public class HomeJobTests : GameFixture
 		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000102", IsCleared = true });
 		OpenBriefing("EP_01000103");
 
-		Click("_goBattleBtn");
+		Tap("_goBattleBtn");
 
-		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<StaminaHealPopup>() != null, Frames));
+		Assert.NotNull(Shown<StaminaHealPopup>());
 		Assert.DoesNotContain("BattleStart", Kinds());
 	}
 
@@ -379,11 +337,7 @@ public class HomeJobTests : GameFixture
 	/// <summary>Taps the buy button of this koban pack in the shop's list.</summary>
 	static void BuyPack(string shopProductId)
 	{
-		ShopItemIcon pack = null;
-		Assert.True(Host.RunUntil(() => (pack = Object.FindObjectsOfType<ShopItemIcon>()
-			.FirstOrDefault(i => Visible(i) && i.buyButton.interactable && i.shopData is BuyKobanData data && data.shopProductID == shopProductId)) != null, Frames));
-		Host.Run(30);
-		pack.buyButton.OnPointerClick(null);
+		Tap(Shown<ShopItemIcon>(i => i.buyButton.interactable && i.shopData is BuyKobanData data && data.shopProductID == shopProductId).buyButton);
 	}
 
 	// J15
@@ -395,12 +349,12 @@ public class HomeJobTests : GameFixture
 		UserBillingInfo billing = User.userBillingInfo;
 
 		// The header's shop button, above the home's of that name.
-		Click("_shopButton");
+		Tap("_shopButton");
 		BuyPack("P1");
-		Click("m_confirmBuyBtn");
-		Click("Under15");
+		Tap("m_confirmBuyBtn");
+		Tap("Under15");
 		Shows("m_limitText", SelectAge.Under15LimitText);
-		Click("m_confirmBtn");
+		Tap("m_confirmBtn");
 
 		Shows("message", "購入できませんでした");
 		Assert.Equal(new[] { "StartPurchase", "CancelPurchase", "GetUserData" }, Kinds().SkipWhile(k => k != "StartPurchase"));
@@ -409,10 +363,10 @@ public class HomeJobTests : GameFixture
 
 		// With ¥4,900 spent this month, the ¥120 pack passes the under-15 cap of ¥5,000: the store is not asked.
 		billing.buyItem(new BuyKobanData { price = 4900 }, Util.Now);
-		Click("btn2");
+		Tap("btn2");
 		Assert.True(Host.RunUntil(() => Kinds().Count(k => k == "GetShopItem") == 3, Frames));
 		BuyPack("P1");
-		Click("m_confirmBuyBtn");
+		Tap("m_confirmBuyBtn");
 		Shows("m_ageText", SelectAge.Under15AgeText);
 		Assert.Single(Kinds(), "StartPurchase");
 	}
@@ -438,15 +392,12 @@ public class HomeJobTests : GameFixture
 	/// <summary>Uses one heal item of the header's stamina popup, whose confirmation shows the stamina before and after.</summary>
 	static void UseHealItem(string itemId, string staminaBefore, string staminaAfter)
 	{
-		HealItemIcon icon = null;
-		Assert.True(Host.RunUntil(() => (icon = Object.FindObjectsOfType<HealItemIcon>().FirstOrDefault(i => i.healItemData?.itemId == itemId && i.useBtn.interactable)) != null, Frames));
-		Host.Run(30);
-		icon.useBtn.OnPointerClick(null);
+		Tap(Shown<HealItemIcon>(i => i.healItemData?.itemId == itemId).useBtn);
 		Shows("m_beforeStaminaText", staminaBefore);
 		Shows("m_afterStaminaText", staminaAfter);
-		Click("m_confirmBtn");
+		Tap("m_confirmBtn");
 		Shows("m_contentText", "体力を回復しました");
-		Click("m_closeBtn");
+		Tap("m_closeBtn");
 	}
 
 	// J16
@@ -456,7 +407,7 @@ public class HomeJobTests : GameFixture
 		server.Player.Stamina = 5;
 		StartAtMyPage();
 
-		Click("_staminaHealBtn");
+		Tap("_staminaHealBtn");
 		// 兵糧丸 heals 50% of the level's maximum of 20; 握り飯 heals 5.
 		UseHealItem("20301", "5", "15");
 		Assert.Equal(15, User.stamina);
