@@ -31,22 +31,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MAP, Frames));
 	}
 
-	/// <summary>
-	/// Waits until no screen fades and no dialog opens or closes, as a player waits: a screen changes only from one that
-	/// has faded in, a dialog takes its buttons once open.
-	/// </summary>
-	static void Settle()
-	{
-		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<UIController>().All(c => c.m_state != UIController.UISTATE.IN && c.m_state != UIController.UISTATE.OUT)
-			&& Object.FindObjectsOfType<UIDialogBase>().All(d => d.animParentTrans != null && d.animParentTrans.localScale == Vector3.one), Frames));
-	}
-
-	static void TapOpen(string name, int n = 0)
-	{
-		Settle();
-		Tap(name, n);
-	}
-
 	/// <summary>Pages through the tutorial's slides on top and closes them, as a player does.</summary>
 	static void CloseSlides()
 	{
@@ -129,8 +113,8 @@ public class HomeJobTests : ScreenJobTests
 
 		Tap("m_baseMoveButton");
 		Shows("text", "拠点を移動させます。\nよろしいですか？（残り3回）");
-		TapOpen("yesButton");
-		TapOpen("closeButton");
+		Tap("yesButton");
+		Tap("closeButton");
 
 		Assert.True(Host.RunUntil(() => server.Player.HQLat == User.userHeadQuarters.basePosition.lat, Frames));
 		Assert.Equal((35.6812, 139.7671), (Math.Round(server.Player.HQLat, 4), Math.Round(server.Player.HQLon, 4)));
@@ -149,8 +133,8 @@ public class HomeJobTests : ScreenJobTests
 		for (int move = 0; move < 2; move++)
 		{
 			Tap("m_baseMoveButton");
-			TapOpen("yesButton");
-			TapOpen("closeButton");
+			Tap("yesButton");
+			Tap("closeButton");
 		}
 		Assert.Single(Kinds(), "UpdateHQ");
 		Assert.Equal((10000, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
@@ -163,7 +147,7 @@ public class HomeJobTests : ScreenJobTests
 		StartOnTheMap();
 
 		Tap("m_searchButton");
-		TapOpen("searchButton");
+		Tap("searchButton");
 		string[] refresh = { "GetUserData", "GetUserItemList", "GetUserEquipmentList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" };
 		Assert.True(Host.RunUntil(() => refresh.All(After("Search").Select(r => r.Kind).Contains), Frames));
 		Assert.StartsWith("{\"SearchID\":\"1\"", After("Search").First().Body);
@@ -171,10 +155,12 @@ public class HomeJobTests : ScreenJobTests
 		// The server finds a soul and an item: the shelf shows both, then the soul's gauge.
 		Shows("m_textItemComent", "閉じる");
 		Assert.Equal(2, Object.FindObjectsOfType<Image>().Count(i => i.transform.parent?.name == "m_Plate"));
-		TapOpen("nextButton");
+		Tap("nextButton");
 		Assert.Matches("^[0-9]+/[0-9]+$", Texts("m_Stock").Single());
-		TapOpen("nextButton");
-		Shows("m_SearchCountText", "2/5回無料");
+		Tap("nextButton");
+		// A free search is spent, not money. (The footer's count is the client's own copy, lowered by the search's callback
+		// and overwritten by the refreshed user data, whichever comes last.)
+		Assert.Equal(2, server.Player.FreeSearch);
 		Assert.Equal(10000, User.userBaseInfo.money);
 	}
 
@@ -186,12 +172,12 @@ public class HomeJobTests : ScreenJobTests
 		StartOnTheMap();
 
 		Tap("m_searchButton");
-		TapOpen("search10Button");
-		TapOpen("closeButton");
+		Tap("search10Button");
+		Tap("closeButton");
 		Assert.DoesNotContain("Search", Kinds());
 
 		Tap("m_searchButton");
-		TapOpen("searchButton");
+		Tap("searchButton");
 		Assert.True(Host.RunUntil(() => Kinds().Contains("Search"), Frames));
 	}
 
@@ -216,14 +202,14 @@ public class HomeJobTests : ScreenJobTests
 		Tap("m_bannarButton");
 		Shows("count", "消費小判　300");
 		Shows("count", "消費小判　3000");
-		TapOpen("btnR", 1);
+		Tap("btnR", 1);
 		Shows("text", "召喚召喚を1回行います\nよろしいですか？");
-		TapOpen("btnR");
+		Tap("btnR");
 
 		Assert.True(Host.RunUntil(() => PlayerPrefs.GetString("GACHA_DETAIL_ID") == "11", Frames));
 		Assert.Equal("1", PlayerPrefs.GetString("GACHA_ID"));
 		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", After("ExecGacha").First().Body);
-		TapOpen("btnY");
+		Tap("btnY");
 		Assert.True(Host.RunUntil(() => User.userBaseInfo.freeKoban == 0, Frames));
 	}
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Lambda;
 using Lambda.UGUILibrary;
 using TMPro;
@@ -37,9 +39,33 @@ public abstract class ScreenJobTests : GameFixture
 		return n > 0 ? controls.ElementAtOrDefault(n - 1) : controls.LastOrDefault();
 	}
 
+	static readonly FieldInfo s_waiting = typeof(APIManager).GetField("m_waiting", BindingFlags.Instance | BindingFlags.NonPublic);
+	static readonly FieldInfo s_sending = typeof(APIManager).GetField("m_sending", BindingFlags.Instance | BindingFlags.NonPublic);
+
+	/// <summary>No request of the game waits to go out or for its reply (whose handler runs on the socket's thread).</summary>
+	static bool Answered()
+	{
+		return ((ICollection)s_waiting.GetValue(APIManager.instance)).Count == 0 && ((ICollection)s_sending.GetValue(APIManager.instance)).Count == 0;
+	}
+
+	/// <summary>
+	/// Waits until no screen fades, no dialog opens or closes and every request is answered and its callback run (two
+	/// frames in a row with nothing out), as a player waits: a screen changes only from one that has faded in, a dialog
+	/// takes its buttons once open, and what a tap shows does not depend on when the server's replies came.
+	/// </summary>
+	protected static void Settle()
+	{
+		int quiet = 0;
+		Assert.True(Host.RunUntil(() => (quiet = Answered() ? quiet + 1 : 0) >= 2
+			&& Object.FindObjectsOfType<UIController>().All(c => c.m_state != UIController.UISTATE.IN && c.m_state != UIController.UISTATE.OUT)
+			&& Object.FindObjectsOfType<UIDialogBase>().All(d => d.animParentTrans != null && d.animParentTrans.localScale == Vector3.one), Frames));
+	}
+
 	/// <summary>Waits until the control of that name (of several, the n-th shown, else the last) can be tapped, and clicks it.</summary>
 	protected static void Tap(string name, int n = 0)
 	{
+		Assert.True(Host.RunUntil(() => Control(name, n)?.interactable == true, Frames), name);
+		Settle();
 		Assert.True(Host.RunUntil(() => Control(name, n)?.interactable == true, Frames), name);
 		Assert.StartsWith("clicked", Program.Click(name, n));
 	}
@@ -72,6 +98,7 @@ public abstract class ScreenJobTests : GameFixture
 	protected static void Tap(Selectable control)
 	{
 		Assert.True(Host.RunUntil(() => control.interactable && Program.Shown().Contains(control.gameObject), Frames), control.name);
+		Settle();
 		((UnityEngine.EventSystems.IPointerClickHandler)control).OnPointerClick(null);
 	}
 
