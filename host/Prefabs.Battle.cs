@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lambda;
@@ -69,38 +68,33 @@ public static partial class Prefabs
 		return new SpawnArea { unitID = unitID, positions = new[] { new Vector3(x0, 0f, z0), new Vector3(x1, 0f, z0), new Vector3(x1, 0f, z1), new Vector3(x0, 0f, z1) } };
 	}
 
-	static object[] Refs(string path, int count) { return Enumerable.Range(0, count).Select(i => Host.Ref(path + i)).ToArray(); }
-
-	static IEnumerable<Part> Objects(string path, int count, params Type[] components)
+	static Dictionary<string, object> Row(string owner, params (string field, string child)[] fields)
 	{
-		return Enumerable.Range(0, count).Select(i => Object(path + i, components));
+		return fields.ToDictionary(f => f.field, f => Host.Ref(owner + (f.child == "" ? "" : "/" + f.child)));
 	}
 
 	static void Battle()
 	{
 		// The battle screen (決戦): the deck's eight heroes and their general's marks; the season's time left, hidden by its parent.
-		Host.RegisterPrefab("Prefabs/UI/Battle/UINetworkBattleBase", new[]
-		{
-			Screen(typeof(UINetworkBattle)).Set("_charaUnitIcons", Refs("Deck/", 8)).Set("_charaGeneralIconObj", Refs("General/", 8)),
-			Object("Season/_text_time_until_season_end", typeof(TextMeshProUGUI)),
-		}.Concat(Objects("Deck/", 8, typeof(Image))).Concat(Objects("General/", 8)).ToArray());
+		Host.RegisterPrefab("Prefabs/UI/Battle/UINetworkBattleBase",
+			Slots(Screen(typeof(UINetworkBattle)), "Deck", 8, ("_charaUnitIcons", "", typeof(Image)), ("_charaGeneralIconObj", "General", typeof(RectTransform)))
+				.Append(Object("Season/_text_time_until_season_end", typeof(TextMeshProUGUI))).ToArray());
 
 		// The story battle's result: the next button, the result marks by result type, the missions' rows, the player's level
 		// and experience, and the eight heroes' experience rows.
+		Part[] marks = Slots(Object("_battleResultView", typeof(UIBattleResultView)), "_battleResultView/Result", 4, ("_resultStatusObjest", "", typeof(RectTransform)));
+		foreach (Part mark in marks.Skip(1)) mark.Inactive();
 		Host.RegisterPrefab("Prefabs/UI/Story/UIBattleResultBase", new[]
 		{
-			Screen(typeof(UIBattleResultController)),
-			Object("_battleResultView", typeof(UIBattleResultView)).Set("_resultStatusObjest", Refs("_battleResultView/Result", 4)),
-			Object("_battleResultView/_nextButton", typeof(CustomButton)),
+			Screen(typeof(UIBattleResultController)), Object("_battleResultView/_nextButton", typeof(CustomButton)),
 			Object("_storyBattleResultView", typeof(UIStoryBattleResultView))
-				.Set("_missionObjects", Enumerable.Range(0, 3).Select(i => (object)new { owner = Host.Ref("Mission" + i), starImage = Host.Ref("Mission" + i + "/Star"), missionText = Host.Ref("Mission" + i) }).ToArray())
-				.Set("_userObject", new { owner = Host.Ref("User"), userLevelText = Host.Ref("User/Level"), userExpBar = Host.Ref("User/Exp"), userExpAnimationGage = Host.Ref("User/Exp"), userNextExpText = Host.Ref("User/Next"), getExpText = Host.Ref("User/Get") }),
+				.Set("_missionObjects", Enumerable.Range(0, 3).Select(i => Row("Mission/" + i, ("owner", ""), ("starImage", "Star"), ("missionText", ""))).ToArray())
+				.Set("_userObject", Row("User", ("owner", ""), ("userLevelText", "Level"), ("userExpBar", "Exp"), ("userExpAnimationGage", "Exp"), ("userNextExpText", "Next"), ("getExpText", "Get"))),
 			Object("_storyResultUnitView", typeof(UIStoryBattleResultUnitView))
-				.Set("_unitIconObjects", Enumerable.Range(0, 8).Select(i => (object)new { iconPoint = Host.Ref("Unit" + i), expBarImage = Host.Ref("Unit" + i + "/Exp"), friendshipBarImage = Host.Ref("Unit" + i + "/Kizuna"), nowLevelText = Host.Ref("Unit" + i) }).ToArray()),
+				.Set("_unitIconObjects", Enumerable.Range(0, 8).Select(i => Row("Unit/" + i, ("iconPoint", ""), ("expBarImage", "Exp"), ("friendshipBarImage", "Kizuna"), ("nowLevelText", ""))).ToArray()),
 			Object("User/Level", typeof(TextMeshProUGUI)), Object("User/Exp", typeof(Image)), Object("User/Next", typeof(TextMeshProUGUI)), Object("User/Get", typeof(TextMeshProUGUI)),
-		}.Concat(Objects("_battleResultView/Result", 4).Select(p => p.Inactive()))
-			.Concat(Objects("Mission", 3, typeof(TextMeshProUGUI))).Concat(Enumerable.Range(0, 3).Select(i => Object("Mission" + i + "/Star", typeof(Image))))
-			.Concat(Objects("Unit", 8, typeof(TextMeshProUGUI))).Concat(Enumerable.Range(0, 8).SelectMany(i => new[] { Object("Unit" + i + "/Exp", typeof(Image)), Object("Unit" + i + "/Kizuna", typeof(Image)) })).ToArray());
+		}.Concat(marks).Concat(Enumerable.Range(0, 3).SelectMany(i => new[] { Object("Mission/" + i, typeof(TextMeshProUGUI)), Object("Mission/" + i + "/Star", typeof(Image)) }))
+			.Concat(Enumerable.Range(0, 8).SelectMany(i => new[] { Object("Unit/" + i, typeof(TextMeshProUGUI)), Object("Unit/" + i + "/Exp", typeof(Image)), Object("Unit/" + i + "/Kizuna", typeof(Image)) })).ToArray());
 
 		// BattleMain loads the one stage BT90003 for every battle; its model (groundPath) is art.
 		Host.RegisterPrefab("Prefabs/BattleStage/BT90003",
@@ -122,7 +116,7 @@ public static partial class Prefabs
 
 		// The soldier frame lists the jobs it has soldiers for: those of masterfiles/m_job.
 		Host.RegisterPrefab("Prefabs/BattleActor/SoldierController", Object("", typeof(SoldierController)).Set("m_soldierJobList",
-			new[] { JOBTYPE.ASHIGARU, JOBTYPE.ARCHER, JOBTYPE.GUNNER, JOBTYPE.SPEAR, JOBTYPE.RIDER, JOBTYPE.SAMURAI }.Select(j => (object)new { jobType = j }).ToArray()));
+			new[] { JOBTYPE.ASHIGARU, JOBTYPE.ARCHER, JOBTYPE.GUNNER, JOBTYPE.SPEAR, JOBTYPE.RIDER, JOBTYPE.SAMURAI }.Select(j => new Dictionary<string, object> { ["jobType"] = j }).ToArray()));
 		// Each job's soldier model (Resources fallback of the bundle battle/unitmodel): the model itself is art.
 		foreach (string model in new[] { "Ashigaru", "Archer", "Gunner", "Spear", "Rider", "Samurai" })
 			Host.RegisterPrefab("Assets/battle/unitmodel/Soldier_" + model,

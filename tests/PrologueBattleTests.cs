@@ -12,10 +12,8 @@ using Object = UnityEngine.Object;
 /// of the start program's tables; the player deploys by dragging the hand's cards onto the field, as the start program's
 /// drag does.
 /// </summary>
-public class PrologueBattleTests : GameFixture
+public class PrologueBattleTests : ScreenJobTests
 {
-	const int Frames = 100000;
-
 	// The hand's four cards (host/Scenes.cs lays them out along the bottom of the screen) and a point of the ground in the
 	// ally's spawn area.
 	static readonly Vector2 Field = new Vector2(270f, 300f);
@@ -32,15 +30,15 @@ public class PrologueBattleTests : GameFixture
 		Assert.True(done());
 	}
 
-	/// <summary>Taps the result screen's next button, a second apart, until the condition holds.</summary>
+	/// <summary>Taps the result screen's next button, once the screen has settled each time, until the condition holds.</summary>
 	internal static void TapNextUntil(Func<bool> done)
 	{
 		for (int i = 0; i < 20 && !done(); i++)
 		{
-			GameObject.Find("_nextButton")?.GetComponent<CustomButton>().OnPointerClick(null);
-			Host.Run(60);
+			Settle();
+			Program.Click("_nextButton", 0);
 		}
-		Assert.True(done());
+		Assert.True(Host.RunUntil(done, Frames));
 	}
 
 	/// <summary>Drags the hand's cards onto the field until the battle scene is left.</summary>
@@ -101,8 +99,7 @@ public class PrologueBattleTests : GameFixture
 		}, Frames));
 		TapNextUntil(() => server.Player.Tutorial["MAIN"] == 320);
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DialogCommon>() != null, Frames));
-		Host.Run(60);
-		Object.FindObjectOfType<DialogCommon>().btn2.OnPointerClick(null);
+		Tap("btn2");
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage, Frames));
 	}
 }

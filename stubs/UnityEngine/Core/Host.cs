@@ -454,7 +454,7 @@ namespace UnityEngine
 	/// What a scene or prefab file holds for one object: its path, tag, layer and components, whether it starts inactive, the
 	/// values and references its fields are set to, and the clicks wired to its button in the Inspector. A serialized
 	/// reference that is not set refers to the registered object of the field's name in the same scene or prefab, then
-	/// to one that holds the field's game type; else it gets a blank placeholder.
+	/// to one that holds the field's game type (not for a button class); else it gets a blank placeholder.
 	/// </summary>
 	public sealed class Part
 	{
@@ -484,8 +484,8 @@ namespace UnityEngine
 		/// <summary>The object's layer, by its name (LayerMask.NameToLayer).</summary>
 		public Part Layer(string name) { layer = name; return this; }
 
-		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, an array of them, or an
-		/// anonymous object holding those for the fields of a serializable class.</summary>
+		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, an array of them, or
+		/// a data object (a serializable struct or class) given as a dictionary of its fields' values.</summary>
 		public Part Set(string field, object value) { values.Add((field, value)); return this; }
 
 		/// <summary>A click of the object's button calls this public method of a component of the object at that path.</summary>

@@ -138,20 +138,17 @@ namespace UnityEngine
 					Array array = Array.CreateInstance(element, items.Length);
 					for (int i = 0; i < items.Length; i++) array.SetValue(Value(items.GetValue(i), element, roots, prefabRoot), i);
 					return type.IsArray ? array : Activator.CreateInstance(type, array);
+				case IDictionary<string, object> fields when !typeof(Object).IsAssignableFrom(type):
+					object data = New(type);
+					foreach (var field in fields)
+					{
+						FieldInfo f = Fields(type, null).First(x => x.Name == field.Key);
+						f.SetValue(data, Value(field.Value, f.FieldType, roots, prefabRoot));
+					}
+					return data;
 				case null: return null;
 			}
 			if (type.IsEnum) return Enum.ToObject(type, value);
-			// An anonymous object gives the fields of a serializable class by name: new { name = "Footer", ui = Host.Ref("Footer") }.
-			if (!type.IsInstanceOfType(value) && value.GetType().Name.Contains("AnonymousType"))
-			{
-				object item = New(type);
-				foreach (PropertyInfo p in value.GetType().GetProperties())
-				{
-					FieldInfo f = Fields(type, null).First(x => x.Name == p.Name);
-					f.SetValue(item, Value(p.GetValue(value), f.FieldType, roots, prefabRoot));
-				}
-				return item;
-			}
 			return type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type);
 		}
 
@@ -204,7 +201,8 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(type))
 			{
 				if (named != null) return type == typeof(Transform) || type == typeof(RectTransform) ? named.transform : On(named, type);
-				Component root = type.Assembly == typeof(Object).Assembly ? null
+				// A control (a game's button class) is referred to by its name only: a scene holds many.
+				Component root = type.Assembly == typeof(Object).Assembly || typeof(Selectable).IsAssignableFrom(type) ? null
 					: s_registered.SelectMany(r => r.m_components).FirstOrDefault(type.IsInstanceOfType);
 				if (root != null) return root;
 				if (depth >= MaxDepth || path.Contains(type) || s_made >= Budget) return null;
@@ -458,8 +456,8 @@ namespace UnityEngine
 				case Delegate _: return null;
 			}
 			Type type = value.GetType();
-			// A game's serializable struct may hold references to objects of the copy: its fields are copied as a class's.
-			if (type.IsValueType && (type.IsPrimitive || type.IsEnum || !type.IsSerializable || type.Assembly == typeof(Object).Assembly)) return value;
+			// A game's serializable struct may hold references: it is copied below as a class is.
+			if (type.IsValueType && (!type.IsSerializable || type.IsPrimitive || type.IsEnum || type.Assembly == typeof(Object).Assembly)) return value;
 			if (value is Array array)
 			{
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
