@@ -113,8 +113,6 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : Object
 	{
 		internal AnimatorState[] m_states = new AnimatorState[0];
-
-		public AnimationClip[] animationClips => new AnimationClip[0];
 	}
 
 	/// <summary>The controller asset as the editor writes it: its states, the first being the entry state.</summary>
