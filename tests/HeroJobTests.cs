@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// The hero jobs, from the home page's warrior button: deck edit and leader, hero info, training, awakening, release,
-/// presents, gear and souls. The server's player has five heroes in deck 0 and a second copy of the first two outside it.
+/// presents, gear and souls. The server's player has eight heroes in deck 0 and a second copy of the first two outside it.
 /// </summary>
 public class HeroJobTests : ScreenJobTests
 {
@@ -24,8 +24,8 @@ public class HeroJobTests : ScreenJobTests
 	public HeroJobTests()
 	{
 		heroes = server.Player.Heroes.ToArray();
-		Spare = heroes[5].UserHeroID;
-		Spare2 = heroes[6].UserHeroID;
+		Spare = heroes[8].UserHeroID;
+		Spare2 = heroes[9].UserHeroID;
 	}
 
 	UserHero Hero(int i) => heroes[i];

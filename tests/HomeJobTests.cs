@@ -232,7 +232,8 @@ public class HomeJobTests : ScreenJobTests
 	[Fact]
 	public void StoryScreenLoadsTheProgressAndOpensEpisodesByTheirConditions()
 	{
-		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000101", IsCleared = true, MissionStatus = new List<bool> { true, false, true } });
+		// The server's player has cleared the prologue's second battle, the second episode, and not the first.
+		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000102", IsCleared = true, MissionStatus = new List<bool> { true, false, true } });
 		StartAtMyPage();
 
 		OpenFirstSection();
@@ -240,9 +241,9 @@ public class HomeJobTests : ScreenJobTests
 		UserStoryInfo cleared = User.userStoryList.Single();
 		Assert.Equal(new[] { true, false, true }, cleared.GetClears());
 		StoryEpisodeData[] episodes = Object.FindObjectsOfType<UIEpisodeBunner>().Select(b => b.getEpisodeData()).OrderBy(e => e.userStoryInfo.episodeId).ToArray();
-		Assert.Equal(new[] { "EP_01000101", "EP_01000102", "EP_01000103" }, episodes.Select(e => e.userStoryInfo.episodeId));
-		Assert.Equal(new[] { true, true, false }, episodes.Select(e => e.isOpen));
-		Shows("_closeReasonText", "序章 初陣 砦攻め をクリア");
+		// The third opens by the second's clear; the second, whose own condition is not met, is not listed.
+		Assert.Equal(new[] { "EP_01000101", "EP_01000103" }, episodes.Select(e => e.userStoryInfo.episodeId));
+		Assert.Equal(new[] { true, true }, episodes.Select(e => e.isOpen));
 	}
 
 	// J43
@@ -304,8 +305,6 @@ public class HomeJobTests : ScreenJobTests
 	public void BriefingWithLessStaminaThanTheEpisodeCostsOpensTheHealPopupInstead()
 	{
 		server.Player.Stamina = 4;
-		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000101", IsCleared = true });
-		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000102", IsCleared = true });
 		OpenBriefing("EP_01000103");
 
 		Tap("_goBattleBtn");

@@ -93,7 +93,7 @@ public class MenuJobTests : ScreenJobTests
 		OpenMenu();
 		Tap("_dictionaryBunner");
 
-		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<UICharaDictionaryIcon>().Length == 6, Frames));
+		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<UICharaDictionaryIcon>().Length == 9, Frames));
 		var icons = Object.FindObjectsOfType<UICharaDictionaryIcon>().ToDictionary(i => ((DictionaryCharacterInfo)i.charaData).characterID);
 		Assert.Equal(UIMenuCharaDictionaryController.CHARASTATE.AWAKEN, ((DictionaryCharacterInfo)icons["300000001"].charaData).charaState);
 		Assert.Equal(UIMenuCharaDictionaryController.CHARASTATE.COMMANDER, ((DictionaryCharacterInfo)icons["300000002"].charaData).charaState);

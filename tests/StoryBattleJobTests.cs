@@ -16,18 +16,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class StoryBattleJobTests : ScreenJobTests
 {
-	/// <summary>A deck of eight heroes, the deck a battle deals its hand from (the server's player has five in it).</summary>
-	void FullDeck()
-	{
-		Player player = server.Player;
-		for (int i = player.Decks[0].DeckHeroInfos.Count; i < 8; i++)
-		{
-			var hero = new UserHero { UserHeroID = 2000000000 + i, HeroID = player.Heroes[i % 4].HeroID };
-			player.Heroes.Add(hero);
-			player.Decks[0].DeckHeroInfos.Add(new DeckHero { Index = i, UserHeroID = hero.UserHeroID });
-		}
-	}
-
 	/// <summary>Waits for the battle to start; from there the enemy's draws are the same in every run.</summary>
 	static void BattleStarted()
 	{
@@ -45,9 +33,6 @@ public class StoryBattleJobTests : ScreenJobTests
 	[Fact]
 	public void StoryBattleFromTheBriefingIsWonWithTheDraggedCardsAndItsResultClearsTheEpisode()
 	{
-		server.Player.Story.Add(new StoryProgress { EpisodeID = "EP_01000101", IsCleared = true });
-		server.Player.Story.Add(new StoryProgress { EpisodeID = "EP_01000102", IsCleared = true });
-		FullDeck();
 		StartAtMyPage();
 		int stamina = User.userBaseInfo.stamina;
 
@@ -92,10 +77,9 @@ public class StoryBattleJobTests : ScreenJobTests
 		Assert.IsType<BattleEndRcvMessage>(result.ResultMessage);
 	}
 
-	/// <summary>The battle screen (決戦) of a player past the arena tutorial whose deck has all eight places filled.</summary>
+	/// <summary>The battle screen (決戦) of a player past the arena tutorial.</summary>
 	void OpenBattleScreen()
 	{
-		FullDeck();
 		StartAtMyPage();
 		Tap("m_battleButton");
 	}

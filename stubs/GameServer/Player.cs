@@ -223,9 +223,10 @@ namespace GameServer
                 player.Stamina = level1.Int("stamina") / 2;
             }
 
-            // Five heroes in deck 0; outside it, a second copy of the first two; the souls of the next hero.
+            // Eight heroes in deck 0 (a battle deals its hand from all eight places), all but the sixth; outside it, a
+            // second copy of the first two; the souls of the sixth.
             var heroRows = masters.Rows("m_hero").Where(r => r.Int("hero_id", -1) >= 0).ToList();
-            foreach (MasterRow row in heroRows.Take(5))
+            foreach (MasterRow row in heroRows.Take(5).Concat(heroRows.Skip(6).Take(3)))
             {
                 player.AddHero(row);
             }
@@ -405,10 +406,15 @@ namespace GameServer
 
         /// <summary>
         /// The tutorials the main tutorial has passed at its step read done (-1): the battle one with the prologue
-        /// (320), then the gacha (400), story (500) and arena (600) ones; all of them once it is over (below 0).
+        /// (320), then the gacha (400), story (500) and arena (600) ones; all of them once it is over (below 0). The
+        /// prologue's second battle, whose result cleared its episode, is behind a player past the battle one.
         /// </summary>
         public void FinishTutorialsBefore(int mainStep)
         {
+            if (mainStep < 0 || mainStep >= 320)
+            {
+                Progress("EP_01000102").IsCleared = true;
+            }
             foreach (var passed in new Dictionary<string, int> { { "BATTLE", 320 }, { "GACHA", 400 }, { "STORY1", 500 }, { "PVP", 600 } })
             {
                 if (mainStep < 0 || mainStep >= passed.Value)
