@@ -15,9 +15,9 @@ public static partial class Prefabs
 			Object("UIHeroManager/_heroListWindow/_heroListController", typeof(UIHeroListController)),
 			Object("UIHeroManager/_soulListWindow/_soulListController", typeof(UISoulListController)),
 			Object("UIHeroManager/_unitEditWindow/_unitEditController", typeof(UIUnitEditController)) }
-			// The deck's five slots, each with the frame that shows while the leader is chosen.
+			// The deck's eight places, each with the frame that shows while the leader is chosen.
 			.Concat(Slots(Object("UIHeroManager/_unitEditWindow/_unitEditController/_unitEditView", typeof(UIUnitEditView)),
-				"UIHeroManager/_unitEditWindow/_unitEditController/_unitEditView/Slots", 5,
+				"UIHeroManager/_unitEditWindow/_unitEditController/_unitEditView/Slots", 8,
 				("_sortieCharaList", "", typeof(UIEditUnitIcon)), ("_generalSelectFrames", "GeneralFrame", typeof(Transform)))).ToArray());
 		Host.RegisterPrefab("Prefabs/UI/Hero/EditCharaIcon", Object("", typeof(UIEditCharaIcon)));
 		// The gear list's icon (its list asks the prefab for the icon's base class).

@@ -48,6 +48,7 @@ public static class Program
 		while (true)
 		{
 			RunUntilIdle();
+			if (Host.HasQuit) return 0;
 			Show();
 			Console.Write("> ");
 			string line = Console.ReadLine();

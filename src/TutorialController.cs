@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Lambda.Net;
 using UnityEngine;
 
@@ -85,7 +86,8 @@ namespace Lambda
 
 		/// <summary>
 		/// Shows the slide pages of the given tutorial step and waits until the player closes them;
-		/// pEndAction runs then, or at once when the step has no slide.
+		/// pEndAction runs then, or at once when the step has no slide. Closing the slide of the
+		/// tutorial's last step (the highest of its TUTORIAL_*_STEP values) finishes the tutorial.
 		/// </summary>
 		public IEnumerator showTutorialSlide(TUTORIAL pTutorialKey, int pPlusWidth = 0, Action pEndAction = null)
 		{
@@ -98,6 +100,11 @@ namespace Lambda
 			while (slide != null && !isClosed)
 			{
 				yield return null;
+			}
+			Type steps = typeof(TUTORIAL).Assembly.GetType("Lambda.TUTORIAL_" + pTutorialKey + "_STEP");
+			if (isClosed && steps != null && pPlusWidth == Enum.GetValues(steps).Cast<int>().Max())
+			{
+				saveTutorialStep(pTutorialKey, -1);
 			}
 			if (pEndAction != null)
 			{

@@ -62,6 +62,12 @@ public class HomeJobTests : ScreenJobTests
 		Host.Run(60);
 		Assert.Equal(StateManager.STATE.MYPAGE, GameManager.getInstance.state.state);
 		Assert.Null(GameObject.Find("UIHeroBase(Clone)"));
+
+		// The hero slides are the tutorial's last step: once closed, it is over and the button opens the hero list.
+		CloseSlides();
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MYPAGE_HERO"] == (int)TUTORIAL_MYPAGE_HERO_STEP.finished_v1, Frames));
+		Tap("_warriorButton");
+		Assert.True(Host.RunUntil(() => GameObject.Find("UIHeroBase(Clone)") != null, Frames));
 	}
 
 	// J7

@@ -12,6 +12,7 @@ public class ShopJobTests : ScreenJobTests
 	{
 		// At Lv.2 the rice field waits for the market to reach Lv.2 (m_facility).
 		server.Player.Facilities.First(f => f.FacilityID == "2").FacilityLevel = 2;
+		int money = server.Player.Money, koban = server.Player.FreeKoban;
 		StartAtMyPage();
 		Tap("_facilityButton");
 		Shows("_needZeniText", "1,000");
@@ -34,6 +35,7 @@ public class ShopJobTests : ScreenJobTests
 
 		Shows("_nowFacilityLevelText", "Lv.2");
 		Assert.Contains("\"UseKobanFlg\":true", server.Received.Single(r => r.Kind == "CompleteResearch").Body);
+		Assert.Equal((money - 1000, koban - 1), (server.Player.Money, server.Player.FreeKoban));
 		Tap("_executionBtn", 2);
 		Assert.True(Enabled("m_executionButton"));
 	}

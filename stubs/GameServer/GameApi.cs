@@ -417,6 +417,13 @@ namespace GameServer
         {
             Facility facility = FindFacility(Str(b, "Value"));
             MasterRow row = masters.Rows("m_facility").FirstOrDefault(r => r.Str("facility_id") == facility.FacilityID && r.Int("facility_lv") == facility.FacilityLevel);
+            // The level's expense, in money (m_item 20001, 銭), as the upgrade dialog shows it.
+            int expense = row != null && row.Str("expense_type") == "20001" ? row.Int("expense_num") : 0;
+            if (player.Money < expense)
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            player.Money -= expense;
             facility.CompletionTime = Time(DateTime.Now.AddSeconds(row != null ? row.Int("time") : 0));
             return new { UserFacility = facility };
         }
@@ -424,6 +431,14 @@ namespace GameServer
         private object CompleteResearch(JObject b)
         {
             Facility facility = FindFacility(Str(b, "FacilityID"));
+            // Finishing at once costs a koban for each started five minutes left (FacilityUpdateController's rate).
+            double left = facility.CompletionTime.Length > 0 ? (ParseTime(facility.CompletionTime) - DateTime.Now).TotalMinutes : 0;
+            int koban = Bool(b, "UseKobanFlg") && left > 0 ? (int)Math.Ceiling(left / 5) : 0;
+            if (player.FreeKoban + player.ChargedKoban < koban)
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            player.SpendKoban(koban);
             var levels = masters.Rows("m_facility").Where(r => r.Str("facility_id") == facility.FacilityID).Select(r => r.Int("facility_lv")).ToList();
             if (levels.Count == 0 || facility.FacilityLevel < levels.Max())
             {

@@ -79,6 +79,9 @@ namespace UnityEngine
 			for (int i = 0; i < frames && !Application.s_quit; i++) Frame();
 		}
 
+		/// <summary>Whether the game has quit (Application.Quit).</summary>
+		public static bool HasQuit { get { return Application.s_quit; } }
+
 		/// <summary>Runs frames until the condition holds (checked after each frame) or maxFrames have run.</summary>
 		public static bool RunUntil(Func<bool> condition, int maxFrames)
 		{
