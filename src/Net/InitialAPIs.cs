@@ -67,6 +67,11 @@ namespace Lambda.Net
 			yield return APICall.Login(keep);
 			if (result.isError)
 			{
+				// An account moved to another device: the start waits on the app's dialog, which starts the game over.
+				while (AppManager.getInstance.inSwitched)
+				{
+					yield return null;
+				}
 				yield break;
 			}
 
