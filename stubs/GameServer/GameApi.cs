@@ -419,11 +419,7 @@ namespace GameServer
             MasterRow row = masters.Rows("m_facility").FirstOrDefault(r => r.Str("facility_id") == facility.FacilityID && r.Int("facility_lv") == facility.FacilityLevel);
             // The level's expense, in money (m_item 20001, 銭), as the upgrade dialog shows it.
             int expense = row != null && row.Str("expense_type") == "20001" ? row.Int("expense_num") : 0;
-            if (player.Money < expense)
-            {
-                throw new ApiError(NotEnoughCost);
-            }
-            player.Money -= expense;
+            SpendMoney(expense);
             facility.CompletionTime = Time(DateTime.Now.AddSeconds(row != null ? row.Int("time") : 0));
             return new { UserFacility = facility };
         }
@@ -434,11 +430,7 @@ namespace GameServer
             // Finishing at once costs a koban for each started five minutes left (FacilityUpdateController's rate).
             double left = facility.CompletionTime.Length > 0 ? (ParseTime(facility.CompletionTime) - DateTime.Now).TotalMinutes : 0;
             int koban = Bool(b, "UseKobanFlg") && left > 0 ? (int)Math.Ceiling(left / 5) : 0;
-            if (player.FreeKoban + player.ChargedKoban < koban)
-            {
-                throw new ApiError(NotEnoughCost);
-            }
-            player.SpendKoban(koban);
+            SpendKoban(koban);
             var levels = masters.Rows("m_facility").Where(r => r.Str("facility_id") == facility.FacilityID).Select(r => r.Int("facility_lv")).ToList();
             if (levels.Count == 0 || facility.FacilityLevel < levels.Max())
             {
@@ -595,17 +587,12 @@ namespace GameServer
             {
                 player.FreeSearch--;
             }
-            else if (player.Money >= SearchCost)
-            {
-                player.Money -= SearchCost;
-                player.MoneyLastUpdate = DateTime.Now;
-            }
             else
             {
-                throw new ApiError(NotEnoughCost);
+                SpendMoney(SearchCost);
             }
             var drops = new List<object>();
-            MasterRow hero = Pick(HeroRows());
+            MasterRow hero = Pick(masters.Heroes());
             if (hero != null)
             {
                 player.AddSoul(hero, 1);
@@ -641,16 +628,10 @@ namespace GameServer
             return gacha;
         }
 
-        /// <summary>The heroes of m_hero: what a gacha draws, each as likely as the others, and whose souls a search finds.</summary>
-        private List<MasterRow> HeroRows()
-        {
-            return masters.Rows("m_hero").Where(r => r.Int("hero_id", -1) >= 0).ToList();
-        }
-
         private object GetGachaRate(JObject b)
         {
             Gacha gacha = FindGacha(b);
-            var pool = HeroRows();
+            var pool = masters.Heroes();
             double rate = pool.Count > 0 ? 1.0 / pool.Count : 0;
             return new
             {
@@ -675,19 +656,22 @@ namespace GameServer
             int category = currency != null ? currency.Int("item_category") : Player.CategoryKoban;
             UserItem item = player.Items.FirstOrDefault(i => i.ItemID == gacha.CurrencyItemID);
             bool koban = category == Player.CategoryKoban || category == Player.CategoryFreeKoban;
-            if ((koban ? player.FreeKoban + player.ChargedKoban : item != null ? item.Num : 0) < gacha.Price)
-            {
-                throw new ApiError(NotEnoughCost);
-            }
             if (koban)
             {
-                player.SpendKoban(gacha.Price);
+                SpendKoban(gacha.Price);
             }
-            else if (item != null)
+            else
             {
-                item.Num -= gacha.Price;
+                if ((item != null ? item.Num : 0) < gacha.Price)
+                {
+                    throw new ApiError(NotEnoughCost);
+                }
+                if (item != null)
+                {
+                    item.Num -= gacha.Price;
+                }
             }
-            var pool = HeroRows();
+            var pool = masters.Heroes();
             var result = new List<object>();
             for (int i = 0; i < gacha.DrawTimes && pool.Count > 0; i++)
             {
@@ -986,20 +970,11 @@ namespace GameServer
             int price = item.Price * num;
             if (item.CurrencyItemID == CurrencyMoney)
             {
-                if (player.Money < price)
-                {
-                    throw new ApiError("7");
-                }
-                player.Money -= price;
-                player.MoneyLastUpdate = DateTime.Now;
+                SpendMoney(price);
             }
             else
             {
-                if (player.FreeKoban + player.ChargedKoban < price)
-                {
-                    throw new ApiError("7");
-                }
-                player.SpendKoban(price);
+                SpendKoban(price);
             }
             if (item.LimitNum >= 0)
             {
@@ -1122,6 +1097,26 @@ namespace GameServer
             }
             player.Provisions -= amount;
             player.ProvisionLastUpdate = DateTime.Now;
+        }
+
+        // Money spent restarts the money's count from now, as the provisions' does.
+        private void SpendMoney(int amount)
+        {
+            if (player.Money < amount)
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            player.Money -= amount;
+            player.MoneyLastUpdate = DateTime.Now;
+        }
+
+        private void SpendKoban(int amount)
+        {
+            if (player.FreeKoban + player.ChargedKoban < amount)
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            player.SpendKoban(amount);
         }
 
         // Each hero sells for what the game shows (UIHeroListController.getSumMoney): its rarity's price and a
@@ -1502,7 +1497,7 @@ namespace GameServer
             return array == null ? new List<bool>() : array.Select(t => t.Value<bool>()).ToList();
         }
 
-        private static string Time(DateTime time)
+        internal static string Time(DateTime time)
         {
             return time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }

@@ -74,6 +74,12 @@ namespace GameServer
             ZipBase64 = Convert.ToBase64String(MakeZip(files));
         }
 
+        /// <summary>The heroes of m_hero: what a gacha draws, each as likely as the others, and whose souls a search finds.</summary>
+        internal List<MasterRow> Heroes()
+        {
+            return Rows("m_hero").Where(r => r.Int("hero_id", -1) >= 0).ToList();
+        }
+
         public IReadOnlyList<MasterRow> Rows(string table)
         {
             List<MasterRow> rows;

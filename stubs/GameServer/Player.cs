@@ -225,7 +225,7 @@ namespace GameServer
 
             // Eight heroes in deck 0 (a battle deals its hand from all eight places), all but the sixth; outside it, a
             // second copy of the first two; the souls of the sixth.
-            var heroRows = masters.Rows("m_hero").Where(r => r.Int("hero_id", -1) >= 0).ToList();
+            var heroRows = masters.Heroes();
             foreach (MasterRow row in heroRows.Take(5).Concat(heroRows.Skip(6).Take(3)))
             {
                 player.AddHero(row);
@@ -264,7 +264,7 @@ namespace GameServer
             }
             foreach (MasterRow row in items.Where(r => r.Int("item_category") == CategoryFreeKoban).Take(1))
             {
-                player.Gifts.Add(new UserGift { GiftID = player.NewId(), ItemCategory = CategoryFreeKoban, ItemID = row.Str("item_id"), Num = 50, Desc = "運営からの贈り物", RcvDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+                player.Gifts.Add(new UserGift { GiftID = player.NewId(), ItemCategory = CategoryFreeKoban, ItemID = row.Str("item_id"), Num = 50, Desc = "運営からの贈り物", RcvDate = GameApi.Time(DateTime.Now) });
             }
 
             // A summon paid in koban, once or ten times, and the free one of the gacha tutorial (gacha ID 10).
@@ -411,13 +411,14 @@ namespace GameServer
         /// </summary>
         public void FinishTutorialsBefore(int mainStep)
         {
-            if (mainStep < 0 || mainStep >= 320)
+            bool Passed(int step) => mainStep < 0 || mainStep >= step;
+            if (Passed(320))
             {
                 Progress("EP_01000102").IsCleared = true;
             }
             foreach (var passed in new Dictionary<string, int> { { "BATTLE", 320 }, { "GACHA", 400 }, { "STORY1", 500 }, { "PVP", 600 } })
             {
-                if (mainStep < 0 || mainStep >= passed.Value)
+                if (Passed(passed.Value))
                 {
                     Tutorial[passed.Key] = -1;
                 }
