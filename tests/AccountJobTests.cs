@@ -95,11 +95,7 @@ public class AccountJobTests : GameFixture
 	static void PlayScenario()
 	{
 		Assert.True(Host.RunUntil(() => AdventureController.isAlive, Frames));
-		Assert.True(Host.RunUntil(() =>
-		{
-			Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
-			return !AdventureController.isAlive;
-		}, 3000));
+		ScreenJobTests.ReadScenarioUntil(() => !AdventureController.isAlive, 3000);
 	}
 
 	[Fact]

@@ -42,11 +42,6 @@ public class HomeJobTests : ScreenJobTests
 		}, Frames));
 	}
 
-	IEnumerable<GameServer.Received> After(string kind)
-	{
-		return server.Received.SkipWhile(r => r.Kind != kind);
-	}
-
 	// J5
 	[Fact]
 	public void HeroTutorialLeadsTheWarriorButtonToItsSlidesInsteadOfTheHeroList()
@@ -280,15 +275,9 @@ public class HomeJobTests : ScreenJobTests
 		OpenFirstSection();
 		TapEpisode(episodeId);
 		// The scenario plays, tap by tap, then the briefing's battle button waits for its end.
-		Assert.True(Host.RunUntil(() => ScenarioTapped() && Program.Shown().Any(go => go.name == "_goBattleBtn"), Frames));
+		ReadScenarioUntil(() => Program.Shown().Any(go => go.name == "_goBattleBtn"));
 		Host.Run(2);
-		Assert.True(Host.RunUntil(() => ScenarioTapped() && Enabled("_goBattleBtn"), Frames));
-	}
-
-	static bool ScenarioTapped()
-	{
-		Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
-		return true;
+		ReadScenarioUntil(() => Enabled("_goBattleBtn"));
 	}
 
 	// J14

@@ -92,11 +92,7 @@ public class PrologueBattleTests : ScreenJobTests
 		Assert.StartsWith("{\"BattleID\":\"\",\"BattleResult\":true,", server.Received.Single(r => r.Kind == "BattleEnd").Body);
 
 		// The scenario after the battle, then the result screen, whose next button the player taps through.
-		Assert.True(Host.RunUntil(() =>
-		{
-			Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
-			return GameObject.Find("_nextButton") != null;
-		}, Frames));
+		ReadScenarioUntil(() => GameObject.Find("_nextButton") != null);
 		TapNextUntil(() => server.Player.Tutorial["MAIN"] == 320);
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DialogCommon>() != null, Frames));
 		Tap("btn2");

@@ -33,6 +33,22 @@ public abstract class ScreenJobTests : GameFixture
 		return server.Received.Select(r => r.Kind).ToArray();
 	}
 
+	/// <summary>The requests from the first of this kind on.</summary>
+	protected System.Collections.Generic.IEnumerable<GameServer.Received> After(string kind)
+	{
+		return server.Received.SkipWhile(r => r.Kind != kind);
+	}
+
+	/// <summary>Taps the scenario on, line after line, until the condition holds.</summary>
+	internal static void ReadScenarioUntil(Func<bool> condition, int maxFrames = Frames)
+	{
+		Assert.True(Host.RunUntil(() =>
+		{
+			Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
+			return condition();
+		}, maxFrames));
+	}
+
 	static Selectable Control(string name, int n)
 	{
 		var controls = Program.Shown().Select(go => go.GetComponent<Selectable>()).Where(s => s is Button || s is Toggle).Where(s => s.name == name).ToList();

@@ -23,12 +23,6 @@ public class StoryBattleJobTests : ScreenJobTests
 		UnityEngine.Random.InitState(1);
 	}
 
-	/// <summary>The requests from the first of this kind on.</summary>
-	System.Collections.Generic.IEnumerable<Received> After(string kind)
-	{
-		return server.Received.SkipWhile(r => r.Kind != kind);
-	}
-
 	// J14, J17, J18
 	[Fact]
 	public void StoryBattleFromTheBriefingIsWonWithTheDraggedCardsAndItsResultClearsTheEpisode()
@@ -39,11 +33,7 @@ public class StoryBattleJobTests : ScreenJobTests
 		// The story's first section, its third episode, whose scenario the player taps through to the briefing.
 		Tap("m_scenarioButton"); Tap("_button"); Tap("_button"); Settle();
 		Tap(Shown<UIEpisodeBunner>(b => b.getEpisodeData()?.userStoryInfo.episodeId == "EP_01000103").GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button"));
-		Assert.True(Host.RunUntil(() =>
-		{
-			Object.FindObjectOfType<AdventureController>()?.OnPointerClick();
-			return Program.Shown().Any(go => go.name == "_goBattleBtn" && go.GetComponent<CustomButton>().interactable);
-		}, Frames));
+		ReadScenarioUntil(() => Program.Shown().Any(go => go.name == "_goBattleBtn" && go.GetComponent<CustomButton>().interactable));
 		Tap("_goBattleBtn");
 		BattleStarted();
 		Assert.Equal(stamina - 5, User.userBaseInfo.stamina);
