@@ -146,9 +146,9 @@ public class AccountJobTests : GameFixture
 
 		PlayScenario();
 
-		// The result screen that comes next (prefab UIBattleResultBase) did not ship: the hub stops there, short of 320.
+		// The result screen comes next: its EpisodeClear clears the prologue's second episode.
 		Assert.True(Host.RunUntil(() => server.Player.Tutorial["BATTLE"] == -1, Frames));
-		Assert.Contains(GameManager.getInstance.user.userStoryList, story => story.episodeId == "EP_01000102" && !story.isClear);
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.user.userStoryList.Any(story => story.episodeId == "EP_01000102" && story.isClear), Frames));
 	}
 
 	[Fact]
