@@ -185,18 +185,42 @@ public class MenuJobTests : ScreenJobTests
 		Assert.Equal(password, server.Player.Password);
 	}
 
+	/// <summary>The bundles of the manifest that are in the data folder's bundle cache, by key.</summary>
+	static string[] Cached()
+	{
+		return GameManager.getInstance.master.dicAssetBundleManifestInfo.Values.Where(ResourceCacheManager.instance.isCached).Select(b => b.bundleName).OrderBy(k => k).ToArray();
+	}
+
 	[Fact]
-	public void BulkDownloadAndCacheClearFromTheMenuEndWithTheirCompletionDialogs()
+	public void BulkDownloadFillsTheBundleCacheOnceItsBundlesAreLoadedFromAndCacheClearEmptiesIt()
 	{
 		OpenMenu();
+		// The title's download took the scenarios (ResourceManager.InitialDownloadDirs), from the asset host's manifest.
+		Assert.True(Host.RunUntil(() => ResourceManager.instance.bulkOperation.isDone, Frames));
+		Assert.Equal(new[] { "scenario^etc^ch_9999", "scenario^story^ch_0100" }, Cached());
 		Tap("_dataManagementBunner");
 
 		Tap("_allDownLoadBtn");
 		Answer("一括ダウンロードを行いますか？");
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<Lambda.UGUILibrary.DialogDownload>() != null, Frames));
 		Answer("一括ダウンロードが完了しました");
+		// Every bundle the project ships under Resources/Assets/ is cached, each fetched from the asset host once.
+		Assert.Equal(new[] { "scenario^etc^ch_9999", "scenario^story^ch_0100", "text" }, Cached());
+		Assert.Equal(Cached(), server.Assets.Served.Where(n => n != "manifest").OrderBy(k => k));
+
+		// The terms come from the cached bundle, read from the data folder, with no new download.
+		Tap("_button");
+		Tap("_termsOfUseBunner");
+		Shows("m_content", Resources.Load<TextAsset>("Assets/text/terms_of_service").text);
+		Assert.True(AssetBundleCacheManager.CachedBundle("text").Contains("terms_of_service"));
+		Assert.Single(server.Assets.Served, "text");
+		Tap("m_closeBtn");
+
+		Tap("_dataManagementBunner");
 		Tap("_cashClearBtn");
 		Answer("画像が正常に表示されないなど");
 		Answer("キャッシュクリアが完了しました");
+		Assert.Empty(Cached());
 	}
 
 	[Fact]

@@ -97,5 +97,9 @@ public class PrologueBattleTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DialogCommon>() != null, Frames));
 		Tap("btn2");
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage, Frames));
+		// The scenario came in its bundle from the asset host into the bundle cache, where the download the prologue
+		// ends with found it and fetched only the other scenario bundle.
+		Assert.True(Host.RunUntil(() => ResourceManager.instance.bulkOperation.isDone, Frames));
+		Assert.Equal(new[] { "scenario^story^ch_0100", "scenario^etc^ch_9999" }, server.Assets.Served.Where(n => n != "manifest"));
 	}
 }

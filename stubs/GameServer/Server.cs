@@ -1,6 +1,7 @@
 // Stands in for the game's server (a plain in-process stand-in): one HTTP + WebSocket listener on
 // 127.0.0.1 (.NET's HttpListener). GET /servers answers GetURL; /ws takes the client's {Kind, ID, Body}
-// requests and answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope.
+// requests and answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope; GET /assets/... is the
+// asset host (AssetHost.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +46,7 @@ namespace GameServer
             var masters = new Masters(masterDir);
             Player = Player.Create(masters);
             api = new GameApi(Player, masters, UrlMessage);
+            Assets = new AssetHost(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(masterDir)), "Resources", "Assets"));
         }
 
         public int Port { get; private set; }
@@ -52,6 +54,9 @@ namespace GameServer
         public string BaseUrl => string.Format("http://127.0.0.1:{0}/servers", Port);
 
         public Player Player { get; }
+
+        /// <summary>The asset host: the bundles of the project's Resources/Assets/ beside the master folder.</summary>
+        public AssetHost Assets { get; }
 
         /// <summary>What every reply says in its SystemMessage (AppVersion, MaintenanceInfo): by default no notice.</summary>
         public object SystemMessage { get; set; } = Notice(null, null, false);
@@ -179,6 +184,10 @@ namespace GameServer
                 else if (path == "/servers" && context.Request.HttpMethod == "GET")
                 {
                     OnGet(context.Request.Url.Query.TrimStart('?'), context.Response);
+                }
+                else if (path.StartsWith("/assets/") && context.Request.HttpMethod == "GET")
+                {
+                    Assets.Serve(path.Substring("/assets/".Length), context.Response);
                 }
                 else
                 {

@@ -1,9 +1,11 @@
 // Stand-in for Unity's Resources, TextAsset and AssetBundle. Resources load from the Resources/ folder at the root of
 // the project: text files (.txt/.tsv/.json/.bytes/.csv) as TextAssets, ScriptableObjects from JSON; what is not there
-// (prefabs, sprites, clips ...) comes back as a blank placeholder of the asked type.
+// (prefabs, sprites, clips ...) comes back as a blank placeholder of the asked type. An AssetBundle is the asset host's
+// file (stubs/GameServer/AssetHost.cs): a zip of a bundle folder's files, its assets made as Resources makes them.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 
@@ -86,18 +88,25 @@ namespace UnityEngine
 
 		static Object FromFile(string file, Type type)
 		{
-			if (file == null) return null;
+			return file == null ? null : FromBytes(file, File.ReadAllBytes(file), type);
+		}
+
+		/// <summary>A text file's asset of the asked type, named by the file: a ScriptableObject from its JSON, else a TextAsset.</summary>
+		internal static Object FromBytes(string file, byte[] bytes, Type type)
+		{
 			string name = Path.GetFileNameWithoutExtension(file);
 			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				ScriptableObject so = ScriptableObject.CreateInstance(type);
-				JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+				JsonUtility.FromJsonOverwrite(new StreamReader(new MemoryStream(bytes)).ReadToEnd(), so);
 				so.name = name;
 				return so;
 			}
 			if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
-			return new TextAsset(File.ReadAllBytes(file)) { name = name };
+			return new TextAsset(bytes) { name = name };
 		}
+
+		internal static bool IsText(string file) { return s_textExtensions.Contains(Path.GetExtension(file)); }
 
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
@@ -129,25 +138,46 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A bundle of assets. Unity's bundle format is not read here: a bundle holds no assets.</summary>
+	/// <summary>
+	/// A bundle of assets: a zip whose entries are the files of a bundle folder, each under its path below
+	/// Resources/Assets/. An asset is named by its file without the extension: a text file's asset is made from its bytes
+	/// in the bundle, as Resources makes it (a TextAsset ...); any other asset is what Resources gives for its path.
+	/// </summary>
 	public class AssetBundle : Object
 	{
+		readonly Dictionary<string, (string path, byte[] bytes)> m_files = new Dictionary<string, (string, byte[])>();
+
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
 		{
-			var request = new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
+			var bundle = new AssetBundle();
+			using (var zip = new ZipArchive(new MemoryStream(binary), ZipArchiveMode.Read))
+				foreach (ZipArchiveEntry entry in zip.Entries)
+				{
+					var bytes = new MemoryStream();
+					using (Stream from = entry.Open()) from.CopyTo(bytes);
+					bundle.m_files[Path.GetFileNameWithoutExtension(entry.FullName)] = (entry.FullName, bytes.ToArray());
+				}
+			var request = new AssetBundleCreateRequest { assetBundle = bundle };
 			request.SetDone();
 			return request;
 		}
 
-		public bool Contains(string name) { return false; }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return Done(); }
-		public AssetBundleRequest LoadAllAssetsAsync() { return Done(); }
-		public AssetBundleRequest LoadAllAssetsAsync(Type type) { return Done(); }
-		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type) { return Done(); }
+		public bool Contains(string name) { return m_files.ContainsKey(name); }
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return Done(new[] { Load(name, type) }); }
+		public AssetBundleRequest LoadAllAssetsAsync() { return LoadAllAssetsAsync(typeof(Object)); }
+		public AssetBundleRequest LoadAllAssetsAsync(Type type) { return Done(m_files.Keys.Select(name => Load(name, type))); }
+		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type) { return LoadAssetAsync(name, type); }
 
-		static AssetBundleRequest Done()
+		Object Load(string name, Type type)
 		{
-			var request = new AssetBundleRequest();
+			if (!m_files.TryGetValue(name, out var file)) return null;
+			if (!Resources.IsText(file.path)) return Resources.Load(Path.ChangeExtension("Assets/" + file.path, null), type);
+			return Resources.FromBytes(file.path, file.bytes, type);
+		}
+
+		static AssetBundleRequest Done(IEnumerable<Object> assets)
+		{
+			var request = new AssetBundleRequest { allAssets = assets.Where(asset => asset != null).ToArray() };
 			request.SetDone();
 			return request;
 		}
