@@ -1,7 +1,7 @@
 // The start program: does Unity's part for the game and no more. It starts the game server stand-in on 127.0.0.1
 // (port: LAMBDA_SERVER_PORT, else a free one) and points the game at it (LAMBDA_SERVER_URL, unless already set),
-// registers the scenes and prefabs, loads Logo and runs the frame loop. LAMBDA_SERVER_TUTORIAL sets where the server's
-// new player starts in the main tutorial (e.g. 600: done).
+// registers the scenes and prefabs, loads Logo and runs the frame loop. The server keeps its player in the device's data
+// folder (LAMBDA_DATA_PATH); LAMBDA_SERVER_TUTORIAL sets where a new player starts in the main tutorial (e.g. 600: done).
 // The player's input comes on standard input, a command a line:
 //   click <name> [n]   click the shown button or toggle whose object has that name (of several, the n-th as shown,
 //                      else the last, which is on top), else call the public handler of that name
@@ -31,11 +31,14 @@ public static class Program
 {
 	public static int Main()
 	{
-		using var server = new GameServer.Server(Path.Combine(RepoRoot(), "masterfiles"));
+		using var server = new GameServer.Server(Path.Combine(RepoRoot(), "masterfiles"), Application.persistentDataPath);
 		int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_PORT"), out int port);
 		server.Start(port);
-		if (int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_TUTORIAL"), out int step)) server.Player.Tutorial["MAIN"] = step;
-		server.Player.FinishTutorialsBefore(server.Player.Tutorial["MAIN"]);
+		if (server.IsNewPlayer)
+		{
+			if (int.TryParse(Environment.GetEnvironmentVariable("LAMBDA_SERVER_TUTORIAL"), out int step)) server.Player.Tutorial["MAIN"] = step;
+			server.Player.FinishTutorialsBefore(server.Player.Tutorial["MAIN"]);
+		}
 		string version = Environment.GetEnvironmentVariable("LAMBDA_SERVER_VERSION") ?? "";
 		server.SystemMessage = GameServer.Server.Notice(Environment.GetEnvironmentVariable("LAMBDA_SERVER_MAINTENANCE"), version.Split(',')[0], version.EndsWith(",critical"));
 		server.Player.Moved = Environment.GetEnvironmentVariable("LAMBDA_SERVER_MOVED") == "1";

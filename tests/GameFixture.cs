@@ -6,18 +6,23 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the job tests: a fresh engine, the game server stand-in on 127.0.0.1 that the game asks for its hosts,
-/// and the start program's scene and prefab tables.
+/// keeping its player in the engine's fresh data folder, and the start program's scene and prefab tables.
 /// </summary>
 public abstract class GameFixture : IDisposable
 {
-	protected readonly GameServer.Server server;
+	protected GameServer.Server server;
 
 	protected GameFixture()
 	{
 		Engine.Reset();
+		StartServer();
+	}
+
+	void StartServer()
+	{
 		string dir = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(dir, "masterfiles"))) dir = Path.GetDirectoryName(dir);
-		server = new GameServer.Server(Path.Combine(dir, "masterfiles"));
+		server = new GameServer.Server(Path.Combine(dir, "masterfiles"), Application.persistentDataPath);
 		server.Start();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
 		Scenes.Register();
@@ -26,12 +31,27 @@ public abstract class GameFixture : IDisposable
 
 	public virtual void Dispose()
 	{
+		StopGameAndServer();
+	}
+
+	void StopGameAndServer()
+	{
 		APIManager.instance.clear();
 		APIManager.instance.disconnect();
 		// The game stops first, so that no request of its own (map tiles ...) reaches the server while it stops.
 		Host.Reset();
 		server.Dispose();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", null);
+	}
+
+	/// <summary>The app quits and the device starts it again: a new engine, and a new server on the same data folder.</summary>
+	protected void Restart()
+	{
+		string data = Application.persistentDataPath;
+		StopGameAndServer();
+		Engine.Reset();
+		Host.persistentDataPath = data;
+		StartServer();
 	}
 
 	/// <summary>A player known to the server, at this step of the main tutorial, whose UUID the device keeps.</summary>

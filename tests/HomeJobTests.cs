@@ -184,13 +184,18 @@ public class HomeJobTests : ScreenJobTests
 
 	// J11
 	[Fact]
-	public void MapAppButtonOffersTheStoreWhenTheAppIsMissing()
+	public void MapAppButtonOffersTheStoreWhenTheAppIsMissingAndOpensIt()
 	{
 		StartOnTheMap();
+		var log = new System.IO.StringWriter();
+		Host.log = log;
 
 		Tap("m_yahooButton");
 
 		Shows("message", "Yahoo! MAP がインストールされていません\nGoogle Play で入手しますか？");
+		Tap("btn3");
+		// Log lines come from other threads too, under a lock on the writer.
+		Assert.True(Host.RunUntil(() => { lock (log) return log.ToString().Contains("[Android] startActivity android.intent.action.VIEW https://c1.app-adforce.jp/ad/p/r?"); }, Frames));
 	}
 
 	// J12

@@ -107,7 +107,7 @@ public class MenuJobTests : ScreenJobTests
 	}
 
 	[Fact]
-	public void ProfileNameWithAnNgWordIsRefusedAndAnotherIsSavedOnTheServer()
+	public void ProfileNameAndCommentAreRefusedForNgWordsOrLengthAndOthersAreSavedOnTheServer()
 	{
 		OpenMenu();
 		Tap("_profileBunner");
@@ -124,6 +124,26 @@ public class MenuJobTests : ScreenJobTests
 
 		Shows("_userNameText", "信長");
 		Assert.Equal("信長", server.Player.Name);
+
+		// The comment's length is the server's to check: past the popup's 17, it answers 100.
+		Tap("_userCommentEditingButton");
+		Shows("_limitText", "最大17文字");
+		void Comment(string comment)
+		{
+			Type("_inputField", comment);
+			Tap("_decideButton");
+			Answer("ユーザコメントを変更します。よろしいですか");
+		}
+		Comment("天下布武の志を胸に今日も合戦に励みます");
+		Shows("m_contentText", "文字数が長すぎます");
+		// A word of the server's m_ngword that the device's list lacks (an older list): 101.
+		GameManager.getInstance.master.dicNgWordInfo.Remove("2");
+		Comment("あほです");
+		Shows("m_contentText", "使用不可能な文字列が含まれています");
+		Comment("天下布武");
+
+		Shows("_userCommentText", "天下布武");
+		Assert.Equal("天下布武", server.Player.Comment);
 	}
 
 	[Fact]
@@ -142,7 +162,7 @@ public class MenuJobTests : ScreenJobTests
 	}
 
 	[Fact]
-	public void SettingsAreSavedOnTheDeviceAndSentWhenTheScreenIsLeft()
+	public void SettingsAreSavedOnTheDeviceAndSentWhenTheScreenIsLeftAndTheServerKeepsThemForTheNextStart()
 	{
 		OpenMenu();
 		Tap("_gameSettingsBunner");
@@ -159,6 +179,14 @@ public class MenuJobTests : ScreenJobTests
 		var saved = (UserSaveData_SystemSetting)UserSaveDataManager.getInstance.Load(UserSaveDataType.SystemSetting);
 		Assert.True(saved.settingInfo.autoSellStar1ItemFlg && saved.settingInfo.maxMoneyNotificationFlg);
 		Assert.NotEmpty(Texts("_profileBunner"));
+
+		// The device starts the app again: it logs in with its UUID as the same player, past the tutorial, whose
+		// settings the server kept in the data folder.
+		Restart();
+		StartTests.StartAndTapNext();
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
+		Assert.DoesNotContain("CreateUser", Kinds());
+		Assert.True(User.userSettingInfo.autoSellStar1ItemFlg && User.userSettingInfo.maxMoneyNotificationFlg);
 	}
 
 	[Fact]

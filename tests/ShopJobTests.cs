@@ -3,6 +3,7 @@ using System.Linq;
 using Lambda;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>The home page's facility, shop, gift box and news jobs.</summary>
 public class ShopJobTests : ScreenJobTests
@@ -38,6 +39,15 @@ public class ShopJobTests : ScreenJobTests
 		Assert.Equal((money - 1000, koban - 1), (server.Player.Money, server.Player.FreeKoban));
 		Tap("_executionBtn", 2);
 		Assert.True(Enabled("m_executionButton"));
+
+		// The rice field's five minutes: on a device whose clock runs ahead, the game asks to finish without koban
+		// before the server's time, which refuses it.
+		Tap("m_executionButton");
+		Tap("m_closeBtn");
+		GameController.getInstance.ServerTimeDelta = 600;
+		Shows("m_contentText", "拡張を実行できませんでした");
+		Assert.Contains("\"UseKobanFlg\":false", server.Received.Last(r => r.Kind == "CompleteResearch").Body);
+		Assert.Equal(2, server.Player.Facilities.First(f => f.FacilityID == "2").FacilityLevel);
 	}
 
 	[Fact]
@@ -64,23 +74,33 @@ public class ShopJobTests : ScreenJobTests
 	}
 
 	[Fact]
-	public void GiftBoxOpensTheGiftsAndDropsTheExpiredOnes()
+	public void GiftBoxOpensAGiftThenAllOfATabAndDropsTheExpiredOnes()
 	{
+		// The new player's gifts: koban, money and stamina items in the gift tab, souls in the soul tab; and one expired.
 		string past = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
-		server.Player.Gifts.Clear();
-		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 1, ItemCategory = 2030, ItemID = "20301", Num = 2 });
-		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 2, ItemCategory = 6000, ItemID = "60001", Num = 5, OpenLimit = past });
+		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 1, ItemCategory = 6000, ItemID = "60001", Num = 5, OpenLimit = past });
 		StartAtMyPage();
 		Tap("_giftButton");
-		Shows("_packageRcvBtnText", "2件一括受取");
+		Shows("_packageRcvBtnText", "4件一括受取");
+
+		Tap(Shown<GiftItemIcon>(i => ((UserGiftInfo)i.data).itemCategory == ITEMCATEGORY.MONEY).rcvBtn);
+		Answer("受け取りました");
+		Shows("_packageRcvBtnText", "3件一括受取");
+		Assert.True(Host.RunUntil(() => User.money == 10000 + 3000, Frames));
 
 		Tap("_packageRcvBtn");
 		Answer("受け取りました\n一部アイテムは期限切れのため\n受け取ることができませんでした");
-
 		Shows("_packageRcvBtnText", "0件一括受取");
+		Tap("_soulBtn");
+		Shows("_packageRcvBtnText", "1件一括受取");
+		Tap("_packageRcvBtn");
+		Answer("受け取りました");
+
 		Tap("_historyBtn");
-		Assert.Equal(1, ((UserGiftInfo)Shown<GiftItemIcon>().data).giftId);
-		Assert.True(Host.RunUntil(() => User.userBaseInfo.unopenGiftCount == 0 && User.userItemInfo.getUserItemInfo("20301").num == 3 + 2, Frames));
+		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<GiftItemIcon>().Count(i => i.data is UserGiftInfo gift && gift.isOpen) == 4, Frames));
+		Assert.True(Host.RunUntil(() => User.userBaseInfo.unopenGiftCount == 0 && User.userItemInfo.getUserItemInfo("20301").num == 3 + 2
+			&& User.userBaseInfo.freeKoban == 300 + 50, Frames));
+		Assert.Equal(10 + 5, server.Player.Souls.Single(s => s.HeroID == "500000006").Num);
 	}
 
 	[Fact]

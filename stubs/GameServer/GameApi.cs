@@ -91,8 +91,12 @@ namespace GameServer
         private const string AlreadyProceeded = "6";
         private const string NeedLogin = "2";
         private const string NoUserData = "4";
+        private const string NowProcessing = "5";
         private const string NotEnoughCost = "7";
         private const string InvalidParameters = "9";
+        // UIMenuProfileController: a name or comment too long, or holding an NG word.
+        private const string TooLong = "100";
+        private const string NgWord = "101";
         // What the game shows for a hero by rarity (1 to 5): the experience it gives as a training
         // material (UIHeroTraining) and the money it sells for (UIHeroListController).
         private static readonly int[] TrainerExp = { 0, 500, 1000, 3000, 6000, 16500 };
@@ -296,10 +300,20 @@ namespace GameServer
             return new { SwitchResult = new { NewUUID = player.UUID } };
         }
 
+        // The profile popups' limits (最大10文字, 最大17文字): longer is refused with 100, and a word of m_ngword for
+        // names or for chat (its type: whole, start, end or anywhere, spaces aside) with 101, as the menu reads them.
         private object UpdateProfil(JObject b)
         {
             string name = Str(b, "Name");
             string comment = Str(b, "Comment");
+            if (name.Length > 10 || comment.Length > 17)
+            {
+                throw new ApiError(TooLong);
+            }
+            if (HasNgWord(name, "name") || HasNgWord(comment, "chat"))
+            {
+                throw new ApiError(NgWord);
+            }
             if (name.Length > 0)
             {
                 player.Name = name;
@@ -314,6 +328,23 @@ namespace GameServer
                 player.FaviorIsAwaken = Bool(b, "FaviorIsAwaken");
             }
             return new { UserProfils = new { Name = player.Name, Comment = player.Comment, FaviorHeroID = player.FaviorHeroID, FaviorIsAwaken = player.FaviorIsAwaken } };
+        }
+
+        private bool HasNgWord(string text, string use)
+        {
+            text = text.Replace(" ", string.Empty).Replace("　", string.Empty);
+            return masters.Rows("m_ngword").Where(r => r.Int(use) == 1 && r.Str("word").Length > 0).Any(r =>
+            {
+                string word = r.Str("word");
+                switch (r.Int("type"))
+                {
+                    case 0: return text.Equals(word, StringComparison.OrdinalIgnoreCase);
+                    case 1: return text.StartsWith(word, StringComparison.OrdinalIgnoreCase);
+                    case 2: return text.EndsWith(word, StringComparison.OrdinalIgnoreCase);
+                    case 3: return text.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0;
+                    default: return false;
+                }
+            });
         }
 
         private object EditComment(JObject b)
@@ -427,9 +458,14 @@ namespace GameServer
         private object CompleteResearch(JObject b)
         {
             Facility facility = FindFacility(Str(b, "FacilityID"));
-            // Finishing at once costs a koban for each started five minutes left (FacilityUpdateController's rate).
+            // Finishing at once costs a koban for each started five minutes left (FacilityUpdateController's rate);
+            // without koban, the upgrade is still under way until its time (the game shows any error alike).
             double left = facility.CompletionTime.Length > 0 ? (ParseTime(facility.CompletionTime) - DateTime.Now).TotalMinutes : 0;
-            int koban = Bool(b, "UseKobanFlg") && left > 0 ? (int)Math.Ceiling(left / 5) : 0;
+            if (!Bool(b, "UseKobanFlg") && left > 0)
+            {
+                throw new ApiError(NowProcessing);
+            }
+            int koban = left > 0 ? (int)Math.Ceiling(left / 5) : 0;
             SpendKoban(koban);
             var levels = masters.Rows("m_facility").Where(r => r.Str("facility_id") == facility.FacilityID).Select(r => r.Int("facility_lv")).ToList();
             if (levels.Count == 0 || facility.FacilityLevel < levels.Max())

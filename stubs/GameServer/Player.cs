@@ -1,9 +1,10 @@
 // Stands in for the game's server (a plain in-process stand-in): the one player's data it keeps in
-// memory. The entity classes use the field names of the game's reply classes, so they are written
-// into replies as they are.
+// memory, and Server in a file (every public field, and nextId). The entity classes use the field names
+// of the game's reply classes, so they are written into replies as they are.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -199,6 +200,7 @@ namespace GameServer
         /// <summary>Days taken per login-bonus campaign (loginbonus_id).</summary>
         public Dictionary<string, int> LoginbonusDays = new Dictionary<string, int>();
 
+        [JsonProperty]
         private long nextId = 1000000000;
 
         internal Player()
@@ -262,9 +264,22 @@ namespace GameServer
                     player.AddItem(category, row.Str("item_id"), 10);
                 }
             }
-            foreach (MasterRow row in items.Where(r => r.Int("item_category") == CategoryFreeKoban).Take(1))
+            // Gifts waiting in the box: koban, money and stamina items (the box's gift tab), souls of the sixth hero (its
+            // soul tab).
+            void Gift(int category, string itemId, int num)
             {
-                player.Gifts.Add(new UserGift { GiftID = player.NewId(), ItemCategory = CategoryFreeKoban, ItemID = row.Str("item_id"), Num = 50, Desc = "運営からの贈り物", RcvDate = GameApi.Time(DateTime.Now) });
+                player.Gifts.Add(new UserGift { GiftID = player.NewId(), ItemCategory = category, ItemID = itemId, Num = num, Desc = "運営からの贈り物", RcvDate = GameApi.Time(DateTime.Now) });
+            }
+            foreach (var (category, num) in new[] { (CategoryFreeKoban, 50), (CategoryMoney, 3000), (CategoryStaminaHeal, 2) })
+            {
+                foreach (MasterRow row in items.Where(r => r.Int("item_category") == category).Take(1))
+                {
+                    Gift(category, row.Str("item_id"), num);
+                }
+            }
+            foreach (MasterRow row in heroRows.Skip(5).Take(1))
+            {
+                Gift(CategorySoul, row.Str("hero_id"), 5);
             }
 
             // A summon paid in koban, once or ten times, and the free one of the gacha tutorial (gacha ID 10).

@@ -1,6 +1,7 @@
 // Stands in for the game's server (a plain in-process stand-in): one HTTP + WebSocket listener on
 // 127.0.0.1 (.NET's HttpListener). GET /servers answers GetURL; /ws takes the client's {Kind, ID, Body}
-// requests and answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope.
+// requests and answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope. The player is kept in a file of
+// the data folder it is given (its public state as JSON), read at start and written when a reply has changed it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,15 +38,39 @@ namespace GameServer
         private readonly List<Received> received = new List<Received>();
         private readonly Dictionary<string, string> failNext = new Dictionary<string, string>();
         private readonly GameApi api;
+        private readonly string playerFile;
+        private string saved;
         private HttpListener http;
         private readonly CancellationTokenSource stopping = new CancellationTokenSource();
 
-        public Server(string masterDir)
+        /// <summary>A server whose player is kept in dataDir (none: in memory only); a new one if the folder holds none.</summary>
+        public Server(string masterDir, string dataDir = null)
         {
             var masters = new Masters(masterDir);
-            Player = Player.Create(masters);
+            playerFile = dataDir != null ? Path.Combine(dataDir, "server-player.json") : null;
+            if (playerFile != null && File.Exists(playerFile))
+            {
+                saved = File.ReadAllText(playerFile);
+                Player = JsonConvert.DeserializeObject<Player>(saved, Keeping);
+            }
+            else
+            {
+                Player = Player.Create(masters);
+                IsNewPlayer = true;
+            }
             api = new GameApi(Player, masters, UrlMessage);
         }
+
+        // Every public field of the player (and what it holds) is kept; lists and sets replace the new player's.
+        private static readonly JsonSerializerSettings Keeping = new JsonSerializerSettings
+        {
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            Formatting = Formatting.Indented,
+        };
+
+        /// <summary>The player was made at this start: the data folder held none.</summary>
+        public bool IsNewPlayer { get; }
 
         public int Port { get; private set; }
 
@@ -144,6 +169,7 @@ namespace GameServer
                     return Envelope(kind, id, string.Empty, errorCD);
                 }
                 string reply = api.Handle(kind, body, out errorCD);
+                Save();
                 return Envelope(kind, id, reply, errorCD);
             }
         }
@@ -253,6 +279,21 @@ namespace GameServer
                 MapURLBase = root + "/map",
                 WSURLBase = string.Format("ws://127.0.0.1:{0}/ws", Port),
             };
+        }
+
+        /// <summary>Writes the player to its file if it has changed since it was last written or read.</summary>
+        private void Save()
+        {
+            if (playerFile == null)
+            {
+                return;
+            }
+            string json = JsonConvert.SerializeObject(Player, Keeping);
+            if (json != saved)
+            {
+                File.WriteAllText(playerFile, json);
+                saved = json;
+            }
         }
 
         private bool TakeFailure(string kind, out string errorCD)
