@@ -37,5 +37,8 @@ public static partial class Prefabs
 		// The sale's confirmation (bundle fallback): an icon for each of the ten pieces a sale may take.
 		Host.RegisterPrefab("Assets/ui/popup/SellPopUpWindow", Slots(Object("", typeof(SellPopUpWindow)), "_multipleInfo", 10, ("_sellMultipleInfoItemIcon", "", typeof(Image))));
 		Host.RegisterPrefab("Assets/ui/demo/BlacksmithDemo", Object("", typeof(BlacksmithDemo)).Set("m_playOnAwake", true));
+		// The level-up cut-in (of the blacksmith, through the demos) plays its timeline as soon as it is made.
+		Host.RegisterPrefab("CutIn/Prefabs/FacilityLevelUpDemo", Object("", typeof(FacilityLevelUpDemo)).Set("m_director", Host.Ref("Timeline")),
+			Object("Timeline", typeof(UnityEngine.Playables.PlayableDirector)));
 	}
 }

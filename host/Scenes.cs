@@ -67,7 +67,7 @@ public static class Scenes
 		Host.RegisterScene(SceneName.TutorialHub, Layers.Prepend(Object("TutorialHub", typeof(TutorialHub))).Prepend(Camera).ToArray());
 		Host.RegisterScene(SceneName.MyPage, Layers.Concat(new[]
 		{
-			ControlledCamera, Object("Base", typeof(MyPageMapMain)), Object("Landscape", typeof(GenerateMapInfinite)), Object("Map"),
+			ControlledCamera, Object("Base", typeof(MyPageMapMain)), Object("Landscape", typeof(GenerateMapInfinite)).Set("m_SoulEffect", new object[] { Host.Asset("MapShareSoul") }), Object("Map"),
 			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(UIGachaTopController), typeof(CanvasGroup)),
 			Object("UIMyPageFooter", typeof(UIMyPageFooter), typeof(CanvasGroup)), Object("UICommonHeader", typeof(UICommonHeader), typeof(CanvasGroup)),
 			Object("UIBackButton", typeof(UIBackButton), typeof(CanvasGroup)),

@@ -118,11 +118,28 @@ namespace Lambda
 			return request.info;
 		}
 
+		// The demos whose data a refresh brings, as APICall's own requests of the same kind mark them.
+		private static readonly Dictionary<APIConst.API, DemoInvokeUtility.DemoKind[]> s_refreshedDemos = new Dictionary<APIConst.API, DemoInvokeUtility.DemoKind[]>
+		{
+			{ APIConst.API.GetUserData, new[] { DemoInvokeUtility.DemoKind.RankUp, DemoInvokeUtility.DemoKind.BlacksmithLevelUp } },
+			{ APIConst.API.GetFacilityData, new[] { DemoInvokeUtility.DemoKind.FacilityLevelUp } },
+			{ APIConst.API.GetHeroSummary, new[] { DemoInvokeUtility.DemoKind.NewHero } },
+		};
+
 		/// <summary>
-		/// Asks the server again for cached user data; the reply handler stores it.
+		/// Asks the server again for cached user data; the reply handler stores it. A demo waiting on that data (taken
+		/// its snapshot before the request that changed it) is marked under way, so that the reply completes it.
 		/// </summary>
 		public void APIRequestForUpdate(APIConst.API _api)
 		{
+			DemoInvokeUtility.DemoKind[] demos;
+			if (GameManager.getInstance.demo != null && s_refreshedDemos.TryGetValue(_api, out demos))
+			{
+				foreach (DemoInvokeUtility.DemoKind kind in demos)
+				{
+					GameManager.getInstance.demo.setCommunication(kind);
+				}
+			}
 			APIRequest(_api, null, null, false);
 		}
 

@@ -61,10 +61,10 @@ namespace Lambda
 
         private void Update()
         {
-            // Once set, this flag stays true, so the gauge and unlock labels are pushed again on
-            // every frame from then on.
+            // The gauge and unlock labels are pushed once per request.
             if (_requestUpdateBlacksmithLvGauge)
             {
+                _requestUpdateBlacksmithLvGauge = false;
                 var fromBlacksmithLv = BlackSmithEquipItemCreateManager._blacksmithCreateManagerObj._nowShowBlacksmithLv;
                 var toBlacksmithLv = GameManager.getInstance.user.blackSmithLevel;
                 // The first argument is how many levels the gauge must still climb. For example, 3
