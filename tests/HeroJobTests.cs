@@ -144,12 +144,18 @@ public class HeroJobTests : ScreenJobTests
 		Tap("_plusButton");
 		Tap("_plusButton");
 		Tap("_closeButton");
+		// m_item: the tea set gives 30 a piece to a hero of its area (m_hero area_id 3); 60 passes kizuna level 1's 50.
+		Shows("_afterFriendshipLevel", "絆Lv.2");
 		Tap("_concededBtn");
 		Tap("_presentBtn");
 
+		// The server gives what the preview showed: level 2, 10 of its 100 in.
 		Shown<UIHeroConcededSuccess>();
+		Shows("_afterLevel", "絆Lv.2");
+		Shows("_nowExp", "10");
 		Assert.True(Host.RunUntil(() => User.userItemInfo.getUserItemInfo(gift.itemId).num == had - 2, Frames));
-		Assert.True(User.userHeroInfo.getHero(Hero(0).UserHeroID).friendshipExp > 0);
+		HeroSummary summary = server.Player.Summaries.Single(s => s.HeroID == Hero(0).HeroID.ToString());
+		Assert.Equal((2, 10), (summary.KizunaLevel, summary.KizunaEXP));
 	}
 
 	[Fact]

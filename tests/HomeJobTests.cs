@@ -111,6 +111,13 @@ public class HomeJobTests : ScreenJobTests
 	public void HQMoveSavesTheShownAreaWithAFreeMove()
 	{
 		StartOnTheMap();
+		// The map shows what the server placed in the area it asked about: two gacha spots' souls, with their crows and
+		// the crow's message, and three others'.
+		Shows("m_Info_Message", "東京都に金の八咫烏出現中");
+		var area = JsonUtility.FromJson<Lambda.Net.UpdateCurrentPositionSendMessage>(After("UpdateCurrentPosition").First().Body);
+		var souls = GameManager.getInstance.UI.uiMapFooter.GetComponent<MapDataSetting>().DisplayAreaInfo.friendSoul;
+		Assert.All(souls, s => Assert.True(s.lat >= area.SWLat && s.lat <= area.NELat && s.lng >= area.SWLon && s.lng <= area.NELon));
+		Assert.Equal((5, 2), (Object.FindObjectsOfType<Transform>().Count(t => t.name == "MapShareSoul(Clone)"), Object.FindObjectsOfType<Transform>().Count(t => t.name == "m_Bird(Clone)")));
 
 		Tap("m_baseMoveButton");
 		Shows("text", "拠点を移動させます。\nよろしいですか？（残り3回）");
@@ -121,6 +128,8 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal((35.6812, 139.7671), (Math.Round(server.Player.HQLat, 4), Math.Round(server.Player.HQLon, 4)));
 		Assert.Equal(2, User.userHeadQuarters.moveCount);
 		Assert.Equal((10000, 10000), (User.userBaseInfo.money, User.userBaseInfo.provisions));
+		// The server spent the free move, not money or provisions.
+		Assert.Equal((2, 10000, 10000), (server.Player.FreeMoveHQ, server.Player.Money, server.Player.Provisions));
 	}
 
 	[Fact]
@@ -128,17 +137,27 @@ public class HomeJobTests : ScreenJobTests
 	{
 		server.Player.FreeMoveHQ = 0;
 		server.Player.Money = 20000;
+		server.Player.Provisions = 20000;
 		StartOnTheMap();
-
-		// The first move takes 10,000 of each (then says it is done); the second finds no provisions (and says so).
-		for (int move = 0; move < 2; move++)
+		void Move()
 		{
 			Tap("m_baseMoveButton");
 			Tap("yesButton");
 			Tap("closeButton");
 		}
-		Assert.Single(Kinds(), "UpdateHQ");
-		Assert.Equal((10000, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
+
+		// The first move takes 10,000 of each (then says it is done).
+		Move();
+		Assert.True(Host.RunUntil(() => server.Player.Money == 10000, Frames));
+		Assert.Equal(10000, server.Player.Provisions);
+		// The server holds fewer provisions than the game shows: it refuses the second (ErrorCD 7) and takes nothing;
+		// the third finds none left as the game counts them (and says so) and is not asked.
+		server.Player.Provisions = 5000;
+		Move();
+		Move();
+		Assert.Equal(2, Kinds().Count(k => k == "UpdateHQ"));
+		Assert.Equal((10000, 5000), (server.Player.Money, server.Player.Provisions));
+		Assert.Equal((0, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
 	}
 
 	// J10

@@ -37,9 +37,20 @@ public class MenuJobTests : ScreenJobTests
 		TapScreenUntil(() => Object.FindObjectOfType<CreateEquipItemResultPopUp>() != null);
 		Assert.True(Host.RunUntil(() => User.userItemInfo.equipmentList.Count == 4 && User.userBaseInfo.userEquipReishiAmount == 9, Frames));
 		Assert.Equal(0, User.userBaseInfo.userEquipReitetsuAmount);
-		// Closing the result shows the materials left.
+		// Iron sent most makes a weapon; 11 materials, in the amulets' second range, its rarity 2 one (m_equipment).
+		Shows("_equipmentName", "業物の刀");
+		// Closing the result shows the materials left, then the blacksmith's level-up: 11 exp passed level 1's 10
+		// (m_blacksmith_exp_table), and the one left shows on level 2's gauge.
 		Tap("_closeBtn");
 		Shows("_enpuAmount", "8");
+		FacilityLevelUpDemo levelUp = Shown<FacilityLevelUpDemo>();
+		Assert.Equal(("Lv.1", "Lv.2"), (levelUp.m_before.text, levelUp.m_after.text));
+		Assert.Equal((2, 1), (server.Player.BlacksmithLevel, server.Player.BlacksmithEXP));
+		Assert.Equal(1 / 30f, User.blacksmithNextExpRate);
+		Shows("_blacksmithLvText", "2");
+		// Its button ends it and gives the menus back.
+		Tap("m_Button");
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.UI.uiMyPageFooter.GetComponent<CanvasGroup>().interactable, Frames));
 	}
 
 	[Fact]

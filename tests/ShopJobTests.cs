@@ -40,27 +40,46 @@ public class ShopJobTests : ScreenJobTests
 		Assert.True(Enabled("m_executionButton"));
 	}
 
+	static ShopItemIcon Icon(string id) => Shown<ShopItemIcon>(i => i.shopData is ShopItemInfo item && item.shopItemId == id && i.GetComponentInParent<ShopPopUpWindow>() == null);
+
 	[Fact]
 	public void ShopSellsForZeniAndSaysSoWhenTheServerRefuses()
 	{
 		StartAtMyPage();
 		Tap("_shopButton", 1);
-		ShopItemIcon Icon() => Shown<ShopItemIcon>(i => i.shopData is ShopItemInfo item && item.shopItemId == "S1" && i.GetComponentInParent<ShopPopUpWindow>() == null);
 
-		Tap(Icon().buyButton);
+		// The second item has a stock of 3, which its icon shows and the server counts down.
+		Assert.Contains("3個", Texts("m_buyNumLimitText"));
+		Tap(Icon("S2").buyButton);
 		Tap("_plusBtn");
 		Shows("_totalPriceText", "200");
 		Tap("_buyBtn");
 		Answer("購入しました");
-		Assert.Equal(99 - 2, ((ShopItemInfo)Icon().shopData).canBuyNum);
-		Assert.True(Host.RunUntil(() => User.money == 10000 - 200 && User.userItemInfo.getUserItemInfo("20301").num == 3 + 2, Frames));
+		Shows("m_buyNumLimitText", "1個");
+		Assert.True(Host.RunUntil(() => User.money == 10000 - 200 && User.userItemInfo.getUserItemInfo("20302").num == 3 + 2, Frames));
+		Assert.Equal(2, server.Player.ShopBought["S2"]);
 
 		// The server holds less than the game shows: it refuses (ErrorCD 7) and the game says the purchase failed.
 		server.Player.Money = 50;
-		Tap(Icon().buyButton);
+		Tap(Icon("S1").buyButton);
 		Tap("_buyBtn");
 		Answer("購入に失敗しました");
 		Assert.Equal(2, Kinds().Count(k => k == "SendItemBuy"));
+	}
+
+	[Fact]
+	public void ShopPurchasePastTheStockTheServerCountedIsRefused()
+	{
+		StartAtMyPage();
+		Tap("_shopButton", 1);
+
+		// The server has counted the whole stock bought since the shop showed it: it refuses (ErrorCD 8) and takes nothing.
+		ShopItemIcon icon = Icon("S2");
+		server.Player.ShopBought["S2"] = 3;
+		Tap(icon.buyButton);
+		Tap("_buyBtn");
+		Answer("購入に失敗しました");
+		Assert.Equal((3, 10000), (server.Player.ShopBought["S2"], server.Player.Money));
 	}
 
 	[Fact]

@@ -88,11 +88,19 @@ namespace GameServer
         private const int NotEnoughStamina = 2;
         // MapDataSetting.SEARCH_COST: the money a search takes once the free ones are used.
         private const int SearchCost = 2000;
+        // MapDataSetting.RESET_COST: the money and the provisions an HQ move takes once the free ones are used.
+        private const int HQMoveCost = 10000;
+        // The gacha spots and the other shared finds that UpdateCurrentPosition places in the map's area.
+        private const int GachaSpots = 2;
+        private const int SharedFinds = 3;
         private const string AlreadyProceeded = "6";
         private const string NeedLogin = "2";
         private const string NoUserData = "4";
         private const string NotEnoughCost = "7";
+        private const string HardLimitExceeded = "8";
         private const string InvalidParameters = "9";
+        // The stock of every shop item but the first, which has no limit.
+        private const int ShopLimit = 3;
         // What the game shows for a hero by rarity (1 to 5): the experience it gives as a training
         // material (UIHeroTraining) and the money it sells for (UIHeroListController).
         private static readonly int[] TrainerExp = { 0, 500, 1000, 3000, 6000, 16500 };
@@ -102,6 +110,9 @@ namespace GameServer
         {
             (Player.CategorySpiritIron, "iron"), (Player.CategorySpiritYarn, "yarn"), (Player.CategorySpiritGem, "gem"), (Player.CategoryAmulet, "amulet"),
         };
+
+        // The blacksmith's materials, as his plates offer them: iron, yarn, gem.
+        private static readonly int[] ComposeMaterials = { Player.CategorySpiritIron, Player.CategorySpiritYarn, Player.CategorySpiritGem };
 
         private static readonly JObject Empty = new JObject();
 
@@ -153,7 +164,7 @@ namespace GameServer
                 { "Search", Search },
                 { "UpdateHQ", UpdateHQ },
                 { "GetGeoInfo", b => new { GeoInfo = new { AreaID = 3, Address = "東京都" } } },
-                { "UpdateCurrentPosition", b => new { SearchResult = new object[0], GachaPos = new object[0] } },
+                { "UpdateCurrentPosition", UpdateCurrentPosition },
                 { "GetGachaRate", GetGachaRate },
                 { "GetLastGachaResult", GetLastGachaResult },
                 { "GetGachaList", b => new { GachaData = player.Gachas } },
@@ -186,7 +197,7 @@ namespace GameServer
                 { "AwakenHero", AwakenHero },
                 { "UpdateProtectHero", UpdateProtectHero },
                 { "GetHeroSummary", b => new { HeroSummary = player.Summaries } },
-                { "GetShopItem", b => new { ShopItem = shopItems, ShopProduct = shopProducts } },
+                { "GetShopItem", b => new { ShopItem = ShopStock(), ShopProduct = shopProducts } },
                 { "SendItemBuy", SendItemBuy },
                 { "GetGiftData", b => new { UserGift = player.Gifts } },
                 { "OpenGift", OpenGift },
@@ -442,8 +453,21 @@ namespace GameServer
 
         // ---- equipment ----
 
+        // The piece follows the materials sent (the plates' iron, yarn and gem): the kind sent most (of equal ones, the
+        // first) makes a weapon, armour or accessory (equipment_category 1, 2, 3), and their amount the rarity: the ID of
+        // the m_compose_require_amulet_num range it falls in (whose amulets the screen asks), the category's row of the
+        // highest rarity up to it. Each material gives the blacksmith one exp, against m_blacksmith_exp_table.
         private object ComposeEquipment(JObject b)
         {
+            var sent = ComposeMaterials.Select(c => List(b, "ComsumeItem").Where(i => Int(i, "ItemCategory") == c).Sum(i => Int(i, "Num"))).ToList();
+            int amount = sent.Sum();
+            JObject amulet = List(b, "ComsumeItem").FirstOrDefault(i => Int(i, "ItemCategory") == Player.CategoryAmulet);
+            MasterRow range = masters.Rows("m_compose_require_amulet_num")
+                .FirstOrDefault(r => (amulet == null || r.Str("amulet_id") == Str(amulet, "ItemID")) && r.Int("min") <= amount && amount <= r.Int("max"));
+            int rarity = range != null ? range.Int("ID") : 1;
+            var rows = masters.Rows("m_equipment").Where(r => r.Int("equipment_category") == sent.IndexOf(sent.Max()) + 1).OrderBy(r => r.Int("rarity")).ToList();
+            MasterRow row = rows.LastOrDefault(r => r.Int("rarity") <= rarity) ?? rows.FirstOrDefault();
+
             var categories = new List<int>();
             foreach (JObject consumed in List(b, "ComsumeItem"))
             {
@@ -458,15 +482,32 @@ namespace GameServer
                     categories.Add(category);
                 }
             }
-            MasterRow row = masters.Rows("m_equipment").FirstOrDefault();
             UserEquipment equipment = row != null
                 ? player.AddEquipment(row)
                 : AddPlainEquipment();
+            GainBlacksmithExp(amount);
             return new
             {
                 UserEquipment = equipment,
                 Material = categories.Select(c => new { MaterialCategory = c, Detail = player.Items.Where(i => i.ItemCategory == c).ToList() }).ToList(),
             };
+        }
+
+        // The level rises while the exp covers its row's req_next_exp (next 1); past the last such row the exp is not kept.
+        private void GainBlacksmithExp(int exp)
+        {
+            player.BlacksmithEXP += exp;
+            MasterRow level;
+            while ((level = masters.Rows("m_blacksmith_exp_table").FirstOrDefault(r => r.Int("blacksmith_level") == player.BlacksmithLevel && r.Int("next") == 1)) != null
+                && player.BlacksmithEXP >= level.Int("req_next_exp"))
+            {
+                player.BlacksmithEXP -= level.Int("req_next_exp");
+                player.BlacksmithLevel++;
+            }
+            if (level == null)
+            {
+                player.BlacksmithEXP = 0;
+            }
         }
 
         private UserEquipment AddPlainEquipment()
@@ -557,20 +598,74 @@ namespace GameServer
 
         // ---- map ----
 
+        // A move takes a free one, else HQMoveCost in both money and provisions (refused unless both cover it).
         private object UpdateHQ(JObject b)
         {
             object before = UserData();
+            if (player.FreeMoveHQ > 0)
+            {
+                player.FreeMoveHQ--;
+            }
+            else if (player.Money < HQMoveCost || player.Provisions < HQMoveCost)
+            {
+                throw new ApiError(NotEnoughCost);
+            }
+            else
+            {
+                SpendMoney(HQMoveCost);
+                SpendProvisions(HQMoveCost);
+            }
             player.HQLat = Double(b, "Latitude");
             player.HQLon = Double(b, "Longitude");
             return new { Pos = new { Latitude = player.HQLat, Longitude = player.HQLon, HistoryGachaID = 0L }, Before = before, After = UserData() };
         }
 
         /// <summary>A point of the request's area (SWLat/SWLon to NELat/NELon).</summary>
-        private object Position(JObject area)
+        private object Position(JObject area, long historyGachaId = 0)
         {
             double lat = Double(area, "SWLat") + (Double(area, "NELat") - Double(area, "SWLat")) * random.NextDouble();
             double lon = Double(area, "SWLon") + (Double(area, "NELon") - Double(area, "SWLon")) * random.NextDouble();
-            return new { Latitude = lat, Longitude = lon, HistoryGachaID = 0L };
+            return new { Latitude = lat, Longitude = lon, HistoryGachaID = historyGachaId };
+        }
+
+        // What others left in the area the request names, as the map shows it (MapDataSetting.GetShareItemAPI): souls of
+        // m_hero that their searches shared (ObjectType 0) and, at each gacha spot (GachaPos), the soul its summon
+        // shared there (ObjectType 2, the spot's HistoryGachaID); each is gone within the hour (DespawnTime).
+        private object UpdateCurrentPosition(JObject b)
+        {
+            var finds = new List<object>();
+            var spots = new List<object>();
+            for (int i = 0; i < GachaSpots + SharedFinds; i++)
+            {
+                MasterRow hero = Pick(masters.Heroes());
+                if (hero == null)
+                {
+                    break;
+                }
+                bool spot = i < GachaSpots;
+                long historyId = spot ? player.NewId() : 0;
+                object pos = Position(b, historyId);
+                if (spot)
+                {
+                    spots.Add(pos);
+                }
+                finds.Add(new
+                {
+                    PlacedItem = new
+                    {
+                        ItemCategory = Player.CategorySoul,
+                        ItemID = hero.Str("hero_id"),
+                        ObjectType = spot ? 2 : 0,
+                        UserObjectID = player.NewId(),
+                        Num = 1,
+                        DespawnTime = Time(DateTime.Now.AddMinutes(random.Next(1, 61))),
+                        HistoryGachaID = historyId,
+                        event_effect_flg = false,
+                    },
+                    Pos = pos,
+                });
+            }
+            return new { SearchResult = finds, GachaPos = spots };
         }
 
         private MasterRow Pick(IEnumerable<MasterRow> rows)
@@ -963,9 +1058,11 @@ namespace GameServer
             {
                 throw new ApiError(InvalidParameters);
             }
-            if (item.LimitNum >= 0 && item.CanBuyNum < num)
+            int bought;
+            player.ShopBought.TryGetValue(item.ShopItemID, out bought);
+            if (item.LimitNum >= 0 && item.LimitNum - bought < num)
             {
-                throw new ApiError("8");
+                throw new ApiError(HardLimitExceeded);
             }
             int price = item.Price * num;
             if (item.CurrencyItemID == CurrencyMoney)
@@ -978,10 +1075,22 @@ namespace GameServer
             }
             if (item.LimitNum >= 0)
             {
-                item.CanBuyNum -= num;
+                player.ShopBought[item.ShopItemID] = bought + num;
             }
             player.AddItem(item.ItemCategory, item.ItemID, item.Num * num);
             return Empty;
+        }
+
+        // An item of limited stock can be bought LimitNum times in all (ResetType 0: never restocked).
+        private List<ShopItem> ShopStock()
+        {
+            foreach (ShopItem item in shopItems.Where(i => i.LimitNum >= 0))
+            {
+                int bought;
+                player.ShopBought.TryGetValue(item.ShopItemID, out bought);
+                item.CanBuyNum = Math.Max(0, item.LimitNum - bought);
+            }
+            return shopItems;
         }
 
         private void FillShop()
@@ -1005,6 +1114,7 @@ namespace GameServer
                     ItemID = row.Str("item_id"),
                     CurrencyItemID = koban ? CurrencyKoban : CurrencyMoney,
                     Price = koban ? 10 : 100,
+                    LimitNum = i == 0 ? -1 : ShopLimit,
                     DispPriority = picks.Count - i,
                 });
             }
@@ -1062,12 +1172,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Where exp, counted from the start of the level, takes a hero through its m_hero_exp_table rows, as the game
-        /// walks them (HeroInfo.getLevelInfoFromExp): the level, the exp into it and the exp of the levels passed.
+        /// Where exp, counted from the start of the level, takes a hero through its m_hero_exp_table rows (of its table, or
+        /// of the one the column names), as the game walks them (HeroInfo.getLevelInfoFromExp): the level, the exp into it
+        /// and the exp of the levels passed.
         /// </summary>
-        private (int Level, int Exp, int Passed) Walk(MasterRow hero, int level, int exp)
+        private (int Level, int Exp, int Passed) Walk(MasterRow hero, int level, int exp, string table = "exp_table_id")
         {
-            int tableId = hero != null ? hero.Int("exp_table_id") : 0;
+            int tableId = hero != null ? hero.Int(table) : 0;
             int reached = level - 1;
             int total = 0;
             int passed = 0;
@@ -1178,18 +1289,28 @@ namespace GameServer
             return new { UserHero = hero };
         }
 
+        // The kizuna exp the present screen previews (UIHeroConcededView.getSumExp): per item, its value1 times the number
+        // given, times 1 where its value2 is the hero's area (m_hero area_id), else 0.4, cut to a whole number. The level
+        // walks the hero's kizuna table (kizuna_exp_table_id of m_hero_exp_table) as the preview does.
         private object SendHeroPresent(JObject b)
         {
             HeroSummary summary = player.Summary(Str(b, "HeroID"));
+            MasterRow hero = HeroRow(summary.HeroID);
             var changed = new List<UserItem>();
+            int exp = 0;
             foreach (JObject given in List(b, "Items"))
             {
                 UserItem item = FindItem(Long(given, "UserItemID"));
                 int num = Math.Min(item.Num, Math.Max(0, Int(given, "Num")));
                 item.Num -= num;
-                summary.KizunaEXP += num;
+                MasterRow row = masters.Rows("m_item").FirstOrDefault(r => r.Str("item_id") == item.ItemID);
+                float area = hero != null && row != null && row.Int("value2") == hero.Int("area_id") ? 1.0f : 0.4f;
+                exp += (int)((row != null ? row.Int("value1") : 0) * num * area);
                 changed.Add(item);
             }
+            var reached = Walk(hero, summary.KizunaLevel, summary.KizunaEXP + exp, "kizuna_exp_table_id");
+            summary.KizunaLevel = reached.Level;
+            summary.KizunaEXP = reached.Exp;
             return new { HeroSummary = summary, UserItem = changed };
         }
 

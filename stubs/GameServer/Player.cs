@@ -198,6 +198,8 @@ namespace GameServer
         public DateTime? LastLoginbonus;
         /// <summary>Days taken per login-bonus campaign (loginbonus_id).</summary>
         public Dictionary<string, int> LoginbonusDays = new Dictionary<string, int>();
+        /// <summary>How many of each shop item of limited stock (ShopItemID) have been bought.</summary>
+        public Dictionary<string, int> ShopBought = new Dictionary<string, int>();
 
         private long nextId = 1000000000;
 
