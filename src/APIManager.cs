@@ -162,7 +162,7 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// Allows opening the socket when a request needs it (the default).
+		/// Lets the queued requests go out again, opening the socket when they need it (the default).
 		/// </summary>
 		public void enable()
 		{
@@ -170,7 +170,7 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// The socket is not opened any more: while it is closed, requests fail at once.
+		/// Holds the requests in their queue, and the socket closed if it is, until enable().
 		/// </summary>
 		public void disable()
 		{
@@ -178,7 +178,8 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// Forgets every queued and unanswered request; none of them completes.
+		/// Forgets every queued and unanswered request; none of them completes. The game starts over
+		/// after it, so a hold ends too.
 		/// </summary>
 		public void clear()
 		{
@@ -186,6 +187,7 @@ namespace Lambda
 			{
 				m_waiting.Clear();
 				m_sending.Clear();
+				m_enabled = true;
 			}
 		}
 
@@ -226,7 +228,7 @@ namespace Lambda
 				if (connected)
 				{
 					checkTimeout(now);
-					while (m_sending.Count < APIConst.WS_CONCURRENCY && m_waiting.Count > 0 && m_waiting[0].sendTime <= now)
+					while (m_enabled && m_sending.Count < APIConst.WS_CONCURRENCY && m_waiting.Count > 0 && m_waiting[0].sendTime <= now)
 					{
 						Request request = m_waiting[0];
 						m_waiting.RemoveAt(0);
@@ -242,17 +244,10 @@ namespace Lambda
 						}
 					}
 				}
-				else if (!m_opening && m_waiting.Count > 0)
+				else if (m_enabled && !m_opening && m_waiting.Count > 0)
 				{
-					if (m_enabled)
-					{
-						m_opening = true;
-						open = true;
-					}
-					else
-					{
-						failAll();
-					}
+					m_opening = true;
+					open = true;
 				}
 			}
 

@@ -19,6 +19,7 @@ namespace Lambda
 		static TutorialController s_instance;
 
 		List<GameObject> m_masks = new List<GameObject>();
+		List<KeyValuePair<TUTORIAL, int>> m_maskSteps = new List<KeyValuePair<TUTORIAL, int>>();
 
 		/// <summary>
 		/// Made on first use, on an overlay canvas of its own that lives across scenes.
@@ -46,12 +47,41 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// Shows the mask of the given tutorial step, records the step as the user's status, then
-		/// hands the mask to pActiveCollider. The mask stays until hideTutorialMask.
+		/// The value after step in the tutorial's TUTORIAL_*_STEP enum; -1 (finished) after its last.
+		/// </summary>
+		static int nextStep(TUTORIAL pTutorialKey, int step)
+		{
+			Type steps = typeof(TUTORIAL).Assembly.GetType("Lambda.TUTORIAL_" + pTutorialKey + "_STEP");
+			return steps == null ? step : Enum.GetValues(steps).Cast<int>().Where(v => v > step).DefaultIfEmpty(-1).Min();
+		}
+
+		/// <summary>
+		/// A tutorial at the given step goes on to its next step; past its last step it ends, saved as -1.
+		/// </summary>
+		void moveOn(TUTORIAL pTutorialKey, int step)
+		{
+			if (GameManager.getInstance.user.TutorialStatus(pTutorialKey) != step)
+			{
+				return;
+			}
+			int next = nextStep(pTutorialKey, step);
+			if (next < 0)
+			{
+				saveTutorialStep(pTutorialKey, -1);
+			}
+			else
+			{
+				GameManager.getInstance.user.setTutorialStatus(pTutorialKey, next);
+			}
+		}
+
+		/// <summary>
+		/// Shows the mask of the given tutorial step if the tutorial is at that step, then hands the
+		/// mask to pActiveCollider. The mask stays until hideTutorialMask.
 		/// </summary>
 		public IEnumerator showTutorialMask(TUTORIAL pTutorialKey, int pPlusSize, Action<GameObject> pActiveCollider = null)
 		{
-			if (!isActive(pTutorialKey))
+			if (GameManager.getInstance.user.TutorialStatus(pTutorialKey) != pPlusSize)
 			{
 				yield break;
 			}
@@ -65,13 +95,17 @@ namespace Lambda
 			GameObject mask = prefab != null ? Instantiate(prefab, transform, false) : new GameObject(maskName);
 			mask.transform.SetParent(transform, false);
 			m_masks.Add(mask);
-			GameManager.getInstance.user.setTutorialStatus(pTutorialKey, pPlusSize);
+			m_maskSteps.Add(new KeyValuePair<TUTORIAL, int>(pTutorialKey, pPlusSize));
 			if (pActiveCollider != null)
 			{
 				pActiveCollider(mask);
 			}
 		}
 
+		/// <summary>
+		/// Called by the handler of what the masks point at: the player has tapped through them, so
+		/// their tutorials go on from the steps they showed.
+		/// </summary>
 		public void hideTutorialMask()
 		{
 			foreach (GameObject mask in m_masks)
@@ -82,12 +116,18 @@ namespace Lambda
 				}
 			}
 			m_masks.Clear();
+			foreach (KeyValuePair<TUTORIAL, int> shown in m_maskSteps)
+			{
+				moveOn(shown.Key, shown.Value);
+			}
+			m_maskSteps.Clear();
 		}
 
 		/// <summary>
 		/// Shows the slide pages of the given tutorial step and waits until the player closes them;
-		/// pEndAction runs then, or at once when the step has no slide. Closing the slide of the
-		/// tutorial's last step (the highest of its TUTORIAL_*_STEP values) finishes the tutorial.
+		/// pEndAction runs then, or at once when the step has no slide. Closing it moves the tutorial
+		/// on from that step; the slide of the tutorial's last step (the highest of its TUTORIAL_*_STEP
+		/// values) finishes the tutorial.
 		/// </summary>
 		public IEnumerator showTutorialSlide(TUTORIAL pTutorialKey, int pPlusWidth = 0, Action pEndAction = null)
 		{
@@ -101,10 +141,13 @@ namespace Lambda
 			{
 				yield return null;
 			}
-			Type steps = typeof(TUTORIAL).Assembly.GetType("Lambda.TUTORIAL_" + pTutorialKey + "_STEP");
-			if (isClosed && steps != null && pPlusWidth == Enum.GetValues(steps).Cast<int>().Max())
+			if (isClosed && nextStep(pTutorialKey, pPlusWidth) < 0)
 			{
 				saveTutorialStep(pTutorialKey, -1);
+			}
+			else if (isClosed)
+			{
+				moveOn(pTutorialKey, pPlusWidth);
 			}
 			if (pEndAction != null)
 			{
@@ -113,10 +156,15 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// Keeps the step in the user's tutorial status and sends it to the server.
+		/// Keeps the step in the user's tutorial status and sends it to the server; a finished
+		/// tutorial (below 0) stays finished.
 		/// </summary>
 		public void saveTutorialStep(TUTORIAL pTutorialKey, int step)
 		{
+			if (!isActive(pTutorialKey))
+			{
+				return;
+			}
 			GameManager.getInstance.user.setTutorialStatus(pTutorialKey, step);
 			StartCoroutine(APICall.SetTutorialStatus(null, pTutorialKey, step));
 		}

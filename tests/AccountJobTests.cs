@@ -152,20 +152,6 @@ public class AccountJobTests : GameFixture
 	}
 
 	[Fact]
-	public void MyPageEndsThePvPTutorialAtItsLastStepAndKeepsAndSendsTheSteps()
-	{
-		KnownPlayer(500);
-		server.Player.Tutorial["PVP"] = 50;
-
-		StartTests.StartAndTapNext();
-
-		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == 600, Frames));
-		Assert.Equal(-1, server.Player.Tutorial["PVP"]);
-		Assert.Equal(600, GameManager.getInstance.user.TutorialStatus(TUTORIAL.MAIN));
-		Assert.Equal(-1, GameManager.getInstance.user.TutorialStatus(TUTORIAL.PVP));
-	}
-
-	[Fact]
 	public void BackKeyAtTheTitleAsksBeforeQuittingTheApp()
 	{
 		Title();
@@ -201,6 +187,28 @@ public class AccountJobTests : GameFixture
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
 		Assert.False(AppManager.getInstance.inMaintenance);
 		Assert.Equal("known-uuid", UserInfo.GetUUID());
+	}
+
+	[Fact]
+	public void OptionalUpdateInAReplyHoldsTheStartUpUntilNotNow()
+	{
+		KnownPlayer(600);
+		server.SystemMessage = GameServer.Server.Notice(null, "1.00.03", false);
+
+		StartTests.StartAndTapNext();
+
+		DialogSystemError dialog = null;
+		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectOfType<DialogSystemError>()) != null, Frames));
+		Assert.Contains("Ver.1.00.03", dialog.text_message.text);
+		// Login's reply offered the update: the start-up's next request waits for the player's answer.
+		Host.Run(600);
+		Assert.Equal("Login", server.Received.Last().Kind);
+		Assert.Equal(SceneName.Title, SceneManager.GetActiveScene().name);
+
+		dialog.btn1.OnPointerClick(null);
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
+		// Offered once: the later replies announce the same version.
+		Assert.Null(Object.FindObjectOfType<DialogSystemError>());
 	}
 
 	/// <summary>

@@ -34,12 +34,43 @@ public class HomeJobTests : ScreenJobTests
 	/// <summary>Pages through the tutorial's slides on top and closes them, as a player does.</summary>
 	static void CloseSlides()
 	{
+		Transform tutorial = TutorialController.instance.transform;
+		bool OnTutorial(Transform t) => t != null && (t == tutorial || OnTutorial(t.parent));
 		Assert.True(Host.RunUntil(() =>
 		{
-			bool last = Program.Shown().Any(go => go.name == "_exitButton");
-			Program.Click(last ? "_exitButton" : "_nextArrow", 0);
-			return last;
+			var arrows = Program.Shown().Where(go => OnTutorial(go.transform)).Select(go => go.GetComponent<CustomButton>()).ToList();
+			CustomButton exit = arrows.FirstOrDefault(b => b?.name == "_exitButton");
+			(exit ?? arrows.FirstOrDefault(b => b?.name == "_nextArrow"))?.OnPointerClick(null);
+			return exit != null;
 		}, Frames));
+	}
+
+	/// <summary>Waits until the tutorial masks shown are these (each named after its tutorial and step).</summary>
+	static void Masks(params string[] names)
+	{
+		Transform tutorial = TutorialController.instance.transform;
+		string[] Shown() => Enumerable.Range(0, tutorial.childCount).Select(i => tutorial.GetChild(i).name.Replace("(Clone)", ""))
+			.Where(name => name != "TutorialImageObject").ToArray();
+		Assert.True(Host.RunUntil(() => Shown().SequenceEqual(names), Frames), string.Join(", ", Shown()));
+	}
+
+	/// <summary>The player, at that step of the main tutorial (the tutorials it has passed done), starts the game.</summary>
+	void StartAt(TUTORIAL_MAIN_STEP step)
+	{
+		KnownPlayer((int)step);
+		server.Player.FinishTutorialsBefore((int)step);
+		StartTests.StartAndTapNext();
+	}
+
+	/// <summary>The tutorial steps the game has saved, in order.</summary>
+	string[] SavedSteps()
+	{
+		return server.Received.Where(r => r.Kind == "SetTutorialStatus").Select(r => r.Body).ToArray();
+	}
+
+	static string Step(TUTORIAL tutorial, int step)
+	{
+		return "{\"TutorialID\":\"" + tutorial + "\",\"Status\":" + step + "}";
 	}
 
 	// J5
@@ -63,6 +94,78 @@ public class HomeJobTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MYPAGE_HERO"] == (int)TUTORIAL_MYPAGE_HERO_STEP.finished_v1, Frames));
 		Tap("_warriorButton");
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIHeroBase(Clone)") != null, Frames));
+	}
+
+	// J5
+	[Fact]
+	public void GachaTutorialLeadsThroughItsMasksToTheStoryTutorialWhichSavesItsStepAtTheBattle()
+	{
+		StartAt(TUTORIAL_MAIN_STEP.prologue_2_post_finished);
+
+		// A mask shows at its tutorial's step alone (the map asks for the summon's and the search's at once); the tap on
+		// what it points at, or the close of a slide, moves the step on, and the game saves the steps it marks.
+		Masks("GACHA_0");
+		Tap("m_toMapButton");
+		CloseSlides();
+		Masks("GACHA_20");
+		Tap("m_bannarButton");
+		Masks("GACHA_30");
+		Tap("btnR", 2);
+		Tap("btnY");
+		CloseSlides();
+		Masks("GACHA_50");
+		Tap("m_searchButton");
+		CloseSlides();
+		Masks("GACHA_70");
+		Tap("searchButton");
+		Tap("nextButton");
+		Tap("nextButton");
+		CloseSlides();
+		Masks("GACHA_90");
+		// Its last mask, over the story's button, ends the gacha tutorial: the server gives the main one the story's turn.
+		Tap("m_scenarioButton");
+		Masks("STORY1_0");
+		Assert.Equal(new[] { Step(TUTORIAL.GACHA, 40), Step(TUTORIAL.GACHA, 40), Step(TUTORIAL.GACHA, 80), Step(TUTORIAL.GACHA, -1) }, SavedSteps());
+		Assert.Equal((int)TUTORIAL_MAIN_STEP.gacha_tutorial_finished, server.Player.Tutorial["MAIN"]);
+
+		Tap("_button");
+		Masks("STORY1_10");
+		Tap("_button");
+		Masks("STORY1_20");
+		TapEpisode("EP_01000103");
+		Tap("m_skipButton");
+		Tap("m_okButton");
+		CloseSlides();
+		Masks("STORY1_40");
+		Tap("_goBattleBtn");
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.BattleMain, Frames));
+		Assert.Equal(Step(TUTORIAL.STORY1, (int)TUTORIAL_STORY1_STEP.in_battle), SavedSteps().Last());
+		Assert.Equal((int)TUTORIAL_MAIN_STEP.story_tutorial_finished, server.Player.Tutorial["MAIN"]);
+	}
+
+	// J5, J20
+	[Fact]
+	public void ArenaTutorialMasksTheBattleStartAloneThenItsBattleAndMyPageEndIt()
+	{
+		StartAt(TUTORIAL_MAIN_STEP.story_tutorial_finished);
+
+		Masks("PVP_0");
+		Tap("m_battleButton");
+		CloseSlides();
+		// The battle screen asks for the masks of the battle start and of the way back at once: the step's alone shows.
+		Masks("PVP_20");
+		Tap("_BattleStartButton");
+		Shows("title", "決戦");
+		Tap("btn2");
+		Assert.True(Host.RunUntil(() => BattleMain.getInstance != null && BattleMain.getInstance.isBattleStart, Frames));
+		GameController.getInstance.ServerTimeDelta += 300;
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<BattleResultPVPDialog>() != null, Frames));
+		Tap("m_btn_goNext");
+
+		// Back on MyPage, the game ends the arena tutorial and moves the main one on.
+		Assert.True(Host.RunUntil(() => server.Player.Tutorial["MAIN"] == (int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished, Frames));
+		Assert.Equal(new[] { Step(TUTORIAL.PVP, 30), Step(TUTORIAL.PVP, 50), Step(TUTORIAL.PVP, -1), Step(TUTORIAL.MAIN, 600) }, SavedSteps());
+		Assert.Equal((600, -1), (User.TutorialStatus(TUTORIAL.MAIN), User.TutorialStatus(TUTORIAL.PVP)));
 	}
 
 	// J7
@@ -212,6 +315,10 @@ public class HomeJobTests : ScreenJobTests
 		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", After("ExecGacha").First().Body);
 		Tap("btnY");
 		Assert.True(Host.RunUntil(() => User.userBaseInfo.freeKoban == 0, Frames));
+		// The draw leaves the player's gacha tutorial finished: the summon keeps its price.
+		Tap("m_bannarButton");
+		Shows("count", "消費小判　300");
+		Assert.DoesNotContain("SetTutorialStatus", Kinds());
 	}
 
 	/// <summary>The first chapter's first section of the story, as its banners open it.</summary>

@@ -347,6 +347,17 @@ namespace GameServer
                 throw new ApiError(InvalidParameters);
             }
             player.Tutorial[id] = Int(b, "Status");
+            // The main tutorial moves on as the game reads it (MyPageMapMain): to the story's turn (400) once the gacha
+            // tutorial has ended, to the arena's (500) once the story tutorial's battle has begun (STORY1 in_battle: the
+            // story screen takes a player who left that battle back to the episode).
+            if (id == "GACHA" && player.Tutorial[id] == -1 && player.Tutorial["MAIN"] == 320)
+            {
+                player.Tutorial["MAIN"] = 400;
+            }
+            else if (id == "STORY1" && player.Tutorial[id] == 50 && player.Tutorial["MAIN"] == 400)
+            {
+                player.Tutorial["MAIN"] = 500;
+            }
             return Empty;
         }
 
