@@ -82,7 +82,6 @@ namespace GameServer
         private const int RewardEpisode = 1;
         private const int RewardFirstClear = 2;
         private const int RewardMission = 4;
-        private const int EpisodeRewardMoney = 100;
         private const int DefaultArena = 100;
         // UIStoryBriefingController.StoryStartStatus: NoProblem 0, OutOfTerm 1, NotEnoughtStamina 2.
         private const int NotEnoughStamina = 2;
@@ -716,35 +715,67 @@ namespace GameServer
             return new { CheckResult = new { Result = 0, BattleID = "B" + player.NewId() }, UserData = UserData() };
         }
 
+        // The episode's m_reward set (reward_set_id), its first-clear set once (first_reward_set_id) and its user_exp are
+        // credited, as the result screen shows them.
         private object EpisodeClear(JObject b)
         {
-            string episodeId = Str(b, "EpisodeID");
-            if (episodeId.Length == 0)
+            MasterRow episode = masters.Rows("m_episode").FirstOrDefault(r => r.Str("episode_id") == Str(b, "EpisodeID"));
+            if (episode == null)
             {
                 throw new ApiError(InvalidParameters);
             }
-            StoryProgress progress = player.Progress(episodeId);
+            StoryProgress progress = player.Progress(episode.Str("episode_id"));
             bool firstClear = !progress.IsCleared;
             progress.IsCleared = true;
             MergeMissions(progress, Bools(b, "MissionResult"));
-
-            MasterRow moneyRow = masters.Rows("m_item").FirstOrDefault(r => r.Int("item_category") == Player.CategoryMoney);
-            player.Money += EpisodeRewardMoney;
+            AddUserExp(episode.Int("user_exp"));
             player.MoneyLastUpdate = DateTime.Now;
 
             var rewards = new List<object>
             {
-                new { RewardType = RewardEpisode, Reward = new[] { Reward(new[] { new UserItem { ItemCategory = Player.CategoryMoney, ItemID = moneyRow != null ? moneyRow.Str("item_id") : "20001", Num = EpisodeRewardMoney } }) } },
+                new { RewardType = RewardEpisode, Reward = new[] { Reward(GrantRewardSet(episode.Str("reward_set_id"))) } },
             };
             if (firstClear)
             {
-                rewards.Add(new { RewardType = RewardFirstClear, Reward = new[] { Reward(new UserItem[0]) } });
+                rewards.Add(new { RewardType = RewardFirstClear, Reward = new[] { Reward(GrantRewardSet(episode.Str("first_reward_set_id"))) } });
             }
             if (progress.MissionStatus.Count >= 3 && progress.MissionStatus.Take(3).All(m => m))
             {
                 rewards.Add(new { RewardType = RewardMission, Reward = new[] { Reward(new UserItem[0]) } });
             }
             return new { RewardInfo = rewards };
+        }
+
+        /// <summary>Gives the rows of an m_reward set; what they gave, as items (the result screen shows each by its category).</summary>
+        private UserItem[] GrantRewardSet(string rewardId)
+        {
+            var given = new List<UserItem>();
+            foreach (MasterRow row in masters.Rows("m_reward").Where(r => r.Str("reward_id") == rewardId).OrderBy(r => r.Int("index")))
+            {
+                Grant(row.Int("disp_item_category"), row.Str("disp_item_id"), row.Int("disp_item_num"));
+                given.Add(new UserItem { ItemCategory = row.Int("disp_item_category"), ItemID = row.Str("disp_item_id"), Num = row.Int("disp_item_num") });
+            }
+            return given.ToArray();
+        }
+
+        /// <summary>
+        /// The user's exp counts within the level, as the game shows it: each m_user_level row with a next level takes its
+        /// req_next_exp to the next; the last level keeps none.
+        /// </summary>
+        private void AddUserExp(int exp)
+        {
+            player.CurrentEXP += exp;
+            MasterRow level;
+            while ((level = masters.Rows("m_user_level").FirstOrDefault(r => r.Int("level") == player.Level)) != null && level.Int("next") == 1
+                && player.CurrentEXP >= level.Int("req_next_exp"))
+            {
+                player.CurrentEXP -= level.Int("req_next_exp");
+                player.Level++;
+            }
+            if (level != null && level.Int("next") != 1)
+            {
+                player.CurrentEXP = 0;
+            }
         }
 
         private static object Reward(UserItem[] items)
@@ -846,16 +877,27 @@ namespace GameServer
             };
         }
 
+        // The rate moves by the m_arena_rank row of the player's rank: its win_adjust_point for a win (Result 1), its
+        // lose_adjust_point for a loss (-1), down to 0; a draw leaves it. The rank is then the row whose rates hold the rate.
         private object PvPBattleEnd(JObject b)
         {
             UserArena arena = Arena(arenaCategory);
-            var arenas = new[] { arena }.Concat(player.Arenas.Where(a => a != arena)).ToList();
-            object common = Common(arenas);
+            var before = new UserArena { ArenaCategory = arena.ArenaCategory, ArenaRank = arena.ArenaRank, ArenaRate = arena.ArenaRate, MaxArenaRank = arena.MaxArenaRank, MaxArenaRate = arena.MaxArenaRate };
+            var ranks = masters.Rows("m_arena_rank").Where(r => r.Int("arena_category") == arena.ArenaCategory).ToList();
+            MasterRow rank = ranks.FirstOrDefault(r => r.Int("rank") == arena.ArenaRank);
+            int result = Int(b, "Result");
+            int change = rank == null || result == 0 ? 0 : result > 0 ? rank.Int("win_adjust_point") : -Math.Min(arena.ArenaRate, rank.Int("lose_adjust_point"));
+            arena.ArenaRate += change;
+            MasterRow reached = ranks.FirstOrDefault(r => r.Int("min_rate") <= arena.ArenaRate && arena.ArenaRate <= r.Int("max_rate"));
+            arena.ArenaRank = reached != null ? reached.Int("rank") : arena.ArenaRank;
+            arena.MaxArenaRate = Math.Max(arena.MaxArenaRate, arena.ArenaRate);
+            arena.MaxArenaRank = Math.Max(arena.MaxArenaRank, arena.ArenaRank);
+            var others = player.Arenas.Where(a => a != arena).ToList();
             return new
             {
-                Result = new { RateChanges = 0, RankChanges = 0, Destroyed = Int(b, "Destroyed"), Broken = Int(b, "Broken"), MyLeaderIconID = 0, RivalLeaderIconID = 0 },
-                Before = common,
-                After = common,
+                Result = new { RateChanges = change, RankChanges = arena.ArenaRank - before.ArenaRank, Destroyed = Int(b, "Destroyed"), Broken = Int(b, "Broken"), MyLeaderIconID = 0, RivalLeaderIconID = 0 },
+                Before = Common(new[] { before }.Concat(others)),
+                After = Common(new[] { arena }.Concat(others)),
                 RewardInfo = new object[0],
             };
         }
