@@ -1870,7 +1870,9 @@ public class BattleMain : MonoBehaviour
             });
         } else {
             SendAPI_BattleEnd(() => {
-                GameManager.getInstance.user.userBriefingInfo.onProgressStoryInfo.onProgress = OnProgressStoryInfo.OnProgress.FirstBackMypage;
+                if (GameManager.getInstance.user.userBriefingInfo.onProgressStoryInfo.onProgress == OnProgressStoryInfo.OnProgress.InBattle) {
+                    GameManager.getInstance.user.userBriefingInfo.onProgressStoryInfo.onProgress = OnProgressStoryInfo.OnProgress.FirstBackMypage;
+                }
                 AppManager.getInstance.loadScene("MyPageMap");
             });
         }
