@@ -7,7 +7,7 @@ namespace Lambda.Net
 	/// The start-up requests. Connects to the server and loads what the game needs before the
 	/// title or the my page goes on: the hosts over HTTP, the socket, a new user's account, the
 	/// login, the master tables and the user's data. A failure of a step the others need ends the
-	/// sequence there; the caller goes on either way.
+	/// sequence there; the caller goes on, but for a failed login, whose dialog stops the start.
 	/// </summary>
 	public static class InitialAPIs
 	{
@@ -67,12 +67,20 @@ namespace Lambda.Net
 			yield return APICall.Login(keep);
 			if (result.isError)
 			{
-				// An account moved to another device: the start waits on the app's dialog, which starts the game over.
-				while (AppManager.getInstance.inSwitched)
+				// An account moved to another device: the app's dialog starts the game over. Any other error is shown as
+				// the game's failed requests are, and its button goes back to the title. The start goes no further.
+				if (!AppManager.getInstance.inSwitched)
+				{
+					DialogUtility.ShowSystemErrorDialog("通信エラー", "通信エラーが発生しました。タイトルに戻ります。", "確認", (bool _) =>
+					{
+						SoundManager.getInstance.stopBGM(false);
+						AppManager.getInstance.changeScene("Title");
+					});
+				}
+				while (true)
 				{
 					yield return null;
 				}
-				yield break;
 			}
 
 			// Master tables: a reply without a file leaves them as they are
