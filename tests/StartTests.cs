@@ -15,13 +15,33 @@ public class StartTests : GameFixture
 	internal static void StartAndTapNext()
 	{
 		Host.LoadFirstScene(SceneName.Logo);
+		TapNextOnTheTitleBut(null);
+	}
+
+	/// <summary>Once a title screen other than this one is up, taps next until it takes the tap.</summary>
+	static void TapNextOnTheTitleBut(TitleMain before)
+	{
 		TitleMain title = null;
-		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null, Frames));
+		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null && title != before, Frames));
 		Assert.True(Host.RunUntil(() =>
 		{
 			title.m_nextButton.OnPointerClick(null);
 			return !title.m_nextButton.interactable;
 		}, Frames));
+	}
+
+	/// <summary>A known player starts, and Login answers this error: the system dialog that shows.</summary>
+	DialogSystemError StartWithLoginFailing(string errorCD)
+	{
+		KnownPlayer((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
+		server.FailNext("Login", errorCD);
+
+		StartAndTapNext();
+
+		DialogSystemError dialog = null;
+		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectOfType<DialogSystemError>()) != null, Frames));
+		Host.Run(60);
+		return dialog;
 	}
 
 	[Fact]
@@ -41,16 +61,28 @@ public class StartTests : GameFixture
 	}
 
 	[Fact]
+	public void FailedLoginStopsTheStartWithTheErrorAndGoesBackToTheTitle()
+	{
+		DialogSystemError dialog = StartWithLoginFailing("4");
+
+		Assert.Equal("通信エラーが発生しました。タイトルに戻ります。", dialog.text_message.text);
+		Assert.Equal(SceneName.Title, SceneManager.GetActiveScene().name);
+		Assert.DoesNotContain("UpdateMaster", server.Received.Select(r => r.Kind));
+		TitleMain stopped = Object.FindObjectOfType<TitleMain>();
+		dialog.btn2.OnPointerClick(null);
+		// The title again, whose start now logs in.
+		TapNextOnTheTitleBut(stopped);
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage
+			&& GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
+		Host.Run(100);
+		Assert.Null(Object.FindObjectOfType<DialogLoading>());
+	}
+
+	[Fact]
 	public void SwitchedLoginGoesBackToLogoWithTheUUIDCleared()
 	{
-		KnownPlayer((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
-		server.FailNext("Login", "2");
+		DialogSystemError dialog = StartWithLoginFailing("2");
 
-		StartAndTapNext();
-
-		DialogSystemError dialog = null;
-		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectOfType<DialogSystemError>()) != null, Frames));
-		Host.Run(60);
 		dialog.btn2.OnPointerClick(null);
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
 		Assert.True(string.IsNullOrEmpty(UserInfo.GetUUID()));

@@ -27,8 +27,11 @@ public class StoryBattleJobTests : ScreenJobTests
 	[Fact]
 	public void StoryBattleFromTheBriefingIsWonWithTheDraggedCardsAndItsResultClearsTheEpisode()
 	{
+		// 80 of level 1's 100 exp: the episode's 40 take the player to level 2.
+		server.Player.CurrentEXP = 80;
 		StartAtMyPage();
 		int stamina = User.userBaseInfo.stamina;
+		int money = server.Player.Money, koban = server.Player.FreeKoban, iron = server.Player.Items.Single(i => i.ItemID == "60001").Num;
 
 		// The story's first section, its third episode, whose scenario the player taps through to the briefing.
 		Tap("m_scenarioButton"); Tap("_button"); Tap("_button"); Settle();
@@ -47,9 +50,29 @@ public class StoryBattleJobTests : ScreenJobTests
 			After("EpisodeClear").Take(7).Select(r => r.Kind));
 		Assert.StartsWith("{\"EpisodeID\":\"EP_01000103\",\"BattleID\":\"" + battleId + "\",", After("EpisodeClear").First().Body);
 		Assert.True(server.Player.Story.Single(p => p.EpisodeID == "EP_01000103").IsCleared);
+		// The episode's set (500 money, 5 spirit iron), the first clear's (50 koban) and its 40 exp, as the result and the
+		// header show them.
+		Assert.Equal((money + 500, iron + 5, koban + 50), (server.Player.Money, server.Player.Items.Single(i => i.ItemID == "60001").Num, server.Player.FreeKoban));
+		Assert.Subset(Texts("_itemCountText").ToHashSet(), new[] { "×500", "×5", "×50" }.ToHashSet());
+		// The level-up demo, tapped away.
+		Shows("m_afterText", "2");
+		Tap("m_Button");
+		Shows("Get", "+40");
+		Shows("Level", "2");
+		Shows("_levelText", "2");
+		Shows("_nextExpText", "180");
 
 		PrologueBattleTests.TapNextUntil(() => User.userBriefingInfo.onProgressStoryInfo.onProgress == OnProgressStoryInfo.OnProgress.AfterResult);
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIBattleResultBase(Clone)") == null && GameObject.Find("UIStoryBase(Clone)") != null, Frames));
+		// The clear opens the next episode in the story's list.
+		Tap("_button");
+		Assert.True(Shown<UIEpisodeBunner>(b => b.getEpisodeData()?.userStoryInfo.episodeId == "EP_01000104").getEpisodeData().isOpen);
+
+		// A second clear gives the episode's set again, and no first clear.
+		APIResult again = null;
+		Assert.True(Run(APICall.EpisodeClear(r => again = r, "EP_01000103", battleId, new System.Collections.Generic.List<bool>())));
+		Assert.DoesNotContain(((EpisodeClearRcvMessage)again.ResultMessage).RewardInfo, r => r.RewardType == (int)UIBattleResultController.ResultRewardType.FirstClear);
+		Assert.Equal((money + 1000, koban + 50), (server.Player.Money, server.Player.FreeKoban));
 	}
 
 	[Fact]
@@ -79,14 +102,22 @@ public class StoryBattleJobTests : ScreenJobTests
 	public void PracticeBattleRunsOfflineWithoutAnEpisodeAndReturnsToMyPage()
 	{
 		OpenBattleScreen();
+		// The episode of a story battle fought before in the session, as its end leaves it.
+		User.userBriefingInfo.onProgressStoryInfo.episodeId = "EP_01000103";
 
 		Tap("_OfflineBattleStartButton");
 		BattleStarted();
 		Assert.Equal((BATTLETYPE.OFFLINE, ""), (GameManager.getInstance.battleManager.battleType, GameManager.getInstance.battleManager.roomID));
 		PrologueBattleTests.DragCardsUntilTheEnd(SceneName.BattleMain);
 
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage && GameManager.getInstance.state.state != StateManager.STATE.NONE, Frames));
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage && GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
+		Assert.Equal(BattleManager.ResultType.Win, GameManager.getInstance.battleManager.resultType);
 		Assert.StartsWith("{\"BattleID\":\"\",\"BattleResult\":true,", server.Received.Single(r => r.Kind == "BattleEnd").Body);
+		// No story result follows a practice: MyPage stays, with neither the result screen nor the episode's clear.
+		Settle();
+		Assert.Null(GameObject.Find("UIBattleResultBase(Clone)"));
+		Assert.Null(GameObject.Find("UIStoryBase(Clone)"));
+		Assert.DoesNotContain("EpisodeClear", Kinds());
 	}
 
 	// J20
@@ -108,14 +139,26 @@ public class StoryBattleJobTests : ScreenJobTests
 		// The card dragged onto the field goes out as a sortie through the room and comes back as the player's squad.
 		BattleStarted();
 		PrologueBattleTests.DragCardsUntil(() => GameManager.getInstance.battleActorManager.allyActors.OfType<ActorAlly>().Any());
-		// An online battle keeps the clock's time: it runs past its time and its sudden death.
-		server.Player.Arenas.Single(a => a.ArenaCategory == 100).ArenaRate = 1234;
+		// The battle's clock (the server's time) keeps to the frames' time, as on a device that plays at their pace, until
+		// a fort taken puts the player ahead. An online battle keeps the clock's time: it then runs past its time.
+		float frames = Time.time;
+		DateTime now = DateTime.Now;
+		long delta = GameController.getInstance.ServerTimeDelta;
+		PrologueBattleTests.DragCardsUntil(() =>
+		{
+			GameController.getInstance.ServerTimeDelta = delta + (long)(Time.time - frames - (DateTime.Now - now).TotalSeconds);
+			return GameManager.getInstance.battleManager.allyGetPoint > 0;
+		});
+		server.Player.Arenas.Single(a => a.ArenaCategory == 100).ArenaRate = 990;
 		GameController.getInstance.ServerTimeDelta += 300;
 
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<BattleResultPVPDialog>() != null, Frames));
 		Assert.True(GameManager.getInstance.battleManager.isTimeOut);
-		Assert.StartsWith("{\"RoomID\":\"U100000001_", server.Received.Single(r => r.Kind == "PvPBattleEnd").Body);
-		Assert.Equal(1234, User.userBaseInfo.arenaInfo(100).ArenaRate);
+		Assert.Matches("^{\"RoomID\":\"U100000001_[0-9]+\",\"Result\":1,", server.Received.Single(r => r.Kind == "PvPBattleEnd").Body);
+		// The win adds rank 1's 20 points (m_arena_rank): the rate of 990 passes 999, into the second rank.
+		Shows("m_text_self_rankpoint_changed", "+20");
+		Shows("m_text_self_rank_name", "物頭");
+		Assert.Equal((1010, 2), (User.userBaseInfo.arenaInfo(100).ArenaRate, User.userBaseInfo.arenaInfo(100).ArenaRank));
 		Tap("m_btn_goNext");
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.MyPage, Frames));
 	}
