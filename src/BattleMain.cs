@@ -3021,7 +3021,9 @@ public class BattleMain : MonoBehaviour
             _battlePauseDialog = DialogUtility.ShowBattleCommonDialog_YesNo("リタイア確認", "このバトルをリタイアしますか？",
                                     (obj) => {
                         // Yes Button
-                        GameManager.getInstance.user.userBriefingInfo.onProgressStoryInfo.onProgress = OnProgressStoryInfo.OnProgress.FirstBackMypage;
+                        if (GameManager.getInstance.user.userBriefingInfo.onProgressStoryInfo.onProgress == OnProgressStoryInfo.OnProgress.InBattle) {
+                            GameManager.getInstance.user.userBriefingInfo.onProgressStoryInfo.onProgress = OnProgressStoryInfo.OnProgress.FirstBackMypage;
+                        }
                         m_gm.battleManager.resultType = BattleManager.ResultType.Lose;
                         AppManager.getInstance.loadScene("MyPageMap");
                     },
