@@ -86,7 +86,7 @@ public static partial class Prefabs
 		foreach (Part mark in marks.Skip(1)) mark.Inactive();
 		Host.RegisterPrefab("Prefabs/UI/Story/UIBattleResultBase", new[]
 		{
-			Screen(typeof(UIBattleResultController)), Object("_battleResultView/_nextButton", typeof(CustomButton)),
+			Screen(typeof(UIBattleResultController)), Object("_battleResultView/_nextButton", typeof(CustomButton)).Set("anchoredPosition", new Vector2(0f, -400f)),
 			Object("_storyBattleResultView", typeof(UIStoryBattleResultView))
 				.Set("_missionObjects", Enumerable.Range(0, 3).Select(i => Row("Mission/" + i, ("owner", ""), ("starImage", "Star"), ("missionText", ""))).ToArray())
 				.Set("_userObject", Row("User", ("owner", ""), ("userLevelText", "Level"), ("userExpBar", "Exp"), ("userExpAnimationGage", "Exp"), ("userNextExpText", "Next"), ("getExpText", "Get"))),

@@ -18,10 +18,21 @@ public static partial class Prefabs
 				.Set("m_dialogTrans", Host.Ref("m_viewObject")),
 			Object("m_BGObject", typeof(Image)), Object("m_viewObject", typeof(CanvasGroup)),
 			Object("m_viewObject/m_headText", typeof(TextMeshProUGUI)), Object("m_viewObject/m_mainText", typeof(TextMeshProUGUI)),
+			Object("m_viewObject/m_okButton").Set("anchoredPosition", new Vector2(-120f, 0f)),
+			Object("m_viewObject/m_cancelButton").Set("anchoredPosition", new Vector2(120f, 0f)),
 			Object("m_viewObject/m_okButton/m_okButtonText", typeof(TextMeshProUGUI)),
 			Object("m_viewObject/m_cancelButton/m_cancelButtonText", typeof(TextMeshProUGUI)),
 			Object("m_viewObject/m_confirmButton/m_confirmButtonText", typeof(TextMeshProUGUI)),
 			Object("m_viewObject/m_closeButton", typeof(CustomButton)).Inactive());
+
+		// The dialogs' roots: the dialogs go on their anchor's canvas, over the screens and their popups (the system's over
+		// the others), above the dim and the background button that covers the screen behind them while a dialog asks for it.
+		foreach (var (root, order) in new[] { ("Prefabs/Dialog/DialogUIRoot", 5), ("Prefabs/Dialog/SystemDialogRoot", 6) })
+			Host.RegisterPrefab(root, Object("", typeof(DialogUIRoot), typeof(CanvasScaler)), Object("uiAnchor", typeof(Canvas)).Set("sortingOrder", order),
+				Object("uiAnchor/dialogBgMask", typeof(CanvasGroup)).Inactive(),
+				Object("uiAnchor/dialogBgBtn", typeof(Button), typeof(Image)).Set("sizeDelta", new Vector2(540f, 960f)).Inactive());
+		// A tutorial's slides: their backing covers the screen and takes every tap until the slides are closed.
+		Host.RegisterPrefab("Prefabs/Tutorial/TutorialImageObject", Object("", typeof(TutorialImageObject), typeof(Image)).Set("sizeDelta", new Vector2(540f, 960f)));
 
 		// The scenario player: its log starts hidden, its lines are made from a hidden item as they are read.
 		const string log = "m_logControllrer/m_logObject";
@@ -49,6 +60,22 @@ public static partial class Prefabs
 			Object(summon + "btn/Koban10/count", typeof(TextMeshProUGUI)), Object(summon + "btn/Koban10/icon", typeof(Image)),
 			Wired(summon + "btn/BtnR1/btnR", "CloseAction"), Wired(summon + "btn/BtnR10/btnR", "CloseAction"),
 			Object(summon + "Arrows/arrowR", typeof(CustomButton)), Object(summon + "Arrows/arrowL", typeof(CustomButton)));
+		// The koban shortfall of a summon: its buttons lead to the shop or close it.
+		const string shortfall = "animParent/baseFlm/baseWindow/";
+		Host.RegisterPrefab("Prefabs/UI/Search/IAPMonenyErrorDialog", Object("", typeof(SearchDialog)), Object(shortfall + "text", typeof(TextMeshProUGUI)),
+			Wired(shortfall + "btn/BtnRBuy/btnR", "AddMoney"), Wired(shortfall + "btn/BtnYBack/btnY", "CloseAction"));
+		// The summon screen (also its control, for changeUI), and its rates popup: the rarities' rates, the offer's pages
+		// and the rarity's rows (copies of a hidden row, on a field that drags with its scroll bar), closed by its button.
+		Host.RegisterPrefab("Prefabs/HUD/commonUi/UIGachaTop", Screen(typeof(UIGachaTopController)));
+		const string rates = "animParent/data/generalPlate/", plate = rates + "Mask/plate/", tabs = "animParent/baseFlm/baseWindow/tabBtn/";
+		Host.RegisterPrefab("Prefabs/HUD/commonUi/EstablishmentDialog", Object("", typeof(SearchDialog)),
+			Object(rates + "textkakuritu", typeof(TextMeshProUGUI)), Object(rates + "textrea", typeof(TextMeshProUGUI)), Object(rates + "textline", typeof(TextMeshProUGUI)),
+			Object(plate + "plateHead/baseSBtnRight/tabNavi", typeof(TextMeshProUGUI)), Object(plate + "plateHead/baseSBtnRight/Arrows/arrowL"),
+			Object(plate + "plateHead/baseSBtnRight/Arrows/arrowR"), Object(plate + "msk/plateset/name", typeof(TextMeshProUGUI)),
+			Object(plate + "msk/plateset/line", typeof(TextMeshProUGUI)), Object(plate + "msk/plateset/par", typeof(TextMeshProUGUI)),
+			Object(plate + "msk/parent", typeof(DragObject)), Object(plate + "msk/parent/Notes/text", typeof(TextMeshProUGUI)),
+			Object(rates + "Mask/scrollBar/scrollBarNob", typeof(DragObject)), Object(tabs + "baseSBtn/btnSColorY/tabNavi2", typeof(TextMeshProUGUI)),
+			Object(tabs + "Arrows/arrowL"), Object(tabs + "Arrows/arrowR"), Wired("animParent/baseFlm/baseWindow/closeButton", "CloseAction"));
 		// The search's finds, ten places on a shelf a page (an icon, a character's face, a count), the button that pages
 		// on to the souls, whose dialog pages on from soul to soul.
 		Host.RegisterPrefab("Prefabs/UI/Search/GetActorResultDialog", Enumerable.Range(0, 10).SelectMany(i => new[]
@@ -60,9 +87,9 @@ public static partial class Prefabs
 				Object("m_errorText", typeof(TextMeshProUGUI)).Inactive(),
 			}).ToArray());
 		Host.RegisterPrefab("Prefabs/UI/Search/GetActorDialog", Object("", typeof(SearchDialog)), Wired("nextButton", "GetActorDialog"));
-		// The search's result: the canvases it puts the finds on, by index (the souls' up to 8), the last one on top; a hidden
-		// place for each of ten finds, and the souls' effects whose last child shows the soul.
-		Host.RegisterPrefab("Assets/ui/cutin/lootbox/SearchSub3Demo", Slots(Object("", typeof(SearchSub1Demo)), "canvas", 9, ("m_canvasList", "", typeof(Canvas)))
+		// The search's result, which goes once played (no timeline follows it): the canvases it puts the finds on, by index (the souls' up to 8), the
+		// last one on top; a hidden place for each of ten finds, and the souls' effects whose last child shows the soul.
+		Host.RegisterPrefab("Assets/ui/cutin/lootbox/SearchSub3Demo", Slots(Object("", typeof(SearchSub1Demo)).Set("m_finishAfterRemove", true).Set("m_nextDirector", null), "canvas", 9, ("m_canvasList", "", typeof(Canvas)))
 			.Concat(new[] { "m_Items", "m_EventItems" }.SelectMany(items => Slots(Object(""), items, 10, (items, "", typeof(Image)))
 				.Concat(Enumerable.Range(0, 10).SelectMany(i => new[] { Object(items + "/" + i).Inactive(), Object(items + "/" + i + "/item", typeof(Image)) }))))
 			.Concat(new[] { "m_RareEffect", "m_MaxRareEffect", "m_EventSoul" }.SelectMany(effect => new[] { Object(effect).Inactive(), Object(effect + "/image", typeof(Image)) }))
@@ -82,7 +109,7 @@ public static partial class Prefabs
 			.SelectMany(i => new[] { Object(result + "generalPlate/Contents/basePlate/Plate/" + i, typeof(Image)), Object(result + "generalPlate/Contents/basePlate/Plate/" + i + "/new") })
 			.Concat(Enumerable.Range(1, 5).Select(i => Object(face + "set/plate/star/star" + i))).Concat(new[]
 			{
-				Object("", typeof(SearchDialog)), Wired(result + "btn/BtnR1/btnY", "CloseAction"), Object(result + "btn/BtnR10/One_more_button", typeof(CustomButton)),
+				Object("", typeof(SearchDialog)), Object(result + "btn").Set("anchoredPosition", new Vector2(0f, -300f)), Wired(result + "btn/BtnR1/btnY", "CloseAction"), Object(result + "btn/BtnR10/One_more_button", typeof(CustomButton)),
 				Object(result + "btn/Koban10/One_more_money", typeof(TextMeshProUGUI)), Object(result + "btn/Koban10/icon1", typeof(Image)),
 				Object(result + "text", typeof(TextMeshProUGUI)), Object(face + "set/plate/text", typeof(TextMeshProUGUI)), Object(face + "set/plate/type", typeof(Image)),
 				Object(face + "set2/face/image", typeof(Image)), Object(face + "set3/plate/powerSet/countBase3/text", typeof(TextMeshProUGUI)),
@@ -125,7 +152,7 @@ public static partial class Prefabs
 			.Concat(new[]
 			{
 				Object(path).Set("m_IconPositionTemplate", Enumerable.Range(0, 5).Select(i => Host.Ref(templates + "m_IconPositionTemplate/" + i)).ToArray()),
-				Object(path + "/m_exitButon", typeof(CustomButton)), Object(path + "/Templates").Inactive(),
+				Object(path + "/m_exitButon", typeof(CustomButton)).Set("anchoredPosition", new Vector2(220f, 420f)), Object(path + "/Templates").Inactive(),
 				Object(templates + "m_TemplateIcon", typeof(Image)), Object(templates + "m_TemplateIcon/Image", typeof(Image)),
 				Object(templates + "m_TemplateIcon/count/textItemComent", typeof(TextMeshProUGUI)),
 				Object(templates + "m_TemplateIcon/day/textItemComent", typeof(TextMeshProUGUI)), Object(templates + "m_TemplateIcon/clear1"),

@@ -1,10 +1,29 @@
+using System.Linq;
 using Lambda;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>The home page's other screens: blacksmith, facility, shop, gift box and news.</summary>
 public static partial class Prefabs
 {
+	/// <summary>A facility's controller, at its place on the screen, and its view's two button sets, each with its button (and
+	/// label) and its figures.</summary>
+	static Part[] FacilityView(string controller, float y)
+	{
+		string view = controller + "/_contentsView/";
+		Part Figure(string path) => Object(view + path, typeof(TextMeshProUGUI)).Set("raycastTarget", false);
+		return new[]
+		{
+			Object(controller, typeof(FacilityUpdateController)).Set("anchoredPosition", new Vector2(0f, y)), Object(controller + "/_contentsView", typeof(ContentsView)),
+			Figure("_executionSet/_needZeniText"), Figure("_executionSet/_needFoodText"), Figure("_executionSet/_completionTimeText"),
+			Object(view + "_executionSet/_executionBtn", typeof(CustomButton)), Object(view + "_executionSet/_executionBtn/_executionText", typeof(TextMeshProUGUI)),
+			Figure("_duringExecutionSet/_amountTimeText"), Figure("_duringExecutionSet/_needKobanText"),
+			Object(view + "_duringExecutionSet/_completeProductionBtn", typeof(CustomButton)),
+			Object(view + "_duringExecutionSet/_completeProductionBtn/_completeProfuctionText", typeof(TextMeshProUGUI)),
+		};
+	}
+
 	static void Shop()
 	{
 		// The two tabs' buttons are wired in the Inspector (plain buttons: a game type would stand in for the screen's other
@@ -13,10 +32,10 @@ public static partial class Prefabs
 			Object("UIBlackSmithManager", typeof(UIBlackSmithManager)),
 			Object("UIBlackSmithManager/CreateTab", typeof(Button)).OnClick("UIBlackSmithManager", "onClickMenuTab", true),
 			Object("UIBlackSmithManager/SellTab", typeof(Button)).OnClick("UIBlackSmithManager", "onClickMenuTab", false));
-		// The two facilities, each with its own view.
-		Host.RegisterPrefab("Prefabs/UI/FacilityUpdate/UIFacilityUpgradeBase", Screen(), Object("FacilityManager", typeof(FacilityManager)),
-			Object("FacilityManager/_marketController", typeof(FacilityUpdateController)),
-			Object("FacilityManager/_riceFieldController", typeof(FacilityUpdateController)));
+		// The two facilities, one above the other, each with its own view, whose button sets (an upgrade's start, and the finish
+		// of one under way) hold their button and their figures.
+		Host.RegisterPrefab("Prefabs/UI/FacilityUpdate/UIFacilityUpgradeBase", new[] { Screen(), Object("FacilityManager", typeof(FacilityManager)) }
+			.Concat(FacilityView("FacilityManager/_marketController", 150f)).Concat(FacilityView("FacilityManager/_riceFieldController", -150f)).ToArray());
 		// The finished upgrade shows the product's icon, found by the facility's id (1 market, 2 rice field): art, left blank.
 		Host.RegisterPrefab("Prefabs/UI/FacilityUpdate/FacilityUpdateCompletionDialog",
 			Object("", typeof(FacilityUpdateCompletionDialog)).Set("m_productsImage", new object[3]));
@@ -30,9 +49,13 @@ public static partial class Prefabs
 		// The purchase popup makes its own copy of the item's icon prefab.
 		Host.RegisterPrefab("Prefabs/UI/Shop/ShopPopUpWindow",
 			Object("", typeof(ShopPopUpWindow)).Set("_shopItemIconPref", Host.Asset("Prefabs/UI/Shop/ShopItemIcon")));
-		// The gift box locks its own canvas group while gifts are received; its page buttons are copies of a prefab.
+		// The gift box locks its own canvas group while gifts are received; its page buttons are copies of a prefab; the bulk
+		// receipt's button and the note that there is nothing to receive show and hide with their frames.
 		Host.RegisterPrefab("Prefabs/UI/Gift/UIGiftBase", Screen(), Object("GiftController", typeof(GiftController), typeof(CanvasGroup))
-			.Set("_giftPagerBtnPref", Host.Asset("Prefabs/UI/Gift/GiftPagerButton")));
+			.Set("_giftPagerBtnPref", Host.Asset("Prefabs/UI/Gift/GiftPagerButton")),
+			Object("GiftController/_packageRcvBtnObj/_packageRcvBtn", typeof(CustomButton)),
+			Object("GiftController/_packageRcvBtnObj/_packageRcvBtn/_packageRcvBtnText", typeof(TextMeshProUGUI)),
+			Object("GiftController/_noGiftMessageObj/_noGiftMessageText", typeof(TextMeshProUGUI)).Set("raycastTarget", false));
 		Host.RegisterPrefab("Prefabs/UI/News/UINewsBase", Screen(), Object("NewsController", typeof(NewsController)));
 		// The sale's confirmation (bundle fallback): an icon for each of the ten pieces a sale may take.
 		Host.RegisterPrefab("Assets/ui/popup/SellPopUpWindow", Slots(Object("", typeof(SellPopUpWindow)), "_multipleInfo", 10, ("_sellMultipleInfoItemIcon", "", typeof(Image))));

@@ -4,7 +4,8 @@
 // new player starts in the main tutorial (e.g. 600: done).
 // The player's input comes on standard input, a command a line:
 //   click <name> [n]   click the shown button or toggle whose object has that name (of several, the n-th as shown,
-//                      else the last, which is on top), else call the public handler of that name
+//                      else the last, which is on top), unless what is drawn over it takes the tap (it says what),
+//                      else call the public handler of that name
 //   type <name> <text> type into the shown input field of that name, and end the edit as the keyboard does
 //   key <key>          press a key (Escape: Android's back key)
 //   tap [x y]          tap the screen at x, y (default: its centre), for what the game reads as a touch
@@ -150,11 +151,7 @@ public static class Program
 	{
 		var controls = Shown().SelectMany(go => go.GetComponents<Selectable>()).Where(s => s.name == name && (s is Button || s is Toggle)).ToList();
 		Selectable control = n > 0 ? controls.ElementAtOrDefault(n - 1) : controls.LastOrDefault();
-		if (control is IPointerClickHandler clickable)
-		{
-			clickable.OnPointerClick(new PointerEventData(EventSystem.current));
-			return "clicked " + name + (control is Toggle toggle ? (toggle.isOn ? " (on)" : " (off)") : "");
-		}
+		if (control is IPointerClickHandler) return Click(control);
 		foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
 		{
 			MethodInfo handler = mb.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, System.Type.EmptyTypes, null);
@@ -163,6 +160,27 @@ public static class Program
 			return "called " + mb.GetType().Name + "." + name;
 		}
 		return "nothing named " + name;
+	}
+
+	/// <summary>
+	/// Clicks a shown button or toggle as a tap at its centre does, once Unity's event system gives the tap to it: not when
+	/// the tap lands on an object drawn over it (Host.Hit: a mask, a slide, a fade), nor when a canvas group above it takes
+	/// no input; then says what took the tap instead.
+	/// </summary>
+	public static string Click(Selectable control)
+	{
+		var rt = (RectTransform)control.transform;
+		Rect rect = rt.rect;
+		Vector3 p = rt.position, s = rt.lossyScale;
+		GameObject hit = Host.Hit(new Vector2(p.x + (rect.x + rect.width / 2f) * s.x, p.y + (rect.y + rect.height / 2f) * s.y), control.gameObject);
+		Transform handler = hit.transform;
+		while (handler != null && !handler.GetComponents<MonoBehaviour>().Any(mb => mb is IPointerClickHandler && mb.enabled)) handler = handler.parent;
+		if (handler != control.transform)
+			return control.name + " is not clicked: the tap lands on " + string.Join("/", hit.GetComponentsInParent<Transform>().Take(3).Reverse().Select(t => t.name)) + ", over it";
+		CanvasGroup group = control.GetComponentsInParent<CanvasGroup>().FirstOrDefault(g => !g.interactable);
+		if (group != null) return control.name + " is not clicked: its group " + group.name + " takes no input";
+		((IPointerClickHandler)control).OnPointerClick(new PointerEventData(EventSystem.current));
+		return "clicked " + control.name + (control is Toggle toggle ? (toggle.isOn ? " (on)" : " (off)") : "");
 	}
 
 	/// <summary>Types into a shown input field: its text is set and the edit ends, as when the keyboard closes.</summary>

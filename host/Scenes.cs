@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Lambda;
 using Lambda.UGUILibrary;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,12 +19,15 @@ public static class Scenes
 	// The battle and map scenes look their camera controller up on the main camera.
 	static readonly Part ControlledCamera = Object("Main Camera", typeof(Camera), typeof(CameraController)).Tag("MainCamera");
 
-	// The canvases that screens are put on, found by their names in the layer set tagged LayerSet.
+	// The canvases that screens are put on, found by their names in the layer set tagged LayerSet, drawn by their sort
+	// order over the scene's other objects: the screens, the home's popups, the popups over the screens, and on top the
+	// cover that takes the taps while a popup opens or closes.
 	static readonly Part[] Layers =
 	{
 		Object("LayerSet", typeof(LayerSet)).Tag(GameTagName.LayerSet),
-		Object("LayerSet/UIFrontCanvas", typeof(Canvas)), Object("LayerSet/FrontCanvas", typeof(Canvas)),
-		Object("LayerSet/TopCanvas", typeof(Canvas)), Object("LayerSet/UICanvas", typeof(Canvas)), Object("LayerSet/UICanvas/UIPanel"),
+		Object("LayerSet/UIFrontCanvas", typeof(Canvas)).Set("sortingOrder", 3), Object("LayerSet/FrontCanvas", typeof(Canvas)).Set("sortingOrder", 2),
+		Object("LayerSet/TopCanvas", typeof(Canvas)).Set("sortingOrder", 4), Object("LayerSet/UICanvas", typeof(Canvas)).Set("sortingOrder", 1),
+		Object("LayerSet/UICanvas/UIPanel"),
 	};
 
 	// The battle's HUD canvas holds the footer and the header menu that the code finds by name in HUDManager's list.
@@ -71,14 +75,23 @@ public static class Scenes
 			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(UIGachaTopController), typeof(CanvasGroup)),
 			Object("UIMyPageFooter", typeof(UIMyPageFooter), typeof(CanvasGroup)), Object("UICommonHeader", typeof(UICommonHeader), typeof(CanvasGroup)),
 			Object("UIBackButton", typeof(UIBackButton), typeof(CanvasGroup)),
-			// The home page: the favourite hero's holder, the persona's face, and the banners in a frame of their own (hidden
+			// The home page: the favourite hero's holder, the persona's faces, and the banners in a frame of their own (hidden
 			// while there are none), as is the map's banner.
 			Object("Base/m_myPageParent/MyPageHero").Tag("MyPageHero"),
-			Object("Base/m_myPageParent/m_Banner", typeof(UIMyPageBunner), typeof(CanvasGroup)).Set("_faceIndex", new object[] { Host.Asset("persona_face") }),
+			Object("Base/m_myPageParent/m_Banner", typeof(UIMyPageBunner), typeof(CanvasGroup))
+				.Set("_faceIndex", Enumerable.Range(1, 3).Select(i => Host.Asset("persona_face" + i)).ToArray()),
+			Object("Base/m_myPageParent/m_Banner/Banner").Set("anchoredPosition", new Vector2(270f, 160f)),
 			Object("Base/m_myPageParent/m_Banner/Banner/_gachaBunnerButton", typeof(CustomButton), typeof(Image)),
+			Object("UIMapFooter/Banner").Set("anchoredPosition", new Vector2(270f, 260f)),
 			Object("UIMapFooter/Banner/m_bannarButton", typeof(CustomButton), typeof(Image)),
 			Object("UIMapFooter/m_baseMoveButton", typeof(CustomButton)).OnClick("UIMapFooter", "BaseMove"),
-		}).Concat(Prefabs.LoginBonus("Base/m_LoginBonus")).ToArray());
+		}).Concat(Prefabs.LoginBonus("Base/m_LoginBonus"))
+			// The home's badges: the count shows on the badge, which shows while there is something to count.
+			.Concat(new[] { "_completeResearchBadge", "_unopenGiftCountBadge", "_unreadNewsCountBadge" }.SelectMany(badge => new[]
+			{
+				Object("Base/m_myPageParent/m_Banner/" + badge, typeof(UIMyPageBadge)),
+				Object("Base/m_myPageParent/m_Banner/" + badge + "/m_badge/m_count", typeof(TextMeshProUGUI)).Set("raycastTarget", false),
+			})).ToArray());
 		Host.RegisterScene(SceneName.BattleMain, Battle);
 		Host.RegisterScene(SceneName.NetWorkBattle, Battle.Append(Object("BattleNetworkSystem", typeof(BattleNetworkSystem))).ToArray());
 		Host.RegisterScene(SceneName.Adventure, Camera, Object("AdventureMain", typeof(AdventureMain)));

@@ -119,10 +119,21 @@ namespace Lambda
 		}
 
 		/// <summary>
-		/// Asks the server again for cached user data; the reply handler stores it.
+		/// Asks the server again for cached user data; the reply handler stores it. As APICall's own requests of them, the
+		/// user data and the hero summary put the demos that wait on their replies in communication.
 		/// </summary>
 		public void APIRequestForUpdate(APIConst.API _api)
 		{
+			DemoInvokeUtility demo = GameManager.getInstance.demo;
+			if (demo != null && _api == APIConst.API.GetUserData)
+			{
+				demo.setCommunication(DemoInvokeUtility.DemoKind.RankUp);
+				demo.setCommunication(DemoInvokeUtility.DemoKind.BlacksmithLevelUp);
+			}
+			if (demo != null && _api == APIConst.API.GetHeroSummary)
+			{
+				demo.setCommunication(DemoInvokeUtility.DemoKind.NewHero);
+			}
 			APIRequest(_api, null, null, false);
 		}
 

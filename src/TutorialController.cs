@@ -53,6 +53,12 @@ namespace Lambda
 		{
 			if (!isActive(pTutorialKey))
 			{
+				// The callers turn their input off before asking for a mask and back on in pActiveCollider: with the
+				// tutorial done it runs at once, with no mask.
+				if (pActiveCollider != null)
+				{
+					pActiveCollider(null);
+				}
 				yield break;
 			}
 			string maskName = string.Format("{0}_{1}", pTutorialKey, pPlusSize);

@@ -53,10 +53,18 @@ public class HeroJobTests : ScreenJobTests
 		Tap("_editTabBtn");
 		UIEditUnitIcon Slot(int i) => Shown<UIEditUnitIcon>(s => s.data == User.userSquadInfo.squads[0].heros[i]);
 
+		UIEditCharaIcon Icon(long guid) => Shown<UIEditCharaIcon>(c => ((UserEquipCharacterInfo)c.data).guid == guid);
+
+		// The copy of the first place's hero is masked for the second place: its mask takes the tap, as it does in Unity.
 		Tap(Slot(1).button);
-		Tap(Shown<UIEditCharaIcon>(c => ((UserEquipCharacterInfo)c.data).guid == Spare).button);
-		Assert.True(Host.RunUntil(() => server.Player.Decks[0].DeckHeroInfos[1].UserHeroID == Spare, Frames));
-		Assert.Equal(Spare, User.userSquadInfo.squads[0].heros[1]);
+		Settle();
+		Assert.StartsWith("_button is not clicked: the tap lands on", Program.Click(Icon(Spare).button));
+		Settle();
+		Assert.DoesNotContain("EditDeck", Kinds());
+		Tap(Icon(Spare2).button);
+		Assert.True(Host.RunUntil(() => server.Player.Decks[0].DeckHeroInfos[1].UserHeroID == Spare2, Frames));
+		Assert.Equal(Spare2, User.userSquadInfo.squads[0].heros[1]);
+		Assert.Equal(Hero(0).UserHeroID, User.userSquadInfo.squads[0].heros[0]);
 
 		Tap("_generalSettingButton");
 		Tap(Slot(2).button);
@@ -134,6 +142,27 @@ public class HeroJobTests : ScreenJobTests
 	}
 
 	[Fact]
+	public void BulkReleaseTakesOnlyTheHeroesOutsideTheDeck()
+	{
+		OpenHeroes();
+		UIHeroIcon Icon(long guid) => Shown<UIHeroIcon>(i => ((UserEquipCharacterInfo)i.heroInfoDara)?.guid == guid);
+		Tap("_multipleSelectBtn");
+
+		// The deck's heroes are masked in the selection: the mask takes the tap.
+		Settle();
+		Assert.StartsWith("_button is not clicked: the tap lands on", Program.Click(Icon(Hero(2).UserHeroID).button));
+		Tap(Icon(Spare2).button);
+		Shows("_sumMoneyText", "2,500");
+		Tap("_releaceBulkBtn");
+		Tap("_releaseBtn");
+		Answer("★★★以上の武将が含まれています。売却してよろしいですか？");
+		Answer("売却しました");
+
+		Assert.True(Host.RunUntil(() => User.userHeroInfo.getHero(Spare2) == null, Frames));
+		Assert.Equal(new[] { Spare2 }, heroes.Select(h => h.UserHeroID).Except(server.Player.Heroes.Select(h => h.UserHeroID)));
+	}
+
+	[Fact]
 	public void PresentOfTwoSpecialitiesRaisesTheKizunaAndSpendsThem()
 	{
 		OpenInfo(Hero(0).UserHeroID);
@@ -157,8 +186,13 @@ public class HeroJobTests : ScreenJobTests
 	{
 		OpenInfo(Hero(0).UserHeroID);
 		EquipItemInfo weapon = User.userItemInfo.equipWeaponList.First();
+		EquipItemInfo accessory = User.userItemInfo.equipmentList.First(e => e.equipmentType == EQUIPMENTCATEGORY.ACCESSORY);
+		CustomButton Icon(EquipItemInfo gear) => Shown<UIEquipmentIcon>(i => (i.equipmentData as EquipItemInfo)?.guid == gear.guid).GetComponentInChildren<CustomButton>();
 		Tap("_weaponButton");
-		Tap(Shown<UIEquipmentIcon>(i => (i.equipmentData as EquipItemInfo)?.guid == weapon.guid).GetComponentInChildren<CustomButton>());
+		// An accessory is masked in the weapon slot's list: its mask takes the tap.
+		Settle();
+		Assert.StartsWith("_button is not clicked: the tap lands on", Program.Click(Icon(accessory)));
+		Tap(Icon(weapon));
 		Tap("_decideBtn");
 		Tap("_decideBtn");
 		Answer("装備を変更しました");

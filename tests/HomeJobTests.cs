@@ -46,9 +46,11 @@ public class HomeJobTests : ScreenJobTests
 	[Fact]
 	public void HeroTutorialLeadsTheWarriorButtonToItsSlidesInsteadOfTheHeroList()
 	{
-		StartAtMyPage();
+		StartAtMyPage(screenTutorials: true);
 
-		// The home's slides, then the mask over the warrior button, whose step the game keeps.
+		// The home's slides take every tap until they are closed; then the mask over the warrior button, whose step the game keeps.
+		Assert.True(Enabled("_nextArrow"));
+		Assert.Equal("_warriorButton is not clicked: the tap lands on TutorialController/TutorialImageObject(Clone), over it", Program.Click("_warriorButton", 0));
 		CloseSlides();
 		Assert.True(Host.RunUntil(() => User.TutorialStatus(TUTORIAL.MYPAGE_HERO) == (int)TUTORIAL_MYPAGE_HERO_STEP.to_hero, Frames));
 
@@ -69,15 +71,19 @@ public class HomeJobTests : ScreenJobTests
 	[Fact]
 	public void MyPageHoldsTheFavouriteHeroAndItsBannerLeadsToTheStory()
 	{
-		server.Player.Tutorial["MYPAGE_HERO"] = -1;
 		StartAtMyPage();
 
 		Transform hero = GameObject.FindWithTag("MyPageHero").transform;
 		Assert.True(Host.RunUntil(() => hero.childCount == 1, Frames));
+		// The persona button turns the face to the next of the three, round to the first.
+		Image face = Object.FindObjectsOfType<Image>().Single(i => i.name == "_personaFace");
 		Tap("_personaButton");
-		Assert.Equal("persona_face", Object.FindObjectsOfType<Image>().Single(i => i.name == "_personaFace").sprite.name);
-		// The one banner of m_banner for MyPage leads to the story (sequence 3).
-		Tap("_gachaBunnerButton");
+		Assert.Equal("persona_face2", face.sprite.name);
+		Tap("_personaButton");
+		Tap("_personaButton");
+		Assert.Equal("persona_face1", face.sprite.name);
+		// The first banner of m_banner for MyPage leads to the story (sequence 3).
+		TapBanner(0);
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIStoryBase(Clone)") != null, Frames));
 	}
 
@@ -163,6 +169,8 @@ public class HomeJobTests : ScreenJobTests
 		// and overwritten by the refreshed user data, whichever comes last.)
 		Assert.Equal(2, server.Player.FreeSearch);
 		Assert.Equal(10000, User.userBaseInfo.money);
+		// The search's demo went once played, its skip button with it.
+		Assert.Empty(Object.FindObjectsOfType<SearchSub1Demo>());
 	}
 
 	[Fact]
@@ -212,6 +220,41 @@ public class HomeJobTests : ScreenJobTests
 		Assert.StartsWith("{\"GachaID\":\"1\",\"GachaDetailID\":\"11\"", After("ExecGacha").First().Body);
 		Tap("btnY");
 		Assert.True(Host.RunUntil(() => User.userBaseInfo.freeKoban == 0, Frames));
+	}
+
+	/// <summary>Taps the home's banner of that page (of m_banner's, by order), paging on to it first: the banners turn by
+	/// themselves every ten seconds, and a page's dot lights while it shows.</summary>
+	static void TapBanner(int page)
+	{
+		Image Dot() => Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.name == "bannerPage_" + page);
+		Assert.True(Host.RunUntil(() => Dot() != null, Frames));
+		while (Dot().color != new Color32(255, 248, 188, 255)) Tap("_arrowRight");
+		Tap("_gachaBunnerButton");
+	}
+
+	// J12
+	[Fact]
+	public void HomeBannerOpensTheSummonWithItsRatesAndARefusedDrawsShortfallCloses()
+	{
+		StartAtMyPage();
+		TapBanner(1);
+		Assert.True(Host.RunUntil(() => GameObject.Find("UIGachaTop(Clone)") != null, Frames));
+
+		// The rates of gacha 1 (GetGachaRate): the nine heroes of m_hero, all as likely, by rarity from the highest.
+		Assert.True(Host.RunUntil(() => Kinds().Contains("GetGachaRate"), Frames));
+		Tap("m_dischargeRateButton");
+		Shows("textrea", "★5\n★4\n★3\n");
+		Shows("textkakuritu", "22.2222% \n33.3333% \n44.4444% \n");
+		Tap("closeButton");
+
+		// Ten draws cost 3,000 koban; the player holds 300: the shortfall shows instead, and closes.
+		Tap("m_tenTimesGachaButton");
+		Shows("textkoban", "消費小判　3000");
+		Tap("btnR");
+		Shows("text", " 小判が不足しています\n商店で購入しますか？");
+		Tap("btnY");
+		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<SearchDialog>().Length == 0, Frames));
+		Assert.DoesNotContain("ExecGacha", Kinds());
 	}
 
 	/// <summary>The first chapter's first section of the story, as its banners open it.</summary>

@@ -20,10 +20,13 @@ public abstract class ScreenJobTests : GameFixture
 
 	protected static UserGameInfo User => GameManager.getInstance.user;
 
-	protected void StartAtMyPage()
+	/// <summary>The player reaches MyPage, past the prologue and, unless asked, past the home's, blacksmith's and facility's
+	/// tutorials too, whose slides take every tap until they are closed.</summary>
+	protected void StartAtMyPage(bool screenTutorials = false)
 	{
 		KnownPlayer((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
 		server.Player.FinishTutorialsBefore(server.Player.Tutorial["MAIN"]);
+		foreach (string tutorial in screenTutorials ? new string[0] : new[] { "MYPAGE_HERO", "BLACKSMITH", "FACILITY" }) server.Player.Tutorial[tutorial] = -1;
 		StartTests.StartAndTapNext();
 		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
 	}
@@ -77,13 +80,14 @@ public abstract class ScreenJobTests : GameFixture
 			&& Object.FindObjectsOfType<UIDialogBase>().All(d => d.animParentTrans != null && d.animParentTrans.localScale == Vector3.one), Frames));
 	}
 
-	/// <summary>Waits until the control of that name (of several, the n-th shown, else the last) can be tapped, and clicks it.</summary>
+	/// <summary>Waits until the control of that name (of several, the n-th shown, else the last) can be tapped, and clicks it
+	/// once nothing drawn over it (a fade still running) takes the tap.</summary>
 	protected static void Tap(string name, int n = 0)
 	{
 		Assert.True(Host.RunUntil(() => Control(name, n)?.interactable == true, Frames), name);
 		Settle();
-		Assert.True(Host.RunUntil(() => Control(name, n)?.interactable == true, Frames), name);
-		Assert.StartsWith("clicked", Program.Click(name, n));
+		string said = name;
+		Assert.True(Host.RunUntil(() => Control(name, n)?.interactable == true && (said = Program.Click(name, n)).StartsWith("clicked"), Frames), said);
 	}
 
 	/// <summary>Whether the shown control of that name (the last of several) can be tapped, once one is shown.</summary>
@@ -110,12 +114,14 @@ public abstract class ScreenJobTests : GameFixture
 		}, Frames));
 	}
 
-	/// <summary>Waits until this control of a screen is shown and can be tapped, and clicks it.</summary>
+	/// <summary>Waits until this control of a screen is shown and can be tapped, and clicks it as the start program does, once
+	/// nothing drawn over it takes the tap.</summary>
 	protected static void Tap(Selectable control)
 	{
 		Assert.True(Host.RunUntil(() => control.interactable && Program.Shown().Contains(control.gameObject), Frames), control.name);
 		Settle();
-		((UnityEngine.EventSystems.IPointerClickHandler)control).OnPointerClick(null);
+		string said = control.name;
+		Assert.True(Host.RunUntil(() => (said = Program.Click(control)).StartsWith("clicked"), Frames), said);
 	}
 
 	/// <summary>The texts shown under that name, once one is.</summary>

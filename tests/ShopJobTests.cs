@@ -26,8 +26,9 @@ public class ShopJobTests : ScreenJobTests
 		Shows("m_condition1", "必要資源 銭：1,000");
 		Tap("m_executionButton");
 		Tap("m_closeBtn");
-		// One koban for each started five minutes of the minute left.
+		// One koban for each started five minutes of the minute left; the market's figures of a start hide meanwhile.
 		Shows("_needKobanText", "1");
+		Assert.Single(Texts("_needZeniText"));
 		Tap("_completeProductionBtn", 1);
 		Tap("m_completionBtn");
 		Shows("m_newFacilityLevel", "2");
@@ -79,6 +80,8 @@ public class ShopJobTests : ScreenJobTests
 
 		Shows("_packageRcvBtnText", "0件一括受取");
 		Tap("_historyBtn");
+		// The history tab hides the bulk receipt with its frame.
+		Assert.True(Host.RunUntil(() => !Program.Shown().Any(go => go.name == "_packageRcvBtn"), Frames));
 		Assert.Equal(1, ((UserGiftInfo)Shown<GiftItemIcon>().data).giftId);
 		Assert.True(Host.RunUntil(() => User.userBaseInfo.unopenGiftCount == 0 && User.userItemInfo.getUserItemInfo("20301").num == 3 + 2, Frames));
 	}
@@ -99,5 +102,7 @@ public class ShopJobTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => User.userBaseInfo.unreadNewsCount == 0, Frames));
 		Tap("m_mypageButton");
 		Assert.True(Host.RunUntil(() => !badge.GetComponentsInChildren<UnityEngine.Transform>(true).Single(t => t.name == "m_badge").gameObject.activeSelf, Frames));
+		// Its count goes with it.
+		Assert.DoesNotContain(Program.Shown(), go => go.name == "m_count" && go.GetComponentInParent<UIMyPageBadge>() == badge);
 	}
 }

@@ -158,6 +158,30 @@ namespace UnityEngine
 			return true;
 		}
 
+		/// <summary>What a tap at a screen position lands on, as the event system's raycast finds it: of the active graphics
+		/// that are raycast targets, and the pressed object itself, those under the point (Under), the one drawn last (on the
+		/// canvas of the highest sort order, then the latest in the hierarchy). A placeholder, whose file did not ship, has no
+		/// known place and takes no tap from another.</summary>
+		public static GameObject Hit(Vector2 point, GameObject pressed = null)
+		{
+			GameObject top = null;
+			(int order, int index) best = (int.MinValue, -1);
+			int index = 0;
+			foreach (GameObject root in GameObject.s_all.Where(go => go && go.transform.parent == null && go.activeInHierarchy).ToList())
+				foreach (Transform t in Walk(root.transform))
+				{
+					index++;
+					GameObject go = t.gameObject;
+					if (!go.activeInHierarchy) continue;
+					if (go != pressed && (go.m_placeholder || !go.m_components.Any(c => c is UI.Graphic g && g.enabled && g.raycastTarget))) continue;
+					if (go != pressed && !Under(t, point)) continue;
+					Canvas canvas = go.GetComponentsInParent<Canvas>().LastOrDefault();
+					var key = (canvas != null ? canvas.sortingOrder : 0, index);
+					if (key.CompareTo(best) > 0) { best = key; top = go; }
+				}
+			return top;
+		}
+
 		static void SendDrag(Vector2 position, bool begin, bool end)
 		{
 			var data = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = position };
@@ -487,8 +511,10 @@ namespace UnityEngine
 		/// <summary>The object's layer, by its name (LayerMask.NameToLayer).</summary>
 		public Part Layer(string name) { layer = name; return this; }
 
-		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, an array of them, or
-		/// a data object (a serializable struct or class) given as a dictionary of its fields' values.</summary>
+		/// <summary>Sets a field of one of the object's components: a plain value, Host.Ref, Host.Asset, an array of them, a
+		/// data object (a serializable struct or class) given as a dictionary of its fields' values, or null for a reference
+		/// the file leaves at None (it gets no placeholder); or a property of an engine component, such as the place of its
+		/// RectTransform (anchoredPosition, sizeDelta) or a graphic's raycastTarget.</summary>
 		public Part Set(string field, object value) { values.Add((field, value)); return this; }
 
 		/// <summary>A click of the object's button calls this public method of a component of the object at that path.</summary>

@@ -37,6 +37,8 @@ namespace UnityEngine
 		// objects the scene or prefab registers: a reference to one by its name, or to a game component one holds, is it.
 		static List<GameObject> s_sceneRoots = new List<GameObject>();
 		static List<GameObject> s_registered = new List<GameObject>();
+		// The fields the scene or prefab sets, to a value or to None: they get no placeholder.
+		static HashSet<(object, FieldInfo)> s_set = new HashSet<(object, FieldInfo)>();
 
 		internal sealed class ObjectRef { internal string path; }
 		internal sealed class AssetRef { internal string path; }
@@ -74,6 +76,8 @@ namespace UnityEngine
 				built.Add((part, go));
 			}
 			List<GameObject> outerRoots = s_sceneRoots, outerRegistered = s_registered;
+			HashSet<(object, FieldInfo)> outerSet = s_set;
+			s_set = new HashSet<(object, FieldInfo)>();
 			s_sceneRoots = prefabRoot == null ? roots : new List<GameObject>();
 			s_registered = roots.SelectMany(r => Host.Walk(r.transform)).Select(t => t.gameObject).ToList();
 			foreach (var (part, go) in built)
@@ -95,6 +99,7 @@ namespace UnityEngine
 				}
 			s_sceneRoots = outerRoots;
 			s_registered = outerRegistered;
+			s_set = outerSet;
 			if (prefabRoot == null) foreach (GameObject go in roots) go.m_activeSelf = true;
 			foreach (var (part, go) in built) if (part.inactive) go.m_activeSelf = false;
 			return roots;
@@ -118,6 +123,15 @@ namespace UnityEngine
 				FieldInfo f = Fields(c.GetType(), null).FirstOrDefault(x => x.Name == name);
 				if (f == null) continue;
 				f.SetValue(c, Value(value, f.FieldType, roots, prefabRoot));
+				s_set.Add((c, f));
+				return;
+			}
+			// The engine's components keep what a file sets in properties (a RectTransform's anchoredPosition, sizeDelta).
+			foreach (Component c in go.m_components.Where(x => x.GetType().Assembly == typeof(Object).Assembly))
+			{
+				PropertyInfo p = c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+				if (p == null || !p.CanWrite) continue;
+				p.SetValue(c, Value(value, p.PropertyType, roots, prefabRoot));
 				return;
 			}
 			throw new ArgumentException("No component of '" + go.name + "' has a field " + name);
@@ -183,7 +197,7 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(target.GetType(), typeof(MonoBehaviour)))
 			{
 				if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
-				if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(f.FieldType) && AssignedByCode(f)) continue;
+				if (f.GetValue(target) != null || s_set.Contains((target, f)) || typeof(Object).IsAssignableFrom(f.FieldType) && AssignedByCode(f)) continue;
 				object value = Make(f.FieldType, f.Name, owner, depth, path);
 				if (value != null) f.SetValue(target, value);
 			}
