@@ -109,7 +109,9 @@ public static partial class Prefabs
 			.SelectMany(i => new[] { Object(result + "generalPlate/Contents/basePlate/Plate/" + i, typeof(Image)), Object(result + "generalPlate/Contents/basePlate/Plate/" + i + "/new") })
 			.Concat(Enumerable.Range(1, 5).Select(i => Object(face + "set/plate/star/star" + i))).Concat(new[]
 			{
-				Object("", typeof(SearchDialog)), Object(result + "btn").Set("anchoredPosition", new Vector2(0f, -300f)), Wired(result + "btn/BtnR1/btnY", "CloseAction"), Object(result + "btn/BtnR10/One_more_button", typeof(CustomButton)),
+				Object("", typeof(SearchDialog)), Object(result + "btn").Set("anchoredPosition", new Vector2(0f, -300f)),
+				Object(result + "btn/BtnR1").Set("anchoredPosition", new Vector2(-120f, 0f)), Object(result + "btn/BtnR10").Set("anchoredPosition", new Vector2(120f, 0f)),
+				Object(result + "btn/Koban10").Set("anchoredPosition", new Vector2(120f, -60f)), Wired(result + "btn/BtnR1/btnY", "CloseAction"), Object(result + "btn/BtnR10/One_more_button", typeof(CustomButton)),
 				Object(result + "btn/Koban10/One_more_money", typeof(TextMeshProUGUI)), Object(result + "btn/Koban10/icon1", typeof(Image)),
 				Object(result + "text", typeof(TextMeshProUGUI)), Object(face + "set/plate/text", typeof(TextMeshProUGUI)), Object(face + "set/plate/type", typeof(Image)),
 				Object(face + "set2/face/image", typeof(Image)), Object(face + "set3/plate/powerSet/countBase3/text", typeof(TextMeshProUGUI)),

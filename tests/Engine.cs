@@ -19,6 +19,10 @@ static class Engine
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if ((field.FieldType == type || field.FieldType.IsInterface) && !field.IsInitOnly && !field.IsLiteral && !type.ContainsGenericParameters) field.SetValue(null, null);
 		Host.Reset();
+		// Photon's one client, connected or not, lives as long as the process: each test is a new one.
+		const BindingFlags photon = BindingFlags.Static | BindingFlags.NonPublic;
+		typeof(PhotonNetwork).GetField("s_state", photon).SetValue(null, ClientState.Disconnected);
+		((System.Collections.IList)typeof(PhotonNetwork).GetField("s_rooms", photon).GetValue(null)).Clear();
 		Host.frameRate = 0;
 		Host.log = null;
 		string dir = Path.Combine(Path.GetTempPath(), "lambda-tests", Path.GetRandomFileName());

@@ -133,6 +133,7 @@ public class MenuJobTests : ScreenJobTests
 		Tap("_decideButton");
 		Answer("ユーザー名を変更します。よろしいですか");
 
+		Answer("ユーザー名の変更が完了しました");
 		Shows("_userNameText", "信長");
 		Assert.Equal("信長", server.Player.Name);
 
