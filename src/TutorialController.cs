@@ -84,7 +84,7 @@ namespace Lambda
 			if (GameManager.getInstance.user.TutorialStatus(pTutorialKey) != pPlusSize)
 			{
 				// The callers turn their input off before asking for a mask and back on in pActiveCollider: with the
-				// tutorial done it runs at once, with no mask.
+				// tutorial elsewhere or done it runs at once, with no mask.
 				if (pActiveCollider != null)
 				{
 					pActiveCollider(null);
