@@ -531,29 +531,13 @@ namespace GameServer
             UserEquipment equipment = row != null
                 ? player.AddEquipment(row)
                 : AddPlainEquipment();
-            GainBlacksmithExp(amount);
+            var smith = Climb("m_blacksmith_exp_table", "blacksmith_level", player.BlacksmithLevel, player.BlacksmithEXP + amount);
+            (player.BlacksmithLevel, player.BlacksmithEXP) = (smith.Level, (int)smith.Exp);
             return new
             {
                 UserEquipment = equipment,
                 Material = categories.Select(c => new { MaterialCategory = c, Detail = player.Items.Where(i => i.ItemCategory == c).ToList() }).ToList(),
             };
-        }
-
-        // The level rises while the exp covers its row's req_next_exp (next 1); past the last such row the exp is not kept.
-        private void GainBlacksmithExp(int exp)
-        {
-            player.BlacksmithEXP += exp;
-            MasterRow level;
-            while ((level = masters.Rows("m_blacksmith_exp_table").FirstOrDefault(r => r.Int("blacksmith_level") == player.BlacksmithLevel && r.Int("next") == 1)) != null
-                && player.BlacksmithEXP >= level.Int("req_next_exp"))
-            {
-                player.BlacksmithEXP -= level.Int("req_next_exp");
-                player.BlacksmithLevel++;
-            }
-            if (level == null)
-            {
-                player.BlacksmithEXP = 0;
-            }
         }
 
         private UserEquipment AddPlainEquipment()
@@ -870,7 +854,7 @@ namespace GameServer
             bool firstClear = !progress.IsCleared;
             progress.IsCleared = true;
             MergeMissions(progress, Bools(b, "MissionResult"));
-            AddUserExp(episode.Int("user_exp"));
+            (player.Level, player.CurrentEXP) = Climb("m_user_level", "level", player.Level, player.CurrentEXP + episode.Int("user_exp"));
             player.MoneyLastUpdate = DateTime.Now;
 
             var rewards = new List<object>
@@ -901,23 +885,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The user's exp counts within the level, as the game shows it: each m_user_level row with a next level takes its
-        /// req_next_exp to the next; the last level keeps none.
+        /// Where exp, counted within the level as the game shows it, takes a level of a level table (the user's m_user_level,
+        /// the blacksmith's m_blacksmith_exp_table): each row with a next level (next 1) takes its req_next_exp to the next;
+        /// the last level keeps none.
         /// </summary>
-        private void AddUserExp(int exp)
+        private (int Level, long Exp) Climb(string table, string levelColumn, int level, long exp)
         {
-            player.CurrentEXP += exp;
-            MasterRow level;
-            while ((level = masters.Rows("m_user_level").FirstOrDefault(r => r.Int("level") == player.Level)) != null && level.Int("next") == 1
-                && player.CurrentEXP >= level.Int("req_next_exp"))
+            MasterRow row;
+            while ((row = masters.Rows(table).FirstOrDefault(r => r.Int(levelColumn) == level)) != null && row.Int("next") == 1
+                && exp >= row.Int("req_next_exp"))
             {
-                player.CurrentEXP -= level.Int("req_next_exp");
-                player.Level++;
+                exp -= row.Int("req_next_exp");
+                level++;
             }
-            if (level != null && level.Int("next") != 1)
-            {
-                player.CurrentEXP = 0;
-            }
+            return (level, row != null && row.Int("next") != 1 ? 0 : exp);
         }
 
         private static object Reward(UserItem[] items)
