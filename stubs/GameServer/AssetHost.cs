@@ -105,18 +105,11 @@ namespace GameServer
             return stream.ToArray();
         }
 
-        private static uint Crc32(byte[] bytes)
+        private static long Crc32(byte[] bytes)
         {
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in bytes)
-            {
-                crc ^= b;
-                for (int i = 0; i < 8; i++)
-                {
-                    crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
-                }
-            }
-            return ~crc;
+            var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
+            crc.Update(bytes);
+            return crc.Value;
         }
     }
 }
