@@ -73,7 +73,8 @@ public static class Scenes
 		Host.RegisterScene(SceneName.MyPage, Layers.Concat(new[]
 		{
 			ControlledCamera, Object("Base", typeof(MyPageMapMain)), Object("Landscape", typeof(GenerateMapInfinite)).Set("m_SoulEffect", new object[] { Host.Asset("MapShareSoul") }), Object("Map"),
-			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(UIGachaTopController), typeof(CanvasGroup)),
+			Object("UIMapFooter", typeof(UIMapFooter), typeof(MapDataSetting), typeof(BannerDataSetting), typeof(GachaDataSetting), typeof(UIMapEffect), typeof(UIGachaTopController), typeof(CanvasGroup))
+				.Set("m_Base_Move_Button", Host.Ref("UIMapFooter/m_baseMoveButton")).Set("m_baseIcon", Host.Ref("UIMapFooter/Base_Icon")),
 			Object("UIMyPageFooter", typeof(UIMyPageFooter), typeof(CanvasGroup)), Object("UICommonHeader", typeof(UICommonHeader), typeof(CanvasGroup)),
 			Object("UIBackButton", typeof(UIBackButton), typeof(CanvasGroup)),
 			// The home page: the favourite hero's holder, the persona's faces, and the banners in a frame of their own (hidden
@@ -85,7 +86,12 @@ public static class Scenes
 			Object("Base/m_myPageParent/m_Banner/Banner/_gachaBunnerButton", typeof(CustomButton), typeof(Image)),
 			Object("UIMapFooter/Banner").Set("anchoredPosition", new Vector2(270f, 260f)),
 			Object("UIMapFooter/Banner/m_bannarButton", typeof(CustomButton), typeof(Image)),
-			Object("UIMapFooter/m_baseMoveButton", typeof(CustomButton)).OnClick("UIMapFooter", "BaseMove"),
+			// The map's HQ controls: the move button (UIMapEffect's m_Base_Move_Button, its label the child it hides in the
+			// base view), the buttons between the base and the current location, and the base's icon.
+			Object("UIMapFooter/m_baseMoveButton", typeof(CustomButton)).OnClick("UIMapFooter", "BaseMove"), Object("UIMapFooter/m_baseMoveButton/label"),
+			Object("UIMapFooter/m_Base_Change_Button", typeof(CustomButton)).OnClick("UIMapFooter", "DrawLocation", false),
+			Object("UIMapFooter/m_location_Change_Button", typeof(CustomButton)).OnClick("UIMapFooter", "DrawBase", false),
+			Object("UIMapFooter/Base_Icon", typeof(BaseIcon)),
 		}).Concat(Prefabs.LoginBonus("Base/m_LoginBonus"))
 			// The home's badges: the count shows on the badge, which shows while there is something to count.
 			.Concat(new[] { "_completeResearchBadge", "_unopenGiftCountBadge", "_unreadNewsCountBadge" }.SelectMany(badge => new[]

@@ -230,6 +230,11 @@ public class HomeJobTests : ScreenJobTests
 
 		Tap("m_baseMoveButton");
 		Shows("text", "拠点を移動させます。\nよろしいですか？（残り3回）");
+		// いいえ closes the dialog, and the current location's view hides the base's icon that the dialog showed.
+		GameObject icon = GameObject.Find("Base_Icon");
+		Tap("noButton");
+		Assert.True(Host.RunUntil(() => !icon.activeSelf, Frames));
+		Tap("m_baseMoveButton");
 		Tap("yesButton");
 		Tap("closeButton");
 
@@ -239,6 +244,11 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal((10000, 10000), (User.userBaseInfo.money, User.userBaseInfo.provisions));
 		// The server spent the free move, not money or provisions.
 		Assert.Equal((2, 10000, 10000), (server.Player.FreeMoveHQ, server.Player.Money, server.Player.Provisions));
+		// The map now shows the base, whose view takes no move until the player goes back to the current location.
+		Settle();
+		Assert.False(Enabled("m_baseMoveButton"));
+		Tap("m_Base_Change_Button");
+		Assert.True(Host.RunUntil(() => Enabled("m_baseMoveButton"), Frames));
 	}
 
 	[Fact]
@@ -250,6 +260,8 @@ public class HomeJobTests : ScreenJobTests
 		StartOnTheMap();
 		void Move()
 		{
+			Settle();
+			if (!Enabled("m_baseMoveButton")) Tap("m_Base_Change_Button");
 			Tap("m_baseMoveButton");
 			Tap("yesButton");
 			Tap("closeButton");
