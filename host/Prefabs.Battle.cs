@@ -96,8 +96,9 @@ public static partial class Prefabs
 		}.Concat(marks).Concat(Enumerable.Range(0, 3).SelectMany(i => new[] { Object("Mission/" + i, typeof(TextMeshProUGUI)), Object("Mission/" + i + "/Star", typeof(Image)) }))
 			.Concat(Enumerable.Range(0, 8).SelectMany(i => new[] { Object("Unit/" + i, typeof(TextMeshProUGUI)), Object("Unit/" + i + "/Exp", typeof(Image)), Object("Unit/" + i + "/Kizuna", typeof(Image)) })).ToArray());
 
-		// The player's level-up demo over the result: the levels before and after, and the button that closes it.
-		Host.RegisterPrefab("CutIn/Prefabs/RankUP", Object("", typeof(RankUpDemo)), Object("m_beforeText", typeof(TextMeshProUGUI)),
+		// The player's level-up demo over the result: its timeline, the levels before and after, and the button that closes it.
+		Host.RegisterPrefab("CutIn/Prefabs/RankUP", Object("", typeof(RankUpDemo)).Set("m_director", Host.Ref("Timeline")),
+			Object("Timeline", typeof(UnityEngine.Playables.PlayableDirector)), Object("m_beforeText", typeof(TextMeshProUGUI)),
 			Object("m_afterText", typeof(TextMeshProUGUI)), Object("m_Button", typeof(CustomButton)));
 
 		// BattleMain loads the one stage BT90003 for every battle; its model (groundPath) is art.

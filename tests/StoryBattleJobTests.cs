@@ -54,8 +54,10 @@ public class StoryBattleJobTests : ScreenJobTests
 		// header show them.
 		Assert.Equal((money + 500, iron + 5, koban + 50), (server.Player.Money, server.Player.Items.Single(i => i.ItemID == "60001").Num, server.Player.FreeKoban));
 		Assert.Subset(Texts("_itemCountText").ToHashSet(), new[] { "×500", "×5", "×50" }.ToHashSet());
-		// The level-up demo, tapped away.
+		// The level-up demo, with the timeline it plays, tapped away.
+		Shows("m_beforeText", "段位 1");
 		Shows("m_afterText", "2");
+		Assert.NotNull(Object.FindObjectOfType<RankUpDemo>().m_director);
 		Tap("m_Button");
 		Shows("Get", "+40");
 		Shows("Level", "2");
