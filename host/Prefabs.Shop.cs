@@ -24,14 +24,34 @@ public static partial class Prefabs
 		};
 	}
 
+	/// <summary>A material plate of the blacksmith's create tab, at its place on the screen (clear of the tabs), with its
+	/// buttons, and for a plate the blacksmith's level unlocks, its label, which lies over the buttons while it shows.</summary>
+	static Part[] MaterialPlate(string plate, float y, string release = null)
+	{
+		string path = "UIBlackSmithManager/_createEquipItemTab/" + plate + "/";
+		var parts = new[]
+		{
+			Object(path.TrimEnd('/'), typeof(SyntheticMaterialController)).Set("anchoredPosition", new Vector2(0f, y)),
+			Object(path + "_plusBtn", typeof(CustomButton)), Object(path + "_minusBtn", typeof(CustomButton)),
+		};
+		return release == null ? parts : parts.Concat(new[]
+		{
+			Object(path + release + "ReleaceObj", typeof(Image)),
+			Object(path + release + "ReleaceObj/" + release + "ReleaceText", typeof(TextMeshProUGUI)).Set("raycastTarget", false),
+		}).ToArray();
+	}
+
 	static void Shop()
 	{
 		// The two tabs' buttons are wired in the Inspector (plain buttons: a game type would stand in for the screen's other
 		// buttons that no object of their name holds).
-		Host.RegisterPrefab("Prefabs/UI/BlackSmith/UIBlackSmithBase", Screen(),
-			Object("UIBlackSmithManager", typeof(UIBlackSmithManager)),
+		Host.RegisterPrefab("Prefabs/UI/BlackSmith/UIBlackSmithBase", new[]
+		{
+			Screen(), Object("UIBlackSmithManager", typeof(UIBlackSmithManager)),
 			Object("UIBlackSmithManager/CreateTab", typeof(Button)).OnClick("UIBlackSmithManager", "onClickMenuTab", true),
-			Object("UIBlackSmithManager/SellTab", typeof(Button)).OnClick("UIBlackSmithManager", "onClickMenuTab", false));
+			Object("UIBlackSmithManager/SellTab", typeof(Button)).OnClick("UIBlackSmithManager", "onClickMenuTab", false),
+			Object("UIBlackSmithManager/_createEquipItemTab", typeof(BlackSmithEquipItemCreateManager)),
+		}.Concat(MaterialPlate("_plate1", 300f)).Concat(MaterialPlate("_plate2", 150f, "_reishi")).Concat(MaterialPlate("_plate3", -150f, "_reiju")).ToArray());
 		// The two facilities, one above the other, each with its own view, whose button sets (an upgrade's start, and the finish
 		// of one under way) hold their button and their figures.
 		Host.RegisterPrefab("Prefabs/UI/FacilityUpdate/UIFacilityUpgradeBase", new[] { Screen(), Object("FacilityManager", typeof(FacilityManager)) }

@@ -21,13 +21,17 @@ public class MenuJobTests : ScreenJobTests
 	[Fact]
 	public void BlacksmithForgesEquipmentFromTheChosenMaterialsAndTheAmuletsTheirCountNeeds()
 	{
+		server.Player.Items.Single(i => i.ItemID == "60001").Num = 20;
 		StartAtMyPage();
 		Tap("_blackSmithButton");
-		// m_blacksmith: gem is usable from blacksmith level 5; the player is at 1.
+		// m_blacksmith: yarn is usable from blacksmith level 3 and gem from 5; the player is at 1, and their plates' labels
+		// take the taps on their buttons.
 		Shows("_reijuReleaceText", "鍛冶屋Lv5到達で解放！");
+		Settle();
+		Assert.EndsWith("the tap lands on _createEquipItemTab/_plate2/_reishiReleaceObj, over it", Program.Click("_plusBtn", 2));
+		Assert.Equal("0", Texts("_useMaterialAmountText")[1]);
 
-		for (int i = 0; i < 10; i++) Tap("_plusBtn", 1);
-		Tap("_plusBtn", 2);
+		for (int i = 0; i < 11; i++) Tap("_plusBtn", 1);
 		// m_compose_require_amulet_num: 11 to 30 materials need 2 amulets.
 		Shows("_needEnpu", "2");
 		Tap("_createBtn");
@@ -35,8 +39,7 @@ public class MenuJobTests : ScreenJobTests
 
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<BlacksmithDemo>() != null, Frames));
 		TapScreenUntil(() => Object.FindObjectOfType<CreateEquipItemResultPopUp>() != null);
-		Assert.True(Host.RunUntil(() => User.userItemInfo.equipmentList.Count == 4 && User.userBaseInfo.userEquipReishiAmount == 9, Frames));
-		Assert.Equal(0, User.userBaseInfo.userEquipReitetsuAmount);
+		Assert.True(Host.RunUntil(() => User.userItemInfo.equipmentList.Count == 4 && User.userBaseInfo.userEquipReitetsuAmount == 9, Frames));
 		// Iron sent most makes a weapon; 11 materials, in the amulets' second range, its rarity 2 one (m_equipment).
 		Shows("_equipmentName", "業物の刀");
 		// Closing the result shows the materials left, then the blacksmith's level-up: 11 exp passed level 1's 10
