@@ -62,11 +62,12 @@ public class InfiniteScroll : UIBehaviour
 	}
 
 	/// <summary>
-	/// Builds the columns for the data: rowCount rows per column, each icon made from prefab and
-	/// handed to setInit_func when it is created.
+	/// Builds the columns for the data, in place of any it holds: rowCount rows per column, each icon
+	/// made from prefab and handed to setInit_func when it is created.
 	/// </summary>
 	public void initialize(UIBaseInfo prefab, List<DataInfoBase> data, int rowCount, Action<UIBaseInfo> setInit_func)
 	{
+		OnDestroyColumn();
 		m_data = data;
 		m_rowCount = Mathf.Max(1, rowCount);
 		m_currentIndex = 0;

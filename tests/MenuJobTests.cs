@@ -54,6 +54,9 @@ public class MenuJobTests : ScreenJobTests
 		// Its button ends it and gives the menus back.
 		Tap("m_Button");
 		Assert.True(Host.RunUntil(() => GameManager.getInstance.UI.uiMyPageFooter.GetComponent<CanvasGroup>().interactable, Frames));
+		// The sell tab, refreshed by the forge, lists each of the four pieces once.
+		Tap("SellTab");
+		Assert.Equal(4, Object.FindObjectsOfType<SellItemIcon>().Count(i => i.gameObject.activeInHierarchy));
 	}
 
 	[Fact]
