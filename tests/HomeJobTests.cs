@@ -571,4 +571,15 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal(2, User.userItemInfo.getUserItemInfo("20301").num);
 		Assert.Equal(2, User.userItemInfo.getUserItemInfo("20302").num);
 	}
+
+	// J9
+	[Fact]
+	public void MapNamesThePrefectureOfTheDevicesLocation()
+	{
+		Environment.SetEnvironmentVariable("LAMBDA_DEVICE_LOCATION", "34.7025,135.4959");
+		Engine.Reset();
+		StartAtMyPage();
+		Tap("m_toMapButton");
+		Shows("m_Info_Message", "大阪府に金の八咫烏出現中");
+	}
 }

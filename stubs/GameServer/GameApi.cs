@@ -117,6 +117,23 @@ namespace GameServer
         // The blacksmith's materials, as his plates offer them: iron, yarn, gem.
         private static readonly int[] ComposeMaterials = { Player.CategorySpiritIron, Player.CategorySpiritYarn, Player.CategorySpiritGem };
 
+        // GetGeoInfo: the prefectures by their government offices (name, AREAID, latitude, longitude).
+        private static readonly (string Name, int Area, double Lat, double Lon)[] Prefectures =
+        {
+            ("北海道", 1, 43.0642, 141.3469), ("青森県", 2, 40.8244, 140.7400), ("岩手県", 2, 39.7036, 141.1527), ("宮城県", 2, 38.2689, 140.8721),
+            ("秋田県", 2, 39.7186, 140.1024), ("山形県", 2, 38.2404, 140.3633), ("福島県", 2, 37.7500, 140.4678), ("茨城県", 3, 36.3418, 140.4468),
+            ("栃木県", 3, 36.5657, 139.8836), ("群馬県", 3, 36.3911, 139.0608), ("埼玉県", 3, 35.8570, 139.6489), ("千葉県", 3, 35.6051, 140.1233),
+            ("東京都", 3, 35.6895, 139.6917), ("神奈川県", 3, 35.4478, 139.6425), ("新潟県", 4, 37.9026, 139.0236), ("富山県", 4, 36.6953, 137.2113),
+            ("石川県", 4, 36.5947, 136.6256), ("福井県", 4, 36.0652, 136.2216), ("山梨県", 4, 35.6642, 138.5684), ("長野県", 4, 36.6513, 138.1810),
+            ("岐阜県", 5, 35.3912, 136.7223), ("静岡県", 5, 34.9769, 138.3831), ("愛知県", 5, 35.1802, 136.9066), ("三重県", 5, 34.7303, 136.5086),
+            ("滋賀県", 6, 35.0045, 135.8686), ("京都府", 6, 35.0210, 135.7556), ("大阪府", 6, 34.6863, 135.5200), ("兵庫県", 6, 34.6913, 135.1830),
+            ("奈良県", 6, 34.6851, 135.8329), ("和歌山県", 6, 34.2260, 135.1675), ("鳥取県", 7, 35.5039, 134.2377), ("島根県", 7, 35.4723, 133.0505),
+            ("岡山県", 7, 34.6618, 133.9344), ("広島県", 7, 34.3966, 132.4596), ("山口県", 7, 34.1859, 131.4714), ("徳島県", 8, 34.0658, 134.5593),
+            ("香川県", 8, 34.3401, 134.0434), ("愛媛県", 8, 33.8416, 132.7657), ("高知県", 8, 33.5597, 133.5311), ("福岡県", 9, 33.6064, 130.4181),
+            ("佐賀県", 9, 33.2494, 130.2988), ("長崎県", 9, 32.7448, 129.8737), ("熊本県", 9, 32.7898, 130.7417), ("大分県", 9, 33.2382, 131.6126),
+            ("宮崎県", 9, 31.9111, 131.4239), ("鹿児島県", 9, 31.5602, 130.5581), ("沖縄県", 9, 26.2124, 127.6809),
+        };
+
         private static readonly JObject Empty = new JObject();
 
         private readonly Player player;
@@ -166,7 +183,7 @@ namespace GameServer
                 { "ExecGacha", ExecGacha },
                 { "Search", Search },
                 { "UpdateHQ", UpdateHQ },
-                { "GetGeoInfo", b => new { GeoInfo = new { AreaID = 3, Address = "東京都" } } },
+                { "GetGeoInfo", GetGeoInfo },
                 { "UpdateCurrentPosition", UpdateCurrentPosition },
                 { "GetGachaRate", GetGachaRate },
                 { "GetLastGachaResult", GetLastGachaResult },
@@ -648,6 +665,14 @@ namespace GameServer
             player.HQLat = Double(b, "Latitude");
             player.HQLon = Double(b, "Longitude");
             return new { Pos = new { Latitude = player.HQLat, Longitude = player.HQLon, HistoryGachaID = 0L }, Before = before, After = UserData() };
+        }
+
+        // The prefecture of the point sent: that of the nearest government office.
+        private object GetGeoInfo(JObject b)
+        {
+            double lat = Double(b, "Latitude"), lon = Double(b, "Longitude"), east = Math.Cos(lat * Math.PI / 180);
+            var p = Prefectures.OrderBy(x => Math.Pow(x.Lat - lat, 2) + Math.Pow((x.Lon - lon) * east, 2)).First();
+            return new { GeoInfo = new { AreaID = p.Area, Address = p.Name } };
         }
 
         /// <summary>A point of the request's area (SWLat/SWLon to NELat/NELon).</summary>
