@@ -1,5 +1,6 @@
 // The start program: does Unity's part for the game and no more. It starts the game server stand-in on 127.0.0.1
-// (port: LAMBDA_SERVER_PORT, else a free one) and points the game at it (LAMBDA_SERVER_URL, unless already set),
+// (port: LAMBDA_SERVER_PORT, else a free one) and points the game at it (LAMBDA_SERVER_URL, and LAMBDA_MAP_URL at its
+// map service, unless already set),
 // registers the scenes and prefabs, loads Logo and runs the frame loop. The server keeps its player in the device's data
 // folder (LAMBDA_DATA_PATH); LAMBDA_SERVER_TUTORIAL sets where a new player starts in the main tutorial (e.g. 600: done).
 // The player's input comes on standard input, a command a line:
@@ -45,6 +46,8 @@ public static class Program
 		server.Player.Moved = Environment.GetEnvironmentVariable("LAMBDA_SERVER_MOVED") == "1";
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAMBDA_SERVER_URL")))
 			Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAMBDA_MAP_URL")))
+			Environment.SetEnvironmentVariable("LAMBDA_MAP_URL", server.MapUrl);
 
 		Scenes.Register();
 		Prefabs.Register();

@@ -25,6 +25,7 @@ public abstract class GameFixture : IDisposable
 		server = new GameServer.Server(Path.Combine(dir, "masterfiles"), Application.persistentDataPath);
 		server.Start();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);
+		Environment.SetEnvironmentVariable("LAMBDA_MAP_URL", server.MapUrl);
 		Scenes.Register();
 		Prefabs.Register();
 	}
@@ -42,6 +43,7 @@ public abstract class GameFixture : IDisposable
 		Host.Reset();
 		server.Dispose();
 		Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", null);
+		Environment.SetEnvironmentVariable("LAMBDA_MAP_URL", null);
 	}
 
 	/// <summary>The app quits and the device starts it again: a new engine, and a new server on the same data folder.</summary>

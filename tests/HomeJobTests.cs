@@ -574,12 +574,16 @@ public class HomeJobTests : ScreenJobTests
 
 	// J9
 	[Fact]
-	public void MapNamesThePrefectureOfTheDevicesLocation()
+	public void MapShowsItsCopyrightAndNamesThePrefectureOfTheDevicesLocation()
 	{
 		Environment.SetEnvironmentVariable("LAMBDA_DEVICE_LOCATION", "34.7025,135.4959");
 		Engine.Reset();
 		StartAtMyPage();
+		// The map's copyright request waits 150 frames for the map service, as on a device: frames are paced.
+		Host.frameRate = 60;
 		Tap("m_toMapButton");
+		Assert.True(Host.RunUntil(() => Texts("m_CopyRight").Contains(GameServer.MapService.Copyright), 300), "m_CopyRight");
+		Host.frameRate = 0;
 		Shows("m_Info_Message", "大阪府に金の八咫烏出現中");
 	}
 }

@@ -1,8 +1,8 @@
 // Stands in for the game's server (a plain in-process stand-in): one HTTP + WebSocket listener on
 // 127.0.0.1 (.NET's HttpListener). GET /servers answers GetURL; /ws takes the client's {Kind, ID, Body}
 // requests and answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope; GET /assets/... is the
-// asset host (AssetHost.cs). The player is kept in a file of the data folder it is given (its public state as JSON),
-// read at start and written when a reply has changed it.
+// asset host (AssetHost.cs), GET /mapservice/... the map service (MapService.cs). The player is kept in a file of the
+// data folder it is given (its public state as JSON), read at start and written when a reply has changed it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,6 +77,9 @@ namespace GameServer
         public int Port { get; private set; }
 
         public string BaseUrl => string.Format("http://127.0.0.1:{0}/servers", Port);
+
+        /// <summary>The map service's base URL (LAMBDA_MAP_URL): MapService.cs.</summary>
+        public string MapUrl => string.Format("http://127.0.0.1:{0}/mapservice", Port);
 
         public Player Player { get; }
 
@@ -214,6 +217,10 @@ namespace GameServer
                 else if (path.StartsWith("/assets/") && context.Request.HttpMethod == "GET")
                 {
                     Assets.Serve(path.Substring("/assets/".Length), context.Response);
+                }
+                else if (path.StartsWith("/mapservice/") && context.Request.HttpMethod == "GET")
+                {
+                    MapService.Serve(path.Substring("/mapservice/".Length), context.Request, context.Response);
                 }
                 else
                 {

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Networking (UnityWebRequest): requests are handed on to System.Net.Http, so a
-// request reaches a real server; the operation is done when the response has been read.
+// request reaches a real server; the operation is done when the response has been read. LAMBDA_MAP_URL, when set,
+// takes the place of the map service's host (MapHost) in the game's requests.
 using System;
 using System.Net.Http;
 using System.Text;
@@ -43,6 +44,7 @@ namespace UnityEngine.Networking
 	public class UnityWebRequest : IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient();
+		const string MapHost = "https://map.yahooapis.jp";
 
 		readonly string m_method;
 		readonly byte[] m_body;
@@ -85,7 +87,9 @@ namespace UnityEngine.Networking
 		{
 			try
 			{
-				var message = new HttpRequestMessage(new HttpMethod(m_method), url);
+				string map = Environment.GetEnvironmentVariable("LAMBDA_MAP_URL");
+				string target = !string.IsNullOrEmpty(map) && url.StartsWith(MapHost + "/") ? map + url.Substring(MapHost.Length) : url;
+				var message = new HttpRequestMessage(new HttpMethod(m_method), target);
 				if (m_body != null) message.Content = new ByteArrayContent(m_body) { Headers = { { "Content-Type", "application/x-www-form-urlencoded" } } };
 				using var cts = new System.Threading.CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : TimeSpan.FromMinutes(5));
 				HttpResponseMessage response = await s_client.SendAsync(message, cts.Token);
