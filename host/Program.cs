@@ -42,7 +42,8 @@ public static class Program
 			server.Player.FinishTutorialsBefore(server.Player.Tutorial["MAIN"]);
 		}
 		string version = Environment.GetEnvironmentVariable("LAMBDA_SERVER_VERSION") ?? "";
-		server.SystemMessage = GameServer.Server.Notice(Environment.GetEnvironmentVariable("LAMBDA_SERVER_MAINTENANCE"), version.Split(',')[0], version.EndsWith(",critical"));
+		string store = Environment.GetEnvironmentVariable("LAMBDA_SERVER_STORE_URL") ?? "https://store.example/app";
+		server.SystemMessage = GameServer.Server.Notice(Environment.GetEnvironmentVariable("LAMBDA_SERVER_MAINTENANCE"), version.Split(',')[0], version.EndsWith(",critical"), store);
 		server.Player.Moved = Environment.GetEnvironmentVariable("LAMBDA_SERVER_MOVED") == "1";
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LAMBDA_SERVER_URL")))
 			Environment.SetEnvironmentVariable("LAMBDA_SERVER_URL", server.BaseUrl);

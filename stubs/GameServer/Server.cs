@@ -91,13 +91,14 @@ namespace GameServer
 
         /// <summary>
         /// A SystemMessage: maintenance with this message (none if empty), and a new app version (none if empty),
-        /// critical (the update is forced) or not. The client shows an update dialog for any non-empty version.
+        /// critical (the update is forced) or not, at this store address. The client shows an update dialog for any
+        /// non-empty version.
         /// </summary>
-        public static object Notice(string maintenance, string version, bool critical)
+        public static object Notice(string maintenance, string version, bool critical, string storeUrl = null)
         {
             return new
             {
-                AppVersion = new { Version = version ?? string.Empty, IsCritical = critical, DownloadURL = string.Empty },
+                AppVersion = new { Version = version ?? string.Empty, IsCritical = critical, DownloadURL = storeUrl ?? string.Empty },
                 MaintenanceInfo = new { IsMaintenance = !string.IsNullOrEmpty(maintenance), StartTime = string.Empty, EndTime = string.Empty, Message = maintenance ?? string.Empty },
             };
         }
