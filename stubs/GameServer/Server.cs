@@ -1,8 +1,8 @@
 // Stands in for the game's server (a plain in-process stand-in): one HTTP + WebSocket listener on
 // 127.0.0.1 (.NET's HttpListener). GET /servers answers GetURL; /ws takes the client's {Kind, ID, Body}
 // requests and answers each in the {Kind, ID, Body, ErrorCD, SystemMessage} envelope; GET /assets/... is the
-// asset host (AssetHost.cs). The player is kept in a file of the data folder it is given (its public state as JSON),
-// read at start and written when a reply has changed it.
+// asset host (AssetHost.cs), GET /mapservice/... the map service (MapService.cs). The player is kept in a file of the
+// data folder it is given (its public state as JSON), read at start and written when a reply has changed it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,6 +78,9 @@ namespace GameServer
 
         public string BaseUrl => string.Format("http://127.0.0.1:{0}/servers", Port);
 
+        /// <summary>The map service's base URL (LAMBDA_MAP_URL): MapService.cs.</summary>
+        public string MapUrl => string.Format("http://127.0.0.1:{0}/mapservice", Port);
+
         public Player Player { get; }
 
         /// <summary>The asset host: the bundles of the project's Resources/Assets/ beside the master folder.</summary>
@@ -88,13 +91,14 @@ namespace GameServer
 
         /// <summary>
         /// A SystemMessage: maintenance with this message (none if empty), and a new app version (none if empty),
-        /// critical (the update is forced) or not. The client shows an update dialog for any non-empty version.
+        /// critical (the update is forced) or not, at this store address. The client shows an update dialog for any
+        /// non-empty version.
         /// </summary>
-        public static object Notice(string maintenance, string version, bool critical)
+        public static object Notice(string maintenance, string version, bool critical, string storeUrl = null)
         {
             return new
             {
-                AppVersion = new { Version = version ?? string.Empty, IsCritical = critical, DownloadURL = string.Empty },
+                AppVersion = new { Version = version ?? string.Empty, IsCritical = critical, DownloadURL = storeUrl ?? string.Empty },
                 MaintenanceInfo = new { IsMaintenance = !string.IsNullOrEmpty(maintenance), StartTime = string.Empty, EndTime = string.Empty, Message = maintenance ?? string.Empty },
             };
         }
@@ -214,6 +218,10 @@ namespace GameServer
                 else if (path.StartsWith("/assets/") && context.Request.HttpMethod == "GET")
                 {
                     Assets.Serve(path.Substring("/assets/".Length), context.Response);
+                }
+                else if (path.StartsWith("/mapservice/") && context.Request.HttpMethod == "GET")
+                {
+                    MapService.Serve(path.Substring("/mapservice/".Length), context.Request, context.Response);
                 }
                 else
                 {
