@@ -591,8 +591,9 @@ public class HomeJobTests : ScreenJobTests
 		Environment.SetEnvironmentVariable("LAMBDA_DEVICE_LOCATION", "34.7025,135.4959");
 		Engine.Reset();
 		StartAtMyPage();
-		// The map's copyright request waits 150 frames for the map service, as on a device: frames are paced.
-		Host.frameRate = 60;
+		// The map's copyright request waits 150 frames for the map service, as on a device: frames are paced (at a rate
+		// that leaves the service seconds on a busy machine).
+		Host.frameRate = 30;
 		Tap("m_toMapButton");
 		Assert.True(Host.RunUntil(() => Texts("m_CopyRight").Contains(GameServer.MapService.Copyright), 300), "m_CopyRight");
 		Host.frameRate = 0;

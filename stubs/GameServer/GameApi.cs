@@ -1,6 +1,6 @@
 // Stands in for the game's server (a plain in-process stand-in): the answer to each API kind.
 // Replies carry the field names of the game's *RcvMessage classes; numbers stand for enums.
-// State is kept only where a later reply must show an earlier request; no game rules are computed.
+// A reply gives or takes what the request and the master tables say (README: stubs/GameServer/).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
