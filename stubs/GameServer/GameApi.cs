@@ -1153,8 +1153,7 @@ namespace GameServer
             {
                 throw new ApiError(InvalidParameters);
             }
-            int bought;
-            player.ShopBought.TryGetValue(item.ShopItemID, out bought);
+            int bought = player.ShopBought.GetValueOrDefault(item.ShopItemID);
             if (item.LimitNum >= 0 && item.LimitNum - bought < num)
             {
                 throw new ApiError(HardLimitExceeded);
@@ -1181,9 +1180,7 @@ namespace GameServer
         {
             foreach (ShopItem item in shopItems.Where(i => i.LimitNum >= 0))
             {
-                int bought;
-                player.ShopBought.TryGetValue(item.ShopItemID, out bought);
-                item.CanBuyNum = Math.Max(0, item.LimitNum - bought);
+                item.CanBuyNum = Math.Max(0, item.LimitNum - player.ShopBought.GetValueOrDefault(item.ShopItemID));
             }
             return shopItems;
         }
