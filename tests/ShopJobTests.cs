@@ -56,6 +56,8 @@ public class ShopJobTests : ScreenJobTests
 	[Fact]
 	public void ShopSellsForZeniAndSaysSoWhenTheServerRefuses()
 	{
+		// The market made 10 銭 a minute for an hour, up to its limit of 5,000, which the header shows and the buy spends.
+		(server.Player.Money, server.Player.MoneyLastUpdate) = (4500, DateTime.Now.AddHours(-1));
 		StartAtMyPage();
 		Tap("_shopButton", 1);
 
@@ -67,8 +69,8 @@ public class ShopJobTests : ScreenJobTests
 		Tap("_buyBtn");
 		Answer("購入しました");
 		Shows("m_buyNumLimitText", "1個");
-		Assert.True(Host.RunUntil(() => User.money == 10000 - 200 && User.userItemInfo.getUserItemInfo("20302").num == 3 + 2, Frames));
-		Assert.Equal(2, server.Player.ShopBought["S2"]);
+		Assert.True(Host.RunUntil(() => User.money == 5000 - 200 && User.userItemInfo.getUserItemInfo("20302").num == 3 + 2, Frames));
+		Assert.Equal((2, 5000 - 200), (server.Player.ShopBought["S2"], server.Player.Money));
 
 		// The server holds less than the game shows: it refuses (ErrorCD 7) and the game says the purchase failed.
 		server.Player.Money = 50;

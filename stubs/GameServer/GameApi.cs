@@ -251,6 +251,8 @@ namespace GameServer
             }
             try
             {
+                player.Money = Produce("1", player.Money, ref player.MoneyLastUpdate);
+                player.Provisions = Produce("2", player.Provisions, ref player.ProvisionLastUpdate);
                 return JsonConvert.SerializeObject(handler(ParseBody(body)));
             }
             catch (ApiError e)
@@ -262,6 +264,23 @@ namespace GameServer
                 errorCD = InvalidParameters;
             }
             return string.Empty;
+        }
+
+        // Money and provisions grow before any request reads or spends them, as the game counts them
+        // (UserBasicInfo.UpdateFacilityMaterial): the market's (facility 1) or the field's (2) yield_min a minute at its
+        // level, up to its soft_limit. The count goes on from the last whole unit made, or starts over at the limit.
+        private int Produce(string facilityId, int amount, ref DateTime lastUpdate)
+        {
+            Facility facility = player.Facilities.FirstOrDefault(f => f.FacilityID == facilityId);
+            MasterRow row = masters.Rows("m_facility").FirstOrDefault(r => facility != null && r.Str("facility_id") == facilityId && r.Int("facility_lv") == facility.FacilityLevel);
+            int made = row == null ? 0 : (int)(row.Int("yield_min") * (DateTime.Now - lastUpdate).TotalMinutes);
+            if (row == null || amount + made >= row.Int("soft_limit"))
+            {
+                lastUpdate = DateTime.Now;
+                return row == null ? amount : Math.Max(amount, row.Int("soft_limit"));
+            }
+            lastUpdate = lastUpdate.AddMinutes((double)made / row.Int("yield_min"));
+            return amount + made;
         }
 
         // ---- user ----
@@ -880,7 +899,6 @@ namespace GameServer
             progress.IsCleared = true;
             MergeMissions(progress, Bools(b, "MissionResult"));
             (player.Level, player.CurrentEXP) = Climb("m_user_level", "level", player.Level, player.CurrentEXP + episode.Int("user_exp"));
-            player.MoneyLastUpdate = DateTime.Now;
 
             var rewards = new List<object>
             {
@@ -1299,10 +1317,8 @@ namespace GameServer
                 throw new ApiError(NotEnoughCost);
             }
             player.Provisions -= amount;
-            player.ProvisionLastUpdate = DateTime.Now;
         }
 
-        // Money spent restarts the money's count from now, as the provisions' does.
         private void SpendMoney(int amount)
         {
             if (player.Money < amount)
@@ -1310,7 +1326,6 @@ namespace GameServer
                 throw new ApiError(NotEnoughCost);
             }
             player.Money -= amount;
-            player.MoneyLastUpdate = DateTime.Now;
         }
 
         private void SpendKoban(int amount)
@@ -1332,7 +1347,6 @@ namespace GameServer
                 MasterRow row = HeroRow(hero.HeroID.ToString());
                 player.Money += ByRarity(SalePrice, row) + (hero.Level > 1 ? Walk(row, hero.Level, hero.Exp).Passed / 20 : 0);
             }
-            player.MoneyLastUpdate = DateTime.Now;
             RemoveHeroes(heroes.Select(h => h.UserHeroID).ToList());
             return new { UserData = UserData() };
         }
