@@ -7,7 +7,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The home's and the map's screens, popups and dialogs, the story and its briefing, and the common dialog.</summary>
+/// <summary>The home's and the map's screens, popups and dialogs, the story and its briefing, the common dialog and the title's
+/// debug pages.</summary>
 public static partial class Prefabs
 {
 	static void Home()
@@ -140,6 +141,28 @@ public static partial class Prefabs
 			.Concat(Slots(Object(briefing), briefing + "/units", 8, ("_charaUnitIcons", "", typeof(Image)), ("_charaGeneralIconObj", "general", typeof(Image))))
 			.Append(Screen().Set("m_ControllerOrManagerObj", new object[] { Host.Ref("UIBriefingManager") })).Append(Object("UIBriefingManager", typeof(UIBriefingManager)))
 			.ToArray());
+
+		// The debug view's pages: the system page, whose own text the view writes, shows the player's or the game's state
+		// in seven rows; the tool page's eight rows each switch a tool.
+		Host.RegisterPrefab("DebugSystemPage", DebugPage(Object("", typeof(Text), typeof(DebugTool2)), "topText", 7, false));
+		Host.RegisterPrefab("DebugToolPage", DebugPage(Object("", typeof(DebugTool1)), "buttonText", 8, true));
+	}
+
+	/// <summary>
+	/// A page of the title's debug view, which it puts on its left panel: over the page's rows, its own arrows about the
+	/// text that names the page, and its head; each row a text, a tool's row also its switch (a button with its text) beside it.
+	/// </summary>
+	static Part[] DebugPage(Part page, string name, int rows, bool switches)
+	{
+		var lists = new[] { ("items", "", typeof(RectTransform)), ("texts", "text", typeof(Text)), ("buttons", "button", typeof(Button)), ("buttonTexts", "button/text", typeof(Text)) };
+		return Slots(page, "items", rows, lists.Take(switches ? 4 : 2).ToArray())
+			.Concat(Enumerable.Range(0, rows).Select(i => Object("items/" + i).Set("anchoredPosition", new Vector2(0f, 100f - 100f * i))))
+			.Concat(Enumerable.Range(0, switches ? rows : 0).Select(i => Object("items/" + i + "/button").Set("anchoredPosition", new Vector2(100f, 0f))))
+			.Concat(new[]
+			{
+				Object("buttonL", typeof(Button)).Set("anchoredPosition", new Vector2(-100f, 300f)), Object(name, typeof(Text)).Set("anchoredPosition", new Vector2(0f, 300f)),
+				Object("buttonR", typeof(Button)).Set("anchoredPosition", new Vector2(100f, 300f)), Object("headText", typeof(Text)).Set("anchoredPosition", new Vector2(0f, 200f)),
+			}).ToArray();
 	}
 
 	/// <summary>

@@ -241,10 +241,20 @@ public class AccountJobTests : GameFixture
 	}
 
 	[Fact]
-	public void DebugMenuFromTheTitleLogsInLoadsTheUserThenOpensTheDebugMenu()
+	public void DebugViewShowsTheStoredPlayerAndItsToolsThenItsMenuLogsInLoadsTheUserAndOpensTheDebugMenu()
 	{
 		KnownPlayer(600);
 		DebugView view = OpenDebugView();
+		// Its first page shows the player the device keeps; the started tool's next page, the tools of the camera, then
+		// those of the battle, as the host taps them.
+		Assert.True(Host.RunUntil(() => view.m_obj.GetComponentsInChildren<Text>().Any(t => t.text == "UUID: " + server.Player.UUID), Frames));
+		Assert.StartsWith("clicked", Program.Click(view.startToolButton));
+		Assert.StartsWith("clicked", Program.Click(view.arrowRButton));
+		Host.Run(1);
+		DebugTool1 tools = view.m_obj.GetComponentsInChildren<DebugTool1>().Single();
+		Assert.Equal("カメラツール", tools.headText.text);
+		Assert.StartsWith("clicked", Program.Click(tools.buttonR));
+		Assert.Equal(("全部無敵", "無効"), (tools.texts[0].text, tools.buttonTexts[0].text));
 
 		view.debugMenuButton.OnPointerClick(null);
 
