@@ -7,8 +7,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The home's and the map's screens, popups and dialogs, the story and its briefing, the common dialog and the title's
-/// debug pages.</summary>
+/// <summary>The home's and the map's screens, popups and dialogs, the story and its briefing, the common dialog and the debug
+/// view's pages.</summary>
 public static partial class Prefabs
 {
 	static void Home()
@@ -149,7 +149,7 @@ public static partial class Prefabs
 	}
 
 	/// <summary>
-	/// A page of the title's debug view, which it puts on its left panel: over the page's rows, its own arrows about the
+	/// A page of the debug view, which it puts on its left panel: over the page's rows, its own arrows about the
 	/// text that names the page, and its head; each row a text, a tool's row also its switch (a button with its text) beside it.
 	/// </summary>
 	static Part[] DebugPage(Part page, string name, int rows, bool switches)

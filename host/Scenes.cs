@@ -61,14 +61,16 @@ public static class Scenes
 	public static void Register()
 	{
 		Host.RegisterScene(SceneName.Logo, Camera, Object("LogoMain", typeof(LogoMain)), Object("logo"));
-		Host.RegisterScene(SceneName.Front, Object("FrontMain", typeof(FrontMain)), Object("DialogManager", typeof(DialogManager)));
-		// The debug overlay opens on a long press in the top-left corner; its first page is the system page, the second
-		// the one its started tool's arrows turn to (truePageMax); the page's number between them takes no tap.
-		Host.RegisterScene(SceneName.Title, Camera, Object("TitleMain", typeof(TitleMain)),
-			Object("DebugView", typeof(DebugView)).Set("m_prefab", new object[] { Host.Asset("DebugSystemPage"), Host.Asset("DebugToolPage") }),
+		// The debug overlay lives in the front scene that each screen loads (its debug menu button leaves the title alone:
+		// DebugView.toDebugMenu), over every canvas. It opens on a long press in the top-left corner; its first page is the
+		// system page, the second the one its started tool's arrows turn to (truePageMax); the page's number between them
+		// takes no tap.
+		Host.RegisterScene(SceneName.Front, Object("FrontMain", typeof(FrontMain)), Object("DialogManager", typeof(DialogManager)),
+			Object("DebugView", typeof(DebugView), typeof(Canvas)).Set("sortingOrder", 5).Set("m_prefab", new object[] { Host.Asset("DebugSystemPage"), Host.Asset("DebugToolPage") }),
 			Object("DebugView/panelL", typeof(Image)), Object("DebugView/panelL/startToolButton", typeof(Button)), Object("DebugView/panelR/arrowLButton", typeof(Button)),
 			Object("DebugView/panelR/arrowRButton", typeof(Button)), Object("DebugView/panelR/pageText", typeof(Text)).Set("raycastTarget", false),
 			Object("DebugView/panelR/resetButton", typeof(Button)), Object("DebugView/panelR/debugMenuButton", typeof(Button)));
+		Host.RegisterScene(SceneName.Title, Camera, Object("TitleMain", typeof(TitleMain)));
 		Host.RegisterScene(SceneName.TutorialHub, Layers.Prepend(Object("TutorialHub", typeof(TutorialHub))).Prepend(Camera).ToArray());
 		Host.RegisterScene(SceneName.MyPage, Layers.Concat(new[]
 		{

@@ -212,12 +212,13 @@ public class AccountJobTests : GameFixture
 	}
 
 	/// <summary>
-	/// The title's debug view, opened as a player opens it: a long press in the top-left corner of the screen, timed in
-	/// real time, as the start program paces its frames.
+	/// The debug view of the title's front scene, opened as a player opens it: a long press in the top-left corner of the
+	/// screen, timed in real time, as the start program paces its frames.
 	/// </summary>
 	static DebugView OpenDebugView()
 	{
 		Title();
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DebugView>() != null, Frames));
 		DebugView view = Object.FindObjectOfType<DebugView>();
 		Host.frameRate = 60;
 		Host.Tap(new Vector2(10, 950), view.LongPressTime + 0.1f);
