@@ -9,7 +9,8 @@
 //                      else call the public handler of that name
 //   type <name> <text> type into the shown input field of that name, and end the edit as the keyboard does
 //   key <key>          press a key (Escape: Android's back key)
-//   tap [x y]          tap the screen at x, y (default: its centre), for what the game reads as a touch
+//   tap [x y]          tap the screen at x, y (default: its centre), for what the game reads as a touch and a click
+//                      on what it lands on
 //   hold x y <s>       touch the screen at x, y for s seconds
 //   drag x1 y1 x2 y2   press at x1, y1, move to x2, y2 and release there (a card dragged from the hand onto the field)
 //   frames <n>         run n frames
@@ -180,9 +181,7 @@ public static class Program
 		Rect rect = rt.rect;
 		Vector3 p = rt.position, s = rt.lossyScale;
 		GameObject hit = Host.Hit(new Vector2(p.x + (rect.x + rect.width / 2f) * s.x, p.y + (rect.y + rect.height / 2f) * s.y), control.gameObject);
-		Transform handler = hit.transform;
-		while (handler != null && !handler.GetComponents<MonoBehaviour>().Any(mb => mb is IPointerClickHandler && mb.enabled)) handler = handler.parent;
-		if (handler != control.transform)
+		if ((Host.ClickHandler(hit) as Component)?.transform != control.transform)
 			return control.name + " is not clicked: the tap lands on " + string.Join("/", hit.GetComponentsInParent<Transform>().Take(3).Reverse().Select(t => t.name)) + ", over it";
 		CanvasGroup group = control.GetComponentsInParent<CanvasGroup>().FirstOrDefault(g => !g.interactable);
 		if (group != null) return control.name + " is not clicked: its group " + group.name + " takes no input";

@@ -284,6 +284,18 @@ public class MenuJobTests : ScreenJobTests
 		Answer("問い合わせを行いますか？");
 		Shows("m_title", "お問い合わせ");
 		Assert.Contains(Texts("m_content"), t => t.Contains("100000001"));
+		// The address is the link after "Mail: " on the second of the text's two lines (TMP_Text.cs: its lower half of the
+		// 500 x 400 at the centre); a tap on it opens the mailer with the inquiry code.
+		var log = new System.IO.StringWriter();
+		Host.log = log;
+		PopupScrollCommon popup = Shown<PopupScrollCommon>();
+		Assert.True(Host.RunUntil(() => !popup.isAnimation, Frames));
+		Host.Tap(new Vector2(270f, 380f));
+		string url = null;
+		Assert.True(Host.RunUntil(() => { lock (log) return (url = log.ToString().Split('\n').FirstOrDefault(l => l.Contains("OpenURL: mailto:"))) != null; }, Frames));
+		string mail = System.Uri.UnescapeDataString(url.Substring(url.IndexOf("mailto:")));
+		Assert.StartsWith("mailto:support@game-server.example?subject=お問い合わせ【", mail);
+		Assert.EndsWith("お問い合わせコード:100000001", mail);
 		Tap("m_closeBtn");
 
 		Tap("_helPBunner");

@@ -1,6 +1,11 @@
 // Stand-in for TextMeshPro (TMPro): TMP_Text, TextMeshProUGUI, TMP_TextInfo, TMP_LinkInfo, TMP_TextUtilities, TextAlignmentOptions.
+// There is no glyph layout: FindIntersectingLink finds the <link> under a screen point by a plain rule. The text, its
+// tags left out, fills its rectangle from the top: its lines (split at line breaks) share the rectangle's height evenly,
+// and a line's characters share its width evenly from the left; the point finds the link of the character whose share
+// holds it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -40,7 +45,7 @@ namespace TMPro
 
 	public abstract class TMP_Text : MaskableGraphic
 	{
-		private static readonly Regex s_Link =
+		internal static readonly Regex s_Link =
 			new Regex("<link=(?:\"([^\"]*)\"|'([^']*)'|([^>]*))>(.*?)</link>", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
 		private string m_Text = string.Empty;
@@ -122,9 +127,25 @@ namespace TMPro
 
 	public static class TMP_TextUtilities
 	{
+		private static readonly Regex s_Char = new Regex("<[^<>]*>|.", RegexOptions.Singleline);
+
 		public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
 		{
-			return -1;
+			// Every canvas is an overlay one, where the camera plays no part.
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(text.rectTransform, position, null, out Vector2 local);
+			Rect rect = text.rectTransform.rect;
+			float x = (local.x - rect.x) / rect.width, y = 1f - (local.y - rect.y) / rect.height;
+			if (x < 0f || x >= 1f || y < 0f || y >= 1f) return -1;
+			// Each line's characters, as the index of the link that holds them (-1: none).
+			List<Match> links = TMP_Text.s_Link.Matches(text.text).ToList();
+			var lines = new List<List<int>> { new List<int>() };
+			foreach (Match c in s_Char.Matches(text.text))
+			{
+				if (c.Value == "\n") lines.Add(new List<int>());
+				else if (c.Length == 1) lines[lines.Count - 1].Add(links.FindIndex(l => l.Index <= c.Index && c.Index < l.Index + l.Length));
+			}
+			List<int> line = lines[(int)(y * lines.Count)];
+			return line.Count == 0 ? -1 : line[(int)(x * line.Count)];
 		}
 	}
 }

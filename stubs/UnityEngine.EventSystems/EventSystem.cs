@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventSystem and input modules (no raycasting: the pointer is never over UI).
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem and input modules (the pointer is never over UI; Host.Tap
+// sends a tap's click).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems

@@ -112,6 +112,7 @@ namespace UnityEngine
 			s_path.Clear();
 			s_dragged = null;
 			s_dragging = false;
+			s_pressed = null;
 			s_key = null;
 			Application.s_quit = false;
 			s_lastFrame = s_clock.Elapsed.TotalSeconds;
@@ -122,13 +123,27 @@ namespace UnityEngine
 		static KeyCode? s_key;
 
 		/// <summary>A tap at a screen position, as the mouse gives it where there are no touches: pressed in the next frame,
-		/// released in the one after, or, held, in the first frame after that many seconds of real time.</summary>
+		/// released in the one after, or, held, in the first frame after that many seconds of real time. As the event system
+		/// does, the release clicks the click handler that the press found over what it landed on (Hit), if the release
+		/// finds the same one there.</summary>
 		public static void Tap(Vector2 position, float holdSeconds = 0f)
 		{
+			s_pressed = ClickHandler(Hit(position));
 			Input.s_mousePosition = position;
 			Input.s_mouseButtons[0] = Input.s_mouseButtonsDown[0] = true;
 			s_release = true;
 			s_releaseAt = Realtime + holdSeconds;
+		}
+
+		static EventSystems.IPointerClickHandler s_pressed;
+
+		/// <summary>The handler a click on that object goes to: the first enabled one on it or the objects above it.</summary>
+		public static EventSystems.IPointerClickHandler ClickHandler(GameObject hit)
+		{
+			for (Transform t = hit ? hit.transform : null; t != null; t = t.parent)
+				foreach (MonoBehaviour mb in t.gameObject.GetComponents<MonoBehaviour>())
+					if (mb is EventSystems.IPointerClickHandler handler && mb.enabled) return handler;
+			return null;
 		}
 
 		static readonly Queue<Vector2> s_path = new Queue<Vector2>();
@@ -214,6 +229,9 @@ namespace UnityEngine
 			}
 			if (!s_release || Realtime < s_releaseAt) return;
 			if (s_dragged) SendDrag(Input.s_mousePosition, false, true);
+			else if (!s_dragging && s_pressed != null && ClickHandler(Hit(Input.s_mousePosition)) == s_pressed)
+				s_pressed.OnPointerClick(new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = Input.s_mousePosition });
+			s_pressed = null;
 			s_dragged = null;
 			s_dragging = false;
 			Input.s_mouseButtons[0] = false;
