@@ -13,12 +13,8 @@ public static partial class Prefabs
 	/// </summary>
 	static Part[] IconList(Part view, string path)
 	{
-		return new[]
-		{
-			view.Set("_infiniteScroll", Host.Ref(path + "/List/Scroll")), Object(path + "/List").Set("anchoredPosition", new Vector2(0f, 400f)),
-			Object(path + "/List/Scroll", typeof(InfiniteScroll)).Set("m_itemBase", Host.Ref(path + "/List/Scroll/Row")),
-			Object(path + "/List/Scroll/Row", typeof(HorizontalLayoutGroup)),
-		};
+		view.Set("_infiniteScroll", Host.Ref(path + "/List/Scroll")).Set("_itemControllerLimited", Host.Ref(path + "/List/Scroll")).Set("_scrollRect", Host.Ref(path + "/List"));
+		return ScrollList(path + "/List").Prepend(view).ToArray();
 	}
 
 	static void Heroes()

@@ -119,15 +119,15 @@ public static partial class Prefabs
 			}).ToArray());
 
 		// The koban shop: the offers' list (the icon is the shop's prefab) and its hidden steps, the age bands' buttons.
-		Host.RegisterPrefab("Prefabs/UI/Shop/BuyKobanPopup",
-			Object("", typeof(BuyKobanPopup)).Set("m_buyKobanIconPref", Host.Asset("Prefabs/UI/Shop/ShopItemIcon")),
-			Object("m_itemList/_infinityScroll", typeof(InfiniteScroll)), Object("m_buyKobanConfirm", typeof(BuyKobanConfirm)).Inactive(),
+		Host.RegisterPrefab("Prefabs/UI/Shop/BuyKobanPopup", ScrollList("m_itemList").Prepend(Object("", typeof(BuyKobanPopup))
+			.Set("m_buyKobanIconPref", Host.Asset("Prefabs/UI/Shop/ShopItemIcon")).Set("_infinityScroll", Host.Ref("m_itemList/Scroll"))).Concat(new[] {
+			Object("m_buyKobanConfirm", typeof(BuyKobanConfirm)).Inactive(),
 			Object("m_selectAge", typeof(SelectAge)).Inactive().Set("m_ageSegumentBtns", Enum.GetValues(typeof(SelectAge.AgeSegment)).Cast<object>()
 				.Select(age => new Dictionary<string, object> { ["segment"] = age, ["btn"] = Host.Ref("m_selectAge/" + age) }).ToArray()),
 			Object("m_selectAge/" + SelectAge.AgeSegment.Under15, typeof(CustomButton)),
 			Object("m_selectAge/" + SelectAge.AgeSegment.Between16to19, typeof(CustomButton)),
 			Object("m_selectAge/" + SelectAge.AgeSegment.Over20, typeof(CustomButton)),
-			Object("m_confirmAge", typeof(ConfirmAge)).Inactive(), Object("m_cantBuyBecauseAge", typeof(CantBuyBecauseAge)).Inactive());
+			Object("m_confirmAge", typeof(ConfirmAge)).Inactive(), Object("m_cantBuyBecauseAge", typeof(CantBuyBecauseAge)).Inactive() }).ToArray());
 
 		// The story's three tabs and the briefing, each screen's manager first in its list.
 		Host.RegisterPrefab("Prefabs/UI/Story/UIStoryBase", Screen().Set("m_ControllerOrManagerObj", new object[] { Host.Ref("UIStoryManager") }),

@@ -70,12 +70,14 @@ public static partial class Prefabs
 		Host.RegisterPrefab("Prefabs/UI/Shop/ShopPopUpWindow",
 			Object("", typeof(ShopPopUpWindow)).Set("_shopItemIconPref", Host.Asset("Prefabs/UI/Shop/ShopItemIcon")));
 		// The gift box locks its own canvas group while gifts are received; its page buttons are copies of a prefab; the bulk
-		// receipt's button and the note that there is nothing to receive show and hide with their frames.
-		Host.RegisterPrefab("Prefabs/UI/Gift/UIGiftBase", Screen(), Object("GiftController", typeof(GiftController), typeof(CanvasGroup))
-			.Set("_giftPagerBtnPref", Host.Asset("Prefabs/UI/Gift/GiftPagerButton")),
+		// receipt's button and the note that there is nothing to receive show and hide with their frames; its list of the
+		// page's gifts, a gift a row, in the upper part of the screen.
+		Host.RegisterPrefab("Prefabs/UI/Gift/UIGiftBase", new[] { Screen(), Object("GiftController", typeof(GiftController), typeof(CanvasGroup))
+			.Set("_giftPagerBtnPref", Host.Asset("Prefabs/UI/Gift/GiftPagerButton")).Set("_infinityScroll", Host.Ref("GiftController/List/Scroll")),
 			Object("GiftController/_packageRcvBtnObj/_packageRcvBtn", typeof(CustomButton)),
 			Object("GiftController/_packageRcvBtnObj/_packageRcvBtn/_packageRcvBtnText", typeof(TextMeshProUGUI)),
-			Object("GiftController/_noGiftMessageObj/_noGiftMessageText", typeof(TextMeshProUGUI)).Set("raycastTarget", false));
+			Object("GiftController/_noGiftMessageObj/_noGiftMessageText", typeof(TextMeshProUGUI)).Set("raycastTarget", false) }
+			.Concat(ScrollList("GiftController/List")).ToArray());
 		Host.RegisterPrefab("Prefabs/UI/News/UINewsBase", Screen(), Object("NewsController", typeof(NewsController)));
 		// The sale's confirmation (bundle fallback): an icon for each of the ten pieces a sale may take.
 		Host.RegisterPrefab("Assets/ui/popup/SellPopUpWindow", Slots(Object("", typeof(SellPopUpWindow)), "_multipleInfo", 10, ("_sellMultipleInfoItemIcon", "", typeof(Image))));

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Lambda;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// What each prefab holds, as Unity's prefab files would, beside the scene table (Scenes.cs): per path that the game
@@ -28,6 +29,23 @@ public static partial class Prefabs
 		string At(int i, string child) => path + "/" + i + (child == "" ? "" : "/" + child);
 		foreach (var (field, child, _) in lists) owner.Set(field, Enumerable.Range(0, count).Select(i => Host.Ref(At(i, child))).ToArray());
 		return Enumerable.Range(0, count).SelectMany(i => lists.Select(l => Object(At(i, l.child), l.component))).Prepend(owner).ToArray();
+	}
+
+	/// <summary>
+	/// A list in the upper part of its screen, 600 high from 400 above the screen's centre, its rows going down from there: a
+	/// ScrollRect that scrolls up and down its content, the InfiniteScroll (sized by an ItemControllerLimited) at path/Scroll,
+	/// whose template of a row, 100 high, is path/Scroll/Row.
+	/// </summary>
+	static Part[] ScrollList(string path)
+	{
+		var top = new Vector2(0.5f, 1f);
+		return new[]
+		{
+			Object(path, typeof(ScrollRect)).Set("content", Host.Ref(path + "/Scroll")).Set("horizontal", false)
+				.Set("anchoredPosition", new Vector2(0f, 400f)).Set("pivot", top).Set("sizeDelta", new Vector2(540f, 600f)),
+			Object(path + "/Scroll", typeof(InfiniteScroll), typeof(ItemControllerLimited)).Set("m_itemBase", Host.Ref(path + "/Scroll/Row")).Set("pivot", top),
+			Object(path + "/Scroll/Row", typeof(HorizontalLayoutGroup)).Set("sizeDelta", new Vector2(540f, 100f)),
+		};
 	}
 
 	public static void Register()

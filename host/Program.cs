@@ -11,7 +11,8 @@
 //   key <key>          press a key (Escape: Android's back key)
 //   tap [x y]          tap the screen at x, y (default: its centre), for what the game reads as a touch
 //   hold x y <s>       touch the screen at x, y for s seconds
-//   drag x1 y1 x2 y2   press at x1, y1, move to x2, y2 and release there (a card dragged from the hand onto the field)
+//   drag x1 y1 x2 y2   press at x1, y1, move to x2, y2 and release there (a card dragged from the hand onto the field, a
+//                      list's rows moved up to bring its later ones)
 //   frames <n>         run n frames
 //   show               print what the current scene shows
 //   quit

@@ -94,12 +94,6 @@ public class InfiniteScroll : UIBehaviour
 		{
 			setup.OnPostSetupItems();
 		}
-		int index = 0;
-		foreach (RectTransform column in m_columns)
-		{
-			onUpdateItem.Invoke(index, column.gameObject, rows(index));
-			index++;
-		}
 	}
 
 	/// <summary>

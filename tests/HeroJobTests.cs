@@ -77,9 +77,15 @@ public class HeroJobTests : ScreenJobTests
 	[Fact]
 	public void HeroInfoLocksTheHeroAndMakesItTheFavourite()
 	{
-		UserHero hero = Hero(1);
-		OpenInfo(hero.UserHeroID);
-		Shows("_charaName", "青柳 弓");
+		// 29 more of the third hero, rarer, come first in the list: the spare copy of the first hero is the 39th, in the last
+		// row, which shows once the list is dragged up.
+		server.Player.Heroes.AddRange(Enumerable.Range(0, 29).Select(i => new UserHero { UserHeroID = 2000000000 + i, HeroID = Hero(2).HeroID }));
+		UserHero hero = Hero(8);
+		OpenHeroes();
+		DragListUp();
+		TapHero<UIHeroListController>(hero.UserHeroID);
+		Tap("_charaInfomationButton");
+		Shows("_charaName", "赤松 一馬");
 
 		Tap("_lockButton_OFF");
 		Tap("_favoriteButton");

@@ -114,6 +114,14 @@ public abstract class ScreenJobTests : GameFixture
 		}, Frames));
 	}
 
+	/// <summary>Drags the list in the upper part of the shown screen up by its height, once the screen has settled, as a player
+	/// does to bring its later rows.</summary>
+	protected static void DragListUp()
+	{
+		Settle();
+		Host.Drag(new Vector2(100f, 300f), new Vector2(100f, 900f));
+	}
+
 	/// <summary>Waits until this control of a screen is shown and can be tapped, and clicks it as the start program does, once
 	/// nothing drawn over it takes the tap.</summary>
 	protected static void Tap(Selectable control)

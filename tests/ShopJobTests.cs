@@ -99,14 +99,17 @@ public class ShopJobTests : ScreenJobTests
 		// The new player's gifts: koban, money and stamina items in the gift tab, souls in the soul tab; and one expired.
 		string past = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss");
 		server.Player.Gifts.Add(new GameServer.UserGift { GiftID = 1, ItemCategory = 6000, ItemID = "60001", Num = 5, OpenLimit = past });
+		// Nine newer gifts of money come first: the koban, the page's 12th gift, shows once the list is dragged up.
+		server.Player.Gifts.AddRange(Enumerable.Range(0, 9).Select(i => new GameServer.UserGift { GiftID = 2000000000 + i, ItemCategory = 2000, ItemID = "20001", Num = 1 }));
 		StartAtMyPage();
 		Tap("_giftButton");
-		Shows("_packageRcvBtnText", "4件一括受取");
+		Shows("_packageRcvBtnText", "13件一括受取");
 
-		Tap(Shown<GiftItemIcon>(i => ((UserGiftInfo)i.data).itemCategory == ITEMCATEGORY.MONEY).rcvBtn);
+		DragListUp();
+		Tap(Shown<GiftItemIcon>(i => ((UserGiftInfo)i.data).itemCategory == ITEMCATEGORY.FREE_KOBAN).rcvBtn);
 		Answer("受け取りました");
-		Shows("_packageRcvBtnText", "3件一括受取");
-		Assert.True(Host.RunUntil(() => User.money == 10000 + 3000, Frames));
+		Shows("_packageRcvBtnText", "12件一括受取");
+		Assert.True(Host.RunUntil(() => User.userBaseInfo.freeKoban == 300 + 50, Frames));
 
 		Tap("_packageRcvBtn");
 		Answer("受け取りました\n一部アイテムは期限切れのため\n受け取ることができませんでした");
@@ -119,7 +122,8 @@ public class ShopJobTests : ScreenJobTests
 		Tap("_historyBtn");
 		// The history tab hides the bulk receipt with its frame.
 		Assert.True(Host.RunUntil(() => !Program.Shown().Any(go => go.name == "_packageRcvBtn"), Frames));
-		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<GiftItemIcon>().Count(i => i.data is UserGiftInfo gift && gift.isOpen) == 4, Frames));
+		// Its list's nine rows show opened gifts.
+		Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<GiftItemIcon>().Count(i => i.data is UserGiftInfo gift && gift.isOpen) == 9, Frames));
 		Assert.True(Host.RunUntil(() => User.userBaseInfo.unopenGiftCount == 0 && User.userItemInfo.getUserItemInfo("20301").num == 3 + 2
 			&& User.userBaseInfo.freeKoban == 300 + 50, Frames));
 		Assert.Equal(10 + 5, server.Player.Souls.Single(s => s.HeroID == "500000006").Num);

@@ -136,13 +136,18 @@ namespace UnityEngine
 		static bool s_dragging;
 
 		/// <summary>A drag as the mouse gives it: pressed at from in the next frame, moved towards to over the given number of
-		/// frames after it, and released there in the frame after the last move. The shown UI object under the press that
-		/// takes drags gets the drag's events, as the event system sends them.</summary>
+		/// frames after it, and released there in the frame after the last move. The event system sends the drag's events to
+		/// what the press lands on (Hit, where a shown UI object that takes drags counts as pressed) or, if that takes no
+		/// drags, to its nearest parent that does, as a drag on a list's row goes to the list's ScrollRect.</summary>
 		public static void Drag(Vector2 from, Vector2 to, int frames = 10)
 		{
 			Tap(from);
 			for (int i = 1; i <= frames; i++) s_path.Enqueue(Vector2.Lerp(from, to, (float)i / frames));
-			s_dragged = Object.FindObjectsOfType<MonoBehaviour>().LastOrDefault(mb => mb is EventSystems.IBeginDragHandler && Under(mb.transform, from));
+			static bool Takes(MonoBehaviour mb) => mb is EventSystems.IDragHandler && mb.isActiveAndEnabled;
+			MonoBehaviour under = Object.FindObjectsOfType<MonoBehaviour>().LastOrDefault(mb => Takes(mb) && Under(mb.transform, from));
+			Transform t = Hit(from, under ? under.gameObject : null)?.transform;
+			while (t != null && !t.GetComponents<MonoBehaviour>().Any(Takes)) t = t.parent;
+			s_dragged = t?.GetComponents<MonoBehaviour>().First(Takes);
 		}
 
 		// The object's rectangle holds the point, and no canvas group above it hides it or lets rays through.
