@@ -80,20 +80,20 @@ public static partial class Prefabs
 			Slots(Screen(typeof(UINetworkBattle)), "Deck", 8, ("_charaUnitIcons", "", typeof(Image)), ("_charaGeneralIconObj", "General", typeof(RectTransform)))
 				.Append(Object("Season/_text_time_until_season_end", typeof(TextMeshProUGUI))).ToArray());
 
-		// The story battle's result: the next button, the result marks by result type, the missions' rows, the player's level
-		// and experience, and the eight heroes' experience rows.
+		// The story battle's result: the next button, the result marks by result type, the missions' rows (each star with its
+		// animation), the player's level and experience, and the eight heroes' experience rows.
 		Part[] marks = Slots(Object("_battleResultView", typeof(UIBattleResultView)), "_battleResultView/Result", 4, ("_resultStatusObjest", "", typeof(RectTransform)));
 		foreach (Part mark in marks.Skip(1)) mark.Inactive();
 		Host.RegisterPrefab("Prefabs/UI/Story/UIBattleResultBase", new[]
 		{
 			Screen(typeof(UIBattleResultController)), Object("_battleResultView/_nextButton", typeof(CustomButton)).Set("anchoredPosition", new Vector2(0f, -400f)),
 			Object("_storyBattleResultView", typeof(UIStoryBattleResultView))
-				.Set("_missionObjects", Enumerable.Range(0, 3).Select(i => Row("Mission/" + i, ("owner", ""), ("starImage", "Star"), ("missionText", ""))).ToArray())
+				.Set("_missionObjects", Enumerable.Range(0, 3).Select(i => Row("Mission/" + i, ("owner", ""), ("starImage", "Star"), ("starIconAnim", "Star"), ("missionText", ""))).ToArray())
 				.Set("_userObject", Row("User", ("owner", ""), ("userLevelText", "Level"), ("userExpBar", "Exp"), ("userExpAnimationGage", "Exp"), ("userNextExpText", "Next"), ("getExpText", "Get"))),
 			Object("_storyResultUnitView", typeof(UIStoryBattleResultUnitView))
 				.Set("_unitIconObjects", Enumerable.Range(0, 8).Select(i => Row("Unit/" + i, ("iconPoint", ""), ("expBarImage", "Exp"), ("friendshipBarImage", "Kizuna"), ("nowLevelText", ""))).ToArray()),
 			Object("User/Level", typeof(TextMeshProUGUI)), Object("User/Exp", typeof(Image)), Object("User/Next", typeof(TextMeshProUGUI)), Object("User/Get", typeof(TextMeshProUGUI)),
-		}.Concat(marks).Concat(Enumerable.Range(0, 3).SelectMany(i => new[] { Object("Mission/" + i, typeof(TextMeshProUGUI)), Object("Mission/" + i + "/Star", typeof(Image)) }))
+		}.Concat(marks).Concat(Enumerable.Range(0, 3).SelectMany(i => new[] { Object("Mission/" + i, typeof(TextMeshProUGUI)), Object("Mission/" + i + "/Star", typeof(Image), typeof(IconAnimation)) }))
 			.Concat(Enumerable.Range(0, 8).SelectMany(i => new[] { Object("Unit/" + i, typeof(TextMeshProUGUI)), Object("Unit/" + i + "/Exp", typeof(Image)), Object("Unit/" + i + "/Kizuna", typeof(Image)) })).ToArray());
 
 		// The player's level-up demo over the result: its timeline, the levels before and after, and the button that closes it.

@@ -134,6 +134,11 @@ public static partial class Prefabs
 			Object("UIStoryManager", typeof(UIStoryManager)), Object("UIStoryManager/_mainStoryController", typeof(UIStoryController)),
 			Object("UIStoryManager/_subStoryController", typeof(UIStoryController)),
 			Object("UIStoryManager/_eventStoryController", typeof(UIStoryController)));
+		// An episode's banner: while the episode is locked, its lock lies over the banner's button and takes its taps, with
+		// the reason it is locked.
+		Host.RegisterPrefab("Prefabs/UI/Story/UIEpisodeBunner", Object("", typeof(UIEpisodeBunner)).Set("_closeObjects", new object[] { Host.Ref("_closeObj") }),
+			Object("_button", typeof(CustomButton)), Object("_closeObj", typeof(Image)),
+			Object("_closeObj/_closeReasonText", typeof(TextMeshProUGUI)).Set("raycastTarget", false));
 		// The briefing's icons: one per job of the enemies, one per place of the deck, each with its leader mark.
 		const string briefing = "UIBriefingManager/_briefingController/_briefingView";
 		Host.RegisterPrefab("Prefabs/UI/Story/UIBriefingBase", Slots(Object(briefing, typeof(UIStoryBriefing)), briefing + "/enemies", 6, ("_enemyUnitIcons", "", typeof(Image)))

@@ -293,10 +293,11 @@ namespace Lambda
 
                     case StoryEpisodeData.CloseReason.NotClearOneBefore:
 
-                        // These look up the chapter and section of this episode itself. The
-                        // message is built from those titles plus this episode's title.
-                        var openChapterList = from x in GameManager.getInstance.master.dicAdvChapterInfo where x.Key == masterEpisodeInfo.chapter_id select x;
-                        var openSectionList = from x in GameManager.getInstance.master.dicAdvSectionInfo where x.Key == masterEpisodeInfo.section_id select x;
+                        // These look up the episode that opens this one (open_cond_id) and its chapter
+                        // and section. The message is built from those titles plus that episode's title.
+                        var openEpisodeInfo = GameManager.getInstance.master.AdvEpisodeInfo(masterEpisodeInfo.open_cond_id);
+                        var openChapterList = from x in GameManager.getInstance.master.dicAdvChapterInfo where x.Key == openEpisodeInfo?.chapter_id select x;
+                        var openSectionList = from x in GameManager.getInstance.master.dicAdvSectionInfo where x.Key == openEpisodeInfo?.section_id select x;
 
                         // If either lookup fails, a generic line is shown and a warning is logged
                         // for each missing entry.
@@ -304,7 +305,7 @@ namespace Lambda
 
                             var ktmKnowOpenChapterTitle = openChapterList.FirstOrDefault().Value.chapter_title;
                             var ktmKnowOpenSectionTitle = openSectionList.FirstOrDefault().Value.section_title;
-                            reasonStringBuilder.AppendFormat("{0} {1} {2} をクリア", ktmKnowOpenChapterTitle, ktmKnowOpenSectionTitle, masterEpisodeInfo.episode_title);
+                            reasonStringBuilder.AppendFormat("{0} {1} {2} をクリア", ktmKnowOpenChapterTitle, ktmKnowOpenSectionTitle, openEpisodeInfo.episode_title);
                         }
                         else
                         {

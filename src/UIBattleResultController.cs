@@ -149,7 +149,9 @@ namespace Lambda
         {
             BattleManager bm = GameManager.getInstance.battleManager;
             string epsode = bm.nowBattleEpisodeID;
-            return bm.missionSystem.CheckMissions(new int[] { (int)BattleMissionSystem.MisionCategory.ExternalCondition, (int)BattleMissionSystem.MisionCategory.Preparation, (int)BattleMissionSystem.MisionCategory.InBattle });
+            // With no battle's episode (the prologue's result resumed after a restart), the three
+            // mission IDs stay 0 and every mission reads false.
+            return bm.missionSystem.CheckMissions(GameManager.getInstance.master.AdvEpisodeInfo(epsode)?.GetMissionIds() ?? new int[3]);
         }
 
         IEnumerator startMain()

@@ -419,18 +419,25 @@ public class HomeJobTests : ScreenJobTests
 	[Fact]
 	public void StoryScreenLoadsTheProgressAndOpensEpisodesByTheirConditions()
 	{
-		// The server's player has cleared the prologue's second battle, the second episode, and not the first.
-		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000102", IsCleared = true, MissionStatus = new List<bool> { true, false, true } });
+		// The server's player has cleared the first episode, and not the second (the prologue's second battle).
+		server.Player.Story.Add(new GameServer.StoryProgress { EpisodeID = "EP_01000101", IsCleared = true, MissionStatus = new List<bool> { true, false, true } });
 		StartAtMyPage();
+		server.Player.Story.RemoveAll(p => p.EpisodeID == "EP_01000102");
 
 		OpenFirstSection();
 
 		UserStoryInfo cleared = User.userStoryList.Single();
 		Assert.Equal(new[] { true, false, true }, cleared.GetClears());
 		StoryEpisodeData[] episodes = Object.FindObjectsOfType<UIEpisodeBunner>().Select(b => b.getEpisodeData()).OrderBy(e => e.userStoryInfo.episodeId).ToArray();
-		// The third opens by the second's clear; the second, whose own condition is not met, is not listed.
-		Assert.Equal(new[] { "EP_01000101", "EP_01000103" }, episodes.Select(e => e.userStoryInfo.episodeId));
-		Assert.Equal(new[] { true, true }, episodes.Select(e => e.isOpen));
+		// The second opens by the first's clear; the third is listed locked until the second's clear; the fourth, whose own
+		// condition is not met, is not listed.
+		Assert.Equal(new[] { "EP_01000101", "EP_01000102", "EP_01000103" }, episodes.Select(e => e.userStoryInfo.episodeId));
+		Assert.Equal(new[] { true, true, false }, episodes.Select(e => e.isOpen));
+		// The locked one names the episode to clear (野戦), and its lock takes the tap, which plays no scenario.
+		Settle();
+		Shows("_closeReasonText", "序章 初陣 野戦 をクリア");
+		UIEpisodeBunner locked = Shown<UIEpisodeBunner>(b => b.getEpisodeData()?.isOpen == false);
+		Assert.EndsWith("_closeObj, over it", Program.Click(locked.GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button")));
 	}
 
 	// J43

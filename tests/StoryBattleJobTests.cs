@@ -49,7 +49,10 @@ public class StoryBattleJobTests : ScreenJobTests
 		Assert.Equal(new[] { "EpisodeClear", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList", "GetUserHeroSoulList", "GetHeroSummary" },
 			After("EpisodeClear").Take(7).Select(r => r.Kind));
 		Assert.StartsWith("{\"EpisodeID\":\"EP_01000103\",\"BattleID\":\"" + battleId + "\",", After("EpisodeClear").First().Body);
-		Assert.True(server.Player.Story.Single(p => p.EpisodeID == "EP_01000103").IsCleared);
+		// The episode's missions as the battle met them (won within 180 seconds, a fort taken, no special move), kept by the server.
+		StoryProgress progress = server.Player.Story.Single(p => p.EpisodeID == "EP_01000103");
+		Assert.True(progress.IsCleared);
+		Assert.Equal(new[] { true, true, false }, progress.MissionStatus);
 		// The episode's set (500 money, 5 spirit iron), the first clear's (50 koban) and its 40 exp, as the result and the
 		// header show them.
 		Assert.Equal((money + 500, iron + 5, koban + 50), (server.Player.Money, server.Player.Items.Single(i => i.ItemID == "60001").Num, server.Player.FreeKoban));
@@ -60,6 +63,8 @@ public class StoryBattleJobTests : ScreenJobTests
 		Assert.NotNull(Object.FindObjectOfType<RankUpDemo>().m_director);
 		Tap("m_Button");
 		Shows("Get", "+40");
+		// The result's stars mark the same missions.
+		Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => GameObject.Find("UIBattleResultBase(Clone)").transform.Find("Mission/" + i + "/Star").gameObject.activeSelf));
 		Shows("Level", "2");
 		Shows("_levelText", "2");
 		Shows("_nextExpText", "180");
