@@ -34,11 +34,15 @@ public static partial class Prefabs
 		// A tutorial's slides: their backing covers the screen and takes every tap until the slides are closed.
 		Host.RegisterPrefab("Prefabs/Tutorial/TutorialImageObject", Object("", typeof(TutorialImageObject), typeof(Image)).Set("sizeDelta", new Vector2(540f, 960f)));
 
-		// The scenario player: its log starts hidden, its lines are made from a hidden item as they are read.
-		const string log = "m_logControllrer/m_logObject";
-		Host.RegisterPrefab("Adventure/Prefab/Adventure", Object("", typeof(AdventureController), typeof(CanvasGroup)),
+		// The scenario player: its log starts hidden, its lines are made from a hidden item as they are read. Its choices
+		// start hidden too: a Select shows as many of the three buttons, one above the other, with their texts.
+		const string log = "m_logControllrer/m_logObject", choices = "m_selectListener/m_selectUIObject";
+		Host.RegisterPrefab("Adventure/Prefab/Adventure", new[] { Object("", typeof(AdventureController), typeof(CanvasGroup)),
 			Object("m_logControllrer", typeof(ScenarioLogController)), Object(log).Inactive(), Object(log + "/m_scroll", typeof(ScrollRect)),
-			Object(log + "/m_scroll/m_contentParent/m_originItem", typeof(ScenarioLogItem)).Inactive(), Object(log + "/m_closeButton", typeof(CustomButton)));
+			Object(log + "/m_scroll/m_contentParent/m_originItem", typeof(ScenarioLogItem)).Inactive(), Object(log + "/m_closeButton", typeof(CustomButton)) }
+			.Concat(Slots(Object("m_selectListener", typeof(SelectListener)), choices, 3, ("m_choiceButtons", "", typeof(CustomButton)), ("m_choiceTexts", "text", typeof(TextMeshProUGUI))))
+			.Concat(Enumerable.Range(0, 3).Select(i => Object(choices + "/" + i).Set("anchoredPosition", new Vector2(0f, 150f - 150f * i))))
+			.Append(Object(choices).Inactive()).ToArray());
 
 		// The map's dialogs, whose buttons are wired in the Inspector: the HQ move (its question is written by the code),
 		// its note and the shortfall, the search's count, and the map's summon with the parts the code fills.

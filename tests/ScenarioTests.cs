@@ -1,3 +1,4 @@
+using System.Linq;
 using Lambda;
 using UnityEngine;
 using Xunit;
@@ -5,8 +6,7 @@ using Xunit;
 /// <summary>A scenario played through AdventureController from its bundle path, tap by tap.</summary>
 public class ScenarioTests
 {
-	[Fact]
-	public void ScriptPlaysEachCommandThroughItsListenerAndEnds()
+	static AdventureController Play(string id, System.Action end)
 	{
 		Engine.Reset();
 		GameController.Initialize();
@@ -15,10 +15,16 @@ public class ScenarioTests
 		var chapter = new MasterAdvChapterInfo();
 		chapter.category_no = MasterAdvChapterInfo.StoryCategoryNo.Etc;
 		chapter.chapter_id = "CH_9999";
-		bool ended = false;
-
 		AdventureController adventure = AdventureController.CreateAdventur();
-		adventure.InitStart(chapter, "TEST_01_01_01_01_04", () => ended = true, false);
+		adventure.InitStart(chapter, id, end, false);
+		return adventure;
+	}
+
+	[Fact]
+	public void ScriptPlaysEachCommandThroughItsListenerAndEnds()
+	{
+		bool ended = false;
+		AdventureController adventure = Play("TEST_01_01_01_01_04", () => ended = true);
 		MessageListener message = adventure.GetComponentInChildren<MessageListener>();
 
 		// The init group loads, the first group starts typing its text.
@@ -43,5 +49,23 @@ public class ScenarioTests
 		adventure.OnPointerClick();
 		Assert.True(Host.RunUntil(() => ended, 10));
 		Assert.False(AdventureController.isAlive);
+	}
+
+	// J43: no shipped scenario has a Select, so this one is given as text, played on the start program's prefab.
+	[Fact]
+	public void SelectShowsItsChoicesAndATapPlaysOnlyThatBranch()
+	{
+		Prefabs.Register();
+		Host.RegisterAsset("Assets/scenario/etc/CH_9999/CHOICE_TEST", new TextAsset("{\nLabel Init\n}\n{\nMessage Text Which way?\nSelect Choice left:Left,right:Right\n}\n"
+			+ "{\nLabel Set left\nMessage Text Left path.\nLabel Jump End\n}\n{\nLabel Set right\nMessage Text Right path.\n}\n{\nLabel End\n}\n"));
+		bool ended = false, left = false, right = false;
+		AdventureController adventure = Play("CHOICE_TEST", () => ended = true);
+		TMPro.TMP_Text text = adventure.GetComponentInChildren<MessageListener>().m_messageText;
+
+		Assert.True(Host.RunUntil(() => { adventure.OnPointerClick(); return Program.Shown().Any(go => go.name == "1"); }, 600));
+		Assert.Equal(new[] { "Left", "Right" }, adventure.GetComponentInChildren<SelectListener>().m_choiceTexts.Where(t => t.gameObject.activeInHierarchy).Select(t => t.text));
+		Assert.Equal("clicked 0", Program.Click("0", 0));
+		Assert.True(Host.RunUntil(() => { adventure.OnPointerClick(); left |= text.text == "Left path."; right |= text.text == "Right path."; return ended; }, 600));
+		Assert.True(left && !right);
 	}
 }
