@@ -12,6 +12,8 @@
 //   tap [x y]          tap the screen at x, y (default: its centre), for what the game reads as a touch
 //   hold x y <s>       touch the screen at x, y for s seconds
 //   drag x1 y1 x2 y2   press at x1, y1, move to x2, y2 and release there (a card dragged from the hand onto the field)
+//   leave, return      the app goes to the background and comes back: every behaviour gets OnApplicationFocus(false)
+//                      and OnApplicationPause(true), then OnApplicationPause(false) and OnApplicationFocus(true)
 //   frames <n>         run n frames
 //   show               print what the current scene shows
 //   quit
@@ -84,8 +86,10 @@ public static class Program
 						float[] p = args.Select(a => float.TryParse(a, out float v) ? v : float.NaN).ToArray();
 						if (p.Length == 4 && !p.Any(float.IsNaN)) Host.Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
 						break;
+					case "leave": Background(true); break;
+					case "return": Background(false); break;
 					case "show": break;
-					default: Console.WriteLine("commands: click <name> [n], type <name> <text>, key <key>, tap [x y], hold x y <seconds>, drag x1 y1 x2 y2, frames <n>, show, quit"); break;
+					default: Console.WriteLine("commands: click <name> [n], type <name> <text>, key <key>, tap [x y], hold x y <seconds>, drag x1 y1 x2 y2, leave, return, frames <n>, show, quit"); break;
 				}
 			}
 			catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }
@@ -188,6 +192,13 @@ public static class Program
 		if (group != null) return control.name + " is not clicked: its group " + group.name + " takes no input";
 		((IPointerClickHandler)control).OnPointerClick(new PointerEventData(EventSystem.current));
 		return "clicked " + control.name + (control is Toggle toggle ? (toggle.isOn ? " (on)" : " (off)") : "");
+	}
+
+	/// <summary>The app goes to the background (leave) or comes back: every behaviour is told so, as Android's order has it.</summary>
+	public static void Background(bool leave)
+	{
+		Host.Broadcast(leave ? "OnApplicationFocus" : "OnApplicationPause", false);
+		Host.Broadcast(leave ? "OnApplicationPause" : "OnApplicationFocus", true);
 	}
 
 	/// <summary>Types into a shown input field: its text is set and the edit ends, as when the keyboard closes.</summary>

@@ -189,11 +189,14 @@ public class AccountJobTests : GameFixture
 		Assert.Equal("known-uuid", UserInfo.GetUUID());
 	}
 
+	// J44
 	[Fact]
-	public void OptionalUpdateInAReplyHoldsTheStartUpUntilNotNow()
+	public void OptionalUpdateInAReplyHoldsTheStartUpUntilTheStoreOrNotNow()
 	{
 		KnownPlayer(600);
-		server.SystemMessage = GameServer.Server.Notice(null, "1.00.03", false);
+		server.SystemMessage = GameServer.Server.Notice(null, "1.00.03", false, "https://store.example/app");
+		var log = new System.IO.StringWriter();
+		Host.log = log;
 
 		StartTests.StartAndTapNext();
 
@@ -205,9 +208,20 @@ public class AccountJobTests : GameFixture
 		Assert.Equal("Login", server.Received.Last().Kind);
 		Assert.Equal(SceneName.Title, SceneManager.GetActiveScene().name);
 
+		// ストアへ opens the store and starts again at Logo; the player leaves the app for the store and comes back, to a
+		// start whose replies offer the next version.
+		dialog.btn3.OnPointerClick(null);
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
+		lock (log) Assert.Contains("Application.OpenURL: https://store.example/app", log.ToString());
+		server.SystemMessage = GameServer.Server.Notice(null, "1.00.04", false);
+		Program.Background(true);
+		Program.Background(false);
+		StartTests.TapNextOnTheTitleBut(null);
+
+		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectOfType<DialogSystemError>()) != null && dialog.text_message.text.Contains("Ver.1.00.04"), Frames));
 		dialog.btn1.OnPointerClick(null);
 		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
-		// Offered once: the later replies announce the same version.
+		// Offered once, and no 通信エラー: the later replies announce the same version.
 		Assert.Null(Object.FindObjectOfType<DialogSystemError>());
 	}
 

@@ -19,7 +19,7 @@ public class StartTests : GameFixture
 	}
 
 	/// <summary>Once a title screen other than this one is up, taps next until it takes the tap.</summary>
-	static void TapNextOnTheTitleBut(TitleMain before)
+	internal static void TapNextOnTheTitleBut(TitleMain before)
 	{
 		TitleMain title = null;
 		Assert.True(Host.RunUntil(() => (title = Object.FindObjectOfType<TitleMain>()) != null && title != before, Frames));

@@ -77,6 +77,34 @@ public class StoryBattleJobTests : ScreenJobTests
 		Assert.Equal((money + 1000, koban + 50), (server.Player.Money, server.Player.FreeKoban));
 	}
 
+	// J17: the only way out of a story battle is to leave the app and come back, which asks to retire.
+	[Fact]
+	public void LeavingTheAppInAStoryBattleAsksToRetireWhoseYesLosesIt()
+	{
+		StartAtMyPage();
+		Tap("m_scenarioButton"); Tap("_button"); Tap("_button"); Tap("_button", 3);
+		ReadScenarioUntil(() => Program.Shown().Any(go => go.name == "_goBattleBtn" && go.GetComponent<CustomButton>().interactable));
+		Tap("_goBattleBtn");
+		BattleStarted();
+		Assert.Equal("EP_01000103", User.userBriefingInfo.onProgressStoryInfo.episodeId);
+		// Once the battle has run its first step: before it, a pause does nothing.
+		Assert.True(Host.RunUntil(() => BattleMain.timeLastViewUpdate_MillSeconds > 0, Frames));
+
+		Program.Background(true);
+		Program.Background(false);
+		Shows("title", "リタイア確認");
+		Tap("btn1");
+		Assert.False(BattleMain.getInstance.IsSuspended);
+		Program.Background(true);
+		Program.Background(false);
+		Tap("btn3");
+
+		Assert.True(Host.RunUntil(() => GameObject.Find("UIStoryBase(Clone)") != null, Frames));
+		Assert.Equal(BattleManager.ResultType.Lose, GameManager.getInstance.battleManager.resultType);
+		Assert.DoesNotContain("BattleEnd", Kinds());
+		Assert.DoesNotContain(server.Player.Story, p => p.EpisodeID == "EP_01000103" && p.IsCleared);
+	}
+
 	[Fact]
 	public void BattleEndReplyIsASuccess()
 	{
