@@ -208,12 +208,13 @@ public class AccountJobTests : GameFixture
 		Assert.Equal("Login", server.Received.Last().Kind);
 		Assert.Equal(SceneName.Title, SceneManager.GetActiveScene().name);
 
-		// ストアへ opens the store and starts again at Logo; the player leaves the app for the store and comes back, to a
-		// start whose replies offer the next version.
+		// ストアへ opens the store and starts again at Logo; the player, back from the store once the title is up, starts
+		// again, and the replies offer the next version.
 		dialog.btn3.OnPointerClick(null);
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
 		lock (log) Assert.Contains("Application.OpenURL: https://store.example/app", log.ToString());
 		server.SystemMessage = GameServer.Server.Notice(null, "1.00.04", false);
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<TitleMain>()?.m_nextButton.interactable == true, Frames));
 		Program.Background(true);
 		Program.Background(false);
 		StartTests.TapNextOnTheTitleBut(null);
