@@ -272,15 +272,23 @@ namespace GameServer
         private int Produce(string facilityId, int amount, ref DateTime lastUpdate)
         {
             Facility facility = player.Facilities.FirstOrDefault(f => f.FacilityID == facilityId);
-            MasterRow row = masters.Rows("m_facility").FirstOrDefault(r => facility != null && r.Str("facility_id") == facilityId && r.Int("facility_lv") == facility.FacilityLevel);
-            int made = row == null ? 0 : (int)(row.Int("yield_min") * (DateTime.Now - lastUpdate).TotalMinutes);
-            if (row == null || amount + made >= row.Int("soft_limit"))
+            MasterRow row = facility == null ? null : FacilityRow(facility);
+            DateTime now = DateTime.Now;
+            int limit = row == null ? 0 : row.Int("soft_limit");
+            int made = row == null ? 0 : (int)(row.Int("yield_min") * (now - lastUpdate).TotalMinutes);
+            if (row == null || amount + made >= limit)
             {
-                lastUpdate = DateTime.Now;
-                return row == null ? amount : Math.Max(amount, row.Int("soft_limit"));
+                lastUpdate = now;
+                return Math.Max(amount, limit);
             }
             lastUpdate = lastUpdate.AddMinutes((double)made / row.Int("yield_min"));
             return amount + made;
+        }
+
+        /// <summary>The facility's row of m_facility at its level.</summary>
+        private MasterRow FacilityRow(Facility facility)
+        {
+            return masters.Rows("m_facility").FirstOrDefault(r => r.Str("facility_id") == facility.FacilityID && r.Int("facility_lv") == facility.FacilityLevel);
         }
 
         // ---- user ----
@@ -504,7 +512,7 @@ namespace GameServer
         private object Research(JObject b)
         {
             Facility facility = FindFacility(Str(b, "Value"));
-            MasterRow row = masters.Rows("m_facility").FirstOrDefault(r => r.Str("facility_id") == facility.FacilityID && r.Int("facility_lv") == facility.FacilityLevel);
+            MasterRow row = FacilityRow(facility);
             // The level's expense, in money (m_item 20001, 銭), as the upgrade dialog shows it.
             int expense = row != null && row.Str("expense_type") == "20001" ? row.Int("expense_num") : 0;
             SpendMoney(expense);
