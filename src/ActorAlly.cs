@@ -95,7 +95,7 @@ namespace Lambda
 
 			// setDead runs before nowForce is stored, so death handlers still see the old force
 			// value.
-			if (num <= 0)
+			if (num <= 0 && !isDead)
 			{
 				setDead();
 			}

@@ -80,7 +80,7 @@ namespace Lambda
 				BattleNetworkSystem.getInstance.battleSyncDataManager.AddAttackDamageLog(opponentActor, this, (int)addAttack, m_actorInfo.nowForce, num);
 			}
 			GameManager.getInstance.battleActorManager.damageText.addText(gameObject, (int)addAttack, type);
-			if (num <= 0)
+			if (num <= 0 && !isDead)
 			{
 				setDead();
 			}

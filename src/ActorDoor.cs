@@ -76,7 +76,7 @@ namespace Lambda
 			GameManager.getInstance.battleActorManager.damageText.addText(gameObject, (int)addAttack, type);
 			// setDead runs before the new force is stored, so it sees the force the door had
 			// before this hit.
-			if (num <= 0)
+			if (num <= 0 && !isDead)
 			{
 				setDead();
 			}

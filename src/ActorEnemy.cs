@@ -61,7 +61,7 @@ namespace Lambda
 				targetSystem.SetActorReceiveDamage(opponentActor);
 
 			// Death is decided before the force is stored, and the force may end up below zero.
-			if (num <= 0)
+			if (num <= 0 && !isDead)
 			{
 				setDead();
 			}
