@@ -164,16 +164,12 @@ namespace Lambda
             Vector2 pos = m_mainImage.rectTransform.anchoredPosition;
             // The three stage positions become offsets from the anchored position the image has
             // when Load runs. For example, a load-time x of 40 gives centre 40, right 175 and left
-            // -95. These additions accumulate, so a second Load adds the then-current position
-            // again.
-            centerPos.x += pos.x;
-            centerPos.y += pos.y;
+            // -95. Each Load recomputes them from the position at that time.
+            centerPos = new Vector3(pos.x, pos.y, 0);
 
-            rightPos.x += pos.x;
-            rightPos.y += pos.y;
+            rightPos = new Vector3(135f + pos.x, pos.y, 0);
 
-            leftPos.x += pos.x;
-            leftPos.y += pos.y;
+            leftPos = new Vector3(-135f + pos.x, pos.y, 0);
 
             // An id that does not parse leaves m_isRunning unchanged, so LoadUpdate can finish at
             // once with no images loaded.
