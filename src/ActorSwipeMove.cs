@@ -226,11 +226,11 @@ namespace Lambda
 
         public bool CheckRotate(Vector3 newPosition)
         {
-            // Angles are measured between position vectors from the world origin, not between path
-            // segments.
-            float fromAngle = Vector3.Angle(_mousePosition[_mousePosition.Count - 2], mousePosition[_mousePosition.Count - 1]);
-            float toAngle = Vector3.Angle(_mousePosition[_mousePosition.Count - 1], newPosition);
-            float distance = Mathf.DeltaAngle(fromAngle, toAngle);
+            // Angles are measured between path segments: the last segment and the one to the new
+            // point.
+            newPosition.y = SwipePositionY;
+            Vector3 lastPosition = _mousePosition[_mousePosition.Count - 1];
+            float distance = Vector3.Angle(lastPosition - _mousePosition[_mousePosition.Count - 2], newPosition - lastPosition);
 
             // More than half a degree of change counts as a turn and starts a new point.
             float limitAngle = 0.5f;
