@@ -585,9 +585,12 @@ namespace Lambda
                             m_messageListener.RunCommand(command);
                             break;
                         case ScenarioCommand.COMMANDTYPE.ACTOR:
-                            // Uses the actor slot indexed by the command. That slot must already
-                            // have been filled by an init group's actor load, or this throws or
-                            // hits a null entry.
+                            // Uses the actor slot indexed by the command. A slot that was not
+                            // filled by an init group's actor load is skipped.
+                            if (command.index < 0 || command.index >= m_actorListeners.Count || m_actorListeners[command.index] == null)
+                            {
+                                break;
+                            }
                             m_actorListeners[command.index].RunCommand(command);
                             break;
                         case ScenarioCommand.COMMANDTYPE.BACKGROUND:
