@@ -146,7 +146,7 @@ namespace Lambda
             {
                 if (actionPause)
                 {
-                    actionStartTime = BattleMain.timeLastViewUpdate_Seconds + pauseDiffTime;
+                    actionStartTime = BattleMain.timeLastViewUpdate_Seconds - pauseDiffTime;
                     actionPause = false;
                 }
             }

@@ -147,7 +147,7 @@ namespace Lambda
             {
                 if (actionPause)
                 {
-                    actionStartTime = BattleMain.timeLastViewUpdate_Seconds + pauseDiffTime;
+                    actionStartTime = BattleMain.timeLastViewUpdate_Seconds - pauseDiffTime;
                     actionPause = false;
                 }
             }
