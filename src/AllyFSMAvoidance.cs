@@ -31,9 +31,10 @@ namespace Lambda
 
             if (actorAlly.isDead)
             {
-                // There is no return here, so the arrival checks below still run in the same
+                // Return here, so the arrival checks below do not run in the same
                 // update.
                 setState (animator, "Dead");
+                return;
             }
             if (actorAlly.isMoveArrival ())
             {
