@@ -106,6 +106,8 @@ namespace Lambda
                 rate = 0;
             }
 
+            cancel();
+
             if (num == 0)
             {
                 nowTween = LeanTween.value(m_gaugeRate, rate, m_animTime)
@@ -139,7 +141,7 @@ namespace Lambda
                     fillGaugeNum = num + 1;
                 }
 
-                float lastValue = m_gaugeImage.fillAmount;
+                float lastValue = m_gaugeRate;
                 float fillRate = 0.0f;
 
                 nowTween = LeanTween.value(0f, 1f, m_animTime)
