@@ -396,6 +396,9 @@ namespace Lambda
 			} else {
 				//---任意アップデート
                 // バージョン違いの場合のみ表示
+				if (version == versionNo) {
+					inVersionUp = false;
+				}
 				if (version != versionNo) {
 					versionNo = version;
 					// API traffic is paused while the optional dialog is open and re-enabled only

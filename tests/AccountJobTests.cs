@@ -226,6 +226,29 @@ public class AccountJobTests : GameFixture
 		Assert.Null(Object.FindObjectOfType<DialogSystemError>());
 	}
 
+	[Fact]
+	public void OptionalUpdatePutOffLeavesALaterMaintenanceNoticeShown()
+	{
+		KnownPlayer(600);
+		server.Player.FinishTutorialsBefore(600);
+		foreach (string tutorial in new[] { "MYPAGE_HERO", "BLACKSMITH", "FACILITY" }) server.Player.Tutorial[tutorial] = -1;
+		server.SystemMessage = GameServer.Server.Notice(null, "1.00.03", false);
+
+		StartTests.StartAndTapNext();
+
+		DialogSystemError dialog = null;
+		Assert.True(Host.RunUntil(() => (dialog = Object.FindObjectOfType<DialogSystemError>()) != null, Frames));
+		Host.Run(60);
+		dialog.btn1.OnPointerClick(null);
+		// The start-up's later replies announce the same version again; then the story's request meets a maintenance.
+		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
+		server.SystemMessage = GameServer.Server.Notice("12時に再開します", "1.00.03", false);
+		Assert.True(Host.RunUntil(() => Program.Click("m_scenarioButton", 0).StartsWith("clicked"), Frames));
+
+		Confirm("12時に再開します");
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Logo, Frames));
+	}
+
 	/// <summary>
 	/// The debug view of the title's front scene, opened as a player opens it: a long press in the top-left corner of the
 	/// screen, timed in real time, as the start program paces its frames.
