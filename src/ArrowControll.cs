@@ -97,7 +97,7 @@ namespace Lambda
             // lower. If the target cannot be reached at this angle, the root gives NaN.
             float speed = Mathf.Sqrt(-Physics.gravity.y * Mathf.Pow(x, 2) / (2 * Mathf.Pow(Mathf.Cos(rad), 2) * (x * Mathf.Tan(rad) + y)));
 
-            float vz = Mathf.Sqrt(speed) * Mathf.Cos(angle * Mathf.Deg2Rad);
+            float vz = speed * Mathf.Cos(angle * Mathf.Deg2Rad);
 
             flightDuration = x / vz;
 
