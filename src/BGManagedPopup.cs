@@ -92,6 +92,8 @@ namespace Lambda
         /// </summary>
         static GameObject m_raycastBlockObj = null;
 
+        static int m_loadingPopupCount = 0;
+
         [SerializeField]
         GameObject m_BGObj = null;
 
@@ -124,6 +126,7 @@ namespace Lambda
 
             // Input is blocked before the load starts, so taps cannot reach the screen below
             // during the wait.
+            m_loadingPopupCount++;
             createAndSetRaycastBlockObj();
 
             var bundleName = m_dicPopupAssetBundleName[popupType];
@@ -133,6 +136,7 @@ namespace Lambda
             {
                 yield return null;
             }
+            m_loadingPopupCount--;
 
             if (ro.isError)
             {
@@ -331,7 +335,7 @@ namespace Lambda
             if (m_raycastBlockObj != null)
             {
                 // The blocker stays active while any managed popup is still animating.
-                if (m_listManagedPopup.Any(popup => popup.isAnimation) == false)
+                if (m_listManagedPopup.Any(popup => popup.isAnimation) == false && m_loadingPopupCount == 0)
                 {
                     m_raycastBlockObj.SetActive(false);
                 }
@@ -363,9 +367,12 @@ namespace Lambda
             }
             else
             {
-                // When no popups are left, the blocker is destroyed, and the next call creates a
-                // new one.
-                GameObject.Destroy(m_raycastBlockObj);
+                // When no popups are left and none is loading, the blocker is destroyed, and the
+                // next call creates a new one.
+                if (m_loadingPopupCount == 0)
+                {
+                    GameObject.Destroy(m_raycastBlockObj);
+                }
             }
         }
     }
