@@ -93,11 +93,16 @@ namespace Lambda
                 string n = "bg";
                 string fname = idlist[i];
                 m_loading++;
-                // Each id loads from the "bg" bundle. The callback assumes a loaded result; unlike
-                // the actor load, it has no null check.
+                // Each id loads from the "bg" bundle. The callback skips a result with no texture
+                // but still counts it as finished.
                 ResourceManager.load<Texture2D>(n, fname, (ro) =>
                  {
-                     Texture2D tex = ro.asset<Texture2D>();
+                     Texture2D tex = ro != null ? ro.asset<Texture2D>() : null;
+                     if (tex == null)
+                     {
+                         m_loading--;
+                         return;
+                     }
                      Sprite sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
                      sp.name = tex.name;
                      m_bgSprites.Add(sp);
