@@ -100,8 +100,7 @@ namespace Lambda
                 {
                     ActorAlly ally = (ActorAlly)a;
                     ally.searchAllTarget = true;
-                    // Only the ally branch runs the caller's callback; the enemy branch never
-                    // invokes it.
+                    // The caller's callback runs once the actor has been created.
                     callback();
                 });
             }
@@ -114,6 +113,7 @@ namespace Lambda
                 {
                     ActorSquad squad = (ActorSquad)a;
                     squad.searchAllTarget = true;
+                    callback();
                 });
             }
             else
@@ -155,10 +155,11 @@ namespace Lambda
                 if (m_bulletActors.Contains(bullet))
                 {
                     m_bulletActors.Remove(bullet);
-                    // Destroy is given the ActorBullet component itself, not bullet.gameObject.
-                    Destroy(bullet);
+                    // The bullet's whole game object is destroyed, not only the component.
+                    Destroy(bullet.gameObject);
+                    return true;
                 }
-            // The result is false whether or not the bullet was removed.
+            // The result is false when the bullet was not removed.
             return false;
         }
 
