@@ -235,8 +235,8 @@ namespace Lambda
 
         /// <summary>
         /// Only a negative moveDistance is handled, with distances counted from the previous
-        /// corner. Distance minus a negative amount adds its magnitude, so the walk runs forward
-        /// along the path.
+        /// corner. Adding the negative amount gives how far point i lies past the target, so the
+        /// walk runs forward along the path.
         /// </summary>
         public Vector3 getPointerByMoveDistance(float moveDistance, Vector3 currentPos, out bool isOverflow)
         {
@@ -251,7 +251,7 @@ namespace Lambda
                         distanceFromFirstNode = _movePointerDistanceList[i]; // 첫번째 한계점 기준으로 이동 거리 계산
                     }
 
-                    float distance = (_movePointerDistanceList[i] - distanceFromFirstNode) - moveDistance;
+                    float distance = (_movePointerDistanceList[i] - distanceFromFirstNode) + moveDistance;
 
                     if (distance < 0f)
                     {
