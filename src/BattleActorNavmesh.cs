@@ -97,8 +97,8 @@ namespace Lambda
             _movePointerList = path.corners;
             _moveType = MOVETYPE.TARGET;
             // Starts at 1 because corner 0 is the start position itself. A path with a single
-            // corner leaves index 1 out of range on the next Update.
-            _nowIndex = 1;
+            // corner starts at 0 instead.
+            _nowIndex = path.corners.Length > 1 ? 1 : 0;
             _isMoving = true;
         }
 
@@ -109,21 +109,21 @@ namespace Lambda
         {
             _moveType = MOVETYPE.MANUAL;
             _movePointerList = paths;
-            // Same rule as the target overload: point 0 is treated as already reached, so a
-            // one-point array indexes past the end.
-            _nowIndex = 1;
+            // Same rule as the target overload: point 0 is treated as already reached, unless
+            // it is the only point.
+            _nowIndex = (paths != null && paths.Length > 1) ? 1 : 0;
             _isMoving = true;
         }
 
 
         /// <summary>
-        /// Replaces the corners without resetting the index, so a shorter new path can leave the
-        /// index out of range.
+        /// Replaces the corners and restarts the index at the first corner after the start.
         /// </summary>
         public void UpdatePathPoint()
         {
             Vector3[] newPath = _navMesh.path.corners;
             _movePointerList = newPath;
+            _nowIndex = newPath.Length > 1 ? 1 : 0;
         }
 
         /// <summary>
