@@ -42,7 +42,7 @@ namespace Lambda{
             cmdList_processed.Add(cmd);
             cmd.isProcessed = true;
 
-            var sendCmd = _cmdList_send.Find(obj => {
+            var sendCmd = cmdList_send.Find(obj => {
                 // The sender check uses cmd, not obj, so when cmd came from this user, any sent
                 // entry with the same sendIndex matches.
                 return cmd.header.senderUserId == GameManager.getInstance.user.userInfo.userID && obj.header.sendIndex == cmd.header.sendIndex;
