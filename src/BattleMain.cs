@@ -514,7 +514,7 @@ public class BattleMain : MonoBehaviour
                 var attackActor = actorManager.actors.Find((obj) => { return obj.actorInfo.guid == viewData_weapon.attackActorGuid; });
 
                 actorBullet.targetActor = actor;
-                actorBullet.targetActor = attackActor;
+                actorBullet.attackActor = attackActor;
             }
         }
     }
