@@ -406,9 +406,11 @@ namespace Lambda
         {
             var emptyData = new Hashtable();
             // Clearing the leaving player's entry makes IsTwoPlayerJoined false again, which
-            // reopens the room. The role is decided by comparing with the current master client,
-            // so if the host left and mastership already moved, the guest key is the one cleared.
-            emptyData.Add((leavePlayer.ID == PhotonNetwork.masterClient.ID) ? "Player_Host" : "Player_Guest", null);
+            // reopens the room. The role is decided by the player ID stored in the host entry,
+            // so it stays correct even after mastership has moved.
+            var hostEntry = PhotonNetwork.room.CustomProperties["Player_Host"];
+            var isHostLeft = hostEntry != null && JsonUtility.FromJson<PhotonUserInfo>(hostEntry.ToString()).photonPlayerID == leavePlayer.ID;
+            emptyData.Add(isHostLeft ? "Player_Host" : "Player_Guest", null);
             PhotonConnectionManager.SetCustomProperties(emptyData);
         }
 
