@@ -17,12 +17,15 @@ namespace Lambda
         [SerializeField] private UIItemIcon m_itemIcon; //キャラのアイコンプレハブ	
         #endregion Inspector
 
+        private string m_currentRewardId;
+
         #region Action
         public void UpdateByViewData(BattlePVPArenaRank_ListItem.ViewData viewData, MasterRewardInfo pMasterRewardInfo)
         {
             // Captured when the load starts, so the callback can tell whether the icon still shows
             // the same reward.
             string nowRewardId = pMasterRewardInfo.reward_id;
+            m_currentRewardId = nowRewardId;
 
             // アイコン設定
             m_itemIcon.LoadSetIconImage(pMasterRewardInfo.disp_item_id, pMasterRewardInfo.disp_item_category, () =>
@@ -33,7 +36,7 @@ namespace Lambda
                 {
                     return false;
                 }
-                if (nowRewardId != pMasterRewardInfo.reward_id)
+                if (nowRewardId != m_currentRewardId)
                 {
                     return false;
                 }
