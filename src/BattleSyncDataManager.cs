@@ -675,9 +675,9 @@ namespace Lambda
             PhotonUserInfo learvePhotonUser = isLeavePlayerIsHost ? hostUser : guestUser;
             //抜けたプレイヤー情報を更新
             ExitGames.Client.Photon.Hashtable playerProps = new ExitGames.Client.Photon.Hashtable();
-            // The slot is cleared by setting it to null. Host is decided from the current master
-            // client, which may already have switched after the leave.
-            playerProps.Add(leavePlayer.ID == PhotonNetwork.masterClient.ID ? "Player_Host" : "Player_Guest", null);
+            // The slot is cleared by setting it to null. Host is decided from the host user
+            // recorded at Init, which does not change when the master client switches.
+            playerProps.Add(isLeavePlayerIsHost ? "Player_Host" : "Player_Guest", null);
             PhotonConnectionManager.SetCustomProperties(playerProps);
 
             // Only the local player's own leave shows the dialog, and only once the battle has
