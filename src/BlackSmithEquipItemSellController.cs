@@ -76,9 +76,12 @@ namespace Lambda
 
 		public void initialize(List<EquipItemInfo> userEquipDataList, UserBasicInfo userData = null, Action requestUpdate = null)
 		{
-			// Calling initialize again throws away any unsent lock changes and their timer.
-			m_lastLockedTime = DateTime.MinValue;
-			m_changedLockEquipments = new List<long>();
+			// The pending lock list and its timer are set up once and kept across later calls.
+			if (m_changedLockEquipments == null)
+			{
+				m_lastLockedTime = DateTime.MinValue;
+				m_changedLockEquipments = new List<long>();
+			}
 
 			// _userData is null only on the first call, so listeners are added once. Later calls
 			// (after sort, clear or sale) only rebuild the list. Those later calls pass no

@@ -80,6 +80,20 @@ public class MenuJobTests : ScreenJobTests
 	}
 
 	[Fact]
+	public void BlacksmithSendsALockChangedBeforeTheListWasCleared()
+	{
+		StartAtMyPage();
+		Tap("_blackSmithButton");
+		Tap("SellTab");
+
+		// A lock waits ten seconds for further changes before it goes out; clearing the list meanwhile keeps it.
+		Tap(Equipment("42001").lockToggle);
+		Tap("_clearBtn");
+		GameController.getInstance.ServerTimeDelta += 11;
+		Assert.True(Host.RunUntil(() => server.Player.Equipment.Single(e => e.EquipmentID == "42001").IsProtected, Frames));
+	}
+
+	[Fact]
 	public void BelongingsCountTheEquipmentAgainstTheLevelsLimitSellItAndListTheMaterials()
 	{
 		server.Player.Level = 2;
