@@ -68,13 +68,13 @@ namespace Lambda {
 			// Activates the view that initialize() hid.
 			m_viewObject.SetActive (true);
 
-			// Tracks named in normalDisableSoul are muted on every play, for rare and normal
-			// alike. Muting happens before base.play() so it is in place when playback starts.
+			// Tracks named in normalDisableSoul are muted for a normal play and unmuted for a rare
+			// one. Muting happens before base.play() so it is in place when playback starts.
 			var timeline = m_director.playableAsset as TimelineAsset;
 			foreach (var track in timeline.GetOutputTracks ()) {
 				for (int i = 0; i < normalDisableSoul.Length; i++) {
 					if (track.name == normalDisableSoul [i]) {
-						track.muted = true;
+						track.muted = !m_isRare;
 					}
 				}
 			}
