@@ -18,6 +18,7 @@ public class CalculateIntersection : MonoBehaviour
         float qn = Vector3.Dot(N, Q);
         float pn = Vector3.Dot(N, P0);
         float nn = Vector3.Dot(N, n);
+        if (Mathf.Approximately(nn, 0f)) return;
 
         // Solves N·(P0 + t·n) = N·Q for t. For a plane at y=0 facing up, P0=(0,10,0) and
         // n=(0,-1,0), t=(0-10)/-1=10, giving (0,0,0). nn is zero when the line runs parallel to

@@ -52,6 +52,8 @@ namespace UnityEngine
 
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
+		public static bool Approximately(float a, float b) => Abs(b - a) <= 1E-06f * Max(1f, Max(Abs(a), Abs(b)));
+
 		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
 
 		public static float DeltaAngle(float current, float target)
