@@ -115,6 +115,7 @@ namespace Lambda
             float actionStartTime = Time.timeSinceLevelLoad;
             // Starts at 1.5x as a pop, then drops to the default scale once 0.1 seconds have
             // passed.
+            m_defaultScale = obj.transform.localScale;
             obj.transform.localScale = new Vector3(1.5f, 1.5f);
             // One random horizontal offset per text, kept for its whole life, so hits on the same
             // unit do not stack exactly.
