@@ -175,7 +175,7 @@ namespace Lambda
             }else if (actionPause) {
                 // Moves the start time forward after a pause, so time spent paused does not count
                 // toward the next attack.
-                actionStartTime = BattleMain.timeLastViewUpdate_Seconds + pauseDiffTime;
+                actionStartTime = BattleMain.timeLastViewUpdate_Seconds - pauseDiffTime;
                 actionPause = false;
             }
 
