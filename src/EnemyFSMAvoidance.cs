@@ -50,9 +50,10 @@ namespace Lambda
 			// 死亡状態に遷移
 			if (actorEnemy.isDead)
 			{
-				// No return here, so the arrival check below can still send a dead actor to the
+				// Returns here, so the arrival check below cannot send a dead actor to the
 				// wait state in the same frame.
 				setState(animator, "Dead");
+				return;
 			}
 
 			// 目的まで到着した場合
