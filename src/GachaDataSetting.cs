@@ -423,7 +423,7 @@ namespace Lambda
                          (Net.ExecGachaRcvMessage)_result.ResultMessage;
 
                     // When the server sends no result, the UI that was turned off before the call
-                    // stays off and endAction is never called.
+                    // is turned back on and endAction is called.
                     if (_apiResult != null && _apiResult.GachaResult != null)
                     {
                         List<string> list = new List<string>();
@@ -454,12 +454,21 @@ namespace Lambda
                         }));
 
                     }
+                    else
+                    {
+                        DemoController.changeActiveUI(true);
+                        DemoController.MyPageOtherActiveUI(true);
+                        if (endAction != null)
+                        {
+                            endAction();
+                        }
+                    }
                 }
             };
 
             var loadGachaData = LoadGachaID();
-            // Main UI is hidden only when there is a result to replay. When nothing is saved, the
-            // coroutine ends without calling endAction.
+            // Main UI is hidden only when there is a result to replay. When nothing is saved,
+            // endAction is called right away.
             if (loadGachaData != null)
             {
                 DemoController.changeActiveUI(false);
@@ -468,6 +477,10 @@ namespace Lambda
                 var gachaID = loadGachaData["GACHA_ID"];
                 var sub_GachaID = loadGachaData["GACHA_DETAIL_ID"];
                 yield return Net.APICall.GetLastGachaResult(_finishCallback, gachaID, sub_GachaID);
+            }
+            else if (endAction != null)
+            {
+                endAction();
             }
         }
 
