@@ -222,7 +222,6 @@ namespace Lambda
             {
                 messageText.text = string.Empty;
                 LeanTween.cancel(messageText.gameObject);
-                return;
             }
 
             int count = 0;
@@ -278,7 +277,8 @@ namespace Lambda
             }
 
             // Only the first shared item's message is scrolled.
-            messageText.text = mapData.DisplayAreaInfo.friendSoul[0].info_message;
+            if (mapData.DisplayAreaInfo.friendSoul.Count > 0)
+                messageText.text = mapData.DisplayAreaInfo.friendSoul[0].info_message;
 
             //送られてきた数だけ回転
             count = 0;
@@ -301,6 +301,9 @@ namespace Lambda
             }
 
             m_Bird.transform.position = pos;
+
+            if (mapData.DisplayAreaInfo.friendSoul.Count == 0)
+                return;
 
             //--------------------------------------------------------------
             //メッセージ流し
@@ -790,15 +793,15 @@ namespace Lambda
             bool hitAbove = true;
 
             // Each 2D cross product checks which side of one edge the point lies on; a positive
-            // value on any edge puts it outside. The edges are walked l1, l2, l3, l4, so two of
-            // them cross the box diagonally and the tested region is not the full rectangle.
+            // value on any edge puts it outside. The edges are walked l1, l2, l4, l3, around
+            // the rectangle's outline.
             if (((l2.x - l1.x) * (ctpos.z - l1.z) - (ctpos.x - l1.x) * (l2.z - l1.z)) > 0)
                 hitAbove = false;
-            if (((l3.x - l2.x) * (ctpos.z - l2.z) - (ctpos.x - l2.x) * (l3.z - l2.z)) > 0)
+            if (((l4.x - l2.x) * (ctpos.z - l2.z) - (ctpos.x - l2.x) * (l4.z - l2.z)) > 0)
                 hitAbove = false;
-            if (((l4.x - l3.x) * (ctpos.z - l3.z) - (ctpos.x - l3.x) * (l4.z - l3.z)) > 0)
+            if (((l3.x - l4.x) * (ctpos.z - l4.z) - (ctpos.x - l4.x) * (l3.z - l4.z)) > 0)
                 hitAbove = false;
-            if (((l1.x - l4.x) * (ctpos.z - l4.z) - (ctpos.x - l4.x) * (l1.z - l4.z)) > 0)
+            if (((l1.x - l3.x) * (ctpos.z - l3.z) - (ctpos.x - l3.x) * (l1.z - l3.z)) > 0)
                 hitAbove = false;
 
             return hitAbove;
