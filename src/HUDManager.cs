@@ -54,6 +54,11 @@ namespace Lambda
         /// </summary>
         private Vector2 m_basisPos = Vector3.zero;
 
+        /// <summary>
+        /// 実行中トゥイーンID（インデックス別）
+        /// </summary>
+        private Dictionary<int, int> m_tweenIds = new Dictionary<int, int>();
+
 
         /// <summary>
         /// インアウトオブジェクト
@@ -190,12 +195,12 @@ namespace Lambda
         /// </summary>
         public void fadein(Action completeCallback = null, int idx = -1)
         {
-            // Cancels any running in or out tween on this object so two tweens never fight over
-            // the positions.
-            LeanTween.cancel(gameObject);
+            // Cancels any running in or out tween for the same panel (or all, for idx -1) so two
+            // tweens never fight over the positions.
+            cancelTween(idx);
             // Snaps to the start so the tween always begins from fully out.
             updatePosition(0.0f, idx);
-            LeanTween.value(gameObject, 0.0f, 1.0f, m_inAnimeSpeed).setOnUpdate((value) =>
+            m_tweenIds[idx] = LeanTween.value(gameObject, 0.0f, 1.0f, m_inAnimeSpeed).setOnUpdate((value) =>
             {
                 updatePosition(value, idx);
             }).setOnComplete(() =>
@@ -207,7 +212,7 @@ namespace Lambda
                 {
                     completeCallback();
                 }
-            }).setEaseOutBack();
+            }).setEaseOutBack().uniqueId;
         }
 
         /// <summary>
@@ -216,9 +221,9 @@ namespace Lambda
         public void fadeout(Action completeCallback = null, int idx = -1)
         {
             // Same cancellation as fadein, so an out always wins over an in that is still running.
-            LeanTween.cancel(gameObject);
+            cancelTween(idx);
             updatePosition(1.0f, idx);
-            LeanTween.value(gameObject, 1.0f, 0.0f, m_outAnimeSpeed).setOnUpdate((value) =>
+            m_tweenIds[idx] = LeanTween.value(gameObject, 1.0f, 0.0f, m_outAnimeSpeed).setOnUpdate((value) =>
             {
                 updatePosition(value, idx);
             }).setOnComplete(() =>
@@ -229,7 +234,20 @@ namespace Lambda
                 {
                     completeCallback();
                 }
-            }).setEaseInCubic();
+            }).setEaseInCubic().uniqueId;
+        }
+
+        private void cancelTween(int idx)
+        {
+            int id;
+            if (idx < 0)
+            {
+                LeanTween.cancel(gameObject);
+            }
+            else if (m_tweenIds.TryGetValue(idx, out id))
+            {
+                LeanTween.cancel(id);
+            }
         }
 
         /// <summary>
