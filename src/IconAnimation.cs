@@ -59,8 +59,11 @@ namespace Lambda
         {
             // Assumes nowTween is set; PlayAnim only calls this after a null check.
             LeanTween.cancel(nowTween.uniqueId, true);
-            nowTween = null;
-            AnimEnd();
+            if (nowTween != null)
+            {
+                nowTween = null;
+                AnimEnd();
+            }
         }
 
         public void AnimEnd()
@@ -103,6 +106,7 @@ namespace Lambda
                     _animTargetImage.gameObject.transform.localScale = tempScale;
                     tempColor.a = 1;
                     _animTargetImage.color = tempColor;
+                    nowTween = null;
                     AnimEnd();
                 })
                 .setEase(LeanTweenType.easeOutExpo);
@@ -124,6 +128,7 @@ namespace Lambda
                 .setOnComplete(() =>
                 {
                     _animTargetImage.gameObject.transform.localScale = tempScale;
+                    nowTween = null;
                     AnimEnd();
                 })
                 .setEase(_easeType);
