@@ -214,8 +214,8 @@ namespace Lambda
         /// <returns></returns>
         protected IEnumerator loadResourceObjectAsync(LoadState state, onComplate callback = null, bool bInstantiate = false)
         {
-            // For a Resources load this passes m_type, so Texture2D here is requested but then has
-            // no branch below and leaves m_object null.
+            // For a Resources load this passes m_type, which also picks the branch below that
+            // stores the result.
             ResourceRequest request = Resources.LoadAsync(state.m_filePath, state.m_type);
 
             while (request.isDone == false)
@@ -244,6 +244,10 @@ namespace Lambda
                 else if (state.m_type == typeof(Texture))
                 {
                     state.m_object = request.asset as Texture;
+                }
+                else if (state.m_type == typeof(Texture2D))
+                {
+                    state.m_object = request.asset as Texture2D;
                 }
                 else if (state.m_type == typeof(AudioClip))
                 {
@@ -281,7 +285,7 @@ namespace Lambda
 
             if (callback != null)
             {
-                // Unlike the bundle path, the callback runs even when the asset failed to load.
+                // As on the bundle path, the callback runs even when the asset failed to load.
                 callback(state);
             }
         }
@@ -346,10 +350,14 @@ namespace Lambda
             }
             UnityEngine.Object o = state.m_type == typeof(GameObject) ? state.m_prefab : state.m_object;
 
-            // When the asset is missing, the coroutine ends without calling the callback, so
-            // callers waiting on it never hear back.
+            // When the asset is missing, the callback still gets the state and the coroutine
+            // ends without instantiating.
             if (o == null)
             {
+                if (callback != null)
+                {
+                    callback(state);
+                }
                 yield break;
             }
 
