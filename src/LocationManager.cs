@@ -323,9 +323,9 @@ namespace Lambda
             m_currentLocation.lat = this.m_location.latitude;
             m_currentLocation.lon = this.m_location.longitude;
 
-            // Cast to int cuts the fraction, so any latitude or longitude within (-1, 1) counts as
-            // missing and the default coordinates are used, e.g. lat 0.5 → 0.
-            if((int)GetLocation.lat == 0 || (int)GetLocation.lon == 0)
+            // A latitude or longitude of exactly 0 counts as missing and the default coordinates
+            // are used.
+            if(GetLocation.lat == 0 || GetLocation.lon == 0)
             {
                 m_currentLocation.lat = 35.681236267089844;
                 m_currentLocation.lon = 139.76712036132812;
