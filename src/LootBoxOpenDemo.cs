@@ -676,9 +676,12 @@ public class LootBoxOpenDemo : LootBoxDemoAbstract
     for (int i = 0; i < m_ShareParticle.Count; ++i)
     {
       var item = m_ShareParticle[i];
-      // Sets elapsed time to the full move time so each tween jumps to its end; ltDescr must not
-      // be null here.
-      item.ltDescr.passed = m_soulMoveTime;
+      // Sets elapsed time to the full move time so each tween jumps to its end; tweens not yet
+      // started are left alone.
+      if (item.ltDescr != null)
+      {
+        item.ltDescr.passed = m_soulMoveTime;
+      }
     }
   }
 
