@@ -192,12 +192,20 @@ namespace Lambda
                 {
                     request.Abort();
                     request.Dispose();
+                    if (endAction != null)
+                        endAction();
                     yield break;
                 }
                 ++waitTime;
                 yield return null;
             }
             string response = request.downloadHandler.text;
+            if (response == null || response.Length < 11)
+            {
+                if (endAction != null)
+                    endAction();
+                yield break;
+            }
 
             response = response.Remove(0, 9);
             response = response.Remove(response.Length - 2, 2);
@@ -444,7 +452,7 @@ namespace Lambda
                 var sameItems = from other in overLapList where other.ItemID == info.ItemID select other;
                 if (sameItems.Count() == 0)
                 {
-                    overLapList.Add(info);
+                    overLapList.Add(new SearchItemResult { ItemCategory = info.ItemCategory, ItemID = info.ItemID, Num = info.Num, UserItemID = info.UserItemID, DropLatitude = info.DropLatitude, DropLongitude = info.DropLongitude, ObjectType = info.ObjectType, isEventItem = info.isEventItem });
                 }
                 else
                 {
