@@ -162,21 +162,26 @@ namespace Lambda
             int zoom = 18;
 
             m_startCreateTime = Util.Now;
+            List<Coroutine> startedRoutines = new List<Coroutine>();
 
             for (int i = 0; i < newlist.Count; i++) {
                 if (newlist[i].isExsit) continue;
 
                 //キャッシュが存在した場合
                 if (isFileExists(m_texSize, zoom, newlist[i].tileX, newlist[i].tileY)) {
-                    StartCoroutine(readMapImage(newlist[i], m_texSize, zoom, newlist[i].tileX, newlist[i].tileY));
+                    startedRoutines.Add(StartCoroutine(readMapImage(newlist[i], m_texSize, zoom, newlist[i].tileX, newlist[i].tileY)));
                 }
                 //キャッシュが無い場合
                 else {
-                    StartCoroutine(requestMapImage(newlist[i], nowCount));
+                    startedRoutines.Add(StartCoroutine(requestMapImage(newlist[i], nowCount)));
                 }
             }
             //地図をすべて取得完了したら終了
             while (!isCompTex(newlist)) {
+                //別のコルーチンが走ってたら終了
+                if (!isNowCreateCount(nowCount)) {
+                    yield break;
+                }
                 if (isErrorTex(newlist)) {
                     if (complete != null) {
                         for (int i = 0; i < newlist.Count; i++) {
@@ -184,7 +189,9 @@ namespace Lambda
                         }
                         complete(false);
                     }
-                    StopAllCoroutines();
+                    foreach (Coroutine routine in startedRoutines) {
+                        if (routine != null) StopCoroutine(routine);
+                    }
                     yield break;
                 }
                 yield return null;
@@ -242,7 +249,7 @@ namespace Lambda
                     yield break;
                 }
                 //ネットワークエラーの場合はスキップ
-                if (wr.isNetworkError) {
+                if (wr.isNetworkError || wr.isHttpError) {
                     continue;
                 }
                 //読み込みが終わらない場合はスキップ
