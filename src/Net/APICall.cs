@@ -291,7 +291,7 @@ namespace Lambda.Net
       message.AppVersion = SystemInfo.AppVersion;
       message.BuildNo = SystemInfo.BuildNumber;
 
-      yield return callWebSocket(APIConst.API.CreateUser, null, _finishedCallBack);
+      yield return callWebSocket(APIConst.API.CreateUser, message, _finishedCallBack);
     }
     #endregion
 
