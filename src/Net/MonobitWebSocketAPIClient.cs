@@ -259,9 +259,11 @@ namespace Lambda.Net {
 		}
 		private static void OnError() {
 			_instance.m_bOccuredError = true;
-			// OnClose runs here as well, so onWSClose is called on error too, and again if
-			// on_disconnected follows.
-			OnClose();
+			// OnClose runs here only when the link is no longer connected, so onWSClose is called
+			// on such an error too, and again if on_disconnected follows.
+			if(!_instance.connected) {
+				OnClose();
+			}
 		}
 
 		[AOT.MonoPInvokeCallbackAttribute(typeof(MrsConnectCallback))]
