@@ -747,14 +747,14 @@ namespace Lambda.Net
 	        if (msg == null) return new APIResult("Error: data");
 
 	        var userSquadInfo = GameManager.getInstance.user.userSquadInfo;
-	        // As in GetDeck, all squads are cleared, so after an edit only the deck in this reply
-	        // stays enabled.
+	        var subMsg = msg.DeckData;
+	        // Only the squad for the deck in this reply is cleared; other decks keep their data.
 	        for (int i = 0; i < userSquadInfo.squads.Count; i++)
 	        {
+	            if (i != subMsg.DeckNo) continue;
 	            userSquadInfo.squads[i] = SquadInfo.createHeroSquadInfo();
 	            userSquadInfo.squadEnables[i] = false;
 	        }
-	        var subMsg = msg.DeckData;
 
 	        SquadInfo squad = SquadInfo.createHeroSquadInfo();
             for (int i = 0; i < subMsg.DeckHeroInfos.Count; i++)
