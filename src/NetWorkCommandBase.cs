@@ -220,6 +220,30 @@ namespace Lambda
             return string.Empty;
         }
 
+        private sealed class CommandTypeBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new System.Runtime.Serialization.SerializationException("Type not allowed: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType)
+                {
+                    Type def = type.GetGenericTypeDefinition();
+                    bool knownDef = def == typeof(Nullable<>) || (def.Assembly == typeof(List<>).Assembly && def.Namespace == "System.Collections.Generic");
+                    return knownDef && type.GetGenericArguments().All(IsAllowed);
+                }
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type.Assembly == typeof(NetWorkCommandBase).Assembly;
+            }
+        }
+
         public static T Deserialize<T>(byte[] data) where T : NetWorkCommandBase
         {
             using (MemoryStream decoderStream = new MemoryStream())
@@ -229,6 +253,7 @@ namespace Lambda
                 using (MemoryStream memorey = new MemoryStream(decoderData))
                 {
                     System.Runtime.Serialization.IFormatter deserializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    deserializer.Binder = new CommandTypeBinder();
                     T returnObj = (T)deserializer.Deserialize(memorey);
                     return returnObj;
                 }
