@@ -22,20 +22,9 @@ public class RaycastMask : MonoBehaviour, ICanvasRaycastFilter
 	public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera = null)
 	{
 		_sprite = _image.sprite;
-		// A null camera, as Screen Space Overlay canvases pass, falls back to the last camera
-		// seen. With none seen yet, the click is rejected.
-		if (eventCamera == null)
-		{
-			if (previousCamera != null)
-			{
-				eventCamera = previousCamera;
-			}
-			else
-			{
-				return false;
-			}
-		}
-		else
+		// A null camera, as Screen Space Overlay canvases pass, is used as is, since overlay
+		// screen points map to the rect without a camera.
+		if (eventCamera != null)
 		{
 			previousCamera = eventCamera;
 		}
