@@ -49,12 +49,13 @@ public class ResourceOperation : AsyncOperation
 		}
 		
 		// A by-subdirectory match overrides the by-directory one and takes one more folder level,
-		// e.g. "snd/bgm/a/b" with prefix "snd/bgm" gives bundle "snd/bgm/a". The path must have a
-		// slash after the prefix plus one character, or Substring throws.
+		// e.g. "snd/bgm/a/b" with prefix "snd/bgm" gives bundle "snd/bgm/a". With no further slash
+		// after the prefix, the bundle is the prefix itself.
 		string rpath = ResourceManager.DirectoriesForAssetBundledBySubDirectory.FirstOrDefault(path => assetPath.ToLower().StartsWith(path.ToLower()));
 		if (rpath != null)
 		{
-			string ddx = assetPath.Substring(0, assetPath.IndexOf("/", rpath.Length + 1));
+			int slash = assetPath.Length > rpath.Length ? assetPath.IndexOf("/", rpath.Length + 1) : -1;
+			string ddx = slash >= 0 ? assetPath.Substring(0, slash) : assetPath.Substring(0, rpath.Length);
 			_assetBundleName = ddx;
 		}
 		
