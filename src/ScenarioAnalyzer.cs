@@ -76,9 +76,9 @@ namespace Lambda
             m_groupIndex = 0;
             processed_data = data;
             processed_data = Regex.Replace(processed_data, @"\r\n", "\n");
-            // A block comment together with the whitespace around it becomes one space. This keeps
+            // A block comment together with the spaces and tabs around it becomes one space. This keeps
             // the tokens on either side from running together.
-            processed_data = Regex.Replace(processed_data, @"[\s]*/\*[\s\S]*?\*/[\s]*", " ");
+            processed_data = Regex.Replace(processed_data, @"[ \t]*/\*[\s\S]*?\*/[ \t]*", " ");
             processed_data = Regex.Replace(processed_data, @"[\s]*//.*", string.Empty);
             // "} {" on one line is split into "}\n{" so each brace is seen as its own line.
             processed_data = Regex.Replace(processed_data, @"}[\s]*{", "}\n{");
