@@ -102,7 +102,11 @@ namespace Lambda
 			yield return loadAndCreateView( ASSETBUNDLE_DIRECTORY, assetName, _createCallback, finishCallback, loadFailedCallback );
 
 			// Initialization order: init, then the data-specific initialize, then initAfter. If
-			// the load fails, demo stays null and this line throws.
+			// the load fails, demo stays null and nothing is initialized.
+			if( demo == null )
+			{
+				yield break;
+			}
 			demo.init();
 			demo.initialize( info, idx );
 			demo.initAfter();
@@ -129,6 +133,10 @@ namespace Lambda
 			var assetName = "LootBoxGetDemo";
 			yield return loadAndCreateView( ASSETBUNDLE_DIRECTORY, assetName, _createCallback, finishCallback, loadFailedCallback );
 
+			if( demo == null )
+			{
+				yield break;
+			}
 			demo.init();
 			demo.initialize( heroId );
 			demo.initAfter();

@@ -309,7 +309,10 @@ public class SearchSub1Demo : TimeLineDemoController
 		// SearchSub1Demo component.
 		string assetName = "SearchSub3Demo";
 		yield return loadAndCreateView<SearchSub1Demo>(ASSETBUNDLE_DIRECTORY, assetName, _createCallback, finishCallback, loadFailedCallback);
-		// demo is set only by the create callback, so a failed load leaves it null here.
+		// demo is set only by the create callback, so a failed load leaves it null and nothing is
+		// initialized.
+		if (demo == null)
+			yield break;
 		demo.init();
         // Streams are built after initialize has filled the counters, because Take reads them when
         // the stream is built.
