@@ -242,6 +242,8 @@ namespace Lambda
 
             clearTexts();
             m_mask.SetActive(false);
+            m_lockReasonObj.SetActive(false);
+            m_lockReasonText.text = string.Empty;
 
             DateTime now = Util.Now;
 
@@ -322,7 +324,7 @@ namespace Lambda
                     // The load callback checks that this component still exists and that the icon
                     // id it started with is still the current one. Unity's overloaded != treats a
                     // destroyed component as null.
-                    return (this != null && nowIconId == itemData.iconID);
+                    return (this != null && m_shopData is BuyKobanData && nowIconId == ((BuyKobanData)m_shopData).iconID);
                 }
             );
 
@@ -369,8 +371,9 @@ namespace Lambda
                     // The icon is applied only if this tile still exists and still holds the same
                     // category and id as when loading began.
                     return (this != null
-                        && nowItemCategory == itemData.itemCategory
-                        && nowItemId == itemData.itemId);
+                        && m_shopData is ShopItemInfo
+                        && nowItemCategory == ((ShopItemInfo)m_shopData).itemCategory
+                        && nowItemId == ((ShopItemInfo)m_shopData).itemId);
                 }
             );
 
@@ -427,7 +430,7 @@ namespace Lambda
 
                 m_lockReasonObj.SetActive(true);
                 // The unlock requirement is appended as a new line when a reason is already
-                // present. This is because setItemIcon does not clear m_lockReasonText.
+                // present. setItemIcon clears m_lockReasonText before this runs.
                 if (string.IsNullOrEmpty(m_lockReasonText.text))
                 {
                     m_lockReasonText.text = itemData.unlockRequirementText();
