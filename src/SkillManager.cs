@@ -354,8 +354,7 @@ namespace Lambda
                 case SkillTarget.AllyGeneralUnit:
                     {
                         // If the actor is the general, this returns true before the job filter;
-                        // other actors of the right side fall through and are still accepted
-                        // unless a job filter is set.
+                        // every other actor returns false.
                         if(useARMY == ARMY.ALLY)
                         {
                             if (actor.army == ARMY.ENEMY) return false;
@@ -369,7 +368,7 @@ namespace Lambda
                             if (GameManager.getInstance.battleManager.enemyUserData.GetGeneralEnemyInfo().objID == actor.actorInfo.objID) return true;
                         }                        
 
-                        break;
+                        return false;
                     }
                 case SkillTarget.EnemyGeneralUnit:
                     {
@@ -384,7 +383,7 @@ namespace Lambda
                             if (GameManager.getInstance.battleManager.allyUserData.GetGeneralHeroInfo().id == actor.actorInfo.objID) return true;
                         }
 
-                        break;
+                        return false;
                     }
                 // The cost gauge targets never match an actor, so they never add actor content.
                 case SkillTarget.AllyCostGauge:
