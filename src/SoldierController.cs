@@ -93,9 +93,9 @@ namespace Lambda
         {
             for (int i = 0; i < m_maxChild; i++)
             {
-                MeshRenderer[] renderers = m_chidrenes[i].GetComponentsInChildren<MeshRenderer>();
+                Renderer[] renderers = m_chidrenes[i].GetComponentsInChildren<Renderer>();
 
-                foreach (MeshRenderer renderer in renderers)
+                foreach (Renderer renderer in renderers)
                 {
                     renderer.enabled = enable;
                 }
