@@ -294,7 +294,7 @@ public class SoundManager : MonoBehaviour
 		else
 		{
 			sinfo = m_sourceSEList[0];
-			isOneShot = true;
+			if(!cinfo.isLoop) { isOneShot = true; }
 		}
 
 		sinfo.playedClip = false;
@@ -431,6 +431,7 @@ public class SoundManager : MonoBehaviour
 			if (m_fadeoutCoroutine != null)
 			{
 				StopCoroutine(m_fadeoutCoroutine);
+				m_fadeoutCoroutine = null;
 			}
 
 			m_sourceBGM.source.volume = VolumeBGM(m_volumeBGM);
@@ -473,7 +474,7 @@ public class SoundManager : MonoBehaviour
 
 		if (fadeInSpeed > 0f)
 		{
-			m_fadeinCoroutine = fadeinBGM(m_sourceBGM.source, fadeInSpeed, 0f, VolumeBGM(m_volumeBGM));
+			m_fadeinCoroutine = fadeinBGM(m_sourceBGM.source, fadeInSpeed, 0f, m_volumeBGM);
 			StartCoroutine(m_fadeinCoroutine);
 		}
 		else
@@ -551,7 +552,7 @@ public class SoundManager : MonoBehaviour
 		{
 			if (fadeOutSpeed > 0f)
 			{
-				m_fadeoutCoroutine = fadeoutBGM(m_sourceBGM, m_clipBGM, fadeOutSpeed, VolumeBGM(m_volumeBGM), 0f, false);
+				m_fadeoutCoroutine = fadeoutBGM(m_sourceBGM, m_clipBGM, fadeOutSpeed, m_volumeBGM, 0f, false);
 				StartCoroutine(m_fadeoutCoroutine);
 			}
 			else
@@ -652,7 +653,7 @@ public class SoundManager : MonoBehaviour
 					cinfo.clip = (AudioClip)ro.asset<AudioClip>();
 					// Clips loaded here are resident and are never evicted by preloadSE.
 					cinfo.dontDestroy = true;
-					cinfo.isLoop = false;
+					cinfo.isLoop = sinfo.Value.isloop;
 					m_clipSEList.Add(cinfo);
 				}
 				// This callback runs on both success and failure, so the wait loop below always
