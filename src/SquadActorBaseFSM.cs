@@ -208,7 +208,7 @@ namespace Lambda
 				if (actorEnemy.targetActor != null)
 				{
 					// ターゲット取得できます
-					if (actorEnemy.targetActor.army != ARMY.ALLY && !actorEnemy.targetActor.isDead)
+					if (actorEnemy.targetActor.army != ARMY.ENEMY && !actorEnemy.targetActor.isDead)
 					{
                         // 攻撃できる状態であるか
                         bool isTargetAttack = false;
