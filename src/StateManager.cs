@@ -194,9 +194,8 @@ namespace Lambda
 		/// </summary>
 		public void ReStartBattle()
 		{
-			// Resuming when not paused does nothing. Resuming from ENDBATTLE restores whatever was
-			// saved last, which is NONE after an earlier resume.
-			if( isBattlePause() )
+			// Resuming when not paused does nothing. An ended battle stays in ENDBATTLE.
+			if( m_battleState == BATTLESTATE.PAUSE )
 			{
 				m_battleState = m_battleState_beforePause;
 				m_battleState_beforePause = StateManager.BATTLESTATE.NONE;
