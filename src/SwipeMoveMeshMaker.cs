@@ -122,8 +122,9 @@ public class SwipeMoveMeshMaker : MonoBehaviour
  
         MeshFilter filter = gameObject.GetComponent<MeshFilter>();
  
-        // Each call gives filter.mesh a new Mesh object.
-        Mesh mesh = filter.mesh = new Mesh();
+        // filter.mesh is this filter's own Mesh object; each call clears and reuses it.
+        Mesh mesh = filter.mesh;
+        mesh.Clear();
         mesh.name = "LaserMesh";
  
         int sectionsCount = _Points.Count - 1;
