@@ -191,6 +191,7 @@ namespace Lambda
                         m_touchStartPos.x = Input.GetTouch(0).position.x;
                         m_touchStartPos.y = Input.GetTouch(0).position.y;
                         m_touchStartPos.z = 0;
+                        m_flickDirection = TouchUtility.FlickDirection.None;
                     }
                     else if (phase == TouchState.Ended)
                     {
