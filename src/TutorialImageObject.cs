@@ -360,6 +360,7 @@ namespace Lambda
 				{
 					RectTransformUtility.ScreenPointToLocalPointInRectangle(_swipeArea, Input.mousePosition, _viewportCamera, out swipePos);
 					_swipeStartPos = swipePos;
+					_swipeEndPos = swipePos;
 					_isSwipe = true;
 				}
 				else
