@@ -585,9 +585,7 @@ namespace Lambda
                     RewardDatas rewardDatas = new RewardDatas();
                     rewardDatas.type = ResultRewardKind.Hero;
                     rewardDatas.masterID = info.UserHero[i].HeroID.ToString();
-                    // The count is read from UserItem at the hero's index, so it throws when there
-                    // are more heroes than items.
-                    rewardDatas.num = info.UserItem[i].Num;
+                    rewardDatas.num = 1;
                     list.Add(rewardDatas);
 
                 }
@@ -596,7 +594,7 @@ namespace Lambda
                     RewardDatas rewardDatas = new RewardDatas();
                     rewardDatas.type = ResultRewardKind.Equip;
                     rewardDatas.masterID = info.UserEquipment[i].EquipmentID;
-                    rewardDatas.num = info.UserItem[i].Num;
+                    rewardDatas.num = 1;
                     list.Add(rewardDatas);
 
                 }
@@ -605,7 +603,7 @@ namespace Lambda
                     RewardDatas rewardDatas = new RewardDatas();
                     rewardDatas.type = ResultRewardKind.Soul;
                     rewardDatas.masterID = info.UserSoul[i].HeroID;
-                    rewardDatas.num = info.UserItem[i].Num;
+                    rewardDatas.num = info.UserSoul[i].Num;
                     list.Add(rewardDatas);
                 }
 

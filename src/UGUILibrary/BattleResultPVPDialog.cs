@@ -276,7 +276,7 @@ namespace Lambda.UGUILibrary {
                     battleEndResult.RewardInfo.Count > 0) {
 
                     // ランクが変わった場合にランクアップ用アニメーションが終了を待つ
-                    if (userArena_After.ArenaRank > userArena_Before.ArenaRank) {
+                    if (userArena_Before != null && userArena_After != null && userArena_After.ArenaRank > userArena_Before.ArenaRank) {
                         yield return new WaitForSeconds(_rewardItemAnim_waitRankupAnimTime);
                         m_imge_rankUp.enabled = false;
                     }
@@ -744,21 +744,21 @@ namespace Lambda.UGUILibrary {
                     UIBattleResultController.RewardDatas data = new UIBattleResultController.RewardDatas();
                     data.type = UIBattleResultController.ResultRewardKind.Hero;
                     data.masterID = info.UserHero[i].HeroID.ToString();
-                    data.num = info.UserItem[i].Num;
+                    data.num = 1;
                     list.Add(data);
                 }
                 for (int i = 0; i < info.UserEquipment.Count; i++) {
                     UIBattleResultController.RewardDatas data = new UIBattleResultController.RewardDatas();
                     data.type = UIBattleResultController.ResultRewardKind.Equip;
                     data.masterID = info.UserEquipment[i].EquipmentID;
-                    data.num = info.UserItem[i].Num;
+                    data.num = 1;
                     list.Add(data);
                 }
                 for (int i = 0; i < info.UserSoul.Count; i++) {
                     UIBattleResultController.RewardDatas data = new UIBattleResultController.RewardDatas();
                     data.type = UIBattleResultController.ResultRewardKind.Soul;
                     data.masterID = info.UserSoul[i].HeroID;
-                    data.num = info.UserItem[i].Num;
+                    data.num = info.UserSoul[i].Num;
                     list.Add(data);
                 }
             }
