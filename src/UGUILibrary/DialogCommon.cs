@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Events;
 using TMPro;
 
 namespace Lambda.UGUILibrary
@@ -50,6 +51,10 @@ namespace Lambda.UGUILibrary
         public Image btn3_bg;
 
         public RectTransform groupFrame;
+
+        private UnityAction btn1Listener;
+        private UnityAction btn2Listener;
+        private UnityAction btn3Listener;
 
         /// <summary>
         /// A null title leaves the current text unchanged; an empty string clears it.
@@ -161,11 +166,16 @@ namespace Lambda.UGUILibrary
                     this.btn1Text.text = pBtnText1;
                 }
                 btn1.gameObject.SetActive(true);
-                // Listeners are added without removing old ones, so calling this again on the same
-                // dialog makes one click run both handlers.
-                btn1.onClick.AddListener(delegate  {
+                // The listener added by an earlier call is replaced, so one click runs only the
+                // latest handler.
+                if (btn1Listener != null)
+                {
+                    btn1.onClick.RemoveListener(btn1Listener);
+                }
+                btn1Listener = delegate  {
                     pBtnHandler1(btn1.gameObject);
-                });
+                };
+                btn1.onClick.AddListener(btn1Listener);
             }
             else if (btn1 != null)
             {
@@ -179,9 +189,14 @@ namespace Lambda.UGUILibrary
                     this.btn2Text.text = pBtnText2;
                 }
                 btn2.gameObject.SetActive(true);
-                btn2.onClick.AddListener(delegate {
+                if (btn2Listener != null)
+                {
+                    btn2.onClick.RemoveListener(btn2Listener);
+                }
+                btn2Listener = delegate {
                     pBtnHandler2(btn2.gameObject);
-                });
+                };
+                btn2.onClick.AddListener(btn2Listener);
             }
             else if (btn2 != null)
             {
@@ -195,9 +210,14 @@ namespace Lambda.UGUILibrary
                     this.btn3Text.text = pBtnText3;
                 }
                 btn3.gameObject.SetActive(true);
-                btn3.onClick.AddListener(delegate {
+                if (btn3Listener != null)
+                {
+                    btn3.onClick.RemoveListener(btn3Listener);
+                }
+                btn3Listener = delegate {
                     pBtnHandler3(btn3.gameObject);
-                });
+                };
+                btn3.onClick.AddListener(btn3Listener);
             }
             else if (btn3 != null)
             {

@@ -41,6 +41,11 @@ namespace UnityEngine.Events
 			m_Calls.Add(call);
 		}
 
+		protected void RemoveCall(Delegate call)
+		{
+			m_Calls.Remove(call);
+		}
+
 		protected Delegate[] GetCalls()
 		{
 			return m_Calls.ToArray();
@@ -58,6 +63,11 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			AddCall(call);
+		}
+
+		public void RemoveListener(UnityAction call)
+		{
+			RemoveCall(call);
 		}
 
 		public void Invoke()
