@@ -65,9 +65,9 @@ namespace Lambda.UGUILibrary
         {
             long completeTaskCount = GetCompleteTaskCount();
             long allTaskCount = GetAllTaskCount();
-            // The rate is reset to 0 on every call, so the Lerp below always starts from 0 and
-            // yields a tenth of the target; with tasks it therefore stays at or below 0.1 and
-            // never reaches 1.
+            // The Lerp below starts from the previous rate and moves a tenth of the way toward
+            // the target each call; it is snapped to 1 once close enough.
+            float previousRate = taskCompleteRate;
             taskCompleteRate = 0;
 
             if(ignoreTask)
@@ -82,12 +82,13 @@ namespace Lambda.UGUILibrary
                 if(allTaskCount == 1)
                 {
                     DialogTask singleTask = dialogTasks[0];
-                    taskCompleteRate = Mathf.Lerp(taskCompleteRate, singleTask.completeRate, 0.1f);
+                    taskCompleteRate = Mathf.Lerp(previousRate, singleTask.completeRate, 0.1f);
                 }
                 else
                 {
-                    taskCompleteRate = Mathf.Lerp(taskCompleteRate, (1f * completeTaskCount) / allTaskCount, 0.1f);
+                    taskCompleteRate = Mathf.Lerp(previousRate, (1f * completeTaskCount) / allTaskCount, 0.1f);
                 }
+                if (Mathf.Approximately(taskCompleteRate, 1f)) taskCompleteRate = 1f;
             }
         }
 
@@ -229,7 +230,7 @@ namespace Lambda.UGUILibrary
         public void CancelAllTasks(bool isClose = false)
         {
             isUpdateEnable = false;
-            dialogTasks.Clear();
+            if (dialogTasks != null) dialogTasks.Clear();
             if (isClose) this.OnClose();
         }
 
