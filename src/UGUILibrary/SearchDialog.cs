@@ -205,8 +205,9 @@ namespace Lambda.UGUILibrary
 
             m_footer.GetComponent<CanvasGroup>().interactable = (isActive == 1);
             m_footer.GetComponent<CanvasGroup>().alpha = isActive;
-            // The header only has its alpha changed here; its interactable state, turned off in
-            // SearchCheck, is not restored.
+            // The header's alpha and its interactable state, turned off in SearchCheck, are set
+            // here as well.
+            m_header.GetComponent<CanvasGroup>().interactable = (isActive == 1);
             m_header.GetComponent<CanvasGroup>().alpha = isActive;
         }
 
