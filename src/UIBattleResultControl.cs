@@ -74,7 +74,7 @@ namespace Lambda
                 g.GetComponent<UIController>().startFadein();
                 m_inAction = false;
             },
-            null,
+            fadeinfunc,
             layerset
             );
         }
