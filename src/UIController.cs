@@ -286,6 +286,7 @@ namespace Lambda
 
             // Input is blocked until the alpha tween completes and enables it again.
             m_mainGroup.interactable = false;
+            m_mainGroup.blocksRaycasts = true;
             m_state = UISTATE.IN;
             m_StartFadein = true;
             // Cancels any tween still running on this object before the new alpha tween starts.
@@ -427,9 +428,10 @@ namespace Lambda
                     destroy();
                 }
 
-                // Interactable is restored even on a destroyed panel; Destroy takes effect at the
-                // end of the frame.
-                m_mainGroup.interactable = true;
+                // The hidden panel stays non-interactable and lets clicks pass through until it is
+                // faded in again.
+                m_mainGroup.interactable = false;
+                m_mainGroup.blocksRaycasts = false;
             }));
 
             return true;
