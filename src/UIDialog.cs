@@ -377,17 +377,17 @@ namespace Lambda{
             {
                 setBGAlpha(0);
                 // The dialog hides itself and clears its raycasts before the caller's callback
-                // runs. isDialog is reset only after that callback returns.
+                // runs. isDialog is reset before that callback runs.
                 setActiveObject(false);
-
-                if (completeCallback != null)
-                {
-                    completeCallback();
-                }
 
                 if (m_updateState)
                 {
                     GameManager.getInstance.state.isDialog = false;
+                }
+
+                if (completeCallback != null)
+                {
+                    completeCallback();
                 }
             });
 
@@ -433,13 +433,14 @@ namespace Lambda{
         private void onOKEventClick()
         {
             // A button's action runs only after the close animation has finished. It is cleared
-            // after it runs, so it fires once per setup.
+            // just before it runs, so it fires once per setup.
             fadeout(() =>
             {
                 if (m_funcOKCallback != null)
                 {
-                    m_funcOKCallback();
+                    Action callback = m_funcOKCallback;
                     m_funcOKCallback = null;
+                    callback();
                 }
             });
         }
@@ -450,8 +451,9 @@ namespace Lambda{
             {
                 if (m_funcCancelCallback != null)
                 {
-                    m_funcCancelCallback();
+                    Action callback = m_funcCancelCallback;
                     m_funcCancelCallback = null;
+                    callback();
                 }
             });
         }
@@ -462,8 +464,9 @@ namespace Lambda{
             {
                 if (m_funcConfirmCallback != null)
                 {
-                    m_funcConfirmCallback();
+                    Action callback = m_funcConfirmCallback;
                     m_funcConfirmCallback = null;
+                    callback();
                 }
             });
         }
