@@ -287,12 +287,15 @@ namespace Lambda
                         switch (_category)
                         {
                             case EQUIPMENTCATEGORY.WEAPON:
+                                if (_otherHero != null) _otherHero.equipWeaponID = 0;
                                 selected.equipWeaponID = _equipmentID;
                                 break;
                             case EQUIPMENTCATEGORY.PROTECTOR:
+                                if (_otherHero != null) _otherHero.equipArmorID = 0;
                                 selected.equipArmorID = _equipmentID;
                                 break;
                             case EQUIPMENTCATEGORY.ACCESSORY:
+                                if (_otherHero != null) _otherHero.equipAccessoryID = 0;
                                 selected.equipAccessoryID = _equipmentID;
                                 break;
                         }
