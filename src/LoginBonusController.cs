@@ -793,7 +793,7 @@ namespace Lambda
                         var master = GameManager.getInstance.master.getCharacterInfo(item.id);
                         imageCategory = UIResourceStorage.ImageResourceCategory.JobIconSmall;
                         // The job icon is keyed by the character's type, not the reward id.
-                        UIResourceStorage.getInstance().loadImage(master.type.ToString(), imageCategory, () => {
+                        UIResourceStorage.getInstance().loadImage(((int)master.type).ToString(), imageCategory, () => {
                             loadCount--;
                         });
                         loadCount++;

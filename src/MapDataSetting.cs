@@ -490,7 +490,7 @@ namespace Lambda
                     UIResourceStorage.getInstance().loadImage(itemID, UIResourceStorage.ImageResourceCategory.CharaCutIn, () => { --maxCount; });
                     ++maxCount;
                     MasterCharacterInfo characterInfo = GameManager.getInstance.master.getCharacterInfo(itemID);
-                    UIResourceStorage.getInstance().loadImage(characterInfo.type.ToString(), UIResourceStorage.ImageResourceCategory.JobIconSmall, () => { --maxCount; });
+                    UIResourceStorage.getInstance().loadImage(((int)characterInfo.type).ToString(), UIResourceStorage.ImageResourceCategory.JobIconSmall, () => { --maxCount; });
                 }
                 ++maxCount;
                 UIResourceUtility.loadIcon(item.ItemCategory, itemID, () => { --maxCount; });

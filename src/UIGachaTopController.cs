@@ -185,13 +185,12 @@ namespace Lambda
 							if (!m_GachaData.rateData.ContainsKey(key))
 							{
 								m_GachaData.rateData.Add(key, rate);
-								count++;
 							}
+							count++;
 
-							// This turns true only once every entry of m_GachaList has added its
-							// own key to rateData. A callback whose key is already stored does not
-							// raise count, so the rate button stays filtered out until each offer
-							// has answered once.
+							// This turns true only once every entry of m_GachaList has answered.
+							// A callback whose key is already stored still raises count, so the
+							// rate button stays filtered out until each offer has answered once.
 							m_isDetailAcquired = count >= gachaNum;
 						});
 					}
@@ -494,12 +493,12 @@ namespace Lambda
 							int plusLong = 0;
 							int cutLong = 0;
 							// This adds up the rate entry counts per offer in gachaList until the
-							// total reaches selectPage. The notes then show that offer's warning
+							// total exceeds selectPage. The notes then show that offer's warning
 							// label. With selectPage 0, the first offer is always picked.
 							while (true)
 							{
 								plusLong += m_GachaData.GetGachaRate(gachaList[cutLong].gachaID, gachaList[cutLong].sub_GachaID).Count;
-								if (plusLong >= selectPage)
+								if (plusLong > selectPage)
 								{
 									break;
 								}
@@ -776,6 +775,7 @@ namespace Lambda
 						yield return null;
 					}
 				}
+				DemoController.changeRayCast(true);
 			}
 			else
 			{
@@ -1127,7 +1127,7 @@ namespace Lambda
 				var charInfo = GameManager.getInstance.master.getCharacterInfo(id);
 
 				type = UIResourceStorage.ImageResourceCategory.JobIconSmall;
-				UIResourceStorage.getInstance().loadImage(charInfo.type.ToString(), type, () =>
+				UIResourceStorage.getInstance().loadImage(((int)charInfo.type).ToString(), type, () =>
 				{
 					contentsCount--;
 				});
