@@ -26,7 +26,7 @@ namespace Lambda
 				{
 					// A destroyed object compares equal to null; in that case the next back
 					// handler is called.
-					if (gameObject == null) {
+					if (this == null) {
 						return UIBackButton.FunctionState.NextCall;
 					}
 
