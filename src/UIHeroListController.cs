@@ -120,6 +120,7 @@ namespace Lambda
 			// _selectedCharaData must still be set here, because its guid is read at the top of
 			// this method.
 			_heroListView.setSelectedCharaInfo(_selectedCharaData, _selectedCharaData, SelectType.SINGLE);
+			updateGetMoney();
 		}
 
 		private void changeCanvasGroupsInteractable(bool isInteractable)
@@ -688,6 +689,10 @@ namespace Lambda
 						// The local flip is undone for the currently selected hero and requeued
 						// through changeLockState, which removes that guid from the pending batch.
 						// Other heroes in the batch stay pending.
+						if (_selectedCharaData == null || !_heroID.Contains(_selectedCharaData.guid))
+						{
+							return;
+						}
 						var heroInfo = GameManager.getInstance.user.userHeroInfo.getHero(_selectedCharaData.guid);
 						heroInfo.isProtect = !heroInfo.isProtect;
 						changeLockState(heroInfo.guid);
