@@ -144,6 +144,8 @@ namespace Lambda
 
         private float _nowVerticalNormalizedPosition;
 
+        private int _iconRequestId;
+
         private Color32 _activeColor = new Color32(255, 247, 205, 255);
         private Color32 _inActiveColor = new Color32(200, 200, 200, 128);
 
@@ -305,6 +307,7 @@ namespace Lambda
             _lockButton_off.gameObject.SetActive(false);
             _infomationViewer.setUnknown();
             setMoneyText(0);
+            _iconRequestId++;
             var imageBatch = UIResourceStorage.getInstance().getImage("", UIResourceStorage.ImageResourceCategory.CharaCutIn);
             // With a null warlord, openEquipmentUI returns at once, so the equipment icons do
             // nothing.
@@ -345,10 +348,12 @@ namespace Lambda
             var resourceCategory =  hero.isAwaken ? UIResourceStorage.ImageResourceCategory.AwakenCharaCutIn : UIResourceStorage.ImageResourceCategory.CharaCutIn;
 
             // The callback can fire after another warlord has been selected or after the view is
-            // destroyed, so it only sets the sprite if the icon still exists and the two passed
-            // records share a character ID.
+            // destroyed, so it only sets the sprite if the icon still exists, no later selection
+            // has been made, and the two passed records share a character ID.
+            var requestId = ++_iconRequestId;
             var imageBatch = resource.getImageWithLoad(hero.characterID, resourceCategory, delegate { 
                 if(_selectedCharaIcon == null) return;
+                if(requestId != _iconRequestId) return;
                 if(selectedCharaData.characterId != selectCharaData.characterId) return;
                 var t = resource.getImage(hero.characterID, resourceCategory);
                 if (t != null)
