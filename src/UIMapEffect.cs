@@ -368,6 +368,10 @@ public class UIMapEffect : MonoBehaviour {
                 {
                     GPSErrorDialog(errorAction);
                 }
+                else if (errorAction != null)
+                {
+                    errorAction();
+                }
             } else if(successAction != null) {
                 successAction(location);
             }
