@@ -434,7 +434,7 @@ namespace Lambda
                 };
             }, () => { 
                 m_openDialog = false;
-                DemoController.changeActiveUI(false);
+                DemoController.changeActiveUI(true);
             });
 
         }
