@@ -195,7 +195,7 @@ namespace Lambda
 			var imageContainer = UIResourceStorage.getInstance ().getImageWithLoad (itemData.itemId, UIResourceStorage.ImageResourceCategory.ItemIcon,
 			() =>
 			{
-				if(itemIcon != null)
+				if(itemIcon != null && itemIcon.itemData == data)
 				{
 					var infoRefresh = UIResourceStorage.getInstance ().getImage (itemData.itemId, UIResourceStorage.ImageResourceCategory.ItemIcon);
 					if(infoRefresh != null)
