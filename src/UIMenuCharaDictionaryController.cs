@@ -284,7 +284,7 @@ namespace Lambda
 				{
 					// Icons are recycled by the infinite scroll, so a late load is applied only if
 					// the icon still shows the same hero it was started for.
-					if (charaIcon.charaIcon != null && charaData.characterID == charaId)
+					if (charaIcon.charaIcon != null && ((DictionaryCharacterInfo)charaIcon.charaData).characterID == charaId)
 					{
 						ImageContainer _image = UIResourceStorage.getInstance().getImage(charaData.characterID, UIResourceStorage.ImageResourceCategory.CharaSoulIcon);
 						charaIcon.charaIcon.sprite = _image.sprite;
