@@ -287,15 +287,14 @@ namespace Lambda {
         }
 
         /// <summary>
-        /// Runs for each banner the scroll creates. _buttonName is one field shared by all tabs;
-        /// setFriendsBunnerInfo reads it later, so the label shows whichever tab's init ran most
-        /// recently.
+        /// Runs for each banner the scroll creates. _buttonName is one field shared by all tabs,
+        /// so each tab's icon action sets it just before setFriendsBunnerInfo reads it.
         /// </summary>
         public void setMyfriendsBunnerInit(UIBaseInfo bunner) {
             UIFriendsBunner friendBunner = bunner as UIFriendsBunner;
             bunner.setOnClick(setOnClickRemoveMyfriend);
             _buttonName = "解除";
-            bunner.setInitIconAction(setFriendsBunnerInfo);
+            bunner.setInitIconAction((b, d) => { _buttonName = "解除"; setFriendsBunnerInfo(b, d); });
 
             // Uses AddListener without clearing first. If a banner object is initialised again,
             // its button gains another call to onClickButton.
@@ -315,7 +314,7 @@ namespace Lambda {
             UIFriendsBunner friendBunner = bunner as UIFriendsBunner;
             bunner.setOnClick(setOnClickReleaseApplying);
             _buttonName = "申請解除";
-            bunner.setInitIconAction(setFriendsBunnerInfo);
+            bunner.setInitIconAction((b, d) => { _buttonName = "申請解除"; setFriendsBunnerInfo(b, d); });
 
             friendBunner.button.onClick.AddListener(() => {
                 friendBunner.onClickButton();
@@ -331,7 +330,7 @@ namespace Lambda {
             UIFriendsBunner friendBunner = bunner as UIFriendsBunner;
             bunner.setOnClick(setOnClickApproval);
             _buttonName = "承認";
-            bunner.setInitIconAction(setFriendsBunnerInfo);
+            bunner.setInitIconAction((b, d) => { _buttonName = "承認"; setFriendsBunnerInfo(b, d); });
 
             friendBunner.button.onClick.AddListener(() => {
                 friendBunner.onClickButton();
@@ -417,7 +416,7 @@ namespace Lambda {
             friendBunner.buttonText.text      = _buttonName;
             // Uses local time (DateTime.Now), so lastLoginTime is compared as a local time.
             var        timeSpan      = DateTime.Now - userFriendInfo.lastLoginTime;
-            int hour = timeSpan.Hours;
+            int hour = (int)timeSpan.TotalHours;
             friendBunner.lastLoginTimeText.text = hour.ToString() + "時間前";
         }
 
