@@ -226,8 +226,8 @@ namespace Lambda
 			double minutes = timeLeft.Minutes;
 			double seconds = timeLeft.Seconds;
 			string stringTime = string.Empty;
-			// Each band shows only the two largest units. For example, 12 days and 5 hours shows
-			// days and hours, while 9 hours and 30 minutes shows hours and minutes. A second or
+			// Each band shows its unit in total and the next unit. For example, 12 days and 5 hours
+			// shows days and hours, while 9 hours and 30 minutes shows 570 minutes. A second or
 			// less yields an empty string, which hides the parent.
 			if (timeLeft.Ticks > TimeSpan.TicksPerDay * 10) // 10日以上ある場合
 			{
@@ -246,11 +246,11 @@ namespace Lambda
 				// 分が0の場合は表示しない.
 				if (minutes > 0)
 				{
-					stringTime += string.Format("{0}時間{1}分", hours, minutes);
+					stringTime += string.Format("{0}時間{1}分", Math.Floor(timeLeft.TotalHours), minutes);
 				}
 				else
 				{
-					stringTime += string.Format("{0}時間", hours);
+					stringTime += string.Format("{0}時間", Math.Floor(timeLeft.TotalHours));
 				}
 			}
 			else if (timeLeft.Ticks > TimeSpan.TicksPerMinute * 10) // 10分以上ある場合.
@@ -258,16 +258,16 @@ namespace Lambda
 				// 秒数が0の場合は表示しない.
 				if (seconds > 0)
 				{
-					stringTime += string.Format("{0}分{1}秒", minutes, seconds);
+					stringTime += string.Format("{0}分{1}秒", Math.Floor(timeLeft.TotalMinutes), seconds);
 				}
 				else
 				{
-					stringTime += string.Format("{0}分", minutes);
+					stringTime += string.Format("{0}分", Math.Floor(timeLeft.TotalMinutes));
 				}
 			}
 			else if (timeLeft.Ticks > TimeSpan.TicksPerSecond) // 1秒以上ある場合.
 			{
-				stringTime = string.Format("{0}秒", seconds);
+				stringTime = string.Format("{0}秒", Math.Floor(timeLeft.TotalSeconds));
 			}
 			else
 			{
