@@ -28,7 +28,13 @@ namespace Lambda{
 					}
 					m_inAction = false;
 				});
+				return;
 			}
+			// With no current screen, both run immediately.
+			if(endCallback != null){
+				endCallback();
+			}
+			m_inAction = false;
 		}
 
 		public override void openUI(System.Action fadeinfunc = null){

@@ -30,12 +30,12 @@ namespace Lambda{
 
 		public override void closeAnyUI(GameObject main, System.Action endCallback = null){
 
-			// Sets busy. Neither branch below clears m_inAction here, so it stays set after this
-			// call.
+			// Sets busy. Each branch below clears m_inAction before endCallback runs.
 			base.closeAnyUI(main);
 			if (m_mainBase.UIBase != null) {
 				// endCallback runs only after the current screen of m_mainBase has closed.
 				m_mainBase.UIBase.closeUI (() => {
+					m_inAction = false;
 					if(endCallback != null){
 						endCallback();
 					}
@@ -43,6 +43,7 @@ namespace Lambda{
 				return;
 			}
 			// With no current screen, endCallback runs immediately.
+			m_inAction = false;
 			if(endCallback != null){
 				endCallback();
 			}
