@@ -22,13 +22,20 @@ namespace Lambda
         [SerializeField]
         private CustomButton _button;
 
+        // Width of the gauge as laid out in the prefab, read on the first gaugeSet call.
+        private float _gaugeFullWidth = -1f;
+
         /// <summary>
-        /// Unlike the training gauges, the width is the raw ratio with no pixel scaling or clamp. A
-        /// value of 1.0 sets a width of 1.
+        /// The width is the ratio scaled by the gauge's laid-out width, with no clamp. A
+        /// value of 1.0 sets the full width.
         /// </summary>
         public void gaugeSet( int amount, int maxAmount)
         {
-            _soulGauge.rectTransform.sizeDelta = new Vector2(hasGauge(amount, maxAmount) , _soulGauge.rectTransform.sizeDelta.y);
+            if (_gaugeFullWidth < 0f)
+            {
+                _gaugeFullWidth = _soulGauge.rectTransform.sizeDelta.x;
+            }
+            _soulGauge.rectTransform.sizeDelta = new Vector2(_gaugeFullWidth * hasGauge(amount, maxAmount) , _soulGauge.rectTransform.sizeDelta.y);
         }
 
         float hasGauge( int amount, int maxAmount)
