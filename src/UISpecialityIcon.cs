@@ -88,9 +88,8 @@ namespace Lambda {
                 if (_itemImage == null) {
                     return;
                 }
-                // _itemData is set before this capture, so this check compares two references to
-                // the same item.
-                if (nowSpecialityData.id != specialitylData.id) {
+                // Skips the update if the icon has been given another item before the load finishes.
+                if (_itemData != itemData) {
                     return;
                 }
                 ImageContainer loadImage = resource.getImage(specialitylData.id.ToString(), UIResourceStorage.ImageResourceCategory.ItemIcon);
