@@ -148,6 +148,11 @@ namespace Lambda
 		/// </summary>
 		public void PlayAnim_UnitExp(int addExp, int addFriend, Action endCallBack)
 		{
+			for (int i = 0; i < expEnds.Length; i++)
+			{
+				expEnds[i] = true;
+				friendEnds[i] = true;
+			}
 			endCallBack();
 		}
 
@@ -166,8 +171,8 @@ namespace Lambda
 				}
 
 				end = true;
-				// Nothing sets these flags to true, so without the cancel flag this loop keeps
-				// waiting.
+				// PlayAnim_UnitExp sets these flags to true; until then, without the cancel flag,
+				// this loop keeps waiting.
 				for (int i = 0; i < 8; i++)
 				{
 					if (!expEnds[i] || !friendEnds[i])
