@@ -201,9 +201,9 @@ namespace Lambda
                 StoryEpisodeData episodeData = ((UIEpisodeBunner) icon).getEpisodeData();
                 var episodeList = _episodeList.Where(x =>
                 {
-                    if (episodeMaster.ContainsKey(x.userStoryInfo.episodeId))
+                    if (episodeMaster.ContainsKey(x.userStoryInfo.episodeId) && episodeMaster.ContainsKey(episodeData.userStoryInfo.episodeId))
                     {
-                        return episodeMaster[x.userStoryInfo.episodeId].episode_id == episodeData.userStoryInfo.episodeId;
+                        return episodeMaster[x.userStoryInfo.episodeId].section_id == episodeMaster[episodeData.userStoryInfo.episodeId].section_id;
                     }
 
                     return false;
