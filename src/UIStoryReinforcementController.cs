@@ -62,6 +62,9 @@ namespace Lambda
         /// </summary>
         bool _isFirstRequested = true;
 
+        private bool _isEditBattleListenerAdded = false;
+        private bool _isBackListenerAdded = false;
+
         /// <summary>
         /// Start runs only once per object, so later reopenings rebuild the scroll through OnEnable
         /// instead.
@@ -138,16 +141,24 @@ namespace Lambda
 
                 _reinforcementView.friendIcon.SetActive(false);
 
-                _reinforcementView.unitEditBtn.onClick.AddListener(() => onClickUnitEditBtn());
-                _reinforcementView.goBattleBtn.onClick.AddListener(() => goBattle());
+                if (!_isEditBattleListenerAdded)
+                {
+                    _reinforcementView.unitEditBtn.onClick.AddListener(() => onClickUnitEditBtn());
+                    _reinforcementView.goBattleBtn.onClick.AddListener(() => goBattle());
+                    _isEditBattleListenerAdded = true;
+                }
                 // Enabled again only when a helper row is clicked.
                 _reinforcementView.goBattleBtn.interactable = false;
             }
 
             changeCharaUnit((int)_nowSelectedUnit);
 
-            // Added on every initialize call.
-            _reinforcementView.backBtn.onClick.AddListener(() => onClickBack());
+            // Added on the first initialize call only.
+            if (!_isBackListenerAdded)
+            {
+                _reinforcementView.backBtn.onClick.AddListener(() => onClickBack());
+                _isBackListenerAdded = true;
+            }
         }
 
         private void goBattle()
@@ -174,9 +185,8 @@ namespace Lambda
                 _reinforcementDataBaseList.Add(userReinforcementInfolist[i]);
             }
 
-            // The maximum comes from the serialized list, which may differ in length from the
-            // user's helper list fed to the scroll.
-            _reinforcementView.itemControllerLimited.setMax(_reinforcementDataList.Count);
+            // The maximum comes from the user's helper list fed to the scroll.
+            _reinforcementView.itemControllerLimited.setMax(_reinforcementDataBaseList.Count);
 
             string bundlePath = "Prefabs/UI/Story/UIReinforcementBunner";
             GameObject bunner = (GameObject)LoadManager.load(bundlePath);
@@ -245,11 +255,10 @@ namespace Lambda
                 bunner.reinforcementUnitCharaLevelTexts[i].text = "LV" + reinforcementData.equipCharactorInfoList[i].level.ToString();
             }
 
-            // Only deactivates positions from the character count upward; it does not reactivate
-            // any position.
-            for (int index = bunner.reinforcementUnitObjs.Length - 1; index > (reinforcementData.equipCharactorInfoList.Count - 1); index--) 
+            // Activates positions below the character count and deactivates the rest.
+            for (int index = bunner.reinforcementUnitObjs.Length - 1; index >= 0; index--) 
             {
-                bunner.reinforcementUnitObjs[index].SetActive(false);
+                bunner.reinforcementUnitObjs[index].SetActive(index < reinforcementData.equipCharactorInfoList.Count);
             }
         }
 
@@ -322,11 +331,11 @@ namespace Lambda
                 totalHp += charaUnitSet[index].hp;
             }
 
-            // Hides containers past the set's size; an empty set hides all of them and shows 0
-            // totals.
-            for (int j = charaUnitObj.Length - 1; j > charaUnitSet.Count - 1; j--)
+            // Shows containers within the set's size and hides those past it; an empty set hides
+            // all of them and shows 0 totals.
+            for (int j = charaUnitObj.Length - 1; j >= 0; j--)
             {
-                charaUnitObj[j].SetActive(false);
+                charaUnitObj[j].SetActive(j < charaUnitSet.Count);
             }
 
             totalAttackText.text = totalAttack.ToString();
