@@ -109,12 +109,13 @@ namespace Lambda
 			}
 
 			DateTime now = Util.Now;
-			// Both times are cut to whole seconds, but the difference is still in fractional
-			// minutes: 90 seconds gives 1.5.
-			double diffMinutes = (now.TruncSecond() - moneyLastUpdate.TruncSecond()).TotalMinutes;
+			// Now is cut to whole seconds; the base keeps the part of a minute an earlier accrual
+			// left over. The difference is in fractional minutes: 90 seconds gives 1.5.
+			double diffMinutes = (now.TruncSecond() - moneyLastUpdate).TotalMinutes;
 			// When the clock has not moved forward, nothing is added and neither base time
 			// changes.
 			if(diffMinutes > 0) {
+				DateTime nextMoneyUpdate = now;
 				if(market != null) {
 					MasterFacilityInfo masterFacility = GameManager.getInstance.master.facilityInfo("1", market.level);
 					// Yield accrues only below the facility's soft limit. An amount already above
@@ -122,29 +123,39 @@ namespace Lambda
 					if(masterFacility != null && money < masterFacility.soft_limit) {
 						// Accrual is yield per minute times elapsed minutes, truncated: a yield of
 						// 10 over 1.5 minutes adds 15.
-						money += (int)(masterFacility.yield_min * diffMinutes);
+						int addedMoney = (int)(masterFacility.yield_min * diffMinutes);
+						money += addedMoney;
 						if(money > masterFacility.soft_limit) {
 							money = masterFacility.soft_limit;
 						}
+						else if(masterFacility.yield_min > 0) {
+							nextMoneyUpdate = moneyLastUpdate.AddMinutes(addedMoney / (double)masterFacility.yield_min);
+						}
 					}
 
 				}
-				// The base time moves to now even when nothing was added (at the cap or with no
-				// market), so time spent capped is never credited later.
-				moneyLastUpdate = now;
+				// The base time moves to now at the cap or with no market, so time spent capped is
+				// never credited later. Otherwise it moves only by the time the added amount used.
+				moneyLastUpdate = nextMoneyUpdate;
 
 				// Food follows the same rule with facility "2" that money follows with facility
 				// "1".
-				if(field != null) {
+				double provisionsDiffMinutes = (now.TruncSecond() - provisionsLastUpdate).TotalMinutes;
+				DateTime nextProvisionsUpdate = now;
+				if(field != null && provisionsDiffMinutes > 0) {
 					MasterFacilityInfo masterFacility = GameManager.getInstance.master.facilityInfo("2", field.level);
 					if(masterFacility != null && provisions < masterFacility.soft_limit) {
-						provisions += (int)(masterFacility.yield_min * diffMinutes);
+						int addedProvisions = (int)(masterFacility.yield_min * provisionsDiffMinutes);
+						provisions += addedProvisions;
 						if(provisions > masterFacility.soft_limit) {
 							provisions = masterFacility.soft_limit;
 						}
+						else if(masterFacility.yield_min > 0) {
+							nextProvisionsUpdate = provisionsLastUpdate.AddMinutes(addedProvisions / (double)masterFacility.yield_min);
+						}
 					}
 				}
-				provisionsLastUpdate = now;
+				provisionsLastUpdate = nextProvisionsUpdate;
 
 				UICommonHeader commonHeaders = GameManager.getInstance.UI.uiCommonHeader;
 				if(commonHeaders != null)
@@ -203,12 +214,12 @@ namespace Lambda
 
 		public TimeSpan getTimeToAllStaminaHeal()
 		{
+			UpdateStamina();
 			// Already full or above, so there is nothing to wait for.
 			if (staminaHasRate >= 1)
 			{
 				return new TimeSpan(0);
 			}
-			UpdateStamina();
 			// Count the points after the next one at 5 minutes each, then add the time to the next
 			// tick. Three points short with 2 minutes left gives 10 + 2 = 12 minutes.
 			TimeSpan timeSpan = new TimeSpan(0, (staminaMax - stamina - 1) * 5, 0);
