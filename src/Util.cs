@@ -112,7 +112,7 @@ namespace Lambda {
         {
             try
             {
-                return DTtoUT(TryParseToDateTime(_in));
+                return DTtoUT(DateTime.Parse(_in));
             }
             catch (Exception)
             {
@@ -161,9 +161,11 @@ namespace Lambda {
             if (!enumType.IsEnum) return _def;
             if (string.IsNullOrEmpty(_in)) return _def;
 
-            // Only numeric text is read. Non-numeric text, including member names, becomes 1
-            // rather than _def, and numbers with no matching member pass through.
-            return (T)Enum.ToObject(typeof(T), TryParseToInt(_in, 1));
+            // Only numeric text is read. Non-numeric text, including member names, gives _def,
+            // and numbers with no matching member pass through.
+            int value;
+            if (!int.TryParse(_in, out value)) return _def;
+            return (T)Enum.ToObject(typeof(T), value);
         }
 
         /// <summary>
