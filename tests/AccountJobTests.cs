@@ -189,7 +189,6 @@ public class AccountJobTests : GameFixture
 		Assert.Equal("known-uuid", UserInfo.GetUUID());
 	}
 
-	// J44
 	[Fact]
 	public void OptionalUpdateInAReplyHoldsTheStartUpUntilTheStoreOrNotNow()
 	{

@@ -73,7 +73,6 @@ public class HomeJobTests : ScreenJobTests
 		return "{\"TutorialID\":\"" + tutorial + "\",\"Status\":" + step + "}";
 	}
 
-	// J5
 	[Fact]
 	public void HeroTutorialLeadsTheWarriorButtonToItsSlidesInsteadOfTheHeroList()
 	{
@@ -98,7 +97,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIHeroBase(Clone)") != null, Frames));
 	}
 
-	// J5
 	[Fact]
 	public void GachaTutorialLeadsThroughItsMasksToTheStoryTutorialWhichSavesItsStepAtTheBattle()
 	{
@@ -145,7 +143,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal((int)TUTORIAL_MAIN_STEP.story_tutorial_finished, server.Player.Tutorial["MAIN"]);
 	}
 
-	// J5, J20
 	[Fact]
 	public void ArenaTutorialMasksTheBattleStartAloneThenItsBattleAndMyPageEndIt()
 	{
@@ -170,7 +167,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal((600, -1), (User.TutorialStatus(TUTORIAL.MAIN), User.TutorialStatus(TUTORIAL.PVP)));
 	}
 
-	// J7
 	[Fact]
 	public void MyPageHoldsTheFavouriteHeroAndItsBannerLeadsToTheStory()
 	{
@@ -190,7 +186,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIStoryBase(Clone)") != null, Frames));
 	}
 
-	// J8
 	[Fact]
 	public void LoginBonusShowsTodaysRewardUntilClosedAndIsAskedForOnceADay()
 	{
@@ -215,7 +210,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal(2, Kinds().Count(k => k == "GetLoginbonus"));
 	}
 
-	// J9
 	[Fact]
 	public void HQMoveSavesTheShownAreaWithAFreeMove()
 	{
@@ -281,7 +275,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal((0, 0), (User.userBaseInfo.money, User.userBaseInfo.provisions));
 	}
 
-	// J10
 	[Fact]
 	public void SearchSpendsAFreeSearchShowsTheFindsThenTheSoulsGauge()
 	{
@@ -324,7 +317,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => Kinds().Contains("Search"), Frames));
 	}
 
-	// J11
 	[Fact]
 	public void MapAppButtonOffersTheStoreWhenTheAppIsMissingAndOpensIt()
 	{
@@ -340,7 +332,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.True(Host.RunUntil(() => { lock (log) return log.ToString().Contains("[Android] startActivity android.intent.action.VIEW https://c1.app-adforce.jp/ad/p/r?"); }, Frames));
 	}
 
-	// J12
 	[Fact]
 	public void MapSummonShowsItsPricesThenDrawsTheKobanCoversAndKeepsItForReplay()
 	{
@@ -375,7 +366,6 @@ public class HomeJobTests : ScreenJobTests
 		Tap("_gachaBunnerButton");
 	}
 
-	// J12
 	[Fact]
 	public void HomeBannerOpensTheSummonWithItsRatesAndARefusedDrawsShortfallCloses()
 	{
@@ -415,7 +405,6 @@ public class HomeJobTests : ScreenJobTests
 		Tap(Shown<UIEpisodeBunner>(b => b.getEpisodeData()?.userStoryInfo.episodeId == episodeId).GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button"));
 	}
 
-	// J13
 	[Fact]
 	public void StoryScreenLoadsTheProgressAndOpensEpisodesByTheirConditions()
 	{
@@ -440,7 +429,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.EndsWith("_closeObj, over it", Program.Click(locked.GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button")));
 	}
 
-	// J43
 	[Fact]
 	public void ScenarioBeforeTheBriefingLogsTheLinesReadAndCanBeSkipped()
 	{
@@ -473,7 +461,6 @@ public class HomeJobTests : ScreenJobTests
 		ReadScenarioUntil(() => Enabled("_goBattleBtn"));
 	}
 
-	// J14
 	[Fact]
 	public void BriefingStartsTheBattleWithTheServersBattleId()
 	{
@@ -513,7 +500,6 @@ public class HomeJobTests : ScreenJobTests
 		Tap(Shown<ShopItemIcon>(i => i.buyButton.interactable && i.shopData is BuyKobanData data && data.shopProductID == shopProductId).buyButton);
 	}
 
-	// J15
 	[Fact]
 	public void KobanPurchaseAsksTheAgeThenReportsTheStoresRefusalAndKeepsTheMonthlyCap()
 	{
@@ -573,7 +559,6 @@ public class HomeJobTests : ScreenJobTests
 		Tap("m_closeBtn");
 	}
 
-	// J16
 	[Fact]
 	public void StaminaHealItemsAddTheirShareOfTheMaximumOrAFlatValue()
 	{
@@ -591,7 +576,6 @@ public class HomeJobTests : ScreenJobTests
 		Assert.Equal(2, User.userItemInfo.getUserItemInfo("20302").num);
 	}
 
-	// J9
 	[Fact]
 	public void MapShowsItsCopyrightAndNamesThePrefectureOfTheDevicesLocation()
 	{

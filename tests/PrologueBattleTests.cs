@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The prologue's two battles (J4) as the tutorial hub starts them, on the stage, actor prefabs and animator controllers
+/// The prologue's two battles as the tutorial hub starts them, on the stage, actor prefabs and animator controllers
 /// of the start program's tables; the player deploys by dragging the hand's cards onto the field, as the start program's
 /// drag does.
 /// </summary>

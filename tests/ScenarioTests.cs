@@ -51,7 +51,7 @@ public class ScenarioTests
 		Assert.False(AdventureController.isAlive);
 	}
 
-	// J43: no shipped scenario has a Select, so this one is given as text, played on the start program's prefab.
+	// No shipped scenario has a Select, so this one is given as text, played on the start program's prefab.
 	[Fact]
 	public void SelectShowsItsChoicesAndATapPlaysOnlyThatBranch()
 	{

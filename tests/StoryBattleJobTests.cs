@@ -23,7 +23,6 @@ public class StoryBattleJobTests : ScreenJobTests
 		UnityEngine.Random.InitState(1);
 	}
 
-	// J14, J17, J18
 	[Fact]
 	public void StoryBattleFromTheBriefingIsWonWithTheDraggedCardsAndItsResultClearsTheEpisode()
 	{
@@ -82,7 +81,7 @@ public class StoryBattleJobTests : ScreenJobTests
 		Assert.Equal((money + 1000, koban + 50), (server.Player.Money, server.Player.FreeKoban));
 	}
 
-	// J17: the only way out of a story battle is to leave the app and come back, which asks to retire.
+	// The only way out of a story battle is to leave the app and come back, which asks to retire.
 	[Fact]
 	public void LeavingTheAppInAStoryBattleAsksToRetireWhoseYesLosesIt()
 	{
@@ -132,7 +131,6 @@ public class StoryBattleJobTests : ScreenJobTests
 		Tap("m_battleButton");
 	}
 
-	// J19
 	[Fact]
 	public void PracticeBattleRunsOfflineWithoutAnEpisodeAndReturnsToMyPage()
 	{
@@ -155,7 +153,6 @@ public class StoryBattleJobTests : ScreenJobTests
 		Assert.DoesNotContain("EpisodeClear", Kinds());
 	}
 
-	// J20
 	[Fact]
 	public void ArenaMatchesTheNPCWhenNobodyJoinsAndTheEndTakesTheServersRate()
 	{
