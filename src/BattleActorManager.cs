@@ -1139,8 +1139,8 @@ namespace Lambda
 
         public void enableActorHud(bool enable) {
             bool continuedCheck = true;
-            // In camera mode 3 every HUD stays hidden even when enable is true.
-            if (GameManager.getInstance.cameraController != null && GameManager.getInstance.cameraController.cameraMode == 3)
+            // In CEILING_MODE every HUD stays hidden even when enable is true.
+            if (GameManager.getInstance.cameraController != null && GameManager.getInstance.cameraController.cameraMode == CameraController.CEILING_MODE)
             {
                 continuedCheck = false;
             }

@@ -175,13 +175,13 @@ namespace Lambda
 
 			// Four icons per row. Example: 9 items gives 9/4 = 2, plus 1 for the remainder = 3
 			// rows. An empty list still gets one row.
-			_columCount = userEquipDataList.Count / 4;
+			_columCount = userEquipDataList.Count / ROWCOUNT;
 
 			if (_columCount == 0)
 			{
 				_columCount = 1;
 			}
-			else if (_userEquipItemShowList.Count % 4 > 0)
+			else if (_userEquipItemShowList.Count % ROWCOUNT > 0)
 			{
 				_columCount = _columCount + 1;
 			}
@@ -190,7 +190,7 @@ namespace Lambda
 
 			string wPrefabName = "Prefabs/UI/BlackSmith/UISellItemIcon";
 			GameObject wResource = (GameObject)LoadManager.load(wPrefabName);
-			_infinityScroll.initialize(wResource.GetComponent<UIBaseInfo>(), _userEquipEquipmentItemBaseList, 4, setItemIconInit);
+			_infinityScroll.initialize(wResource.GetComponent<UIBaseInfo>(), _userEquipEquipmentItemBaseList, ROWCOUNT, setItemIconInit);
 
 
 			initBtnState();

@@ -199,7 +199,7 @@ namespace Lambda
 			}
 			// Gauge width is sumExp / nextLvExp of the 240 px bar, clamped to 240. For example, 30
 			// / 120 gives 60 px. Zero or negative sumExp gives 0.
-			_friendshipGauge.rectTransform.sizeDelta = new Vector2((!(hasGauge(sumExp, nextLvExp) * 240f > 240f)) ? (hasGauge(sumExp, nextLvExp) * 240f) : 240f, _friendshipGauge.rectTransform.sizeDelta.y);
+			_friendshipGauge.rectTransform.sizeDelta = new Vector2((!(hasGauge(sumExp, nextLvExp) * MAXWIDTH > MAXWIDTH)) ? (hasGauge(sumExp, nextLvExp) * MAXWIDTH) : MAXWIDTH, _friendshipGauge.rectTransform.sizeDelta.y);
 			// Previews the level reached after adding increase to the current friendship exp,
 			// without changing the hero.
 			LevelCalcInfo levelCalcInfo = heroInfo.getFriendshipLevelInfoFromExp(heroInfo.friendshipExp + increase);

@@ -93,7 +93,7 @@ namespace Lambda
 			int in_level_exp = friendshipLevelInfoFromExp.in_level_exp;
 			int in_level_exp_max = friendshipLevelInfoFromExp.in_level_exp_max;
 			int next_level_exp_need = friendshipLevelInfoFromExp.next_level_exp_need;
-			_friendshipGauge.rectTransform.sizeDelta = new Vector2((!(hasGauge(in_level_exp, in_level_exp_max) * 240f > 240f)) ? (hasGauge(in_level_exp, in_level_exp_max) * 240f) : 240f, _friendshipGauge.rectTransform.sizeDelta.y);
+			_friendshipGauge.rectTransform.sizeDelta = new Vector2((!(hasGauge(in_level_exp, in_level_exp_max) * MAXWIDTH > MAXWIDTH)) ? (hasGauge(in_level_exp, in_level_exp_max) * MAXWIDTH) : MAXWIDTH, _friendshipGauge.rectTransform.sizeDelta.y);
 			_nowExp.text = in_level_exp.ToString();
 			_needExp.text = "/" + in_level_exp_max;
 			_remainingExp.text = "あと" + next_level_exp_need;

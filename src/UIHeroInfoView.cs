@@ -516,9 +516,9 @@ namespace Lambda
             }
             _charaLevelRemaining.text = "あと" + levelNeeds;
 
-            // The gauge width is ratio times 100, matching MAXGAUGEWIDTH; the height is kept as
+            // The gauge width is ratio times MAXGAUGEWIDTH; the height is kept as
             // set in the prefab.
-            _charaLevelGauge.rectTransform.sizeDelta = new Vector2(hasGauge(exp, max) * 100, _charaLevelGauge.rectTransform.sizeDelta.y);
+            _charaLevelGauge.rectTransform.sizeDelta = new Vector2(hasGauge(exp, max) * MAXGAUGEWIDTH, _charaLevelGauge.rectTransform.sizeDelta.y);
 
             //親密度
             _friendshipLevel.text = chara.friendshipLevel.ToString();
@@ -528,7 +528,7 @@ namespace Lambda
             exp = lci2.in_level_exp;
             levelNeeds = lci2.next_level_exp_need;
             _friendshipLevelRemaining.text = "あと" + levelNeeds;
-            _friendshipLevelGauge.rectTransform.sizeDelta = new Vector2(hasGauge(exp, max) * 100, _friendshipLevelGauge.rectTransform.sizeDelta.y);
+            _friendshipLevelGauge.rectTransform.sizeDelta = new Vector2(hasGauge(exp, max) * MAXGAUGEWIDTH, _friendshipLevelGauge.rectTransform.sizeDelta.y);
 
             Sprite avatarSprite = uiR.getImage(chara.evolveCount.ToString(),UIResourceStorage.ImageResourceCategory.CharaAwakeMark).sprite;
             _evolveIcon.sprite = avatarSprite;
@@ -584,8 +584,8 @@ namespace Lambda
             changeButtonState(friendInteractable, _friendshipUpgradeButton, _friendshipUpgradeName);
 
             //覚醒可能なら切り替え可能ボタンOPEN
-            _changeIllustButtton.interactable = chara.evolveCount == 5 ? true :false;
-            _changeIllustButtonMark.color = chara.evolveCount == 5 ? _activeColor : _inActiveColor;
+            _changeIllustButtton.interactable = chara.evolveCount == MAXEVOLVECOUNT ? true :false;
+            _changeIllustButtonMark.color = chara.evolveCount == MAXEVOLVECOUNT ? _activeColor : _inActiveColor;
 
             _illustAwaken = chara.isAwaken;
             changeCardIllust();

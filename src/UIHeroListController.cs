@@ -435,8 +435,8 @@ namespace Lambda
 			}
 
 			//limitコントローラーの最大値を設定
-			var max = _refineList.Count / 4;
-			if (_refineList.Count % 4 != 0)
+			var max = _refineList.Count / ROWCOUNT;
+			if (_refineList.Count % ROWCOUNT != 0)
 			{
 				max++;
 			}
