@@ -203,7 +203,7 @@ namespace Lambda
             {
                 string heroCharaID = viewData.m_user_heroCharaID;
                 bool isAwake = viewData.m_user_isHeroAwake;
-                UIResourceStorage.ImageResourceCategory imgType = (UIResourceStorage.ImageResourceCategory)(isAwake ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon);
+                UIResourceStorage.ImageResourceCategory imgType = isAwake ? UIResourceStorage.ImageResourceCategory.AwakenCharaIcon : UIResourceStorage.ImageResourceCategory.CharaIcon;
                 Image img = null;
                 if (img != null)
                 {

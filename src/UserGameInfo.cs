@@ -144,8 +144,7 @@ namespace Lambda
 			{
 
 				// Exp still needed: with 1000 required and 250 held this gives 750.
-				int rate = nextExp - m_userBasicInfo.exp;
-				return rate;
+				return nextExp - m_userBasicInfo.exp;
 			}
 		}
 		public int money
