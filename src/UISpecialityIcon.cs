@@ -75,7 +75,6 @@ namespace Lambda {
         public void setIcon(DataInfoBase itemData, UserEquipCharacterInfo heroInfo) {
             _itemData = itemData;
 
-            EquipMaterialInfo nowSpecialityData = (EquipMaterialInfo)_itemData;
             EquipMaterialInfo specialitylData = (EquipMaterialInfo)itemData;
             UIResourceStorage resource = UIResourceStorage.getInstance();
             MasterCharacterInfo masterHeroInfo = GameManager.getInstance.master.dicCharacterInfo[heroInfo.characterId];
