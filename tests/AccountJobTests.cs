@@ -228,9 +228,7 @@ public class AccountJobTests : GameFixture
 	[Fact]
 	public void OptionalUpdatePutOffLeavesALaterMaintenanceNoticeShown()
 	{
-		KnownPlayer(600);
-		server.Player.FinishTutorialsBefore(600);
-		foreach (string tutorial in new[] { "MYPAGE_HERO", "BLACKSMITH", "FACILITY" }) server.Player.Tutorial[tutorial] = -1;
+		KnownPlayerPastTheTutorials();
 		server.SystemMessage = GameServer.Server.Notice(null, "1.00.03", false);
 
 		StartTests.StartAndTapNext();

@@ -65,6 +65,14 @@ public abstract class GameFixture : IDisposable
 		PlayerPrefs.SetString("UUID", "known-uuid");
 	}
 
+	/// <summary>The known player past the main tutorial and, unless screenTutorials, past the screens' own tutorials.</summary>
+	protected void KnownPlayerPastTheTutorials(bool screenTutorials = false)
+	{
+		KnownPlayer((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
+		server.Player.FinishTutorialsBefore(server.Player.Tutorial["MAIN"]);
+		foreach (string tutorial in screenTutorials ? new string[0] : new[] { "MYPAGE_HERO", "BLACKSMITH", "FACILITY" }) server.Player.Tutorial[tutorial] = -1;
+	}
+
 	/// <summary>Runs a request's coroutine on the API manager until it ends.</summary>
 	internal static bool Run(IEnumerator routine, int maxFrames = 100000)
 	{

@@ -24,9 +24,7 @@ public abstract class ScreenJobTests : GameFixture
 	/// tutorials too, whose slides take every tap until they are closed.</summary>
 	protected void StartAtMyPage(bool screenTutorials = false)
 	{
-		KnownPlayer((int)TUTORIAL_MAIN_STEP.pvp_tutorial_finished);
-		server.Player.FinishTutorialsBefore(server.Player.Tutorial["MAIN"]);
-		foreach (string tutorial in screenTutorials ? new string[0] : new[] { "MYPAGE_HERO", "BLACKSMITH", "FACILITY" }) server.Player.Tutorial[tutorial] = -1;
+		KnownPlayerPastTheTutorials(screenTutorials);
 		StartTests.StartAndTapNext();
 		Assert.True(Host.RunUntil(() => GameManager.getInstance.state.state == StateManager.STATE.MYPAGE, Frames));
 	}
