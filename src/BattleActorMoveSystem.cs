@@ -274,9 +274,8 @@ namespace Lambda
                     else
                     {
                         Vector3 tmpDir = (_tmpMovePointerList[i] - _tmpMovePointerList[i - 1]).normalized;
-                        // Measures from the previous point even when i is past the current corner
-                        // segment.
-                        return _tmpMovePointerList[i - 1] + tmpDir * distance;
+                        // Steps back from point i by how far it lies past the target.
+                        return _tmpMovePointerList[i] - tmpDir * distance;
                     }
                 }
             }
