@@ -409,6 +409,16 @@ namespace Lambda
 
         IEnumerator GachaResultAPI(UnityAction endAction = null)
         {
+            // Turns the UI that was turned off before the call back on and calls endAction.
+            UnityAction endReplay = () =>
+            {
+                DemoController.changeActiveUI(true);
+                DemoController.MyPageOtherActiveUI(true);
+                if (endAction != null)
+                {
+                    endAction();
+                }
+            };
             UnityAction<Net.APIResult> _finishCallback = (Net.APIResult _result) =>
             {
                 if (_result.isError)
@@ -422,8 +432,7 @@ namespace Lambda
                     Net.ExecGachaRcvMessage _apiResult =
                          (Net.ExecGachaRcvMessage)_result.ResultMessage;
 
-                    // When the server sends no result, the UI that was turned off before the call
-                    // is turned back on and endAction is called.
+                    // When the server sends no result, the replay ends at once.
                     if (_apiResult != null && _apiResult.GachaResult != null)
                     {
                         List<string> list = new List<string>();
@@ -440,28 +449,13 @@ namespace Lambda
                         // not, gachaTop is null and this throws.
                         StartCoroutine(gachaTop.LoadSet(list, () =>
                         {
-                            gachaTop.DrawGachaResult(_apiResult, () =>
-                            {
-                                DemoController.changeActiveUI(true);
-                                DemoController.MyPageOtherActiveUI(true);
-                                if (endAction != null)
-                                {
-                                    endAction();
-                                }
-                            },
-                              true
-                            );
+                            gachaTop.DrawGachaResult(_apiResult, endReplay, true);
                         }));
 
                     }
                     else
                     {
-                        DemoController.changeActiveUI(true);
-                        DemoController.MyPageOtherActiveUI(true);
-                        if (endAction != null)
-                        {
-                            endAction();
-                        }
+                        endReplay();
                     }
                 }
             };
