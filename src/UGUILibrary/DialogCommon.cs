@@ -166,16 +166,7 @@ namespace Lambda.UGUILibrary
                     this.btn1Text.text = pBtnText1;
                 }
                 btn1.gameObject.SetActive(true);
-                // The listener added by an earlier call is replaced, so one click runs only the
-                // latest handler.
-                if (btn1Listener != null)
-                {
-                    btn1.onClick.RemoveListener(btn1Listener);
-                }
-                btn1Listener = delegate  {
-                    pBtnHandler1(btn1.gameObject);
-                };
-                btn1.onClick.AddListener(btn1Listener);
+                replaceListener(btn1, ref btn1Listener, pBtnHandler1);
             }
             else if (btn1 != null)
             {
@@ -189,14 +180,7 @@ namespace Lambda.UGUILibrary
                     this.btn2Text.text = pBtnText2;
                 }
                 btn2.gameObject.SetActive(true);
-                if (btn2Listener != null)
-                {
-                    btn2.onClick.RemoveListener(btn2Listener);
-                }
-                btn2Listener = delegate {
-                    pBtnHandler2(btn2.gameObject);
-                };
-                btn2.onClick.AddListener(btn2Listener);
+                replaceListener(btn2, ref btn2Listener, pBtnHandler2);
             }
             else if (btn2 != null)
             {
@@ -210,19 +194,27 @@ namespace Lambda.UGUILibrary
                     this.btn3Text.text = pBtnText3;
                 }
                 btn3.gameObject.SetActive(true);
-                if (btn3Listener != null)
-                {
-                    btn3.onClick.RemoveListener(btn3Listener);
-                }
-                btn3Listener = delegate {
-                    pBtnHandler3(btn3.gameObject);
-                };
-                btn3.onClick.AddListener(btn3Listener);
+                replaceListener(btn3, ref btn3Listener, pBtnHandler3);
             }
             else if (btn3 != null)
             {
                 btn3.gameObject.SetActive(false);
             }
+        }
+
+        /// <summary>
+        /// The listener added by an earlier call is replaced, so one click runs only the latest handler.
+        /// </summary>
+        private void replaceListener(Button btn, ref UnityAction listener, Action<GameObject> handler)
+        {
+            if (listener != null)
+            {
+                btn.onClick.RemoveListener(listener);
+            }
+            listener = delegate {
+                handler(btn.gameObject);
+            };
+            btn.onClick.AddListener(listener);
         }
 
         /// <summary>
