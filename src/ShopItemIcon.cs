@@ -324,7 +324,7 @@ namespace Lambda
                     // The load callback checks that this component still exists and that the icon
                     // id it started with is still the current one. Unity's overloaded != treats a
                     // destroyed component as null.
-                    return (this != null && m_shopData is BuyKobanData && nowIconId == ((BuyKobanData)m_shopData).iconID);
+                    return (this != null && m_shopData is BuyKobanData current && nowIconId == current.iconID);
                 }
             );
 
@@ -371,9 +371,9 @@ namespace Lambda
                     // The icon is applied only if this tile still exists and still holds the same
                     // category and id as when loading began.
                     return (this != null
-                        && m_shopData is ShopItemInfo
-                        && nowItemCategory == ((ShopItemInfo)m_shopData).itemCategory
-                        && nowItemId == ((ShopItemInfo)m_shopData).itemId);
+                        && m_shopData is ShopItemInfo current
+                        && nowItemCategory == current.itemCategory
+                        && nowItemId == current.itemId);
                 }
             );
 
