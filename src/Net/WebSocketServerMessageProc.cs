@@ -985,7 +985,7 @@ namespace Lambda.Net
 	        LoginBonusRcvMessage msg = JsonUtility.FromJson<LoginBonusRcvMessage>(_msg.Body);
 
             //リストの再通信
-            APIManager.instance.APIRequestForUpdate(APIConst.API.GetLoginbonus);
+            APIManager.instance.APIRequestForUpdate(APIConst.API.GetGiftData);
 	        return new APIResult(msg);
 	    }
 

@@ -1563,8 +1563,8 @@ namespace GameServer
 
         // Once a day, each m_loginbonus campaign open now gives the reward of its next day (m_loginbonus_reward),
         // into the gift box when gift_flg says so; a campaign whose days are all taken is offered no more.
-        // The client's handler asks again after every successful answer, so a second ask on the
-        // same day is answered "Already Proceeded"; the client's error branch means "no bonus".
+        // A second ask on the same day is answered "Already Proceeded"; the client's error branch
+        // means "no bonus".
         private object GetLoginbonus(JObject b)
         {
             if (player.LastLoginbonus.HasValue && player.LastLoginbonus.Value.Date == DateTime.Today)
