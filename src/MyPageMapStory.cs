@@ -216,6 +216,8 @@ namespace Lambda
                     {
                         _dateObj.SetActive(true);
                         _history.text = episodeInfo.episode_date;
+                        // The banner may be set again: its earlier episode's toggle goes.
+                        _historyButton.onClick.RemoveAllListeners();
                         _historyButton.onClick.AddListener(delegate () {
                             // Each press toggles between episode_date and episode_date_jp. The
                             // current text is compared to decide which one is showing, so the two
@@ -703,6 +705,8 @@ namespace Lambda
             {
                 _dateObj.SetActive(true);
                 _history.text = sectionInfo.section_date;
+                // The banner may be set again: its earlier section's toggle goes.
+                _historyButton.onClick.RemoveAllListeners();
                 _historyButton.onClick.AddListener(delegate () {
                     // Each press swaps between section_date and section_date_jp. The current text
                     // is compared to decide which one is showing.
