@@ -198,16 +198,15 @@ public class HomeJobTests : ScreenJobTests
 		Shows("m_ItemCount", "×1000");
 		LoginBonusController bonus = GameManager.getInstance.UI.myPageMapMain.m_LoginBonus;
 		Assert.True(Host.RunUntil(() => Program.Click("m_exitButon", 0) != null && !bonus.gameObject.activeSelf, Frames));
-		// The reward goes to the gift box and the user's lists are reloaded; the handler asks again and hears that
-		// today's bonus is taken.
-		Assert.Equal(new[] { "GetLoginbonus", "GetLoginbonus", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList" },
+		// The reward goes to the gift box, whose list the handler asks for, and the user's lists are reloaded.
+		Assert.Equal(new[] { "GetLoginbonus", "GetGiftData", "GetUserData", "GetUserEquipmentList", "GetUserItemList", "GetUserHeroList" },
 			Kinds().SkipWhile(k => k != "GetLoginbonus").Take(6));
 		Assert.Contains(server.Player.Gifts, g => g.ItemID == "20001" && g.Num == 1000);
 
 		// The footer asks again before the menu opens: the same day, the menu opens without a request.
 		Tap("m_menuButton");
 		Assert.True(Host.RunUntil(() => GameObject.Find("UIMenuBase(Clone)") != null, Frames));
-		Assert.Equal(2, Kinds().Count(k => k == "GetLoginbonus"));
+		Assert.Equal(1, Kinds().Count(k => k == "GetLoginbonus"));
 	}
 
 	[Fact]
@@ -427,6 +426,10 @@ public class HomeJobTests : ScreenJobTests
 		Shows("_closeReasonText", "序章 初陣 野戦 をクリア");
 		UIEpisodeBunner locked = Shown<UIEpisodeBunner>(b => b.getEpisodeData()?.isOpen == false);
 		Assert.EndsWith("_closeObj, over it", Program.Click(locked.GetComponentsInChildren<CustomButton>().Single(b => b.name == "_button")));
+		// A tap on the first episode's date (1550) shows its era, however often the list has set its banner.
+		UIEpisodeBunner first = Shown<UIEpisodeBunner>(b => b.getEpisodeData()?.userStoryInfo.episodeId == "EP_01000101");
+		Tap(first.GetComponentsInChildren<CustomButton>().Single(b => b.name == "_historyButton"));
+		Assert.Equal("天文年間", first.GetComponentsInChildren<TMPro.TMP_Text>().Single(t => t.name == "_history").text);
 	}
 
 	[Fact]
