@@ -348,14 +348,14 @@ namespace Lambda
                 UIManager ui = GameManager.getInstance.UI;
                 DialogUtility.ShowCommonDialog("装備", "装備をはずします。よろしいですか", "はい", (obj) =>
                 {
-                    // The navigation is re-enabled right after the coroutine starts, but
+                    // The navigation is re-enabled before the coroutine starts, and
                     // startRemoveEquipment locks it again before its first yield, so it stays
                     // locked during the request.
-                    StartCoroutine(startRemoveEquipment());
-
                     ui.setInteractableCommonHeader(true);
                     ui.setInteractiveMypageFooter(true);
                     ui.setInteractableBackButton(true);
+
+                    StartCoroutine(startRemoveEquipment());
 
                 }, "やめる", (obj) =>
                 {

@@ -211,6 +211,15 @@ public class HeroJobTests : ScreenJobTests
 
 		Assert.True(Host.RunUntil(() => User.userHeroInfo.getHero(Hero(0).UserHeroID).equipWeaponID == weapon.guid, Frames));
 		Assert.Contains(weapon.guid, Hero(0).UserEquipmentIDs);
+
+		// The list's removal cell takes it off: the header stays locked while the request is out.
+		Tap("_weaponButton");
+		Tap(Shown<UIEquipmentIcon>(i => (i.equipmentData as EquipItemInfo)?.guid == -1).GetComponentInChildren<CustomButton>());
+		Answer("装備をはずします。よろしいですか");
+		Assert.False(GameManager.getInstance.UI.uiCommonHeader.GetComponent<CanvasGroup>().interactable);
+		Answer("装備を変更しました");
+		Assert.True(Host.RunUntil(() => User.userHeroInfo.getHero(Hero(0).UserHeroID).equipWeaponID == 0, Frames));
+		Assert.DoesNotContain(weapon.guid, Hero(0).UserEquipmentIDs);
 	}
 
 	[Fact]
