@@ -156,11 +156,10 @@ namespace Lambda
         }
 
         /// <summary>
-        /// Duplicate values are ignored, so picking the same choice index twice is recorded once.
+        /// Every pick is recorded in order, the same choice index of two choice groups included.
         /// </summary>
         public void AddSelectdCommandIndex(int index)
         {
-            if (m_selectedIndex.Contains(index)) return;
             m_selectedIndex.Add(index);
         }
 

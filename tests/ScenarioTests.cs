@@ -57,7 +57,9 @@ public class ScenarioTests
 	{
 		Prefabs.Register();
 		Host.RegisterAsset("Assets/scenario/etc/CH_9999/CHOICE_TEST", new TextAsset("{\nLabel Init\n}\n{\nMessage Text Which way?\nSelect Choice left:Left,right:Right\n}\n"
-			+ "{\nLabel Set left\nMessage Text Left path.\nLabel Jump End\n}\n{\nLabel Set right\nMessage Text Right path.\n}\n{\nLabel End\n}\n"));
+			+ "{\nLabel Set left\nMessage Text Left path.\nLabel Jump Door\n}\n{\nLabel Set right\nMessage Text Right path.\n}\n"
+			+ "{\nLabel Set Door\nMessage Text Which door?\nSelect Choice up:Up,down:Down\n}\n{\nLabel Set up\nMessage Text Up path.\nLabel Jump End\n}\n"
+			+ "{\nLabel Set down\nMessage Text Down path.\n}\n{\nLabel End\n}\n"));
 		bool ended = false, left = false, right = false;
 		AdventureController adventure = Play("CHOICE_TEST", () => ended = true);
 		TMPro.TMP_Text text = adventure.GetComponentInChildren<MessageListener>().m_messageText;
@@ -65,7 +67,14 @@ public class ScenarioTests
 		Assert.True(Host.RunUntil(() => { adventure.OnPointerClick(); return Program.Shown().Any(go => go.name == "1"); }, 600));
 		Assert.Equal(new[] { "Left", "Right" }, adventure.GetComponentInChildren<SelectListener>().m_choiceTexts.Where(t => t.gameObject.activeInHierarchy).Select(t => t.text));
 		Assert.Equal("clicked 0", Program.Click("0", 0));
-		Assert.True(Host.RunUntil(() => { adventure.OnPointerClick(); left |= text.text == "Left path."; right |= text.text == "Right path."; return ended; }, 600));
+		Assert.True(Host.RunUntil(() => { adventure.OnPointerClick(); left |= text.text == "Left path."; right |= text.text == "Right path."; return text.text == "Which door?" && Program.Shown().Any(go => go.name == "1"); }, 600));
 		Assert.True(left && !right);
+		// The second choice's first option too: the log shows both picks.
+		Assert.Equal("clicked 0", Program.Click("0", 0));
+		Assert.True(Host.RunUntil(() => { adventure.OnPointerClick(); return text.text == "Up path."; }, 600));
+		Program.Click("m_logButton", 0);
+		Assert.Subset(Program.Shown().Where(go => go.name == "m_text").Select(go => go.GetComponent<TMPro.TMP_Text>().text).ToHashSet(), new[] { "Left", "Up" }.ToHashSet());
+		Program.Click("m_closeButton", 0);
+		Assert.True(Host.RunUntil(() => { adventure.OnPointerClick(); return ended; }, 600));
 	}
 }
