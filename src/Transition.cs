@@ -98,11 +98,13 @@ namespace Lambda
         }
 
         /// <summary>
-        /// Calling this while a transition is running starts a second coroutine on the same
-        /// material and replaces the stored callback and handle.
+        /// Calling this while a transition is running stops that one, so that it neither calls
+        /// this one's callback nor clears its handle, and starts this one on the same material.
         /// </summary>
         public void PlayTransition(bool flag , Action finishCallBack = null)
         {
+            if (m_coroutine != null)
+                StopCoroutine(m_coroutine);
             completeTransition = finishCallBack;
             m_brightness = flag;
             m_coroutine = StartCoroutine(BeginTransition());
@@ -149,12 +151,13 @@ namespace Lambda
                 current += Time.deltaTime;
             }
             // This also runs when the loop ends through cancellation, so the completion callback
-            // fires for cancelled transitions too. It is cleared before the next PlayTransition
-            // can reuse it.
+            // fires for cancelled transitions too. It is cleared before it runs, so a transition
+            // that it starts keeps its own callback.
             if (completeTransition != null)
             {
-                completeTransition();
+                Action callback = completeTransition;
                 completeTransition = null;
+                callback();
             }
 
 
