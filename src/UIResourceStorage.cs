@@ -294,7 +294,7 @@ namespace Lambda
             get
             {
                 // The first access creates the host object; the new component assigns _instance
-                // only in Start, so this getter can return null during the same frame.
+                // in Awake, which runs as it is added.
                 if (_instance == null)
                 {
                     Initialize();
@@ -400,10 +400,10 @@ namespace Lambda
 			{string.Concat("2" , dicResourceCategoryKeys[ImageResourceCategory.FacilityIcon]), "iconHatake"},
         };
 
-        void Start()
+        void Awake()
         {
-            // All tables are made in Start, so no load or lookup may run before Start has run on
-            // this object.
+            // All tables are made in Awake, as the component is added, so they are there for the
+            // first load or lookup.
             _instance = this;
             _dicShader = new Dictionary<string, Shader>();
             _imageTable = new Dictionary<string, ImageContainer>();
@@ -1159,9 +1159,12 @@ namespace Lambda
             // an unknown key in them is redirected to the default key instead.
             if (isLoadResources(resourceCategory))
             {
-                // This recursion ends because the default key for these categories is stored by
-                // loadImageFromAssets; if that step has not run, the default key would recurse
-                // again without limit.
+                // The default key itself, when the sets do not hold it ("Dummy"), gives the empty
+                // picture instead of being redirected to itself again.
+                if (key == dicDefaultKeys[resourceCategory])
+                {
+                    return getImage(key, resourceCategory);
+                }
                 return loadImage(DEFAULTIMAGESTR, resourceCategory, isForceCallback, loadCallback, subKey, subKey2, subKey3);
             }
 
@@ -1401,7 +1404,7 @@ namespace Lambda
                          if (ro != null && !ro.isError)
                          {
                              Sprite resObject = ro.asset<Sprite>();
-                             _spriteTable.Add(imageKey, resObject);
+                             _spriteTable[imageKey] = resObject;
                          }
                          addDicImage(imageKey, imageKey, materialKey);
                          _dicImageLoad[imageKey].Invoke();
@@ -1422,9 +1425,9 @@ namespace Lambda
                         if (ro != null && !ro.isError)
                         {
                             Sprite resObject = ro.asset<Sprite>();
-                            // Unlike the shared-material branch, this Add has no duplicate guard,
-                            // so the sprite key must not already be in _spriteTable.
-                            _spriteTable.Add(imageKey, resObject);
+                            // The sprite of an image that unloadImage removed may still be held
+                            // under this key, and is replaced.
+                            _spriteTable[imageKey] = resObject;
                         }
 
                         // The sprite and the material load in parallel; whichever callback
@@ -1606,7 +1609,7 @@ namespace Lambda
                         if (ro != null && !ro.isError)
                         {
                             Sprite resObject = ro.asset<Sprite>();
-                            _spriteTable.Add(imageKey, resObject);
+                            _spriteTable[imageKey] = resObject;
                         }
                         if (isOneSideDone)
                         {
