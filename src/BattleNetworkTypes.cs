@@ -116,9 +116,12 @@ namespace Lambda
 			{
 				var skillGuid = update.skillGuid;
 				var battleSkillInfo = BattleSkillInfo.createBattleSkillInfo(update.skillID);
-				// The rebuilt content gets no AddContent calls here, so it changes no stat until
-				// details are added.
+				// The rebuilt content takes the stat changes the sender's content held.
 				SkillContent skillContent = new SkillContent(skillGuid, battleSkillInfo, update.affecttedStartTime);
+				foreach (ConditionContentBase content in update.contentsRef)
+				{
+					skillContent.AddContent(content);
+				}
 				addSkillContent(skillGuid, skillContent);
 			}
 
@@ -156,7 +159,11 @@ namespace Lambda
 
 		public void AddContent(BattleSkillDetaiInfo detailInfo)
 		{
-			ConditionContentBase content = new ConditionContentBase(detailInfo);
+			AddContent(new ConditionContentBase(detailInfo));
+		}
+
+		public void AddContent(ConditionContentBase content)
+		{
 			if (_contents.ContainsKey(content.param))
 			{
 				_contents[content.param].Add(content);
