@@ -150,6 +150,9 @@ public class SearchSub1Demo : TimeLineDemoController
 
         // The last canvas goes to the "Top" sorting layer so it draws over the rest.
         m_canvasList.Last().sortingLayerName = "Top";
+        // Streams are built once the counters are filled, because Take reads them when the
+        // stream is built.
+        CreateRxStream();
     }
 
     /// <summary>
@@ -314,9 +317,6 @@ public class SearchSub1Demo : TimeLineDemoController
 		if (demo == null)
 			yield break;
 		demo.init();
-        // Streams are built after initialize has filled the counters, because Take reads them when
-        // the stream is built.
-        demo.CreateRxStream();
         demo.initAfter();
 	}
 	public void Call() { }
