@@ -85,14 +85,14 @@ namespace Lambda {
 
 		/// <summary>
 		/// The queued copy gets a new GUID, so a recycled card is a distinct instance from the one
-		/// played.
+		/// played. It is queued before the slot refills, so a deck of five draws it as the next card.
 		/// </summary>
 		public BattleCard UseCard(int index){
 			BattleCard card = _handDatas[index];
-			ReplaceCard(index);
 			_usedCardData.Add(card);
 			BattleCard usingCard = new BattleCard (card.deckIndex, System.Guid.NewGuid().ToString(), card.activateDelay, card.activateCost, card.jobType);
 			_usedCardQueue.Enqueue(usingCard);
+			ReplaceCard(index);
 
 			return card;
 		}

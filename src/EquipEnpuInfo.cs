@@ -27,13 +27,13 @@ namespace Lambda
         }
 
         /// <summary>
-        /// Only itemId and materialNum are kept; materialNum is stored as the required count, and
-        /// the other arguments go unused.
+        /// Only itemId and needEnpu are kept; needEnpu is stored as the required count, and the
+        /// other arguments go unused.
         /// </summary>
         public EquipEnpuInfo(string itemId, string itemName, int materialNum, int needEnpu, string endtime, int price) : base()
         {
             m_enpuItemId = itemId;
-            m_needEnpu = materialNum;
+            m_needEnpu = needEnpu;
 
         }
         /// <summary>

@@ -432,8 +432,8 @@ namespace Lambda
         public void formationSquare()
         {
             // Slots are spaced width1/(m_sideCount-1) apart and moved back by width2. For side 3,
-            // spacing is 1.5, giving -1.5, 0, 1.5. Swapping 0 and 4 puts the centre slot first,
-            // which needs at least 5 soldiers.
+            // spacing is 1.5, giving -1.5, 0, 1.5. Swapping 0 and the middle slot (4 of 9) puts
+            // the centre slot first.
             float width = width1 / (m_sideCount - 1);
             for (int i = 0; i < m_maxChild; i++)
             {
@@ -444,8 +444,8 @@ namespace Lambda
             }
             
             Vector3 originCenter = m_relativePositions[0];
-            m_relativePositions[0] = m_relativePositions[4];
-            m_relativePositions[4] = originCenter;
+            m_relativePositions[0] = m_relativePositions[m_maxChild / 2];
+            m_relativePositions[m_maxChild / 2] = originCenter;
         }
 
         /// <summary>

@@ -60,13 +60,12 @@ namespace Lambda
 		public void gaugeSet(bool isOn)
 		{
 			this._gaugeObj.SetActive(isOn);
+			// The gauge and the level text share a space, so the level is hidden while the
+			// gauge shows.
+			_charaLevelText.gameObject.SetActive(!isOn);
 
 			if(isOn)
 			{
-				// The gauge and the level text share a space, so the level is hidden while the
-				// gauge shows.
-				_charaLevelText.gameObject.SetActive(!isOn);
-
 				UserEquipCharacterInfo selectedData = (UserEquipCharacterInfo) _heroInfoData;
 
 				_gaugeBar.type = Image.Type.Filled;

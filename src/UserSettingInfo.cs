@@ -59,8 +59,10 @@ namespace Lambda
 		/// Neither battle field is set in the constructor or compared in Equals, so changing them
 		/// alone does not make two settings unequal.
 		/// </summary>
+		[SerializeField]
 		private float m_battleActionSpeed;
 
+		[SerializeField]
 		private bool m_battleAutoMatic;
 
 		public UserSettingInfo()
