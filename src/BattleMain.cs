@@ -540,7 +540,8 @@ public class BattleMain : MonoBehaviour
 
     /// <summary>
     /// A received snapshot is held until its battle time is reached. The clock is moved to its time
-    /// first, and stepping then runs with a 30 s cap and in sync mode.
+    /// first, and stepping then runs from there to the current battle time with a 30 s cap and in
+    /// sync mode.
     /// </summary>
     public void SetReceiveSyncUpdateViewData(BattleViewUpdateData pViewData)
     {
@@ -549,7 +550,7 @@ public class BattleMain : MonoBehaviour
 
         lastViewUpdateTime_MillSeconds = pViewData.battleTime;
 
-        UpdateBattleProcess((float)_viewUpdateData_sync.battleTime, 30000, true);
+        UpdateBattleProcess((float)timeSinceBattleStart_MillSeconds, 30000, true);
     }
     #endregion
 
