@@ -682,6 +682,7 @@ namespace Lambda
             // remotely and never unloaded.
             return resourceCategory == ImageResourceCategory.JobIconSmall
                 || resourceCategory == ImageResourceCategory.CharaRarityMark
+                || resourceCategory == ImageResourceCategory.CharaAwakeMark
                 || resourceCategory == ImageResourceCategory.JobElementIcon
                 || resourceCategory == ImageResourceCategory.FacilityIcon;
         }
@@ -1077,9 +1078,6 @@ namespace Lambda
                 case ImageResourceCategory.CharaCutIn:
                 case ImageResourceCategory.AwakenCharaCutIn:
                 case ImageResourceCategory.CharaNamePlate:
-                // JobIconSmall is routed to a sprite load here while loadImage treats it as a
-                // local category, so a key missing from the commonUi set is requested remotely.
-                case ImageResourceCategory.JobIconSmall:
                 case ImageResourceCategory.JobIconLarge:
                     return loadOnlySpriteImage(key, resourceCategory, false, loadCallback);
                 default:
@@ -1097,7 +1095,7 @@ namespace Lambda
         public bool unloadImage(string key, ImageResourceCategory resourceCategory)
         {
 			// Default and loading pictures are shared placeholders and are never unloaded.
-			if(key == DEFAULTIMAGESTR || key == dicDefaultKeys[resourceCategory] || key == dicLoadingKeys[resourceCategory])
+			if(key == DEFAULTIMAGESTR || key == dicDefaultKeys[resourceCategory] || key == dicLoadingKeys.GetValueOrDefault(resourceCategory))
             {
                 return false;
             }
