@@ -60,9 +60,10 @@ namespace Lambda
         // バナーイメージのセット
         public void setBunnerImage(string chapterId)
         {
-            // The chapterId must be in dicAdvChapterInfo, or this indexer throws. In setBunnerInfo
-            // this call comes before the ContainsKey check on the title.
-            var masterChapterInfo = GameManager.getInstance.master.dicAdvChapterInfo[chapterId];
+            // A chapter missing from dicAdvChapterInfo keeps the current sprite; setBunnerInfo then
+            // gives it an empty title.
+            if (!GameManager.getInstance.master.dicAdvChapterInfo.TryGetValue(chapterId, out var masterChapterInfo))
+                return;
 
             var resourceStorage = UIResourceStorage.getInstance();
             // This captures the chapter the request was made for, so the callbacks below can tell
