@@ -210,7 +210,7 @@ namespace Lambda
                         }
                         else
                         {
-                            or.setAsset(Convert.ChangeType(asset, or.type));
+                            or.setAsset(or.type.IsInstanceOfType(asset) ? asset : Convert.ChangeType(asset, or.type));
                         }
                     }
                     else
